@@ -1,0 +1,6 @@
+public enum AVWAPPLDisplayStyle
+{
+    All,
+    None,
+    CurrentOnly
+}

@@ -1,0 +1,8 @@
+public enum AVWAPDuration
+{
+    Continuous,
+    Monthly,
+    Weekly,
+    Session,
+    SessionSplit
+}

@@ -1,0 +1,5 @@
+public enum AVWAPPriceAdjustment
+{
+    None,
+    NearestPrice
+}

@@ -1,0 +1,5 @@
+public enum AVWAPResolution
+{
+    High,
+    Maximum
+}

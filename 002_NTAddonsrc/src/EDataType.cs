@@ -1,0 +1,12 @@
+using System.ComponentModel;
+
+[TypeConverter(typeof(ukCQMx.UjNXzNy))]
+public enum EDataType
+{
+    [Description("Tick (may be slow)")]
+    Tick,
+    [Description("Minute (recommended)")]
+    Minute,
+    [Description("End of Day (month/yearly profiles)")]
+    EndOfDay
+}

@@ -1,0 +1,11 @@
+using System.ComponentModel;
+
+[TypeConverter(typeof(ukCQMx.UjNXzNy))]
+public enum ELineWithTextVisibility
+{
+    [Description("Only this indicator")] OnlyThisIndicator,
+    [Description("All with this settings")] AllWithThisSettings,
+    [Description("All of this type")] AllOfThisType,
+    [Description("All with this instrument")] AllWithThisInstrument,
+    [Description("All")] All
+}

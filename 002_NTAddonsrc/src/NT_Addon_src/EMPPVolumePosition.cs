@@ -1,0 +1,21 @@
+using System.ComponentModel; 
+using System.ComponentModel.Design; 
+using System.Windows; 
+using System.Xml.Serialization; 
+using NinjaTrader.Cbi; 
+using NinjaTrader.Data; 
+using NinjaTrader.Gui.Chart; 
+
+		/// <summary>
+		/// Position of volume histogram in comparison to TPO letters.
+		/// </summary>
+	[TypeConverter(typeof(MarketProfitPack.Common.EnumDescriptionConverter))]
+	public enum EMPPVolumePosition
+	{
+		[Description("Near TPOs")]
+		NearTPOs,
+		[Description("Behind TPOs")]
+		BehindTPOs,
+		[Description("Disabled")]
+		Disabled
+	}

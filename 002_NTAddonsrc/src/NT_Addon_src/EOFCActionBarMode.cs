@@ -1,0 +1,16 @@
+using System.ComponentModel; 
+using System.ComponentModel.Design; 
+using System.Windows; 
+using System.Xml.Serialization; 
+using NinjaTrader.Cbi; 
+using NinjaTrader.Data; 
+using NinjaTrader.Gui.Chart; 
+
+	[TypeConverter(typeof(MarketProfitPack.Common.EnumDescriptionConverter))]
+	public enum EOFCActionBarMode
+	{
+		[Description("Pullback")]
+		Pullback,
+		[Description("Continuation")]
+		Continuation
+	}

@@ -1,0 +1,18 @@
+using System.ComponentModel; 
+using System.ComponentModel.Design; 
+using System.Windows; 
+using System.Xml.Serialization; 
+using NinjaTrader.Cbi; 
+using NinjaTrader.Data; 
+using NinjaTrader.Gui.Chart; 
+
+	[TypeConverter(typeof(MarketProfitPack.Common.EnumDescriptionConverter))]
+	public enum EUsedSkin
+	{
+		[Description("None")]
+		None = 0,
+		[Description("Dark skin")]
+		DarkSkin = 1,
+		[Description("Light skin")]
+		LightSkin = 2
+	}

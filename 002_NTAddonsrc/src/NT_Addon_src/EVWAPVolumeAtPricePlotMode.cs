@@ -1,0 +1,22 @@
+using System.ComponentModel; 
+using System.ComponentModel.Design; 
+using System.Windows; 
+using System.Xml.Serialization; 
+using NinjaTrader.Cbi; 
+using NinjaTrader.Data; 
+using NinjaTrader.Gui.Chart; 
+
+	[TypeConverter(typeof(MarketProfitPack.Common.EnumDescriptionConverter))]
+	public enum EVWAPVolumeAtPricePlotMode
+	{
+		[Description("None")]
+		None,
+		[Description("Histogram")]
+		Histogram,
+		[Description("Hologram")]
+		Hologram,
+		[Description("Filled hologram")]
+		FilledHologram,
+		[Description("Bars")]
+		Bars,
+	}

@@ -1,0 +1,19 @@
+using System.ComponentModel; 
+using System.ComponentModel.Design; 
+using System.Windows; 
+using System.Xml.Serialization; 
+using NinjaTrader.Cbi; 
+using NinjaTrader.Data; 
+using NinjaTrader.Gui.Chart; 
+
+		/// <summary>
+		/// Volume type.
+		/// </summary>
+	[TypeConverter(typeof(MarketProfitPack.Common.EnumDescriptionConverter))]
+	public enum EVolumeType
+	{
+		[Description("VOC")]
+		VOC,
+		[Description("VWTPO")]
+		VWTPO
+	}

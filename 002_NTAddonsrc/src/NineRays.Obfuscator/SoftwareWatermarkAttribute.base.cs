@@ -1,0 +1,13 @@
+using System;
+
+namespace NineRays.Obfuscator
+{
+	internal class SoftwareWatermarkAttribute : Attribute
+	{
+		internal SoftwareWatermarkAttribute(string watermark)
+		{
+			Watermark = watermark;
+		}
+		internal readonly string Watermark;
+	}
+}

@@ -1,0 +1,9 @@
+using System.ComponentModel;
+
+[TypeConverter(typeof(cWBlEhZ.BgjALjZ))]
+public enum EActionBarMode {
+	[Description("Pullback")]
+	Pullback,
+	[Description("Continuation")]
+	Continuation
+}

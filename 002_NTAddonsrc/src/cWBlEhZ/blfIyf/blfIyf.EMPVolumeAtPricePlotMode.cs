@@ -1,0 +1,15 @@
+using System.ComponentModel;
+
+[TypeConverter(typeof(cWBlEhZ.BgjALjZ))]
+public enum EMPVolumeAtPricePlotMode {
+	[Description("None")]
+	None,
+	[Description("Histogram")]
+	Histogram,
+	[Description("Hologram")]
+	Hologram,
+	[Description("Filled hologram")]
+	FilledHologram,
+	[Description("Bars")]
+	Bars
+}

@@ -1,0 +1,1 @@
+namespace MarketProfitPack.Events { public delegate void NotifyHandler(); }

@@ -1,0 +1,1 @@
+namespace MarketProfitPack.Common { public delegate void RedrawHandler(bool fromTimer); }
