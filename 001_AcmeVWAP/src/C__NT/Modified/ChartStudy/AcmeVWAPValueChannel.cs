@@ -218,6 +218,7 @@ namespace NinjaTrader.Indicator
 				{
 					EvaluateAnchorage();
 					Calculate(CurrentBar, Typical[0], Volume[0], High[0], Low[0]);
+					Values[0].Set(cVWAP > 0 ? cVWAP : Typical[0]);
 					if (showExtensions) Deviate(cVWAP);
 					Checkpoint(BarsInProgress, CurrentBars[0], CurrentBars[1], Time[0]);
 					
@@ -444,7 +445,7 @@ namespace NinjaTrader.Indicator
 				}
 				
 				
-			} else if (duration == AVWAPDuration.Overall && current == null) {
+			} else if (duration == AVWAPDuration.Continuous && current == null) {
 				DropAnchor(CurrentBars[0]);
 				performCalculation = true;
 			}
@@ -741,7 +742,7 @@ namespace NinjaTrader.Indicator
 					}
 					
 					
-					if (duration != AVWAPDuration.Overall  && 
+					if (duration != AVWAPDuration.Continuous  && 
 						(prevLevelDisplayStyle == AVWAPPLDisplayStyle.All || 
 						 (prevLevelDisplayStyle == AVWAPPLDisplayStyle.CurrentOnly && vc == current) ))
 					{
@@ -838,7 +839,7 @@ namespace NinjaTrader.Indicator
 		
 		private void DrawEnvelopeLevel(Graphics g, Rectangle bounds, double price, Color color, string label, AVWAPChannel segment) {
 
-			if (duration == AVWAPDuration.Overall) return;
+			if (duration == AVWAPDuration.Continuous) return;
 
 			string p = priceAdjustment == AVWAPPriceAdjustment.NearestPrice ? 
 				Instrument.MasterInstrument.FormatPrice(price) :

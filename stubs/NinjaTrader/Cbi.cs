@@ -1,0 +1,101 @@
+// Stand-in for NinjaTrader 7 (NinjaTrader.Cbi): instruments, folders, alert priorities, log levels.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using NinjaTrader.Data;
+
+namespace NinjaTrader.Cbi
+{
+	public enum Priority { Low, Medium, High }
+
+	public enum LogLevel { Information, Warning, Alert, Error }
+
+	public static class Core
+	{
+		// The folders NinjaTrader would install to and keep user data in; NT7_INSTALLDIR / NT7_USERDATADIR point them elsewhere.
+		public static string InstallDir
+		{
+			get { return Environment.GetEnvironmentVariable("NT7_INSTALLDIR") ?? AppDomain.CurrentDomain.BaseDirectory; }
+		}
+
+		public static string UserDataDir
+		{
+			get
+			{
+				string dir = Environment.GetEnvironmentVariable("NT7_USERDATADIR")
+					?? Path.Combine(Path.GetTempPath(), "NinjaTrader 7");
+				return dir.EndsWith(Path.DirectorySeparatorChar.ToString()) ? dir : dir + Path.DirectorySeparatorChar;
+			}
+		}
+	}
+
+	public class MasterInstrument
+	{
+		public string Name { get; set; }
+		public double TickSize { get; set; }
+		public Session Session { get; set; }
+
+		public double Round2TickSize(double price)
+		{
+			return Math.Round(Math.Round(price / TickSize) * TickSize, Decimals);
+		}
+
+		/// <summary>-1, 0 or 1; prices closer than half a tick are equal.</summary>
+		public int Compare(double price1, double price2)
+		{
+			double diff = price1 - price2;
+			return Math.Abs(diff) < TickSize / 2 ? 0 : (diff < 0 ? -1 : 1);
+		}
+
+		public string FormatPrice(double price)
+		{
+			return Round2TickSize(price).ToString("F" + Decimals);
+		}
+
+		internal int Decimals
+		{
+			get
+			{
+				int decimals = 0;
+				for (double t = TickSize; decimals < 10 && Math.Abs(t - Math.Round(t)) > 1e-9; t *= 10) decimals++;
+				return decimals;
+			}
+		}
+	}
+
+	public class Instrument
+	{
+		static readonly Dictionary<string, Instrument> instruments = new Dictionary<string, Instrument>();
+
+		public Instrument(string fullName, MasterInstrument masterInstrument)
+		{
+			FullName = fullName;
+			MasterInstrument = masterInstrument;
+			Ticks = new List<MarketTick>();
+			instruments[fullName] = this;
+		}
+
+		public string FullName { get; private set; }
+		public MasterInstrument MasterInstrument { get; private set; }
+
+		/// <summary>The ticks this instrument has received so far; bars of every period are built from them.</summary>
+		public List<MarketTick> Ticks { get; private set; }
+
+		public static Instrument GetInstrument(string fullName)
+		{
+			Instrument instrument;
+			return instruments.TryGetValue(fullName, out instrument) ? instrument : null;
+		}
+
+		public override string ToString()
+		{
+			return FullName;
+		}
+	}
+}
+
+namespace NinjaTrader.Cbi.MarketAnalyzerColumns
+{
+	// NinjaTrader's market analyzer columns live here; the indicators only name the namespace.
+	class MarketAnalyzerColumn { }
+}

@@ -1,0 +1,48 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
+using NinjaTrader.Cbi;
+using NinjaTrader.Data;
+using NinjaTrader.Gui.Chart;
+
+/// <summary>Ticks the tests make, and the one step a test takes in place of a passed licence check.</summary>
+static class Host
+{
+	/// <summary>Ticks from "HH:mm:ss price volume" entries on the given day; bid and ask around the price.</summary>
+	public static List<MarketTick> Ticks(string day, params string[] entries)
+	{
+		List<MarketTick> ticks = new List<MarketTick>();
+		foreach (string entry in entries)
+		{
+			string[] f = entry.Split(' ');
+			double price = double.Parse(f[1], CultureInfo.InvariantCulture);
+			ticks.Add(new MarketTick
+			{
+				Time = DateTime.ParseExact(day + " " + f[0], "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture),
+				Price = price, Volume = long.Parse(f[2]), Bid = price - 0.25, Ask = price
+			});
+		}
+		return ticks;
+	}
+
+	public static void SetField(object target, string name, object value)
+	{
+		for (Type t = target.GetType(); t != null; t = t.BaseType)
+		{
+			FieldInfo field = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+			if (field != null) { field.SetValue(target, value); return; }
+		}
+		throw new MissingFieldException(target.GetType().Name, name);
+	}
+
+	public static object GetField(object target, string name)
+	{
+		for (Type t = target.GetType(); t != null; t = t.BaseType)
+		{
+			FieldInfo field = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+			if (field != null) return field.GetValue(target);
+		}
+		throw new MissingFieldException(target.GetType().Name, name);
+	}
+}
