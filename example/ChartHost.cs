@@ -39,9 +39,8 @@ public static class ChartHost
 		}
 		else
 		{
-			Form form = new Form { Text = args[0] + " - " + instrument.FullName + " (" + period + ")", ClientSize = chart.Size };
-			chart.Dock = DockStyle.Fill;
-			form.Controls.Add(chart);
+			Form form = chart.ParentForm;
+			form.Text = args[0] + " - " + instrument.FullName + " (" + period + ")";
 			Timer replay = new Timer { Interval = 50 };
 			replay.Tick += (sender, e) =>
 			{
@@ -107,6 +106,9 @@ public static class ChartHost
 			bars.Add(tick);
 		}
 		ChartControl chart = new ChartControl(bars);
+		Form form = new Form { ClientSize = chart.Size };
+		chart.Dock = DockStyle.Fill;
+		form.Controls.Add(chart);
 		indicator.SetUp(bars, chart);
 		chart.Indicators.Add(indicator);
 		indicator.StartUp();

@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-[TypeConverter(typeof(ukCQMx.UjNXzNy))]
+[TypeConverter(typeof(Utilities.DescriptionEnumConverter))]
 public enum EDataType
 {
     [Description("Tick (may be slow)")]

@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-[TypeConverter(typeof(ukCQMx.UjNXzNy))]
+[TypeConverter(typeof(Utilities.DescriptionEnumConverter))]
 public enum ELineWithTextPosition
 {
     [Description("Left above")] LeftAbove,

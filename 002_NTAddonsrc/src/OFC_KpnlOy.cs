@@ -10,7 +10,7 @@ namespace NinjaTrader.Indicator {
 	using NinjaTrader.Cbi;
 	using ukCQMx;
 	using uhzeuky;
-	using XfxBCay;
+	using MarketProfitPack.Utility;
 	using uzLbxZ;
 	using System.Drawing.Drawing2D;
 
@@ -141,7 +141,7 @@ namespace NinjaTrader.Indicator {
 		private bool totalsShowVolume = true;
 		private bool totalsShowCumulativeVolume = true;
 
-		private string tpoChars = UVVwRk.hVbBPy;
+		private string tpoChars = PackGlobals.charsAvailable;
 		private bool vaShowPOCLine = true;
 		private bool vaShowVA1Lines = true;
 		private bool vaShowVA2Lines = true;
@@ -163,8 +163,8 @@ namespace NinjaTrader.Indicator {
 		public LT_OrderFlowChart ()
 		{
 			// Default colour scheme
-			paGhPA = UVVwRk.LtGIfj [(int)UVVwRk.XcuiYF];
-			EOTNw = UVVwRk.XcuiYF;
+			paGhPA = PackGlobals.IndicatorsNames [(int)PackGlobals.MarketProfile];
+			EOTNw = PackGlobals.MarketProfile;
 
 			// No UI buttons
 			pjyXIC = null;
@@ -340,10 +340,10 @@ namespace NinjaTrader.Indicator {
 		[XmlElement ("PenGridLine")]
 		public string PenGridLineXml {
 			get {
-				return UKbLjCy.uCQuKay (penGridLine);
+				return PenEx.ToString (penGridLine);
 			}
 			set {
-				penGridLine = UKbLjCy.XgVqeBy (value);
+				penGridLine = PenEx.Parse (value);
 			}
 		}
 
@@ -364,10 +364,10 @@ namespace NinjaTrader.Indicator {
 		[XmlElement ("PenHighestCell")]
 		public string PenHighestCellXml {
 			get {
-				return UKbLjCy.uCQuKay (penHighestCell);
+				return PenEx.ToString (penHighestCell);
 			}
 			set {
-				penHighestCell = UKbLjCy.XgVqeBy (value);
+				penHighestCell = PenEx.Parse (value);
 			}
 		}
 
@@ -440,10 +440,10 @@ namespace NinjaTrader.Indicator {
 		[XmlElement ("ColorCandleDown")]
 		public string ColorCandleDownXml {
 			get {
-				return udnqPOy.uCQuKay (colorCandleDown);
+				return ColorEx.ToString (colorCandleDown);
 			}
 			set {
-				colorCandleDown = udnqPOy.XgVqeBy (value);
+				colorCandleDown = ColorEx.Parse (value);
 			}
 		}
 
@@ -464,10 +464,10 @@ namespace NinjaTrader.Indicator {
 		[XmlElement ("ColorCandleUp")]
 		public string ColorCandleUpXml {
 			get {
-				return udnqPOy.uCQuKay (colorCandleUp);
+				return ColorEx.ToString (colorCandleUp);
 			}
 			set {
-				colorCandleUp = udnqPOy.XgVqeBy (value);
+				colorCandleUp = ColorEx.Parse (value);
 			}
 		}
 
@@ -488,10 +488,10 @@ namespace NinjaTrader.Indicator {
 		[XmlElement ("ColorCandleNeutral")]
 		public string ColorCandleNeutralXml {
 			get {
-				return udnqPOy.uCQuKay (colorCandleNeutral);
+				return ColorEx.ToString (colorCandleNeutral);
 			}
 			set {
-				colorCandleNeutral = udnqPOy.XgVqeBy (value);
+				colorCandleNeutral = ColorEx.Parse (value);
 			}
 		}
 
@@ -512,10 +512,10 @@ namespace NinjaTrader.Indicator {
 		[XmlElement ("ColorFootprintDown")]
 		public string ColorFootprintDownXml {
 			get {
-				return udnqPOy.uCQuKay (colorFootprintDown);
+				return ColorEx.ToString (colorFootprintDown);
 			}
 			set {
-				colorFootprintDown = udnqPOy.XgVqeBy (value);
+				colorFootprintDown = ColorEx.Parse (value);
 			}
 		}
 
@@ -536,10 +536,10 @@ namespace NinjaTrader.Indicator {
 		[XmlElement ("ColorFootprintUp")]
 		public string ColorFootprintUpXml {
 			get {
-				return udnqPOy.uCQuKay (colorFootprintUp);
+				return ColorEx.ToString (colorFootprintUp);
 			}
 			set {
-				colorFootprintUp = udnqPOy.XgVqeBy (value);
+				colorFootprintUp = ColorEx.Parse (value);
 			}
 		}
 
@@ -560,10 +560,10 @@ namespace NinjaTrader.Indicator {
 		[XmlElement ("ColorBackgroundLeft")]
 		public string ColorBackgroundLeftXml {
 			get {
-				return udnqPOy.uCQuKay (colorBackgroundLeft);
+				return ColorEx.ToString (colorBackgroundLeft);
 			}
 			set {
-				colorBackgroundLeft = udnqPOy.XgVqeBy (value);
+				colorBackgroundLeft = ColorEx.Parse (value);
 			}
 		}
 
@@ -584,10 +584,10 @@ namespace NinjaTrader.Indicator {
 		[XmlElement ("ColorText")]
 		public string ColorTextXml {
 			get {
-				return udnqPOy.uCQuKay (colorText);
+				return ColorEx.ToString (colorText);
 			}
 			set {
-				colorText = udnqPOy.XgVqeBy (value);
+				colorText = ColorEx.Parse (value);
 			}
 		}
 
@@ -608,10 +608,10 @@ namespace NinjaTrader.Indicator {
 		[XmlElement ("ColorBackgroundTotals")]
 		public string ColorBackgroundTotalsXml {
 			get {
-				return udnqPOy.uCQuKay (colorBackgroundTotals);
+				return ColorEx.ToString (colorBackgroundTotals);
 			}
 			set {
-				colorBackgroundTotals = udnqPOy.XgVqeBy (value);
+				colorBackgroundTotals = ColorEx.Parse (value);
 			}
 		}
 
@@ -632,10 +632,10 @@ namespace NinjaTrader.Indicator {
 		[XmlElement ("ColorVolume")]
 		public string ColorVolumeXml {
 			get {
-				return udnqPOy.uCQuKay (colorVolume);
+				return ColorEx.ToString (colorVolume);
 			}
 			set {
-				colorVolume = udnqPOy.XgVqeBy (value);
+				colorVolume = ColorEx.Parse (value);
 			}
 		}
 
@@ -656,10 +656,10 @@ namespace NinjaTrader.Indicator {
 		[XmlElement ("ColorBarBackground")]
 		public string ColorBarBackgroundXml {
 			get {
-				return udnqPOy.uCQuKay (colorBarBackground);
+				return ColorEx.ToString (colorBarBackground);
 			}
 			set {
-				colorBarBackground = udnqPOy.XgVqeBy (value);
+				colorBarBackground = ColorEx.Parse (value);
 			}
 		}
 
@@ -934,7 +934,7 @@ namespace NinjaTrader.Indicator {
 		public string TPOChars {
 			get { return tpoChars; }
 			set {
-				if (string.IsNullOrEmpty (value) == true) { value = UVVwRk.hVbBPy; }
+				if (string.IsNullOrEmpty (value) == true) { value = PackGlobals.charsAvailable; }
 				tpoChars = value;
 			}
 		}
@@ -1062,10 +1062,10 @@ namespace NinjaTrader.Indicator {
 		[XmlElement ("VAColorPOC")]
 		public string VAColorPOCXml {
 			get {
-				return udnqPOy.uCQuKay (vaColorPOC);
+				return ColorEx.ToString (vaColorPOC);
 			}
 			set {
-				vaColorPOC = udnqPOy.XgVqeBy (value);
+				vaColorPOC = ColorEx.Parse (value);
 			}
 		}
 
@@ -1086,10 +1086,10 @@ namespace NinjaTrader.Indicator {
 		[XmlElement ("VAColorVA1")]
 		public string VAColorVA1Xml {
 			get {
-				return udnqPOy.uCQuKay (vaColorVA1);
+				return ColorEx.ToString (vaColorVA1);
 			}
 			set {
-				vaColorVA1 = udnqPOy.XgVqeBy (value);
+				vaColorVA1 = ColorEx.Parse (value);
 			}
 		}
 
@@ -1110,10 +1110,10 @@ namespace NinjaTrader.Indicator {
 		[XmlElement ("VAColorVA2")]
 		public string VAColorVA2Xml {
 			get {
-				return udnqPOy.uCQuKay (vaColorVA2);
+				return ColorEx.ToString (vaColorVA2);
 			}
 			set {
-				vaColorVA2 = udnqPOy.XgVqeBy (value);
+				vaColorVA2 = ColorEx.Parse (value);
 			}
 		}
 
@@ -1124,7 +1124,7 @@ namespace NinjaTrader.Indicator {
 		/// <summary>
 		/// Alert sound when price reaches a new high
 		/// </summary>
-		[Editor (typeof (UJjytW), typeof (System.Drawing.Design.UITypeEditor)), Gui.Design.DisplayNameAttribute ("01: At high"), Description (""), GridCategory ("10: Alerts")]
+		[Editor (typeof (Sound_EX_Editor_UI), typeof (System.Drawing.Design.UITypeEditor)), Gui.Design.DisplayNameAttribute ("01: At high"), Description (""), GridCategory ("10: Alerts")]
 		public string AlertSoundHigh {
 			get {
 				return alertSoundHigh;
@@ -1137,7 +1137,7 @@ namespace NinjaTrader.Indicator {
 		/// <summary>
 		/// Alert sound when price reaches a new low
 		/// </summary>
-		[Editor (typeof (UJjytW), typeof (System.Drawing.Design.UITypeEditor)), Gui.Design.DisplayNameAttribute ("02: At low"), Description (""), GridCategory ("10: Alerts")]
+		[Editor (typeof (Sound_EX_Editor_UI), typeof (System.Drawing.Design.UITypeEditor)), Gui.Design.DisplayNameAttribute ("02: At low"), Description (""), GridCategory ("10: Alerts")]
 		public string AlertSoundLow {
 			get {
 				return alertSoundLow;
@@ -1150,7 +1150,7 @@ namespace NinjaTrader.Indicator {
 		/// <summary>
 		/// Alert sound when price is inside zero
 		/// </summary>
-		[Editor (typeof (UJjytW), typeof (System.Drawing.Design.UITypeEditor)), Gui.Design.DisplayNameAttribute ("03: Inside zero"), Description (""), GridCategory ("10: Alerts")]
+		[Editor (typeof (Sound_EX_Editor_UI), typeof (System.Drawing.Design.UITypeEditor)), Gui.Design.DisplayNameAttribute ("03: Inside zero"), Description (""), GridCategory ("10: Alerts")]
 		public string AlertSoundInsideZero {
 			get {
 				return alertSoundInsideZero;
@@ -1163,7 +1163,7 @@ namespace NinjaTrader.Indicator {
 		/// <summary>
 		/// Alert sound when Bid=Ask inside
 		/// </summary>
-		[Editor (typeof (UJjytW), typeof (System.Drawing.Design.UITypeEditor)), Gui.Design.DisplayNameAttribute ("04: Inside Bid=Ask"), Description (""), GridCategory ("10: Alerts")]
+		[Editor (typeof (Sound_EX_Editor_UI), typeof (System.Drawing.Design.UITypeEditor)), Gui.Design.DisplayNameAttribute ("04: Inside Bid=Ask"), Description (""), GridCategory ("10: Alerts")]
 		public string AlertSoundInsideSame {
 			get {
 				return alertSoundInsideSame;
@@ -1176,7 +1176,7 @@ namespace NinjaTrader.Indicator {
 		/// <summary>
 		/// Alert sound when cumulative delta alters
 		/// </summary>
-		[Editor (typeof (UJjytW), typeof (System.Drawing.Design.UITypeEditor)), Gui.Design.DisplayNameAttribute ("05: Cumulative delta"), Description (""), GridCategory ("10: Alerts")]
+		[Editor (typeof (Sound_EX_Editor_UI), typeof (System.Drawing.Design.UITypeEditor)), Gui.Design.DisplayNameAttribute ("05: Cumulative delta"), Description (""), GridCategory ("10: Alerts")]
 		public string AlertSoundCumulativeDelta {
 			get {
 				return alertSoundCumulativeDelta;
@@ -1189,7 +1189,7 @@ namespace NinjaTrader.Indicator {
 		/// <summary>
 		/// Alert sound when the delta value hits a certain value
 		/// </summary>
-		[Editor (typeof (UJjytW), typeof (System.Drawing.Design.UITypeEditor)), Gui.Design.DisplayNameAttribute ("06: Delta"), Description (""), GridCategory ("10: Alerts")]
+		[Editor (typeof (Sound_EX_Editor_UI), typeof (System.Drawing.Design.UITypeEditor)), Gui.Design.DisplayNameAttribute ("06: Delta"), Description (""), GridCategory ("10: Alerts")]
 		public string AlertSoundDeltaValue {
 			get {
 				return alertSoundDeltaValue;
@@ -1349,7 +1349,7 @@ namespace NinjaTrader.Indicator {
 			ChartControl.BarSpaceIntern = barWidth;
 
 			if (XZqYWBy != null) {
-				XZqYWBy [1].Text = UjNXzNy.uQQigh (FootprintViewMode);
+				XZqYWBy [1].Text = Utilities.DescriptionEnumConverter.GetDescription (FootprintViewMode);
 			}
 
 			UpdateLayout ();
@@ -1362,7 +1362,7 @@ namespace NinjaTrader.Indicator {
 			actionBarWidth = GetBarWidth (ActionBarViewMode);
 
 			if (XZqYWBy != null) {
-				XZqYWBy [2].Text = UjNXzNy.uQQigh (ActionBarViewMode);
+				XZqYWBy [2].Text = Utilities.DescriptionEnumConverter.GetDescription (ActionBarViewMode);
 			}
 
 			UpdateLayout ();
@@ -1647,10 +1647,10 @@ namespace NinjaTrader.Indicator {
 			if (profile == null) { return; }
 
 			try {
-				UVBWQAy barData = orderFlow.XXHiLc (CurrentBar);
+				OrderFlowProfile barData = orderFlow.XXHiLc (CurrentBar);
 				if (barData == null) { return; }
 
-				long delta = barData.XdAxVRy [1] - barData.XdAxVRy [0];
+				long delta = barData.Volume [1] - barData.Volume [0];
 
 				// Send notification when delta value is reached downwards, or is greater than value specified
 				foreach (long value in alertDeltaValues) {
@@ -1691,16 +1691,16 @@ namespace NinjaTrader.Indicator {
 						}
 					}
 
-					UVBWQAy previousBar = orderFlow.XXHiLc (CurrentBar - 1);
+					OrderFlowProfile previousBar = orderFlow.XXHiLc (CurrentBar - 1);
 					if (previousBar == null) { return; }
 
-					if (previousBar.LLxdSO [Low [1]] [0] > 0 && previousBar.LLxdSO [Low [1]] [1] > 0) {
+					if (previousBar.PriceLevels [Low [1]] [0] > 0 && previousBar.PriceLevels [Low [1]] [1] > 0) {
 						Alert (UNPSufy + "_Alert_OrderLow", Priority.Medium,
 							string.Format ("{0}Unfinished business at low", (string.IsNullOrEmpty (DtDyyy) ? "" : "[" + DtDyyy + "] ")),
 							AlertSoundLow, 0, System.Drawing.Color.Orange, System.Drawing.Color.Black);
 					}
 
-					if (previousBar.LLxdSO [High [1]] [0] > 0 && previousBar.LLxdSO [High [1]] [1] > 0) {
+					if (previousBar.PriceLevels [High [1]] [0] > 0 && previousBar.PriceLevels [High [1]] [1] > 0) {
 						Alert (UNPSufy + "_Alert_OrderHigh", Priority.Medium,
 							string.Format ("{0}Unfinished business at high", (string.IsNullOrEmpty (DtDyyy) ? "" : "[" + DtDyyy + "] ")),
 							AlertSoundHigh, 0, System.Drawing.Color.Orange, System.Drawing.Color.Black);
@@ -1710,23 +1710,23 @@ namespace NinjaTrader.Indicator {
 					bool zeroAskAlerted = false;
 					bool sameBidAskAlerted = false;
 
-					foreach (double price in previousBar.LLxdSO.Keys) {
-						if (UjYxjw.UMKiVSy (price, Low [1]) != 0 && UjYxjw.UMKiVSy (price, High [1]) != 0) {
-							if (previousBar.LLxdSO [price] [0] == 0 && !zeroBidAlerted) {
+					foreach (double price in previousBar.PriceLevels.Keys) {
+						if (UjYxjw.Compare (price, Low [1]) != 0 && UjYxjw.Compare (price, High [1]) != 0) {
+							if (previousBar.PriceLevels [price] [0] == 0 && !zeroBidAlerted) {
 								Alert (UNPSufy + "_Alert_InsideZero", Priority.Medium,
 									string.Format ("{0}Zero Bid inside bar", (string.IsNullOrEmpty (DtDyyy) ? "" : "[" + DtDyyy + "] ")),
 									AlertSoundInsideZero, 0, System.Drawing.Color.Orange, System.Drawing.Color.Black);
 								zeroBidAlerted = true;
 							}
 
-							if (previousBar.LLxdSO [price] [1] == 0 && !zeroAskAlerted) {
+							if (previousBar.PriceLevels [price] [1] == 0 && !zeroAskAlerted) {
 								Alert (UNPSufy + "_Alert_InsideZero", Priority.Medium,
 									string.Format ("{0}Zero Ask inside bar", (string.IsNullOrEmpty (DtDyyy) ? "" : "[" + DtDyyy + "] ")),
 									AlertSoundInsideZero, 0, System.Drawing.Color.Orange, System.Drawing.Color.Black);
 								zeroAskAlerted = true;
 							}
 
-							if (previousBar.LLxdSO [price] [0] == previousBar.LLxdSO [price] [1] && !sameBidAskAlerted) {
+							if (previousBar.PriceLevels [price] [0] == previousBar.PriceLevels [price] [1] && !sameBidAskAlerted) {
 								Alert (UNPSufy + "_Alert_InsideSame", Priority.Medium,
 									string.Format ("{0}Bid=Ask inside bar", (string.IsNullOrEmpty (DtDyyy) ? "" : "[" + DtDyyy + "] ")),
 									AlertSoundInsideSame, 0, System.Drawing.Color.Orange, System.Drawing.Color.Black);
@@ -1781,7 +1781,7 @@ namespace NinjaTrader.Indicator {
 
 			DateTime sessionBegin = DateTime.MinValue;
 			DateTime sessionEnd = DateTime.MinValue;
-			bool inSession = UjYxjf.LMbPqpy (barTime, out sessionBegin, out sessionEnd, true);
+			bool inSession = UjYxjf.GetSessionBeginEnd (barTime, out sessionBegin, out sessionEnd, true);
 
 			if (CurrentBar > ufIncWy) {
 				if (UjYxjf.IsNewSession) {
@@ -1852,14 +1852,14 @@ namespace NinjaTrader.Indicator {
 		/// <summary>
 		/// Called when new trade data is arrived to be added to the orderflow
 		/// </summary>
-		protected override void XArYUN (UkpZzKy trade)
+		protected override void XArYUN (ProfileBar trade)
 		{
 			if (trade == null) { return; }
 
 			// Filter out anything that the trade filter mode has set to be removed
-			if ((TradeFilterMode == ETradeFilterMode.OnlyLargerThan && trade.XdAxVRy <= TradeFilterSize)
-				|| (TradeFilterMode == ETradeFilterMode.OnlySmallerThan && trade.XdAxVRy >= TradeFilterSize)) {
-				trade.XdAxVRy = 0;
+			if ((TradeFilterMode == ETradeFilterMode.OnlyLargerThan && trade.Volume <= TradeFilterSize)
+				|| (TradeFilterMode == ETradeFilterMode.OnlySmallerThan && trade.Volume >= TradeFilterSize)) {
+				trade.Volume = 0;
 			}
 
 			orderFlow.XArYUN (trade);
@@ -1978,7 +1978,7 @@ namespace NinjaTrader.Indicator {
 		}
 
 
-		private void DrawBar (pnmuHly profile, UVBWQAy barData, int barIndex, int left, int right, bool drawText)
+		private void DrawBar (pnmuHly profile, OrderFlowProfile barData, int barIndex, int left, int right, bool drawText)
 		{
 			if (eIeFly == false) { return; }
 
@@ -1995,13 +1995,13 @@ namespace NinjaTrader.Indicator {
 			bool isActionBar = false;
 
 			if (barIndex < 0) {
-				uzLbxZ.AugPv actionBar = barData as uzLbxZ.AugPv;
+				uzLbxZ.PriceBarProfile actionBar = barData as uzLbxZ.PriceBarProfile;
 				if (actionBar == null) { return; }
 
-				open = actionBar.SuNAZ;
-				close = actionBar.UAFhuby;
-				low = actionBar.UVbznm;
-				high = actionBar.evMLoy;
+				open = actionBar.Open;
+				close = actionBar.Close;
+				low = actionBar.Low;
+				high = actionBar.High;
 				isActionBar = true;
 			} else {
 				if (barIndex < 0 || barIndex >= Bars.Count) { return; }
@@ -2052,10 +2052,10 @@ namespace NinjaTrader.Indicator {
 
 			int middle = (int)Math.Floor (((double)cellLeft + right) / 2.0);
 
-			Pen pen = barData != null && (barData.XdAxVRy [1] + barData.XdAxVRy [0]) > 0L ? penBorderTraded : penBorder;
+			Pen pen = barData != null && (barData.Volume [1] + barData.Volume [0]) > 0L ? penBorderTraded : penBorder;
 
 			if (!drawText) {
-				for (double price = low; price < UjYxjw.pZTxrsy (high + 0.5 * TickSize); price = UjYxjw.pZTxrsy (price + TickSize)) {
+				for (double price = low; price < UjYxjw.Round (high + 0.5 * TickSize); price = UjYxjw.Round (price + TickSize)) {
 					int priceTop = pKnzpG (price + (TickSize * 0.5));
 					int priceBottom = pKnzpG (price - (TickSize * 0.5));
 					int priceHeight = priceBottom - priceTop - 1;
@@ -2077,9 +2077,9 @@ namespace NinjaTrader.Indicator {
 
 			if (barData == null) { return; }
 
-			if (barData.LLxdSO == null) { return; }
+			if (barData.PriceLevels == null) { return; }
 
-			if (barData.LLxdSO.Count == 0) { return; }
+			if (barData.PriceLevels.Count == 0) { return; }
 
 			string separator = "x";
 			SizeF separatorSize = nMkmL.MeasureString (separator, FontGlobal);
@@ -2104,7 +2104,7 @@ namespace NinjaTrader.Indicator {
 			bool hasZeroAsk = false;
 			bool hasSameBidAsk = false;
 
-			foreach (double price in barData.LLxdSO.Keys) {
+			foreach (double price in barData.PriceLevels.Keys) {
 
 				maximum = 0L;
 
@@ -2122,8 +2122,8 @@ namespace NinjaTrader.Indicator {
 
 				cell = new RectangleF ((float)cellLeft, (float)(cellTop + 1), (float)cellWidth, cellHeight);
 
-				bid = barData.LLxdSO [price] [0];
-				ask = barData.LLxdSO [price] [1];
+				bid = barData.PriceLevels [price] [0];
+				ask = barData.PriceLevels [price] [1];
 				delta = ask - bid;
 
 				volume = ask + bid;
@@ -2136,8 +2136,8 @@ namespace NinjaTrader.Indicator {
 				case EOFCViewMode.BidAsk:
 					fillCell = false;
 					drawValue = false;
-					highlight = ((volume == barData.XFuHuby[2]) && (barData.XFuHuby[2] > 0L));
-					maximum = (isActionBar ? barData.XFuHuby [2] : profile.UdGJwN [2]);
+					highlight = ((volume == barData.Counters[2]) && (barData.Counters[2] > 0L));
+					maximum = (isActionBar ? barData.Counters [2] : profile.UdGJwN [2]);
 
 					if (delta > 0) {
 						brushCell.Color = GetShadedColor (volume, maximum, ColorFootprintUp);
@@ -2176,7 +2176,7 @@ namespace NinjaTrader.Indicator {
 					RectangleF bidLadderCell = new RectangleF (cell.Left, cell.Top, middle - cell.Left, cell.Height);
 					RectangleF askLadderCell = new RectangleF (middle + 1, cell.Top, cell.Right - middle - 1f, cell.Height);
 
-					maximum = (isActionBar ? barData.XFuHuby [0] : profile.UFVLMGy [0]);
+					maximum = (isActionBar ? barData.Counters [0] : profile.UFVLMGy [0]);
 
 					brushCell.Color = bid >= ask ? GetShadedColor (bid, maximum, ColorFootprintDown) : Color.White;
 
@@ -2185,7 +2185,7 @@ namespace NinjaTrader.Indicator {
 						nMkmL.FillRectangle (brushCell, bidLadderCell);
 					}
 
-					maximum = (isActionBar ? barData.XFuHuby [1] : profile.UFVLMGy [1]);
+					maximum = (isActionBar ? barData.Counters [1] : profile.UFVLMGy [1]);
 
 					brushCell.Color = ask >= bid ? GetShadedColor (ask, maximum, ColorFootprintUp) : Color.White;
 
@@ -2198,7 +2198,7 @@ namespace NinjaTrader.Indicator {
 						return;
 					}
 
-					bool highlightLadder = ((volume == barData.XFuHuby[2]) && (barData.XFuHuby[2] > 0L));
+					bool highlightLadder = ((volume == barData.Counters[2]) && (barData.Counters[2] > 0L));
 
 					bidLadderCell = new RectangleF (cell.Left, cell.Top, middle - cell.Left - 1f, cell.Height);
 					askLadderCell = new RectangleF (middle + 2, cell.Top, cell.Right - middle - 2f, cell.Height);
@@ -2227,7 +2227,7 @@ namespace NinjaTrader.Indicator {
 						nMkmL.FillRectangle (brushWhite, cell);
 						nMkmL.FillRectangle (brushCell, cell);
 					} else {
-						maximum = barData.XFuHuby [2];
+						maximum = barData.Counters [2];
 
 						if (volume > 0 && maximum > 0) {
 							int histogramWidth = (int)Math.Max (1.0, ((double)volume / (double)maximum) * cell.Width);
@@ -2253,21 +2253,21 @@ namespace NinjaTrader.Indicator {
 					}
 					break;
 				case EOFCViewMode.Delta:
-					highlight = ((Math.Abs (delta) == barData.XFuHuby[5]) && (barData.XFuHuby[5] > 0L));
+					highlight = ((Math.Abs (delta) == barData.Counters[5]) && (barData.Counters[5] > 0L));
 					text = delta.ToString ();
 
 					if (delta > 0) {
-						maximum = (isActionBar ? barData.XFuHuby [4] : profile.LZiCDyy [1]);
+						maximum = (isActionBar ? barData.Counters [4] : profile.LZiCDyy [1]);
 
 						brushCell.Color = GetShadedColor (delta, maximum, ColorFootprintUp);
 					} else if (delta < 0) {
-						maximum = (isActionBar ? barData.XFuHuby [3] : profile.LZiCDyy [0]);
+						maximum = (isActionBar ? barData.Counters [3] : profile.LZiCDyy [0]);
 
 						brushCell.Color = GetShadedColor (-delta, -maximum, ColorFootprintDown);
 					}
 					break;
 				case EOFCViewMode.DeltaPercent:
-					highlight = ((Math.Abs (delta) == barData.XFuHuby[5]) && (barData.XFuHuby[2] > 0L));
+					highlight = ((Math.Abs (delta) == barData.Counters[5]) && (barData.Counters[2] > 0L));
 
 					int percent = (int)(volume > 0 ? ((double)delta / (double)volume) * 100 : 0);
 					text = ((long)(Math.Abs (percent))).ToString ();
@@ -2275,29 +2275,29 @@ namespace NinjaTrader.Indicator {
 					brushCell.Color = GetShadedColor (Math.Abs (percent), 100, percent > 0 ? ColorFootprintUp : ColorFootprintDown);
 					break;
 				case EOFCViewMode.GraduatedVolume:
-					highlight = ((volume == barData.XFuHuby[2]) && (barData.XFuHuby[2] > 0L));
-					maximum = (isActionBar ? barData.XFuHuby [2] : profile.UdGJwN [2]);
+					highlight = ((volume == barData.Counters[2]) && (barData.Counters[2] > 0L));
+					maximum = (isActionBar ? barData.Counters [2] : profile.UdGJwN [2]);
 					text = volume.ToString ();
 
 					brushCell.Color = GetShadedColor (volume, maximum, ColorVolume);
 					break;
 				case EOFCViewMode.DeltaColouredVolume:
-					highlight = ((volume == barData.XFuHuby[2]) && (barData.XFuHuby[2] > 0L));
+					highlight = ((volume == barData.Counters[2]) && (barData.Counters[2] > 0L));
 					text = volume.ToString ();
 
 					if (delta > 0) {
-						maximum = (isActionBar ? barData.XFuHuby [4] : profile.LZiCDyy [1]);
+						maximum = (isActionBar ? barData.Counters [4] : profile.LZiCDyy [1]);
 
 						brushCell.Color = GetShadedColor (delta, maximum, ColorFootprintUp);
 					} else if (delta < 0) {
-						maximum = (isActionBar ? barData.XFuHuby [3] : profile.LZiCDyy [0]);
+						maximum = (isActionBar ? barData.Counters [3] : profile.LZiCDyy [0]);
 
 						brushCell.Color = GetShadedColor (-delta, -maximum, ColorFootprintDown);
 					}
 					break;
 				case EOFCViewMode.HighLowVolume:
-					highlight = ((volume == barData.XFuHuby[2]) && (barData.XFuHuby[2] > 0L));
-					maximum = (isActionBar ? barData.XFuHuby [2] : profile.UdGJwN [2]);
+					highlight = ((volume == barData.Counters[2]) && (barData.Counters[2] > 0L));
+					maximum = (isActionBar ? barData.Counters [2] : profile.UdGJwN [2]);
 					text = volume.ToString ();
 
 					if (ask > bid) {
@@ -2311,10 +2311,10 @@ namespace NinjaTrader.Indicator {
 				case EOFCViewMode.VolumeHistogram:
 					drawValue = false;
 					fillCell = false;
-					highlight = ((volume == barData.XFuHuby[2]) && (barData.XFuHuby[2] > 0L));
+					highlight = ((volume == barData.Counters[2]) && (barData.Counters[2] > 0L));
 
 					if (drawText) {
-						maximum = (isActionBar ? barData.XFuHuby [2] : profile.UdGJwN [2]);
+						maximum = (isActionBar ? barData.Counters [2] : profile.UdGJwN [2]);
 
 						if (volume != 0L && maximum != 0L) {
 							int histogramWidth = (int)Math.Max (1.0, ((double)volume / (double)maximum) * cell.Width);
@@ -2345,7 +2345,7 @@ namespace NinjaTrader.Indicator {
 					}
 
 					if (showUnfinished == true) {
-						if (UjYxjw.UMKiVSy (price, low) == 0 || UjYxjw.UMKiVSy (price, high) == 0) {
+						if (UjYxjw.Compare (price, low) == 0 || UjYxjw.Compare (price, high) == 0) {
 							if (bid > 0 && ask > 0) {
 								Color color = (bid > ask) ? ColorCandleDown : ((bid == ask) ? ColorCandleNeutral : ColorCandleUp);
 								cell = new RectangleF (cellLeft + 1, cellTop + 1, 8f, cellHeight - 1);
@@ -2359,7 +2359,7 @@ namespace NinjaTrader.Indicator {
 						}
 					}
 
-					if (showInsideZero == true && UjYxjw.UMKiVSy (price, low) != 0 && UjYxjw.UMKiVSy (price, high) != 0) {
+					if (showInsideZero == true && UjYxjw.Compare (price, low) != 0 && UjYxjw.Compare (price, high) != 0) {
 						if (bid == 0 || ask == 0) {
 							if (bid == 0) {
 								hasZeroBid = true;
@@ -2371,7 +2371,7 @@ namespace NinjaTrader.Indicator {
 						}
 					}
 
-					if (showInsideSame == true && UjYxjw.UMKiVSy (price, low) != 0 && UjYxjw.UMKiVSy (price, high) != 0 && bid == ask) {
+					if (showInsideSame == true && UjYxjw.Compare (price, low) != 0 && UjYxjw.Compare (price, high) != 0 && bid == ask) {
 						hasSameBidAsk = true;
 					}
 				}
@@ -2477,13 +2477,13 @@ namespace NinjaTrader.Indicator {
 				NinjaTrader.Data.IBar bar = Bars.Get (i);
 				if (bar == null) { break; }
 
-				UVBWQAy barData = orderFlow.XXHiLc (i);
+				OrderFlowProfile barData = orderFlow.XXHiLc (i);
 				pnmuHly profile = orderFlow.ufEJOMy (i);
 
 				DrawBar (profile, barData, i, (int)barLeft, (int)barRight, false);
 
 				if (barData != null) {
-					DrawValueArea (barData.LwWGhz [0], barData.LwWGhz [1], barData.LwWGhz [2], barData.LwWGhz [3], barData.LwWGhz [4], (int)barLeft, (int)barRight);
+					DrawValueArea (barData.Levels [0], barData.Levels [1], barData.Levels [2], barData.Levels [3], barData.Levels [4], (int)barLeft, (int)barRight);
 				}
 
 				DrawBar (profile, barData, i, (int)barLeft, (int)barRight, true);
@@ -2531,8 +2531,8 @@ namespace NinjaTrader.Indicator {
 			}
 
 			string text = string.Empty;
-			double price = UjYxjw.pZTxrsy (pLQMZF);
-			double lowestPrice = UjYxjw.pZTxrsy (xFSQey);
+			double price = UjYxjw.Round (pLQMZF);
+			double lowestPrice = UjYxjw.Round (xFSQey);
 
 			nMkmL.FillRectangle (brushBackground, cNALP.Left, cNALP.Top, leftPanelWidth, cNALP.Height);
 
@@ -2581,11 +2581,11 @@ namespace NinjaTrader.Indicator {
 							if (LeftShowTickHistogramMode == EOFCTickHistogramMode.HeatMap) {
 
 								double ratio = (double)volume / maxVolume;
-								brushFirst.Color = GetShadedColor (volume, maxVolume, uhzeuky.uRyjNiy.UNSTVG (ratio));
+								brushFirst.Color = GetShadedColor (volume, maxVolume, uhzeuky.HeatColorMap.GetColor (ratio));
 
 								nMkmL.FillRectangle (brushWhite, x, rowTop, histogramWidth, rowHeight);
 								nMkmL.FillRectangle (brushFirst, x, rowTop, histogramWidth, rowHeight);
-							} else if (LeftShowTickHistogramMode == EOFCTickHistogramMode.TwoWayBar) {
+							} else if (LeftShowTickHistogramMode == EOFCTickHistogramMode.BidAsk) {
 
 								long firstVolume = (LeftShowHistogramBidFirst) ? bid : ask;
 								long secondVolume = (LeftShowHistogramBidFirst) ? ask : bid;
@@ -2672,7 +2672,7 @@ namespace NinjaTrader.Indicator {
 					nMkmL.DrawLine (PenGridLine, cNALP.Left, rowTop, leftPanelWidth, rowTop);
 				}
 
-				price = UjYxjw.pZTxrsy (price - TickSize);
+				price = UjYxjw.Round (price - TickSize);
 			}
 
 			x = cNALP.Left;
@@ -2702,7 +2702,7 @@ namespace NinjaTrader.Indicator {
 			brushVolume.Dispose ();
 		}
 
-		private void DrawBarTotals (pnmuHly profile, UVBWQAy barData, int barIndex, int left, int right, TotalsRow[] rows)
+		private void DrawBarTotals (pnmuHly profile, OrderFlowProfile barData, int barIndex, int left, int right, TotalsRow[] rows)
 		{
 			if (eIeFly == false) { return; }
 
@@ -2736,8 +2736,8 @@ namespace NinjaTrader.Indicator {
 			long volume = 0L;
 			long delta = 0L;
 			if (barData != null) {
-				volume = barData.XdAxVRy [1] + barData.XdAxVRy [0];
-				delta = barData.XdAxVRy [1] - barData.XdAxVRy [0];
+				volume = barData.Volume [1] + barData.Volume [0];
+				delta = barData.Volume [1] - barData.Volume [0];
 			}
 
 			long cumulativeDelta = 0L;
@@ -2801,10 +2801,10 @@ namespace NinjaTrader.Indicator {
 							text = "N/A";
 						} else {
 							if (barData != null) {
-								long minDelta = (barData.XsPfbcy [0] > 0) ? (-barData.XsPfbcy [0]) : 0;
+								long minDelta = (barData.DeltaRange [0] > 0) ? (-barData.DeltaRange [0]) : 0;
 								text = minDelta.ToString ();
 								if (profile != null) {
-									brushCell.Color = GetShadedColor (barData.XsPfbcy [0], profile.UFVLMGy [3], ColorFootprintDown);
+									brushCell.Color = GetShadedColor (barData.DeltaRange [0], profile.UFVLMGy [3], ColorFootprintDown);
 								}
 							}
 						}
@@ -2814,9 +2814,9 @@ namespace NinjaTrader.Indicator {
 							text = "N/A";
 						} else {
 							if (barData != null) {
-								text = barData.XsPfbcy [1].ToString ();
+								text = barData.DeltaRange [1].ToString ();
 								if (profile != null) {
-									brushCell.Color = GetShadedColor (barData.XsPfbcy [1], profile.UFVLMGy [4], ColorFootprintUp);
+									brushCell.Color = GetShadedColor (barData.DeltaRange [1], profile.UFVLMGy [4], ColorFootprintUp);
 								}
 							}
 						}
@@ -2833,7 +2833,7 @@ namespace NinjaTrader.Indicator {
 						break;
 					case 7:
 						if (barData != null) {
-							text = barData.XdAxVRy [0].ToString ();
+							text = barData.Volume [0].ToString ();
 							if (profile != null) {
 								if (delta > 0) {
 									brushCell.Color = GetShadedColor (delta, profile.LZiCDyy [1], ColorFootprintUp);
@@ -2845,7 +2845,7 @@ namespace NinjaTrader.Indicator {
 						break;
 					case 8:
 						if (barData != null) {
-							text = barData.XdAxVRy [1].ToString ();
+							text = barData.Volume [1].ToString ();
 							if (profile != null) {
 								if (delta > 0) {
 									brushCell.Color = GetShadedColor (delta, profile.LZiCDyy [1], ColorFootprintUp);
@@ -2950,7 +2950,7 @@ namespace NinjaTrader.Indicator {
                 barLeft = (int)Math.Floor (LoRqnn (i) - ChartControl.BarSpaceIntern * 0.5);
 
                 if (barRight >= leftPanelWidth) {
-                    UVBWQAy barData = orderFlow.XXHiLc (i);
+                    OrderFlowProfile barData = orderFlow.XXHiLc (i);
                     pnmuHly profile = orderFlow.ufEJOMy (i);
                     DrawBarTotals (profile, barData, i, barLeft, barRight, rows);
                 }

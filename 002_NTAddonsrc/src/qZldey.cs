@@ -35,14 +35,14 @@ namespace uzLbxZ
 
     public class qZldey
     {
-        private uZeCQe settings;
-        private BtXZi sessionTemplate;
-        private UgPAdly indicator;
+        private ProfileSettings settings;
+        private SessionManager sessionTemplate;
+        private cWBlEhZ.VPProfileBars indicator;
         private List<pnmuHly> sessions = new List<pnmuHly>();
         private pnmuHly currentSession;
-        private UVBWQAy currentBar;
-        private AugPv actionBar;
-        private SortedList<int, UVBWQAy> bars = new SortedList<int, UVBWQAy>();
+        private OrderFlowProfile currentBar;
+        private PriceBarProfile actionBar;
+        private SortedList<int, OrderFlowProfile> bars = new SortedList<int, OrderFlowProfile>();
         private bool calculateProfiles = true;
         private bool wasRealtime;
         private DateTime lastTickTime = DateTime.MinValue;
@@ -67,7 +67,7 @@ namespace uzLbxZ
             this.XwQiOM();
         }
 
-        public qZldey(uZeCQe settings, UgPAdly indicator, BtXZi sessionTemplate, bool calculateProfiles)
+        public qZldey(ProfileSettings settings, cWBlEhZ.VPProfileBars indicator, SessionManager sessionTemplate, bool calculateProfiles)
             : this(calculateProfiles)
         {
             this.settings = settings;
@@ -130,64 +130,64 @@ namespace uzLbxZ
             return this.sessions[sessionIndex];
         }
 
-        public AugPv iSgIa()
+        public PriceBarProfile iSgIa()
         {
             if (!this.calculateProfiles)
                 return null;
             return this.actionBar;
         }
 
-        public UVBWQAy XXHiLc(int barIndex)
+        public OrderFlowProfile XXHiLc(int barIndex)
         {
             if (this.bars == null || this.bars.Count == 0)
                 return null;
-            UVBWQAy baBarData = null;
+            OrderFlowProfile baBarData = null;
             this.bars.TryGetValue(barIndex, out baBarData);
             return baBarData;
         }
 
-        public void XArYUN(UkpZzKy tick)
+        public void XArYUN(ProfileBar tick)
         {
-            if (this.bars == null || this.sessions == null || tick == null || tick.LoUPAG < this.lastBarIndex)
+            if (this.bars == null || this.sessions == null || tick == null || tick.Index < this.lastBarIndex)
                 return;
 
-            bool isNewBar = (!this.wasRealtime && !tick.PEPFfy);
-            this.wasRealtime = !tick.PEPFfy;
+            bool isNewBar = (!this.wasRealtime && !tick.Flag3);
+            this.wasRealtime = !tick.Flag3;
 
             try
             {
-                if ((tick.PEPFfy && tick.LNrkFG) || isNewBar)
+                if ((tick.Flag3 && tick.Flag1) || isNewBar)
                     this.UpdateValueArea(this.lastBarIndex);
-                if (this.sessions.Count == 0 || tick.pvhcNgy)
-                    this.currentSession = this.StartSession(tick.LoUPAG);
+                if (this.sessions.Count == 0 || tick.Flag2)
+                    this.currentSession = this.StartSession(tick.Index);
                 if (this.currentSession != null)
                 {
-                    double low = tick.UVbznm;
-                    double high = tick.evMLoy;
+                    double low = tick.Low;
+                    double high = tick.High;
                     double price = 0.0;
 
-                    if (!this.bars.ContainsKey(tick.LoUPAG))
+                    if (!this.bars.ContainsKey(tick.Index))
                     {
-                        if (tick.LoUPAG - this.lastBarIndex > 1 && this.bars.Count > 0 && !tick.pvhcNgy)
+                        if (tick.Index - this.lastBarIndex > 1 && this.bars.Count > 0 && !tick.Flag2)
                         {
                             int gapIndex = this.lastBarIndex;
                             bool copyValueArea = this.lastBarIndex >= this.currentSession.uCOPE;
-                            while (++gapIndex < tick.LoUPAG)
+                            while (++gapIndex < tick.Index)
                             {
                                 if (!this.bars.ContainsKey(gapIndex))
                                 {
-                                    UVBWQAy gapBar = new UVBWQAy();
+                                    OrderFlowProfile gapBar = new OrderFlowProfile();
                                     if (gapBar != null)
                                     {
                                         if (copyValueArea)
                                         {
                                             if (this.bars.ContainsKey(this.lastBarIndex))
                                             {
-                                                gapBar.LwWGhz[0] = this.bars[this.lastBarIndex].LwWGhz[0];
-                                                gapBar.LwWGhz[1] = this.bars[this.lastBarIndex].LwWGhz[1];
-                                                gapBar.LwWGhz[2] = this.bars[this.lastBarIndex].LwWGhz[2];
-                                                gapBar.LwWGhz[3] = this.bars[this.lastBarIndex].LwWGhz[3];
-                                                gapBar.LwWGhz[4] = this.bars[this.lastBarIndex].LwWGhz[4];
+                                                gapBar.Levels[0] = this.bars[this.lastBarIndex].Levels[0];
+                                                gapBar.Levels[1] = this.bars[this.lastBarIndex].Levels[1];
+                                                gapBar.Levels[2] = this.bars[this.lastBarIndex].Levels[2];
+                                                gapBar.Levels[3] = this.bars[this.lastBarIndex].Levels[3];
+                                                gapBar.Levels[4] = this.bars[this.lastBarIndex].Levels[4];
                                             }
                                         }
                                         this.bars.Add(gapIndex, gapBar);
@@ -198,14 +198,14 @@ namespace uzLbxZ
                                 this.lastBarIndex = gapIndex;
                             }
                         }
-                        UVBWQAy newBar = new UVBWQAy();
+                        OrderFlowProfile newBar = new OrderFlowProfile();
                         if (newBar != null)
                         {
-                            newBar.LLxdSO = new SortedList<double, long[]>();
-                            this.bars.Add(tick.LoUPAG, newBar);
+                            newBar.PriceLevels = new SortedList<double, long[]>();
+                            this.bars.Add(tick.Index, newBar);
                             this.currentBar = newBar;
-                            if (!this.currentSession.XKEMmUy.ContainsKey(tick.LoUPAG))
-                                this.currentSession.XKEMmUy.Add(tick.LoUPAG, new long[] { this.cumulative[0], this.cumulative[1] });
+                            if (!this.currentSession.XKEMmUy.ContainsKey(tick.Index))
+                                this.currentSession.XKEMmUy.Add(tick.Index, new long[] { this.cumulative[0], this.cumulative[1] });
                             this.sideRun = 0L;
                             this.cumulativeAtBarStart = new long[] { this.cumulative[0], this.cumulative[1] };
                             if (this.calculateProfiles)
@@ -216,26 +216,26 @@ namespace uzLbxZ
                         }
                     }
 
-                    if (this.bars.Count != 0 && this.bars.ContainsKey(tick.LoUPAG) && this.currentBar != null)
+                    if (this.bars.Count != 0 && this.bars.ContainsKey(tick.Index) && this.currentBar != null)
                     {
-                        this.currentSession.uGoDPR = tick.LoUPAG;
-                        this.lastBarIndex = tick.LoUPAG;
-                        this.lastTickTime = tick.ueSfryy;
+                        this.currentSession.uGoDPR = tick.Index;
+                        this.lastBarIndex = tick.Index;
+                        this.lastTickTime = tick.Time;
 
                         if (this.calculateProfiles)
                         {
-                            price = this.indicator.pZTxrsy(low);
-                            for (; price <= high + (double)this.indicator.TickSize * 0.5; price = this.indicator.pZTxrsy(price + (double)this.indicator.TickSize))
+                            price = this.indicator.Round(low);
+                            for (; price <= high + (double)this.indicator.TickSize * 0.5; price = this.indicator.Round(price + (double)this.indicator.TickSize))
                             {
-                                if (!this.currentBar.LLxdSO.ContainsKey(price))
-                                    this.currentBar.LLxdSO.Add(price, new long[2]);
+                                if (!this.currentBar.PriceLevels.ContainsKey(price))
+                                    this.currentBar.PriceLevels.Add(price, new long[2]);
                             }
                             if (low < this.currentSession.UbieCa || high > this.currentSession.XvWfqxy)
                             {
                                 this.currentSession.UbieCa = Math.Min(this.currentSession.UbieCa, low);
                                 this.currentSession.XvWfqxy = Math.Max(this.currentSession.XvWfqxy, high);
-                                price = this.indicator.pZTxrsy(this.currentSession.UbieCa);
-                                for (; price <= this.currentSession.XvWfqxy + (double)this.indicator.TickSize * 0.5; price = this.indicator.pZTxrsy(price + (double)this.indicator.TickSize))
+                                price = this.indicator.Round(this.currentSession.UbieCa);
+                                for (; price <= this.currentSession.XvWfqxy + (double)this.indicator.TickSize * 0.5; price = this.indicator.Round(price + (double)this.indicator.TickSize))
                                 {
                                     if (!this.currentSession.utyZvZ.ContainsKey(price))
                                         this.currentSession.utyZvZ.Add(price, new long[2]);
@@ -248,42 +248,42 @@ namespace uzLbxZ
                         }
 
                         EDeltaCalculationMode deltaCalcMode = this.settings.DeltaCalcMode;
-                        if (tick.PEPFfy && this.settings.DeltaCalcMode == EDeltaCalculationMode.BidAsk)
+                        if (tick.Flag3 && this.settings.DeltaCalcMode == EDeltaCalculationMode.BidAsk)
                             deltaCalcMode = EDeltaCalculationMode.UpDownTick;
-                        int sideNumber = uTXTrUy.KrYvny(deltaCalcMode, tick.LdooRUy, tick.fRTrh, tick.ULoTHGy, ref this.lastPrice, ref this.tickDirection);
+                        int sideNumber = ProfileMath.ClassifyTick(deltaCalcMode, tick.Value1, tick.Value2, tick.Value3, ref this.lastPrice, ref this.tickDirection);
 
                         if (this.settings.DeltaCalcMode == EDeltaCalculationMode.TicksCount)
-                            tick.XdAxVRy = Math.Min(1L, tick.XdAxVRy);
-                        this.currentBar.XdAxVRy[sideNumber] += tick.XdAxVRy;
+                            tick.Volume = Math.Min(1L, tick.Volume);
+                        this.currentBar.Volume[sideNumber] += tick.Volume;
                         if (this.calculateProfiles)
                         {
-                            this.currentBar.LLxdSO[tick.LdooRUy][sideNumber] += tick.XdAxVRy;
-                            this.currentSession.utyZvZ[tick.LdooRUy][sideNumber] += tick.XdAxVRy;
+                            this.currentBar.PriceLevels[tick.Value1][sideNumber] += tick.Volume;
+                            this.currentSession.utyZvZ[tick.Value1][sideNumber] += tick.Volume;
                         }
 
-                        if (tick.LNrkFG || (sideNumber != 2 && sideNumber != this.lastSide))
+                        if (tick.Flag1 || (sideNumber != 2 && sideNumber != this.lastSide))
                             this.sideRun = 0L;
                         if (sideNumber == 0 || sideNumber == 1)
                         {
-                            this.sideRun += tick.XdAxVRy;
-                            this.currentBar.XsPfbcy[sideNumber] = Math.Max(this.currentBar.XsPfbcy[sideNumber], this.sideRun);
+                            this.sideRun += tick.Volume;
+                            this.currentBar.DeltaRange[sideNumber] = Math.Max(this.currentBar.DeltaRange[sideNumber], this.sideRun);
                             this.lastSide = sideNumber;
                         }
 
-                        this.lastPrice = tick.LdooRUy;
-                        this.UpdateStatistics(this.currentSession, this.currentBar, tick.LdooRUy, tick.LoUPAG);
+                        this.lastPrice = tick.Value1;
+                        this.UpdateStatistics(this.currentSession, this.currentBar, tick.Value1, tick.Index);
 
-                        this.UpdateActionBar(tick.LoUPAG, tick.LdooRUy, tick.XdAxVRy, sideNumber, tick.LNrkFG);
+                        this.UpdateActionBar(tick.Index, tick.Value1, tick.Volume, sideNumber, tick.Flag1);
 
                         if (this.calculateProfiles)
                         {
-                            if (tick.XdAxVRy > 0L)
+                            if (tick.Volume > 0L)
                             {
-                                this.volumes[tick.LdooRUy] += tick.XdAxVRy;
-                                this.tradeCounts[tick.LdooRUy] += 1L;
+                                this.volumes[tick.Value1] += tick.Volume;
+                                this.tradeCounts[tick.Value1] += 1L;
                             }
-                            if (!tick.PEPFfy || (tick.PEPFfy && tick.LoUPAG == this.indicator.IndicatorBars.Count - 1))
-                                this.UpdateValueArea(tick.LoUPAG);
+                            if (!tick.Flag3 || (tick.Flag3 && tick.Index == this.indicator.IndicatorBars.Count - 1))
+                                this.UpdateValueArea(tick.Index);
                         }
                     }
                 }
@@ -301,7 +301,7 @@ namespace uzLbxZ
             pnmuHly prevSub = null;
             DateTime utcTime1;
             DateTime utcTime2;
-            this.sessionTemplate.LMbPqpy(this.indicator.IndicatorBars.GetTime(barIndex).ToUniversalTime(), out utcTime1, out utcTime2, true);
+            this.sessionTemplate.GetSessionBeginEnd(this.indicator.IndicatorBars.GetTime(barIndex).ToUniversalTime(), out utcTime1, out utcTime2, true);
 
             if (this.sessions.Count > 0)
             {
@@ -316,17 +316,17 @@ namespace uzLbxZ
                             break;
                         if (!this.bars.ContainsKey(nextBar))
                         {
-                            UVBWQAy subUvbwqay = new UVBWQAy();
+                            OrderFlowProfile subUvbwqay = new OrderFlowProfile();
                             if (subUvbwqay != null)
                             {
-                                subUvbwqay.LLxdSO = new SortedList<double, long[]>();
+                                subUvbwqay.PriceLevels = new SortedList<double, long[]>();
                                 if (this.bars.ContainsKey(baSessionData.uGoDPR))
                                 {
-                                    subUvbwqay.LwWGhz[0] = this.bars[baSessionData.uGoDPR].LwWGhz[0];
-                                    subUvbwqay.LwWGhz[1] = this.bars[baSessionData.uGoDPR].LwWGhz[1];
-                                    subUvbwqay.LwWGhz[2] = this.bars[baSessionData.uGoDPR].LwWGhz[2];
-                                    subUvbwqay.LwWGhz[3] = this.bars[baSessionData.uGoDPR].LwWGhz[3];
-                                    subUvbwqay.LwWGhz[4] = this.bars[baSessionData.uGoDPR].LwWGhz[4];
+                                    subUvbwqay.Levels[0] = this.bars[baSessionData.uGoDPR].Levels[0];
+                                    subUvbwqay.Levels[1] = this.bars[baSessionData.uGoDPR].Levels[1];
+                                    subUvbwqay.Levels[2] = this.bars[baSessionData.uGoDPR].Levels[2];
+                                    subUvbwqay.Levels[3] = this.bars[baSessionData.uGoDPR].Levels[3];
+                                    subUvbwqay.Levels[4] = this.bars[baSessionData.uGoDPR].Levels[4];
                                 }
                                 this.bars.Add(nextBar, subUvbwqay);
                             }
@@ -382,45 +382,45 @@ namespace uzLbxZ
                 return;
             if (!this.calculateProfiles)
                 return;
-            Ulvjs profile = new Ulvjs(baSessionData.UbieCa, baSessionData.XvWfqxy, this.tradeCounts, this.volumes);
-            double pointOfControl = this.indicator.pZTxrsy(uTXTrUy.dlPID(this.indicator, this.settings.VACalculation, profile));
-            double[] valueArea = uTXTrUy.LZooKS(this.indicator, this.settings.VACalculation, this.settings.VASize, this.settings.VA2Size, this.settings.VAAlgorithm, pointOfControl, profile);
+            Profiles.PriceProfile profile = new Profiles.PriceProfile(baSessionData.UbieCa, baSessionData.XvWfqxy, this.tradeCounts, this.volumes);
+            double pointOfControl = this.indicator.Round(ProfileMath.GetPointOfControl(this.indicator, this.settings.VACalculation, profile));
+            double[] valueArea = ProfileMath.GetValueAreas(this.indicator, this.settings.VACalculation, this.settings.VASize, this.settings.VA2Size, this.settings.VAAlgorithm, pointOfControl, profile);
 
             if (pointOfControl > 0.0)
-                this.bars[barIndex].LwWGhz[0] = pointOfControl;
+                this.bars[barIndex].Levels[0] = pointOfControl;
             if (valueArea != null && valueArea[0] > 0.0 && (valueArea[1] > 0.0 && valueArea[2] > 0.0) && valueArea[3] > 0.0)
             {
-                this.bars[barIndex].LwWGhz[1] = valueArea[0];
-                this.bars[barIndex].LwWGhz[2] = valueArea[1];
-                this.bars[barIndex].LwWGhz[3] = valueArea[2];
-                this.bars[barIndex].LwWGhz[4] = valueArea[3];
+                this.bars[barIndex].Levels[1] = valueArea[0];
+                this.bars[barIndex].Levels[2] = valueArea[1];
+                this.bars[barIndex].Levels[3] = valueArea[2];
+                this.bars[barIndex].Levels[4] = valueArea[3];
             }
         }
 
-        private void UpdateStatistics(pnmuHly session, UVBWQAy bar, double price, int barIndex)
+        private void UpdateStatistics(pnmuHly session, OrderFlowProfile bar, double price, int barIndex)
         {
             if (session == null || bar == null)
                 return;
 
-            long barSell = bar.XdAxVRy[0];
-            long barBuy = bar.XdAxVRy[1];
+            long barSell = bar.Volume[0];
+            long barBuy = bar.Volume[1];
             long barVolume = barBuy + barSell;
             long barDelta = barBuy - barSell;
             if (this.calculateProfiles)
             {
-                bar.XFuHuby = new long[6];
-                foreach (double key in bar.LLxdSO.Keys)
+                bar.Counters = new long[6];
+                foreach (double key in bar.PriceLevels.Keys)
                 {
-                    long levelSell = bar.LLxdSO[key][0];
-                    long levelBuy = bar.LLxdSO[key][1];
+                    long levelSell = bar.PriceLevels[key][0];
+                    long levelBuy = bar.PriceLevels[key][1];
                     long levelVolume = levelBuy + levelSell;
                     long levelDelta = levelBuy - levelSell;
-                    bar.XFuHuby[0] = Math.Max(bar.XFuHuby[0], levelSell);
-                    bar.XFuHuby[1] = Math.Max(bar.XFuHuby[1], levelBuy);
-                    bar.XFuHuby[2] = Math.Max(bar.XFuHuby[2], levelVolume);
-                    bar.XFuHuby[3] = Math.Min(bar.XFuHuby[3], levelDelta);
-                    bar.XFuHuby[4] = Math.Max(bar.XFuHuby[4], levelDelta);
-                    bar.XFuHuby[5] = Math.Max(bar.XFuHuby[5], Math.Abs(levelDelta));
+                    bar.Counters[0] = Math.Max(bar.Counters[0], levelSell);
+                    bar.Counters[1] = Math.Max(bar.Counters[1], levelBuy);
+                    bar.Counters[2] = Math.Max(bar.Counters[2], levelVolume);
+                    bar.Counters[3] = Math.Min(bar.Counters[3], levelDelta);
+                    bar.Counters[4] = Math.Max(bar.Counters[4], levelDelta);
+                    bar.Counters[5] = Math.Max(bar.Counters[5], Math.Abs(levelDelta));
                 }
                 long sessionSell = session.utyZvZ[price][0];
                 long sessionBuy = session.utyZvZ[price][1];
@@ -431,16 +431,16 @@ namespace uzLbxZ
                 session.UFVLMGy[0] = Math.Max(session.UFVLMGy[0], barSell);
                 session.UFVLMGy[1] = Math.Max(session.UFVLMGy[1], barBuy);
                 session.UFVLMGy[2] = Math.Max(session.UFVLMGy[2], barVolume);
-                session.UFVLMGy[3] = Math.Max(session.UFVLMGy[3], bar.XsPfbcy[0]);
-                session.UFVLMGy[4] = Math.Max(session.UFVLMGy[4], bar.XsPfbcy[1]);
-                long barLevelSell = bar.LLxdSO[price][0];
-                long barLevelBuy = bar.LLxdSO[price][1];
+                session.UFVLMGy[3] = Math.Max(session.UFVLMGy[3], bar.DeltaRange[0]);
+                session.UFVLMGy[4] = Math.Max(session.UFVLMGy[4], bar.DeltaRange[1]);
+                long barLevelSell = bar.PriceLevels[price][0];
+                long barLevelBuy = bar.PriceLevels[price][1];
                 long barLevelVolume = barLevelBuy + barLevelSell;
                 session.UdGJwN[0] = Math.Max(session.UdGJwN[0], barLevelSell);
                 session.UdGJwN[1] = Math.Max(session.UdGJwN[1], barLevelBuy);
                 session.UdGJwN[2] = Math.Max(session.UdGJwN[2], barLevelVolume);
-                session.UdGJwN[3] = Math.Min(this.levelDeltaExtremesAtBarStart[0], bar.XFuHuby[3]);
-                session.UdGJwN[4] = Math.Max(this.levelDeltaExtremesAtBarStart[1], bar.XFuHuby[4]);
+                session.UdGJwN[3] = Math.Min(this.levelDeltaExtremesAtBarStart[0], bar.Counters[3]);
+                session.UdGJwN[4] = Math.Max(this.levelDeltaExtremesAtBarStart[1], bar.Counters[4]);
             }
             this.cumulative[0] = this.cumulativeAtBarStart[0] + barDelta;
             session.XKEMmUy[barIndex][0] = this.cumulative[0];
@@ -473,18 +473,18 @@ namespace uzLbxZ
         {
             if (this.indicator == null)
                 return;
-            this.actionBar = new AugPv();
+            this.actionBar = new PriceBarProfile();
             if (this.actionBar == null)
                 return;
-            this.actionBar.SuNAZ = open;
-            this.actionBar.UAFhuby = close;
-            this.actionBar.UVbznm = low;
-            this.actionBar.evMLoy = high;
-            this.actionBar.LLxdSO = new SortedList<double, long[]>();
-            for (double key = this.indicator.pZTxrsy(low); key <= high + (double)this.indicator.TickSize * 0.5; key = this.indicator.pZTxrsy(key + (double)this.indicator.TickSize))
+            this.actionBar.Open = open;
+            this.actionBar.Close = close;
+            this.actionBar.Low = low;
+            this.actionBar.High = high;
+            this.actionBar.PriceLevels = new SortedList<double, long[]>();
+            for (double key = this.indicator.Round(low); key <= high + (double)this.indicator.TickSize * 0.5; key = this.indicator.Round(key + (double)this.indicator.TickSize))
             {
-                if (!this.actionBar.LLxdSO.ContainsKey(key))
-                    this.actionBar.LLxdSO.Add(key, new long[2]);
+                if (!this.actionBar.PriceLevels.ContainsKey(key))
+                    this.actionBar.PriceLevels.Add(key, new long[2]);
             }
         }
 
@@ -494,7 +494,7 @@ namespace uzLbxZ
                 return;
             if (!this.calculateProfiles)
                 return;
-            if (this.settings.ActionBarMode == EOFCActionBarMode.Traditional)
+            if (this.settings.ActionBarMode == EOFCActionBarMode.Pullback)
             {
                 if (this.settings.HistoricalData)
                     return;
@@ -506,7 +506,7 @@ namespace uzLbxZ
                     this.ResetActionBar(currentLow, currentHigh, currentOpen, currentClose);
                 if (this.actionBar == null)
                     return;
-                if (currentLow < this.actionBar.UVbznm || currentHigh > this.actionBar.evMLoy)
+                if (currentLow < this.actionBar.Low || currentHigh > this.actionBar.High)
                     this.ResetActionBar(currentLow, currentHigh, currentOpen, currentClose);
                 if (this.actionBar == null)
                     return;
@@ -519,54 +519,54 @@ namespace uzLbxZ
                     if (this.actionBar == null)
                         return;
                 }
-                double previousLow = this.actionBar.UVbznm;
-                double previousHigh = this.actionBar.evMLoy;
+                double previousLow = this.actionBar.Low;
+                double previousHigh = this.actionBar.High;
                 int ticksBeyond = 0;
                 int levelCount = 0;
-                if (price > this.actionBar.evMLoy)
+                if (price > this.actionBar.High)
                 {
-                    ticksBeyond = (int)(this.indicator.pZTxrsy(Math.Abs(price - this.actionBar.evMLoy)) / (double)this.indicator.TickSize);
-                    levelCount = this.actionBar.LLxdSO.Count + ticksBeyond;
+                    ticksBeyond = (int)(this.indicator.Round(Math.Abs(price - this.actionBar.High)) / (double)this.indicator.TickSize);
+                    levelCount = this.actionBar.PriceLevels.Count + ticksBeyond;
                     if (levelCount > this.settings.ActionBarContinuationBarSize)
-                        this.actionBar.UVbznm += (double)(levelCount - this.settings.ActionBarContinuationBarSize) * (double)this.indicator.TickSize;
-                    this.actionBar.evMLoy = price;
+                        this.actionBar.Low += (double)(levelCount - this.settings.ActionBarContinuationBarSize) * (double)this.indicator.TickSize;
+                    this.actionBar.High = price;
                 }
-                else if (price < this.actionBar.UVbznm)
+                else if (price < this.actionBar.Low)
                 {
-                    ticksBeyond = (int)(this.indicator.pZTxrsy(Math.Abs(price - this.actionBar.UVbznm)) / (double)this.indicator.TickSize);
-                    levelCount = this.actionBar.LLxdSO.Count + ticksBeyond;
-                    this.actionBar.UVbznm = price;
+                    ticksBeyond = (int)(this.indicator.Round(Math.Abs(price - this.actionBar.Low)) / (double)this.indicator.TickSize);
+                    levelCount = this.actionBar.PriceLevels.Count + ticksBeyond;
+                    this.actionBar.Low = price;
                     if (levelCount > this.settings.ActionBarContinuationBarSize)
-                        this.actionBar.evMLoy -= (double)(levelCount - this.settings.ActionBarContinuationBarSize) * (double)this.indicator.TickSize;
+                        this.actionBar.High -= (double)(levelCount - this.settings.ActionBarContinuationBarSize) * (double)this.indicator.TickSize;
                 }
-                double rangeLow = Math.Min(previousLow, this.actionBar.UVbznm);
-                double rangeHigh = Math.Max(previousHigh, this.actionBar.evMLoy);
-                for (double level = rangeLow; level <= this.indicator.pZTxrsy(rangeHigh + (double)this.indicator.TickSize * 0.5); level = this.indicator.pZTxrsy(level + (double)this.indicator.TickSize))
+                double rangeLow = Math.Min(previousLow, this.actionBar.Low);
+                double rangeHigh = Math.Max(previousHigh, this.actionBar.High);
+                for (double level = rangeLow; level <= this.indicator.Round(rangeHigh + (double)this.indicator.TickSize * 0.5); level = this.indicator.Round(level + (double)this.indicator.TickSize))
                 {
-                    if ((level < this.actionBar.UVbznm || level > this.actionBar.evMLoy) && this.actionBar.LLxdSO.ContainsKey(level))
-                        this.actionBar.LLxdSO.Remove(level);
-                    if (level >= this.actionBar.UVbznm && level <= this.actionBar.evMLoy && !this.actionBar.LLxdSO.ContainsKey(level))
-                        this.actionBar.LLxdSO.Add(level, new long[2]);
+                    if ((level < this.actionBar.Low || level > this.actionBar.High) && this.actionBar.PriceLevels.ContainsKey(level))
+                        this.actionBar.PriceLevels.Remove(level);
+                    if (level >= this.actionBar.Low && level <= this.actionBar.High && !this.actionBar.PriceLevels.ContainsKey(level))
+                        this.actionBar.PriceLevels.Add(level, new long[2]);
                 }
             }
 
-            this.actionBar.LLxdSO[price][side] += volume;
-            this.actionBar.XdAxVRy = new long[2];
-            this.actionBar.XFuHuby = new long[6];
-            foreach (double key in this.actionBar.LLxdSO.Keys)
+            this.actionBar.PriceLevels[price][side] += volume;
+            this.actionBar.Volume = new long[2];
+            this.actionBar.Counters = new long[6];
+            foreach (double key in this.actionBar.PriceLevels.Keys)
             {
-                long levelSell = this.actionBar.LLxdSO[key][0];
-                long levelBuy = this.actionBar.LLxdSO[key][1];
+                long levelSell = this.actionBar.PriceLevels[key][0];
+                long levelBuy = this.actionBar.PriceLevels[key][1];
                 long levelVolume = levelBuy + levelSell;
                 long levelDelta = levelBuy - levelSell;
-                this.actionBar.XFuHuby[0] = Math.Max(this.actionBar.XFuHuby[0], levelSell);
-                this.actionBar.XFuHuby[1] = Math.Max(this.actionBar.XFuHuby[1], levelBuy);
-                this.actionBar.XFuHuby[2] = Math.Max(this.actionBar.XFuHuby[2], levelVolume);
-                this.actionBar.XFuHuby[3] = Math.Min(this.actionBar.XFuHuby[3], levelDelta);
-                this.actionBar.XFuHuby[4] = Math.Max(this.actionBar.XFuHuby[4], levelDelta);
-                this.actionBar.XFuHuby[5] = Math.Max(this.actionBar.XFuHuby[5], Math.Abs(levelDelta));
-                this.actionBar.XdAxVRy[0] += levelSell;
-                this.actionBar.XdAxVRy[1] += levelBuy;
+                this.actionBar.Counters[0] = Math.Max(this.actionBar.Counters[0], levelSell);
+                this.actionBar.Counters[1] = Math.Max(this.actionBar.Counters[1], levelBuy);
+                this.actionBar.Counters[2] = Math.Max(this.actionBar.Counters[2], levelVolume);
+                this.actionBar.Counters[3] = Math.Min(this.actionBar.Counters[3], levelDelta);
+                this.actionBar.Counters[4] = Math.Max(this.actionBar.Counters[4], levelDelta);
+                this.actionBar.Counters[5] = Math.Max(this.actionBar.Counters[5], Math.Abs(levelDelta));
+                this.actionBar.Volume[0] += levelSell;
+                this.actionBar.Volume[1] += levelBuy;
             }
         }
     }

@@ -2,6 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Security.Cryptography;
+using System.Text;
 using NinjaTrader.Data;
 
 namespace NinjaTrader.Cbi
@@ -15,16 +17,38 @@ namespace NinjaTrader.Cbi
 		// The folders NinjaTrader would install to and keep user data in; NT7_INSTALLDIR / NT7_USERDATADIR point them elsewhere.
 		public static string InstallDir
 		{
-			get { return Environment.GetEnvironmentVariable("NT7_INSTALLDIR") ?? AppDomain.CurrentDomain.BaseDirectory; }
+			get { return Folder("NT7_INSTALLDIR", AppDomain.CurrentDomain.BaseDirectory); }
 		}
 
 		public static string UserDataDir
 		{
+			get { return Folder("NT7_USERDATADIR", Path.Combine(Path.GetTempPath(), "NinjaTrader 7")); }
+		}
+
+		/// <summary>The folder, created if missing, with a separator at its end as NinjaTrader gives it.</summary>
+		static string Folder(string variable, string fallback)
+		{
+			string dir = Environment.GetEnvironmentVariable(variable) ?? fallback;
+			Directory.CreateDirectory(dir);
+			return dir.EndsWith(Path.DirectorySeparatorChar.ToString()) ? dir : dir + Path.DirectorySeparatorChar;
+		}
+	}
+
+	/// <summary>This machine's NinjaTrader licence: the stand-in host has no licence account.</summary>
+	public static class License
+	{
+		public static string Id
+		{
+			get { return string.Empty; }
+		}
+
+		/// <summary>An identifier of this machine, from its name.</summary>
+		public static string MachineId
+		{
 			get
 			{
-				string dir = Environment.GetEnvironmentVariable("NT7_USERDATADIR")
-					?? Path.Combine(Path.GetTempPath(), "NinjaTrader 7");
-				return dir.EndsWith(Path.DirectorySeparatorChar.ToString()) ? dir : dir + Path.DirectorySeparatorChar;
+				using (MD5 md5 = MD5.Create())
+					return BitConverter.ToString(md5.ComputeHash(Encoding.UTF8.GetBytes(Environment.MachineName))).Replace("-", "");
 			}
 		}
 	}

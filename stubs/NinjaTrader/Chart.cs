@@ -1,4 +1,4 @@
-// Stand-in for NinjaTrader 7 (NinjaTrader.Gui.Chart): plots and a chart window that paints candles and the indicators.
+// Stand-in for NinjaTrader 7 (NinjaTrader.Gui.Chart): plots, lines and a chart window that paints candles and the indicators.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -7,7 +7,11 @@ using NinjaTrader.Data;
 
 namespace NinjaTrader.Gui.Chart
 {
-	public enum PlotStyle { Line }
+	public enum PlotStyle { Line, Area }
+
+	public enum AutoScaleMarginType { Percent, Price }
+
+	public enum YAxisRangeType { Default, Automatic, Fixed }
 
 	public class Plot
 	{
@@ -25,43 +29,116 @@ namespace NinjaTrader.Gui.Chart
 		public string Name { get; set; }
 	}
 
-	/// <summary>The chart: candles of the bars on a price panel, each indicator's Plot over them, a price axis at the right.</summary>
+	/// <summary>A horizontal line at a value of the indicator's panel.</summary>
+	public class Line
+	{
+		public Line(Color color, double value, string name)
+		{
+			Pen = new Pen(color);
+			Value = value;
+			Name = name;
+		}
+
+		public Pen Pen { get; set; }
+		public double Value { get; set; }
+		public string Name { get; set; }
+	}
+
+	public class ChartStyle
+	{
+		/// <summary>Candle outline.</summary>
+		public Pen Pen { get; set; }
+		/// <summary>Candle wick.</summary>
+		public Pen Pen2 { get; set; }
+	}
+
+	/// <summary>
+	/// The chart: candles on a price panel with the overlay indicators, a panel below for each other indicator,
+	/// a price axis at the right, a toolbar and a context menu.
+	/// </summary>
 	public class ChartControl : UserControl
 	{
 		const int AxisWidth = 70;
+
+		class ChartPanelArea
+		{
+			public Rectangle Bounds;
+			public double Min, Max;
+		}
+
+		readonly Dictionary<NinjaTrader.Indicator.Indicator, ChartPanelArea> panels = new Dictionary<NinjaTrader.Indicator.Indicator, ChartPanelArea>();
+		readonly ChartPanelArea pricePanel = new ChartPanelArea();
 
 		public ChartControl(NinjaTrader.Data.Bars bars)
 		{
 			Bars = bars;
 			Indicators = new List<NinjaTrader.Indicator.Indicator>();
 			BackColor = Color.White;
-			BarSpace = 9;
+			AxisColor = Color.Black;
+			UpColor = Color.LimeGreen;
+			DownColor = Color.Red;
+			ChartStyle = new ChartStyle { Pen = new Pen(Color.Black), Pen2 = new Pen(Color.Black) };
+			BarColorSeries = new ColorSeries(null);
+			CandleOutlineColorSeries = new ColorSeries(null);
+			BarSpaceIntern = 9;
 			BarWidth = 3;
-			ChartPanel = new Panel { Dock = DockStyle.Fill, BackColor = BackColor };
+			BarMarginRight = 8;
+			MarginBottom = 20;
+			ToolBarEnabled = true;
+			HorizontalGridLines = true;
+			VerticalGridLines = true;
+			ChartPanel = new Panel { Dock = DockStyle.Fill };
 			ChartPanel.Paint += (sender, e) => PaintChart(e.Graphics);
 			Controls.Add(ChartPanel);
 			Controls.Add(new ToolStrip { Name = "tsrTool", Dock = DockStyle.Top });
 			ContextMenuStrip = new ContextMenuStrip();
+			foreach (string item in new[] { "Data Series...", "Indicators...", "Strategies...", "Drawing Tools", "Zoom", "Properties...", "Templates", "Reload All Historical Data" })
+				ContextMenuStrip.Items.Add(item);
 			Size = new Size(1200, 700);
 		}
 
 		public NinjaTrader.Data.Bars Bars { get; private set; }
 		public List<NinjaTrader.Indicator.Indicator> Indicators { get; private set; }
 		public Control ChartPanel { get; private set; }
-		public int BarSpace { get; set; }
+		public ChartStyle ChartStyle { get; private set; }
+		public Color AxisColor { get; set; }
+		public Color UpColor { get; set; }
+		public Color DownColor { get; set; }
+		public bool HorizontalGridLines { get; set; }
+		public bool VerticalGridLines { get; set; }
+		public bool ShowScrollBar { get; set; }
+		public bool ShowBarsRequired { get; set; }
+		public bool EquidistantBars { get; set; }
+		public bool ToolBarEnabled { get; set; }
 		public int BarWidth { get; set; }
+		public double BarSpaceIntern { get; set; }
+		public int BarSpace { get { return Math.Max(1, (int)Math.Round(BarSpaceIntern)); } }
+		public int BarMarginLeft { get; set; }
+		public int BarMarginRight { get; set; }
+		public double AutoScaleMarginUpperRight { get; set; }
+		public double AutoScaleMarginLowerRight { get; set; }
+		public AutoScaleMarginType AutoScaleMarginTypeRight { get; set; }
+		public YAxisRangeType YAxisRangeTypeRight { get; set; }
+		public int MarginLeft { get; set; }
+		public int MarginBottom { get; set; }
+		public int CanvasRight { get { return ChartPanel.Width - AxisWidth; } }
+		public int CanvasBottom { get { return ChartPanel.Height - MarginBottom; } }
 		public int FirstBarPainted { get; private set; }
 		public int LastBarPainted { get; private set; }
-		public int CanvasRight { get { return ChartPanel.Width - AxisWidth; } }
-		public int CanvasBottom { get { return ChartPanel.Height - 20; } }
+		/// <summary>Colours of single candles by bar index; Color.Transparent hides a candle.</summary>
+		public ColorSeries BarColorSeries { get; private set; }
+		public ColorSeries CandleOutlineColorSeries { get; private set; }
 
 		public event PaintEventHandler AfterPaint;
 
-		double minPrice, maxPrice;
+		public void PerformAutoScale()
+		{
+			ChartPanel.Invalidate();
+		}
 
 		public int GetXByBarIdx(NinjaTrader.Data.Bars bars, int barIndex)
 		{
-			return CanvasRight - BarSpace - (LastBarPainted - barIndex) * BarSpace;
+			return CanvasRight - BarMarginRight - (LastBarPainted - barIndex) * BarSpace;
 		}
 
 		public int GetXByTime(DateTime time)
@@ -71,66 +148,118 @@ namespace NinjaTrader.Gui.Chart
 
 		public int GetYByValue(NinjaTrader.Indicator.Indicator indicator, double value)
 		{
-			return GetYByValue(Bars, value);
+			ChartPanelArea panel;
+			return GetY(panels.TryGetValue(indicator, out panel) ? panel : pricePanel, value);
 		}
 
 		public int GetYByValue(NinjaTrader.Data.Bars bars, double value)
 		{
-			double range = maxPrice > minPrice ? maxPrice - minPrice : 1;
-			return (int)Math.Round(CanvasBottom - (value - minPrice) / range * (CanvasBottom - 10));
+			return GetY(pricePanel, value);
+		}
+
+		static int GetY(ChartPanelArea panel, double value)
+		{
+			double range = panel.Max > panel.Min ? panel.Max - panel.Min : 1;
+			return (int)Math.Round(panel.Bounds.Bottom - (value - panel.Min) / range * panel.Bounds.Height);
 		}
 
 		/// <summary>Paints the whole chart; the window paints it on its panel, the host can paint it into a bitmap.</summary>
 		public void PaintChart(Graphics graphics)
 		{
 			LastBarPainted = Bars.Count - 1;
-			FirstBarPainted = Math.Max(0, LastBarPainted - (CanvasRight - BarSpace) / BarSpace + 1);
-			minPrice = double.MaxValue;
-			maxPrice = double.MinValue;
-			for (int i = FirstBarPainted; i <= LastBarPainted; i++)
-			{
-				minPrice = Math.Min(minPrice, Bars.GetLow(i));
-				maxPrice = Math.Max(maxPrice, Bars.GetHigh(i));
-			}
-			foreach (NinjaTrader.Indicator.Indicator indicator in Indicators)
-				if (indicator.AutoScale) indicator.GetMinMaxValues(this, ref minPrice, ref maxPrice);
-			double margin = (maxPrice - minPrice) * 0.05;
-			minPrice -= margin;
-			maxPrice += margin;
+			FirstBarPainted = Math.Max(0, LastBarPainted - (CanvasRight - BarMarginLeft - BarMarginRight) / BarSpace);
+			Layout(graphics);
 
 			graphics.Clear(BackColor);
-			Rectangle bounds = new Rectangle(0, 0, CanvasRight, CanvasBottom);
-			PaintAxis(graphics);
+			PaintAxis(graphics, pricePanel);
 			PaintBars(graphics);
 			foreach (NinjaTrader.Indicator.Indicator indicator in Indicators)
-				indicator.Plot(graphics, bounds, minPrice, maxPrice);
+			{
+				ChartPanelArea panel = panels[indicator];
+				if (panel != pricePanel)
+				{
+					graphics.DrawLine(Pens.Gray, 0, panel.Bounds.Top - 2, ChartPanel.Width, panel.Bounds.Top - 2);
+					PaintAxis(graphics, panel);
+				}
+				indicator.Plot(graphics, panel.Bounds, panel.Min, panel.Max);
+			}
 			if (AfterPaint != null) AfterPaint(this, new PaintEventArgs(graphics, ChartPanel.ClientRectangle));
 		}
 
-		void PaintAxis(Graphics graphics)
+		/// <summary>Panel bounds and value ranges: the price panel on top, a quarter of the height for each other indicator.</summary>
+		void Layout(Graphics graphics)
 		{
-			double step = Math.Max(Bars.Instrument.MasterInstrument.TickSize, (maxPrice - minPrice) / 10);
-			using (Pen grid = new Pen(Color.Gainsboro))
-			using (Brush text = new SolidBrush(Color.Black))
-				for (double price = Math.Ceiling(minPrice / step) * step; price < maxPrice; price += step)
+			panels.Clear();
+			int subPanels = Indicators.FindAll(i => !i.Overlay).Count, subHeight = CanvasBottom / 4;
+			pricePanel.Bounds = new Rectangle(0, 10, CanvasRight, CanvasBottom - 20 - subPanels * subHeight);
+			pricePanel.Min = double.MaxValue;
+			pricePanel.Max = double.MinValue;
+			for (int i = FirstBarPainted; i <= LastBarPainted; i++)
+			{
+				pricePanel.Min = Math.Min(pricePanel.Min, Bars.GetLow(i));
+				pricePanel.Max = Math.Max(pricePanel.Max, Bars.GetHigh(i));
+			}
+			int top = pricePanel.Bounds.Bottom + 10;
+			foreach (NinjaTrader.Indicator.Indicator indicator in Indicators)
+			{
+				if (indicator.Overlay)
 				{
-					int y = GetYByValue(Bars, price);
-					graphics.DrawLine(grid, 0, y, CanvasRight, y);
-					graphics.DrawString(Bars.Instrument.MasterInstrument.FormatPrice(price), Font, text, CanvasRight + 4, y - Font.Height / 2);
+					panels[indicator] = pricePanel;
+					if (indicator.AutoScale) indicator.GetMinMaxValues(this, ref pricePanel.Min, ref pricePanel.Max);
+					continue;
+				}
+				ChartPanelArea panel = new ChartPanelArea { Bounds = new Rectangle(0, top + 5, CanvasRight, subHeight - 10), Min = double.MaxValue, Max = double.MinValue };
+				indicator.GetMinMaxValues(this, ref panel.Min, ref panel.Max);
+				if (panel.Min > panel.Max) { panel.Min = 0; panel.Max = 1; }
+				panels[indicator] = panel;
+				top += subHeight;
+			}
+			if (AutoScaleMarginTypeRight == AutoScaleMarginType.Price)
+			{
+				pricePanel.Min -= AutoScaleMarginLowerRight;
+				pricePanel.Max += AutoScaleMarginUpperRight;
+			}
+		}
+
+		void PaintAxis(Graphics graphics, ChartPanelArea panel)
+		{
+			double step = (panel.Max - panel.Min) / 8;
+			if (!(step > 0)) return;
+			using (Pen grid = new Pen(Color.Gainsboro))
+			using (Brush text = new SolidBrush(AxisColor))
+				for (double value = Math.Ceiling(panel.Min / step) * step; value <= panel.Max; value += step)
+				{
+					int y = GetY(panel, value);
+					if (HorizontalGridLines) graphics.DrawLine(grid, 0, y, CanvasRight, y);
+					string label = panel == pricePanel ? Bars.Instrument.MasterInstrument.FormatPrice(value) : value.ToString("0.##");
+					graphics.DrawString(label, Font, text, CanvasRight + 4, y - Font.Height / 2);
 				}
 		}
 
 		void PaintBars(Graphics graphics)
 		{
-			using (Pen outline = new Pen(Color.Black))
-				for (int i = FirstBarPainted; i <= LastBarPainted; i++)
-				{
-					int x = GetXByBarIdx(Bars, i), open = GetYByValue(Bars, Bars.GetOpen(i)), close = GetYByValue(Bars, Bars.GetClose(i));
-					graphics.DrawLine(outline, x, GetYByValue(Bars, Bars.GetHigh(i)), x, GetYByValue(Bars, Bars.GetLow(i)));
-					Rectangle body = new Rectangle(x - BarWidth, Math.Min(open, close), 2 * BarWidth, Math.Max(1, Math.Abs(open - close)));
-					graphics.FillRectangle(close <= open ? Brushes.LimeGreen : Brushes.Red, body);
-					graphics.DrawRectangle(outline, body);
-				}
+			for (int i = FirstBarPainted; i <= LastBarPainted; i++)
+			{
+				int x = GetXByBarIdx(Bars, i), open = GetY(pricePanel, Bars.GetOpen(i)), close = GetY(pricePanel, Bars.GetClose(i));
+				Color body = CandleColor(BarColorSeries, s => s.BarColorSeries, i, close <= open ? UpColor : DownColor);
+				Color outline = CandleColor(CandleOutlineColorSeries, s => s.CandleOutlineColorSeries, i, ChartStyle.Pen.Color);
+				Rectangle rect = new Rectangle(x - BarWidth, Math.Min(open, close), 2 * BarWidth, Math.Max(1, Math.Abs(open - close)));
+				using (Pen wick = new Pen(outline == Color.Transparent ? outline : ChartStyle.Pen2.Color))
+					graphics.DrawLine(wick, x, GetY(pricePanel, Bars.GetHigh(i)), x, GetY(pricePanel, Bars.GetLow(i)));
+				using (Brush fill = new SolidBrush(body))
+					graphics.FillRectangle(fill, rect);
+				using (Pen pen = new Pen(outline))
+					graphics.DrawRectangle(pen, rect);
+			}
+		}
+
+		/// <summary>The chart's own colour for the bar, else an indicator's, else the default.</summary>
+		Color CandleColor(ColorSeries chartSeries, Func<NinjaTrader.Indicator.Indicator, ColorSeries> indicatorSeries, int bar, Color color)
+		{
+			if (chartSeries.IsSetAt(bar)) return chartSeries.GetAt(bar);
+			foreach (NinjaTrader.Indicator.Indicator indicator in Indicators)
+				if (indicatorSeries(indicator).IsSetAt(bar)) return indicatorSeries(indicator).GetAt(bar);
+			return color;
 		}
 	}
 }

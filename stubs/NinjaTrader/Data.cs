@@ -1,6 +1,7 @@
 // Stand-in for NinjaTrader 7 (NinjaTrader.Data): sessions, bars built from an instrument's ticks, data series.
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using NinjaTrader.Cbi;
 
 namespace NinjaTrader.Data
@@ -8,6 +9,14 @@ namespace NinjaTrader.Data
 	public enum PeriodType { Tick = 0, Second, Minute, Day, Week, Month, Year, Volume, Range, Renko }
 
 	public enum MarketDataType { Ask, Bid, Last }
+
+	public enum MaximumBarsLookBack { TwoHundredFiftySix, Infinite }
+
+	[AttributeUsage(AttributeTargets.Property)]
+	public class GridCategoryAttribute : System.ComponentModel.CategoryAttribute
+	{
+		public GridCategoryAttribute(string category) : base(category) { }
+	}
 
 	public class Period
 	{
@@ -131,7 +140,6 @@ namespace NinjaTrader.Data
 			Period = period;
 			Session = session;
 			BarsType = new BarsType();
-			CurrentBar = -1;
 		}
 
 		public Instrument Instrument { get; private set; }
@@ -167,6 +175,10 @@ namespace NinjaTrader.Data
 		public double GetClose(int index) { return bars[index].Close; }
 		public long GetVolume(int index) { return bars[index].Volume; }
 		public DateTime GetTime(int index) { return bars[index].Time; }
+		/// <summary>Bars are stamped with the time they end.</summary>
+		public DateTime GetTimeEnd(int index) { return bars[index].Time; }
+		public DateTime TimeLastBar { get { return bars.Count > 0 ? bars[bars.Count - 1].Time : DateTime.MinValue; } }
+		public double LastPrice { get { return bars.Count > 0 ? bars[bars.Count - 1].Close : 0; } }
 
 		/// <summary>The first bar stamped at or after the time, else the last bar.</summary>
 		public int GetBar(DateTime time)
@@ -262,12 +274,6 @@ namespace NinjaTrader.Data
 			return index >= 0 && index < values.Count ? values[index] : 0;
 		}
 
-		public bool ContainsValue(int barsAgo)
-		{
-			int index = Index(barsAgo);
-			return index >= 0 && index < isSet.Count && isSet[index];
-		}
-
 		public void Set(double value) { Set(0, value); }
 
 		public void Set(int barsAgo, double value)
@@ -279,17 +285,39 @@ namespace NinjaTrader.Data
 			isSet[index] = true;
 		}
 
-		public void Reset() { Reset(0); }
-
-		public void Reset(int barsAgo)
-		{
-			int index = Index(barsAgo);
-			if (index >= 0 && index < isSet.Count) { values[index] = 0; isSet[index] = false; }
-		}
-
 		internal bool IsSetAt(int index)
 		{
 			return index >= 0 && index < isSet.Count && isSet[index];
 		}
+	}
+
+	/// <summary>Colours by bar, indexed bars ago from the current bar, or by bar index where there is no current bar.</summary>
+	public class ColorSeries
+	{
+		readonly Func<int> currentBar;
+		readonly Dictionary<int, Color> colors = new Dictionary<int, Color>();
+
+		public ColorSeries(Func<int> currentBar)
+		{
+			this.currentBar = currentBar;
+		}
+
+		int Index(int barsAgo) { return currentBar == null ? barsAgo : currentBar() - barsAgo; }
+
+		public Color this[int barsAgo]
+		{
+			get { return GetAt(Index(barsAgo)); }
+			set { colors[Index(barsAgo)] = value; }
+		}
+
+		public void Set(int barsAgo, Color color) { this[barsAgo] = color; }
+
+		public Color GetAt(int index)
+		{
+			Color color;
+			return colors.TryGetValue(index, out color) ? color : Color.Empty;
+		}
+
+		public bool IsSetAt(int index) { return colors.ContainsKey(index); }
 	}
 }

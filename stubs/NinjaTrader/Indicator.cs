@@ -21,6 +21,14 @@ namespace NinjaTrader.Indicator
 			BarsRequired = 20;
 			Plots = new Plot[0];
 			Values = new DataSeries[0];
+			PlotColors = new ColorSeries[0];
+			Lines = new Line[0];
+			DrawOnPricePanel = true;
+			DisplayInDataBox = true;
+			PlotsConfigurable = true;
+			LinesConfigurable = true;
+			BarColorSeries = new ColorSeries(() => barsArray[0].CurrentBar);
+			CandleOutlineColorSeries = new ColorSeries(() => barsArray[0].CurrentBar);
 			CurrentBars = new int[0];
 			Open = new PriceSeries(this, b => b.Open);
 			High = new PriceSeries(this, b => b.High);
@@ -37,8 +45,13 @@ namespace NinjaTrader.Indicator
 		public bool AutoScale { get; set; }
 		public bool CalculateOnBarClose { get; set; }
 		public bool PriceTypeSupported { get; set; }
+		public bool DrawOnPricePanel { get; set; }
+		public bool DisplayInDataBox { get; set; }
+		public bool PlotsConfigurable { get; set; }
+		public bool LinesConfigurable { get; set; }
 		public int ZOrder { get; set; }
 		public int BarsRequired { get; set; }
+		public MaximumBarsLookBack MaximumBarsLookBack { get; set; }
 
 		public Instrument Instrument { get; private set; }
 		public ChartControl ChartControl { get; set; }
@@ -49,14 +62,23 @@ namespace NinjaTrader.Indicator
 		public int BarsInProgress { get; private set; }
 		public int[] CurrentBars { get; private set; }
 		public int CurrentBar { get { return CurrentBars[BarsInProgress]; } }
+		public int Count { get { return barsArray[0].Count; } }
 		public bool Historical { get; private set; }
 		public bool FirstTickOfBar { get; private set; }
+		/// <summary>NinjaTrader sets it while it finds which object the mouse points at; this chart paints only.</summary>
+		public bool InHitTest { get { return false; } }
 
 		public int FirstBarIndexPainted { get { return ChartControl.FirstBarPainted; } }
 		public int LastBarIndexPainted { get { return ChartControl.LastBarPainted; } }
+		public int LastVisibleBar { get { return ChartControl.LastBarPainted; } }
 
 		public Plot[] Plots { get; private set; }
 		public DataSeries[] Values { get; private set; }
+		public ColorSeries[] PlotColors { get; private set; }
+		public Line[] Lines { get; private set; }
+		/// <summary>Colours of the candles, by bars ago; Color.Transparent hides a candle.</summary>
+		public ColorSeries BarColorSeries { get; private set; }
+		public ColorSeries CandleOutlineColorSeries { get; private set; }
 
 		public PriceSeries Open { get; private set; }
 		public PriceSeries High { get; private set; }
@@ -74,9 +96,14 @@ namespace NinjaTrader.Indicator
 		protected virtual void OnMarketData(MarketDataEventArgs e) { }
 		protected virtual void OnTermination() { }
 
-		/// <summary>Paints the plots' values as lines over the bars on the chart.</summary>
+		/// <summary>Paints the lines, then the plots' values over the bars on the chart: lines, or areas down to zero.</summary>
 		public virtual void Plot(Graphics graphics, Rectangle bounds, double min, double max)
 		{
+			foreach (Line line in Lines)
+			{
+				int y = ChartControl.GetYByValue(this, line.Value);
+				graphics.DrawLine(line.Pen, bounds.Left, y, bounds.Right, y);
+			}
 			for (int i = 0; i < Plots.Length; i++)
 			{
 				PointF? last = null;
@@ -84,7 +111,18 @@ namespace NinjaTrader.Indicator
 				{
 					if (!Values[i].IsSetAt(bar)) { last = null; continue; }
 					PointF point = new PointF(ChartControl.GetXByBarIdx(BarsArray[0], bar), ChartControl.GetYByValue(this, Values[i].Get(bar)));
-					if (last.HasValue) graphics.DrawLine(Plots[i].Pen, last.Value, point);
+					using (Pen pen = (Pen)Plots[i].Pen.Clone())
+					{
+						if (PlotColors[i].IsSetAt(bar)) pen.Color = PlotColors[i].GetAt(bar);
+						if (Plots[i].PlotStyle == PlotStyle.Area)
+						{
+							float zero = ChartControl.GetYByValue(this, 0);
+							using (Brush brush = new SolidBrush(pen.Color))
+								graphics.FillRectangle(brush, point.X - ChartControl.BarSpace / 2f, Math.Min(zero, point.Y), ChartControl.BarSpace, Math.Abs(zero - point.Y));
+						}
+						else if (last.HasValue)
+							graphics.DrawLine(pen, last.Value, point);
+					}
 					last = point;
 				}
 			}
@@ -108,6 +146,12 @@ namespace NinjaTrader.Indicator
 		{
 			Plots = Append(Plots, plot);
 			Values = Append(Values, new DataSeries(this));
+			PlotColors = Append(PlotColors, new ColorSeries(() => CurrentBars[0]));
+		}
+
+		protected void Add(Line line)
+		{
+			Lines = Append(Lines, line);
 		}
 
 		/// <summary>Adds a data series of the instrument, built from its ticks in the primary bars' session.</summary>
@@ -127,6 +171,29 @@ namespace NinjaTrader.Indicator
 		protected void Log(string message, LogLevel level)
 		{
 			Console.WriteLine(level + ": " + message);
+		}
+
+		/// <summary>Shows the alert on standard output, unless the same id alerted less than rearmSeconds ago.</summary>
+		protected void Alert(string id, Priority priority, string message, string soundLocation, int rearmSeconds, Color backColor, Color foreColor)
+		{
+			DateTime armed;
+			if (alertsArmed.TryGetValue(id, out armed) && DateTime.Now < armed) return;
+			alertsArmed[id] = DateTime.Now.AddSeconds(rearmSeconds);
+			Console.WriteLine("Alert " + priority + " [" + Name + "] " + message + (string.IsNullOrEmpty(soundLocation) ? "" : " (" + soundLocation + ")"));
+		}
+
+		protected void ResetAlert(string id)
+		{
+			alertsArmed.Remove(id);
+		}
+
+		/// <summary>Runs the callback as NinjaTrader runs its own events: with the given series in progress.</summary>
+		protected void TriggerCustomEvent(CustomEvent customEvent, int barsInProgress, object state)
+		{
+			int saved = BarsInProgress;
+			BarsInProgress = barsInProgress;
+			try { customEvent(state); }
+			finally { BarsInProgress = saved; }
 		}
 
 		/// <summary>NinjaTrader clears its output window; here output goes to standard output, which is not cleared.</summary>
@@ -211,6 +278,8 @@ namespace NinjaTrader.Indicator
 		#endregion
 	}
 
+	public delegate void CustomEvent(object state);
+
 	/// <summary>Open, High, Low, Close, Typical or Volume of the series in progress, indexed bars ago.</summary>
 	public class PriceSeries
 	{
@@ -223,7 +292,7 @@ namespace NinjaTrader.Indicator
 			this.value = value;
 		}
 
-		public double this[int barsAgo] { get { return value(owner.Bars.Get(owner.CurrentBar - barsAgo)); } }
+		public double this[int barsAgo] { get { return value(owner.Bars.Get(owner.Bars.CurrentBar - barsAgo)); } }
 	}
 
 	public class TimeSeries
@@ -235,6 +304,6 @@ namespace NinjaTrader.Indicator
 			this.owner = owner;
 		}
 
-		public DateTime this[int barsAgo] { get { return owner.Bars.GetTime(owner.CurrentBar - barsAgo); } }
+		public DateTime this[int barsAgo] { get { return owner.Bars.GetTime(owner.Bars.CurrentBar - barsAgo); } }
 	}
 }

@@ -50,9 +50,9 @@ namespace uzLbxZ
 		{
 			if(bars != null && firstBarTime == System.DateTime.MinValue)
 			{
-				firstBarTime = uTXTrUy.pavsFH(bars);
+				firstBarTime = ProfileMath.GetFirstBarStartTime(bars);
 				firstDay = firstBarTime.Date;
-				firstWeek = WeekStartsWithData ? firstDay : uTXTrUy.URHWkGy(firstDay);
+				firstWeek = WeekStartsWithData ? firstDay : ProfileMath.GetWeekStart(firstDay);
 				firstMonth = new System.DateTime(firstDay.Year, firstDay.Month, 1);
 				firstYear = new System.DateTime(firstDay.Year, 1, 1);
 
@@ -170,7 +170,7 @@ namespace uzLbxZ
 				}
 				else
 				{
-					if(!seshTimes) bars.Session.GetNextBeginEnd(local_time, ref begin, ref end);		// DateTime.Kind == DateTimeKind.Local
+					if(!seshTimes) bars.Session.GetNextBeginEnd(local_time, out begin, out end);		// DateTime.Kind == DateTimeKind.Local
 					else
 					{
 						begin = new System.DateTime(local_time.Year, local_time.Month, local_time.Day, settings.SessionStartTime.Hours, settings.SessionStartTime.Minutes, settings.SessionStartTime.Seconds);

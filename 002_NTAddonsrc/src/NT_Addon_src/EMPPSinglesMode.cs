@@ -9,7 +9,7 @@ using NinjaTrader.Gui.Chart;
 		/// <summary>
 		/// Where to draw the bracket highlighting single prints.
 		/// </summary>
-	[TypeConverter(typeof(MarketProfitPack.Common.EnumDescriptionConverter))]
+	[TypeConverter(typeof(Utilities.DescriptionEnumConverter))]
 	public enum EMPPSinglesMode
 	{
 		[Description("Bracket on left")]

@@ -9,7 +9,7 @@ using NinjaTrader.Gui.Chart;
 		/// <summary>
 		/// Mode for coloring individual letters.
 		/// </summary>
-	[TypeConverter(typeof(MarketProfitPack.Common.EnumDescriptionConverter))]
+	[TypeConverter(typeof(Utilities.DescriptionEnumConverter))]
 	public enum EMPPTPOColorMode
 	{
 		[Description("Each letter different color")]

@@ -10,7 +10,7 @@ using NinjaTrader.Gui.Chart;
 		/// <summary>
 		/// Type of Value Area highlight.
 		/// </summary>
-	[TypeConverter(typeof(MarketProfitPack.Common.EnumDescriptionConverter))]
+	[TypeConverter(typeof(Utilities.DescriptionEnumConverter))]
 	public enum EMPPVAType
 	{
 		[Description("Bracket on right")]

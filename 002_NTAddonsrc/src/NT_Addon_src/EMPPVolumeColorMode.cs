@@ -9,7 +9,7 @@ using NinjaTrader.Gui.Chart;
 		/// <summary>
 		/// Volume color mode.
 		/// </summary>
-	[TypeConverter(typeof(MarketProfitPack.Common.EnumDescriptionConverter))]
+	[TypeConverter(typeof(Utilities.DescriptionEnumConverter))]
 	public enum EMPPVolumeColorMode
 	{
 		[Description("All color#1")]

@@ -9,7 +9,7 @@ using NinjaTrader.Gui.Chart;
 		/// <summary>
 		/// Volume histogram display mode.
 		/// </summary>
-	[TypeConverter(typeof(MarketProfitPack.Common.EnumDescriptionConverter))]
+	[TypeConverter(typeof(Utilities.DescriptionEnumConverter))]
 	public enum EOFCTickHistogramMode
 	{
 		[Description("Bid/Ask")]

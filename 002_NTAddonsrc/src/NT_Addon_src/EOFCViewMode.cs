@@ -9,7 +9,7 @@ using NinjaTrader.Gui.Chart;
 		/// <summary>
 		/// EOFC view mode.
 		/// </summary>
-	[TypeConverter(typeof(MarketProfitPack.Common.EnumDescriptionConverter))]
+	[TypeConverter(typeof(Utilities.DescriptionEnumConverter))]
 	public enum EOFCViewMode
 	{
 		[Description("Bid x Ask")]

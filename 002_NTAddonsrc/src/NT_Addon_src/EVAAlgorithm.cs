@@ -6,7 +6,7 @@ using NinjaTrader.Cbi;
 using NinjaTrader.Data; 
 using NinjaTrader.Gui.Chart; 
 
-	[TypeConverter(typeof(MarketProfitPack.Common.EnumDescriptionConverter))]
+	[TypeConverter(typeof(Utilities.DescriptionEnumConverter))]
 	public enum EVAAlgorithm
 	{
 		[Description("Greedy")]

@@ -10,7 +10,7 @@ namespace uzLbxZ
 
 	public static class PackGlobals
 	{
-		public static event ukCQMx.Xbtouzy CheckLicense;
+		public static event MarketProfitPack.Common.RedrawHandler CheckLicense;
 
 		public static string Version { get { return string.Format("{0}.{1}.{2}", version[0], version[1], version[2]); } }
 
@@ -56,6 +56,7 @@ namespace uzLbxZ
 			CheckLicense += (bool valid) => { };
 			lastActivationCheckTime = DateTime.MinValue;
 			licenseManager = new iGncm(NinjaTrader.Cbi.Core.UserDataDir, licenseKey());
+			LicenseKeyFile.Path = NinjaTrader.Cbi.Core.UserDataDir + "MarketProfitPack.lic";
 			lServerManager = new pMcdcu();
 			lServerManager.CheckLicense += isValid;
 			lServerManager.UcZoPby();
@@ -67,37 +68,53 @@ namespace uzLbxZ
 
 		public static void isValid(bool isValid) { CheckLicense(isValid); }
 
+		/// <summary>
+		/// Shows the activation dialog; a new key entered there is saved and the licence is checked again.
+		/// </summary>
+		/// <param name="showWarning">Name the pack as not licensed in the dialog.</param>
+		public static void umIqbTy(bool showWarning)
+		{
+			using (MarketProfitPack.UI.DlgActivation dialog = new MarketProfitPack.UI.DlgActivation(licenseManager, showWarning ? "Market Profit Pack v." + Version : null))
+			{
+				if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+				{
+					LicenseKeyFile.SaveLicenseKey(dialog.ActivationKey);
+					isValid(IsLicenseValid());
+				}
+			}
+		}
+
 		private static string licenseKey()
 		{
 			string separator = "XXXXXXXX";
 			StringBuilder key = new StringBuilder();
 			string tmp = string.Empty;
 
-			tmp = uTmEXWy.UVccJDy(pitcmEy.XadGmh());
+			tmp = StringCipher.StripNonAlphanumeric(HardwareInfo.GetProcessorId());
 			key.Append(string.IsNullOrEmpty(tmp) ? separator : tmp);
 
-			tmp = uTmEXWy.UVccJDy(pitcmEy.LLuLoRy());
+			tmp = StringCipher.StripNonAlphanumeric(HardwareInfo.GetMotherboardSerial());
 			key.Append("-");
 			key.Append(string.IsNullOrEmpty(tmp) ? separator : tmp);
 
-			tmp = uTmEXWy.UVccJDy(pitcmEy.ufpcUC());
+			tmp = StringCipher.StripNonAlphanumeric(HardwareInfo.GetBiosSerial());
 			key.Append("-");
 			key.Append(string.IsNullOrEmpty(tmp) ? separator : tmp);
 
-			tmp = uTmEXWy.UVccJDy(pitcmEy.UZqDrgy());
+			tmp = StringCipher.StripNonAlphanumeric(HardwareInfo.GetSystemDiskSignature());
 			key.Append("-");
 			key.Append(string.IsNullOrEmpty(tmp) ? separator : tmp);
 
-			tmp = uTmEXWy.UVccJDy(pitcmEy.peOevu());
+			tmp = StringCipher.StripNonAlphanumeric(HardwareInfo.GetOsSerial());
 			key.Append("-");
 			key.Append(string.IsNullOrEmpty(tmp) ? separator : tmp);
 
 			// 使用 NinjaTrader 的 License Account 作為專屬碼
-			tmp = uTmEXWy.UVccJDy(NinjaTrader.Cbi.License.Id);
+			tmp = StringCipher.StripNonAlphanumeric(NinjaTrader.Cbi.License.Id);
 			key.Append("-");
 			key.Append(string.IsNullOrEmpty(tmp) ? separator : tmp);
 			// 使用 NinjaTrader 的 機碼作為專屬碼
-			tmp = uTmEXWy.UVccJDy(NinjaTrader.Cbi.License.MachineId);
+			tmp = StringCipher.StripNonAlphanumeric(NinjaTrader.Cbi.License.MachineId);
 			key.Append("-");
 			key.Append(string.IsNullOrEmpty(tmp) ? separator : tmp);
 

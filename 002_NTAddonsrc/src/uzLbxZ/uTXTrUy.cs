@@ -79,18 +79,18 @@ namespace uzLbxZ
 			return Math.Abs((low + high) * 0.5);
 		}
 
-		public static long[] CountAroundPrice(UgPAdly tickHelper, SortedList<double, long> counts, double price)
+		public static long[] CountAroundPrice(cWBlEhZ.VPProfileBars tickHelper, SortedList<double, long> counts, double price)
 		{
 			if (tickHelper != null && counts != null && price > 0.0)
 			{
 				var result = new long[3];
-				price = tickHelper.pZTxrsy(price);
+				price = tickHelper.Round(price);
 				double level;
 				foreach (double key in counts.Keys)
 				{
 					level = key;
 					result[0] += counts[level];
-					int comparison = tickHelper.UMKiVSy(level, price);
+					int comparison = tickHelper.Compare(level, price);
 					if (comparison < 0)
 					{
 						result[1] += counts[level];
@@ -105,18 +105,18 @@ namespace uzLbxZ
 			return null;
 		}
 
-		public static double GetPointOfControl(UgPAdly tickHelper, EVACalculation calculation, Ulvjs profile)
+		public static double GetPointOfControl(cWBlEhZ.VPProfileBars tickHelper, EVACalculation calculation, Profiles.PriceProfile profile)
 		{
-			if (tickHelper != null && profile != null && profile.UVbznm >= 0.0 && profile.evMLoy >= 0.0 && profile.UVbznm <= profile.evMLoy)
+			if (tickHelper != null && profile != null && profile.Low >= 0.0 && profile.High >= 0.0 && profile.Low <= profile.High)
 			{
 				SortedList<double, long> counts = null;
 				if (calculation == EVACalculation.TPO)
 				{
-					counts = profile.LpoYcD;
+					counts = profile.PrimaryLevels;
 				}
-				else if (calculation == EVACalculation.Volume || calculation == EVACalculation.OrderFlow)
+				else if (calculation == EVACalculation.Volume || calculation == EVACalculation.VWAP)
 				{
-					counts = profile.UDkXJW;
+					counts = profile.SecondaryLevels;
 				}
 				if (counts == null || counts.Count == 0)
 				{
@@ -127,7 +127,7 @@ namespace uzLbxZ
 				{
 					return 0.0;
 				}
-				if (calculation == EVACalculation.OrderFlow)
+				if (calculation == EVACalculation.VWAP)
 				{
 					long totalVolume = 0L;
 					double weightedSum = 0.0;
@@ -138,7 +138,7 @@ namespace uzLbxZ
 					}
 					return weightedSum / (double)totalVolume;
 				}
-				var middle = Math.Round(GetMidpoint(profile.UVbznm, profile.evMLoy), tickHelper.TickDigits);
+				var middle = Math.Round(GetMidpoint(profile.Low, profile.High), tickHelper.TickDigits);
 				long maxCount = 0L;
 				var candidates = new List<double[]>();
 				foreach (double price in prices)
@@ -173,9 +173,9 @@ namespace uzLbxZ
 				}
 				candidates.RemoveRange(2, candidates.Count - 2);
 				candidates.Sort((double[] first, double[] second) => first[0].CompareTo(second[0]));
-				if (profile.LpoYcD != null)
+				if (profile.PrimaryLevels != null)
 				{
-					var split = CountAroundPrice(tickHelper, profile.LpoYcD, middle);
+					var split = CountAroundPrice(tickHelper, profile.PrimaryLevels, middle);
 					if (split != null && split[1] != split[2])
 					{
 						return candidates[(split[1] > split[2]) ? 0 : 1][0];
@@ -186,18 +186,18 @@ namespace uzLbxZ
 			return 0.0;
 		}
 
-		public static double[] GetValueAreas(UgPAdly tickHelper, EVACalculation calculation, int firstPercent, int secondPercent, EVAAlgorithm algorithm, double pointOfControl, Ulvjs profile)
+		public static double[] GetValueAreas(cWBlEhZ.VPProfileBars tickHelper, EVACalculation calculation, int firstPercent, int secondPercent, EVAAlgorithm algorithm, double pointOfControl, Profiles.PriceProfile profile)
 		{
-			if (tickHelper != null && profile != null && profile.UVbznm <= profile.evMLoy && pointOfControl >= profile.UVbznm && pointOfControl <= profile.evMLoy)
+			if (tickHelper != null && profile != null && profile.Low <= profile.High && pointOfControl >= profile.Low && pointOfControl <= profile.High)
 			{
 				SortedList<double, long> counts = null;
 				if (calculation == EVACalculation.TPO)
 				{
-					counts = profile.LpoYcD;
+					counts = profile.PrimaryLevels;
 				}
-				else if (calculation == EVACalculation.Volume || calculation == EVACalculation.OrderFlow)
+				else if (calculation == EVACalculation.Volume || calculation == EVACalculation.VWAP)
 				{
-					counts = profile.UDkXJW;
+					counts = profile.SecondaryLevels;
 				}
 				if (counts == null || counts.Count == 0)
 				{
@@ -217,7 +217,7 @@ namespace uzLbxZ
 				{
 					return null;
 				}
-				pointOfControl = tickHelper.pZTxrsy(pointOfControl);
+				pointOfControl = tickHelper.Round(pointOfControl);
 				var result = new double[]
 				{
 					pointOfControl,
@@ -242,9 +242,9 @@ namespace uzLbxZ
 					int downCount = 0;
 					long upVolume = 0L;
 					long downVolume = 0L;
-					double nextHigh = tickHelper.pZTxrsy(high + tickHelper.TickSize);
-					double nextLow = tickHelper.pZTxrsy(low - tickHelper.TickSize);
-					while (upVolume == 0L && nextHigh <= profile.evMLoy)
+					double nextHigh = tickHelper.Round(high + tickHelper.TickSize);
+					double nextLow = tickHelper.Round(low - tickHelper.TickSize);
+					while (upVolume == 0L && nextHigh <= profile.High)
 					{
 						upVolume = 0L;
 						counts.TryGetValue(nextHigh, out upVolume);
@@ -254,7 +254,7 @@ namespace uzLbxZ
 							nextHigh += tickHelper.TickSize;
 						}
 					}
-					while (downVolume == 0L && nextLow >= profile.UVbznm)
+					while (downVolume == 0L && nextLow >= profile.Low)
 					{
 						downVolume = 0L;
 						counts.TryGetValue(nextLow, out downVolume);
@@ -264,11 +264,11 @@ namespace uzLbxZ
 							nextLow -= tickHelper.TickSize;
 						}
 					}
-					nextHigh = tickHelper.pZTxrsy(Math.Min(nextHigh, profile.evMLoy));
-					nextLow = tickHelper.pZTxrsy(Math.Max(nextLow, profile.UVbznm));
+					nextHigh = tickHelper.Round(Math.Min(nextHigh, profile.High));
+					nextLow = tickHelper.Round(Math.Max(nextLow, profile.Low));
 					if (algorithm != EVAAlgorithm.Balanced)
 					{
-						if (algorithm == EVAAlgorithm.Default)
+						if (algorithm == EVAAlgorithm.Greedy)
 						{
 							if (downVolume > upVolume)
 							{
@@ -282,9 +282,9 @@ namespace uzLbxZ
 							}
 						}
 					}
-					else if (upSteps >= downSteps && !tickHelper.zmuivy(low, profile.UVbznm))
+					else if (upSteps >= downSteps && !tickHelper.IsEqualTo(low, profile.Low))
 					{
-						if (downSteps >= upSteps && !tickHelper.zmuivy(high, profile.evMLoy))
+						if (downSteps >= upSteps && !tickHelper.IsEqualTo(high, profile.High))
 						{
 							if (downVolume > upVolume)
 							{
@@ -332,18 +332,18 @@ namespace uzLbxZ
 			return null;
 		}
 
-		public static double GetMedianPrice(UgPAdly tickHelper, EVACalculation calculation, Ulvjs profile)
+		public static double GetMedianPrice(cWBlEhZ.VPProfileBars tickHelper, EVACalculation calculation, Profiles.PriceProfile profile)
 		{
-			if (tickHelper != null && profile != null && profile.UVbznm <= profile.evMLoy)
+			if (tickHelper != null && profile != null && profile.Low <= profile.High)
 			{
 				SortedList<double, long> counts = null;
 				if (calculation == EVACalculation.TPO)
 				{
-					counts = profile.LpoYcD;
+					counts = profile.PrimaryLevels;
 				}
-				else if (calculation == EVACalculation.Volume || calculation == EVACalculation.OrderFlow)
+				else if (calculation == EVACalculation.Volume || calculation == EVACalculation.VWAP)
 				{
-					counts = profile.UDkXJW;
+					counts = profile.SecondaryLevels;
 				}
 				if (counts == null || counts.Count == 0)
 				{
@@ -354,7 +354,7 @@ namespace uzLbxZ
 				{
 					return 0.0;
 				}
-				if (calculation == EVACalculation.OrderFlow)
+				if (calculation == EVACalculation.VWAP)
 				{
 					double weightedTotal = 0.0;
 					foreach (double price in prices)
@@ -393,27 +393,27 @@ namespace uzLbxZ
 			return 0.0;
 		}
 
-		public static void AddVolume(uZeCQe settings, UgPAdly tickHelper, SortedList<double, long> counts, double low, double high, double close, long volume)
+		public static void AddVolume(ProfileSettings settings, cWBlEhZ.VPProfileBars tickHelper, SortedList<double, long> counts, double low, double high, double close, long volume)
 		{
 			if (settings != null && tickHelper != null && counts != null)
 			{
 				try
 				{
 					var levels = 0;
-					var price = tickHelper.pZTxrsy(low);
+					var price = tickHelper.Round(low);
 					while (price <= high + tickHelper.TickSize * 0.5)
 					{
 						if (!counts.ContainsKey(price))
 						{
 							counts.Add(price, 0L);
 						}
-						price = tickHelper.pZTxrsy(price + tickHelper.TickSize);
+						price = tickHelper.Round(price + tickHelper.TickSize);
 						levels++;
 					}
 					switch (settings.VolumeType)
 					{
 						case EVolumeType.VOC:
-							price = tickHelper.pZTxrsy(close);
+							price = tickHelper.Round(close);
 							if (!counts.ContainsKey(price))
 							{
 								counts.Add(price, 0L);
@@ -422,8 +422,8 @@ namespace uzLbxZ
 							break;
 						case EVolumeType.VWTPO:
 							{
-								var roundedLow = tickHelper.pZTxrsy(low);
-								var roundedHigh = tickHelper.pZTxrsy(high);
+								var roundedLow = tickHelper.Round(low);
+								var roundedHigh = tickHelper.Round(high);
 								var levelCount = (int)Math.Round((roundedHigh - roundedLow) / tickHelper.TickSize + 1.0, 0);
 								var share = (long)((double)volume / (double)levelCount);
 								var lastShare = volume - share * (long)(levelCount - 1);
@@ -437,7 +437,7 @@ namespace uzLbxZ
 								while (price <= roundedHigh + tickHelper.TickSize * 0.5)
 								{
 									counts[price] += (index == levelCount - 1) ? lastShare : share;
-									price = tickHelper.pZTxrsy(price + tickHelper.TickSize);
+									price = tickHelper.Round(price + tickHelper.TickSize);
 									index++;
 								}
 								break;
@@ -451,13 +451,13 @@ namespace uzLbxZ
 			}
 		}
 
-		public static void AddTpo(UgPAdly tickHelper, SortedList<double, long> counts, double low, double high, double[] previousRange)
+		public static void AddTpo(cWBlEhZ.VPProfileBars tickHelper, SortedList<double, long> counts, double low, double high, double[] previousRange)
 		{
 			if (tickHelper != null && counts != null)
 			{
 				try
 				{
-					var price = tickHelper.pZTxrsy(low);
+					var price = tickHelper.Round(low);
 					while (price <= high + tickHelper.TickSize * 0.5)
 					{
 						if (!counts.ContainsKey(price))
@@ -468,7 +468,7 @@ namespace uzLbxZ
 						{
 							counts[price] += 1L;
 						}
-						price = tickHelper.pZTxrsy(price + tickHelper.TickSize);
+						price = tickHelper.Round(price + tickHelper.TickSize);
 					}
 				}
 				catch
@@ -519,7 +519,7 @@ namespace uzLbxZ
 					return 1;
 				}
 			}
-			else if (mode == EDeltaCalculationMode.Percent && direction != 0)
+			else if (mode == EDeltaCalculationMode.UpDownTick && direction != 0)
 			{
 				if (direction == -1)
 				{

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using NinjaTrader.Cbi;
 using NinjaTrader.Data;
+using uzLbxZ;
 
 #endregion
 
@@ -15,7 +16,7 @@ namespace cWBlEhZ
 	/// </summary>
 	public class VPProfileBars
 	{
-		private blfIyf	VPIndicator;
+		private ProfileSettings	VPIndicator;
         public	bool	IndicatorLoaded;
 
 		#region Bars Ref: IndicatorBars, UnitBars
@@ -83,13 +84,13 @@ namespace cWBlEhZ
 		public DateTime		DataStartTime		{ get { return _data_start_time; } }
 		#endregion
 
-		public VPProfileBars(blfIyf indicator) : this(indicator, null) { }
+		public VPProfileBars(ProfileSettings indicator) : this(indicator, null) { }
 		/// <summary>
         /// 这个类构造器使用blfIyf indicator and Bars引导整个类。
 		/// </summary>
 		/// <param name="indicator">VPProfile indicator执行管理对象</param>
 		/// <param name="bars">Market profile data cache</param>
-		public VPProfileBars(blfIyf indicator, Bars bars)
+		public VPProfileBars(ProfileSettings indicator, Bars bars)
 		{
 			VPIndicator = indicator;
 			InitVPProfileBars(bars);
@@ -142,10 +143,10 @@ namespace cWBlEhZ
 
             // Get time from first possible data
 			if (null != UnitBars) {
-				_data_start_time = bQAQSBZ.ctrUos(UnitBars);
+				_data_start_time = ProfileMath.GetFirstBarStartTime(UnitBars);
 			} else {
 				_unit_bars			= IndicatorBars;
-				_data_start_time	= bQAQSBZ.mTTyTZ(IndicatorBars, IndicatorBars.Count - 1);	// start time from last bar
+				_data_start_time	= ProfileMath.GetBarStartTime(IndicatorBars, IndicatorBars.Count - 1);	// start time from last bar
 			}
 		}
         /// <summary>
@@ -175,7 +176,7 @@ namespace cWBlEhZ
 				
 				PeriodType	period		= bars.Period.Id;
 				int			interval	= bars.Period.Value;
-				DateTime	start_time	= bQAQSBZ.ctrUos(bars);
+				DateTime	start_time	= ProfileMath.GetFirstBarStartTime(bars);
 				DateTime	end_time	= bars.TimeLastBar;
 				// 如果clean_cl_bar标志指定移除最近的Bar - 调用者必须确认该参数是一个有效的investigation
 				if (clean_cl_bar && (bars.Count > 1))
@@ -186,7 +187,7 @@ namespace cWBlEhZ
 				writer.Flush();
 				
 				// VPProfile计算UnitBar 依赖Bar数据的类型和周期
-				if (VPIndicator.UseTickData) {
+				if (VPIndicator.DataType == EDataType.Tick) {
 					// debug logging
 					writer.WriteLine("TICK data");
 					writer.Flush();
@@ -205,7 +206,7 @@ namespace cWBlEhZ
 							return result;	// 这不是一个 TICK-BARS
 					}
 					// get a Series of Tick Bars of the calculation period
-					result = bQAQSBZ.AFbHzc(bars, PeriodType.Tick, 1, start_time, end_time);
+					result = ProfileMath.LoadBars(bars, PeriodType.Tick, 1, start_time, end_time);
 					
 				// 从End-Of-Day数据获得主要数据
 				} else if (VPIndicator.DataType == EDataType.EndOfDay) {
@@ -217,7 +218,7 @@ namespace cWBlEhZ
 						(period == PeriodType.Range) ||
 						(period == PeriodType.Volume)) {
 						
-						result = bQAQSBZ.AFbHzc(bars, PeriodType.Day, 1, start_time, end_time);
+						result = ProfileMath.LoadBars(bars, PeriodType.Day, 1, start_time, end_time);
 						
 					} else {
 	                    IndicatorLoaded = true;
@@ -225,7 +226,7 @@ namespace cWBlEhZ
 					}
 				
 				// 获得intraday数据
-				} else if (VPIndicator.DataType == EDataType.IntraDay) {
+				} else if (VPIndicator.DataType == EDataType.Minute) {
 					if ((PeriodType.Minute == period) ||
 						(PeriodType.Day == period) ||
 						(PeriodType.Week == period) ||
@@ -234,7 +235,7 @@ namespace cWBlEhZ
 						(PeriodType.Range == period) ||
 						(PeriodType.Volume == period)) {
 
-						result = bQAQSBZ.AFbHzc(bars, PeriodType.Minute, 1, start_time, end_time);
+						result = ProfileMath.LoadBars(bars, PeriodType.Minute, 1, start_time, end_time);
 
 	                } else {
 	                    IndicatorLoaded = true;
@@ -274,7 +275,7 @@ namespace cWBlEhZ
 			List<int> results = new List<int>();
 
 			// range of time
-			DateTime	_startTime	= bQAQSBZ.mTTyTZ(IndicatorBars, _x);
+			DateTime	_startTime	= ProfileMath.GetBarStartTime(IndicatorBars, _x);
 			DateTime	startTime	= _startTime.ToUniversalTime();
 			DateTime	endTime		= IndicatorBars.GetTimeEnd(_x).ToUniversalTime();
 			
@@ -353,6 +354,14 @@ namespace cWBlEhZ
         {
             if (null == IndicatorBars) return string.Empty;
             return IndicatorBars.Instrument.MasterInstrument.FormatPrice(__val);
+        }
+        /// <summary>
+        /// Number of ticks between the two prices.
+        /// </summary>
+        public int TicksBetween(double __1st, double __2nd)
+        {
+            if (0 == TickSize) return 0;
+            return (int)Math.Round(Math.Abs(__1st - __2nd) / TickSize);
         }
 		#endregion
 

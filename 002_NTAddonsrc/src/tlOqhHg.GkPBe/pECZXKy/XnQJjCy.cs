@@ -37,17 +37,17 @@ namespace pECZXKy {
         /// <summary>
         /// Session times.
         /// </summary>
-        protected uZeCQe kYDlk = new uZeCQe();
+        protected ProfileSettings kYDlk = new ProfileSettings();
 
         /// <summary>
         /// Instance of indicator bars.
         /// </summary>
-        protected UgPAdly UjYxjw;
+        protected cWBlEhZ.VPProfileBars UjYxjw;
 
         /// <summary>
         /// Indicator bars.
         /// </summary>
-        protected BtXZi UjYxjf;
+        protected SessionManager UjYxjf;
 
         /// <summary>
         /// Graphics.
@@ -337,12 +337,12 @@ namespace pECZXKy {
             DtDyyy = ChartLabel
                 .Replace("<I>", Instrument.FullName)
                 .Replace("<N>", Instrument.MasterInstrument.Name)
-                .Replace("<T>", ukCQMx.UjNXzNy.uQQigh(kYDlk.SessionType))
+                .Replace("<T>", Utilities.DescriptionEnumConverter.GetDescription(kYDlk.SessionType))
                 .Replace("<V>", kYDlk.SessionValue.ToString());
         }
 
         public override string ToString() {
-            return string.Format("© 2011-{0} Prirorel Belnodex {1} v.{2} [{3}]", DateTime.Now.Year, paGhPA, UVVwRk.Version, string.IsNullOrEmpty(DtDyyy) ? SessionType + " " + SessionValue : DtDyyy);
+            return string.Format("© 2011-{0} Prirorel Belnodex {1} v.{2} [{3}]", DateTime.Now.Year, paGhPA, PackGlobals.Version, string.IsNullOrEmpty(DtDyyy) ? SessionType + " " + SessionValue : DtDyyy);
         }
 
         #region XML serialization properties
@@ -447,7 +447,7 @@ namespace pECZXKy {
         [XmlIgnore]
         [NinjaTrader.Gui.Design.DisplayName("Version")]
         public string Version {
-            get { return UVVwRk.Version; }
+            get { return PackGlobals.Version; }
         }
 
         /// <summary>
@@ -542,7 +542,7 @@ namespace pECZXKy {
 
             for (int i = 0; i < count; i++) {
                 string name = Enum.GetNames(enumType)[i];
-                items[i] = new pHKEkz("", ukCQMx.UjNXzNy.uQQigh(enumType, name), "", i);
+                items[i] = new pHKEkz("", Utilities.DescriptionEnumConverter.GetDescription(enumType, name), "", i);
             }
 
             return items;
@@ -1024,7 +1024,7 @@ namespace pECZXKy {
             if (eIeFly && LUGEWM && uzxdMs) {
                 if (e.Y >= cNALP.Top && e.Y <= cNALP.Bottom) {
                     if (draggedLine != null) {
-                        draggedLine.Price = UjYxjw.pZTxrsy(pZdOpb(e.Y));
+                        draggedLine.Price = UjYxjw.Round(pZdOpb(e.Y));
                         UnERDzy.uzkTvh();
                     }
                 }
@@ -1047,10 +1047,10 @@ namespace pECZXKy {
 
                 if (isControlPressed && isShiftPressed) {
                     var newLine = new LineWithText();
-                    var newDialog = new LuBHhPy.pWpsyJy(newLine);
+                    var newDialog = new ChartLines.LineWithTextPropertiesDialog(newLine);
 
                     if (newDialog.ShowDialog() == DialogResult.OK) {
-                        newLine.Price = UjYxjw.pZTxrsy(pZdOpb(e.Y));
+                        newLine.Price = UjYxjw.Round(pZdOpb(e.Y));
                         UnERDzy.cXykM(linesWithTextKey, LjJitO, newLine);
                     }
 
@@ -1068,7 +1068,7 @@ namespace pECZXKy {
 
                         if (Math.Abs(e.Y - y) < 5) {
                             if (isControlPressed) {
-                                var dialog = new LuBHhPy.pWpsyJy(line);
+                                var dialog = new ChartLines.LineWithTextPropertiesDialog(line);
 
                                 if (dialog.ShowDialog() == DialogResult.No) {
                                     UnERDzy.UTVkwk(line);
@@ -1110,8 +1110,8 @@ namespace pECZXKy {
                 isAltPressed = false;
                 isShiftPressed = false;
 
-                if (e.Control && e.Alt && e.KeyCode == Keys.A && UVVwRk.UHBtJKy()) {
-                    UVVwRk.umIqbTy(false);
+                if (e.Control && e.Alt && e.KeyCode == Keys.A && PackGlobals.IsLicenseValid()) {
+                    PackGlobals.umIqbTy(false);
                     e.Handled = true;
                 }
 
@@ -1175,7 +1175,7 @@ namespace pECZXKy {
 
         protected virtual void XUFaeq() { }
 
-        protected virtual void XArYUN(UkpZzKy data) { }
+        protected virtual void XArYUN(ProfileBar data) { }
 
         #endregion
 
@@ -1183,7 +1183,7 @@ namespace pECZXKy {
         /// Initializes indicator.
         /// </summary>
         protected sealed override void Initialize() {
-            Name = string.Format("© Prirorel Belnodex {0} v.{1}", paGhPA, UVVwRk.Version);
+            Name = string.Format("© Prirorel Belnodex {0} v.{1}", paGhPA, PackGlobals.Version);
             Overlay = true;
             CalculateOnBarClose = false;
             ZOrder = 1;
@@ -1215,11 +1215,11 @@ namespace pECZXKy {
             eIeFly = !(ChartControl == null);
 
             if (UjYxjw == null) {
-                UjYxjw = new UgPAdly(kYDlk);
+                UjYxjw = new cWBlEhZ.VPProfileBars(kYDlk);
             }
 
             if (UjYxjf == null) {
-                UjYxjf = new BtXZi(kYDlk);
+                UjYxjf = new SessionManager(kYDlk);
             }
 
             if (UjYxjw != null && UjYxjf != null) {
@@ -1254,11 +1254,11 @@ namespace pECZXKy {
                 }
 
                 if (!BlKxm) {
-                    UjYxjw.LIHITFy(BarsArray[0]);
-                    UjYxjf.LIHITFy(BarsArray[0]);
+                    UjYxjw.InitVPProfileBars(BarsArray[0]);
+                    UjYxjf.SetBars(BarsArray[0]);
 
                     ufIncWy = -1;
-                    pbsGLY = uTXTrUy.pavsFH(UjYxjw.IndicatorBars).ToUniversalTime().AddMinutes(-1);
+                    pbsGLY = ProfileMath.GetFirstBarStartTime(UjYxjw.IndicatorBars).ToUniversalTime().AddMinutes(-1);
 
                     BlKxm = true;
                 } else {
@@ -1330,8 +1330,8 @@ namespace pECZXKy {
                 }
 
                 if (UNPSufy < 0) {
-                    UVVwRk.CheckLicense += XAYqAzy;
-                    UNPSufy = UVVwRk.XCVTvoy();
+                    PackGlobals.CheckLicense += XAYqAzy;
+                    UNPSufy = PackGlobals.NextRowId();
 
                     linesWithTextKey = string.Format("{0}::{1}::{2}::{3}::{4}::{5}",
                         XXcEcg(), UjYxjw.IndicatorBars.Instrument.FullName, paGhPA, kYDlk.SessionType, kYDlk.SessionValue, DtDyyy);
@@ -1366,12 +1366,12 @@ namespace pECZXKy {
                 DisposeStringFormats();
             }
 
-            UVVwRk.CheckLicense -= XAYqAzy;
+            PackGlobals.CheckLicense -= XAYqAzy;
 
             LnXwmc();
 
-            if (UjYxjf != null) UjYxjf.XwQiOM();
-            if (UjYxjw != null) UjYxjw.XwQiOM();
+            if (UjYxjf != null) UjYxjf.Reset();
+            if (UjYxjw != null) UjYxjw.CleanUp();
 
             LRUFfjy();
 
@@ -1537,7 +1537,7 @@ namespace pECZXKy {
                                     var font1 = new Font("Tahoma", 7, FontStyle.Regular);
                                     var brush2 = new SolidBrush(Color.Black);
 
-                                    var text2 = UjYxjw.uEXHmey(UjYxjw.pZTxrsy(item.Price));
+                                    var text2 = UjYxjw.MidPrice(UjYxjw.Round(item.Price));
                                     size = graphics.MeasureString(text2, font1);
 
                                     int x1 = (int)(rectangle.Left + rectangle.Width * 0.75 - size.Width / 2 - 1);
@@ -1608,9 +1608,9 @@ namespace pECZXKy {
         public sealed override void Plot(Graphics graphics, Rectangle bounds, double min, double max) {
             if (DBRRn() && UjYxjw != null && eIeFly && graphics != null) {
                 if (LUGEWM && uzxdMs) {
-                    if (UVVwRk.uMWPxl == DateTime.MinValue || UVVwRk.uMWPxl < DateTime.Now.Date) {
-                        if (!LbzTOk.LiNpCs.URPrse()) {
-                            IHTZy = string.Format("Could not load a license file '{0}'.", LbzTOk.LiNpCs.Path);
+                    if (PackGlobals.lastActivationCheckTime == DateTime.MinValue || PackGlobals.lastActivationCheckTime < DateTime.Now.Date) {
+                        if (!LbzTOk.LicenseKeyFile.WriteLicenseKeyToDiskFile()) {
+                            IHTZy = string.Format("Could not load a license file '{0}'.", LbzTOk.LicenseKeyFile.Path);
                             uNKblZy = true;
                             LRUFfjy();
                         }
@@ -1709,7 +1709,7 @@ namespace pECZXKy {
             if (eIeFly && LinesWithText != null) {
                 foreach (LineWithText line in lineList) {
                     if (line != null && line.Price != 0) {
-                        int pips = UjYxjw.XTRSaSy(line.Price, UjYxjw.IndicatorBars.LastPrice);
+                        int pips = UjYxjw.TicksBetween(line.Price, UjYxjw.IndicatorBars.LastPrice);
 
                         if (line.AlertOn && pips <= line.Pips) {
                             if (!line.InAlertZone) {
@@ -1759,22 +1759,22 @@ namespace pECZXKy {
         /// <param name="bVolume">If is <c>true</c> volume is not 0.</param>
         protected void UKAqCk(int paddint, DateTime dateTime, double dOpen, double dClose, double dLow, double dHigh,
             double dPOC, double dVAH, double dVAL, long lVolume, bool bDelta, bool bDeltaValue, bool bVolume) {
-            var data = new UkpZzKy();
+            var data = new ProfileBar();
 
             if (data != null) {
-                data.LoUPAG = paddint;
-                data.ueSfryy = dateTime.ToUniversalTime();
-                data.ULoTHGy = dVAL;
-                data.fRTrh = dVAH;
-                data.UAFhuby = dClose;
-                data.LNrkFG = bDelta;
-                data.pvhcNgy = bDeltaValue;
-                data.evMLoy = dHigh;
-                data.PEPFfy = bVolume;
-                data.UVbznm = dLow;
-                data.SuNAZ = dOpen;
-                data.LdooRUy = dPOC;
-                data.XdAxVRy = lVolume / VolumeDivider;
+                data.Index = paddint;
+                data.Time = dateTime.ToUniversalTime();
+                data.Value3 = dVAL;
+                data.Value2 = dVAH;
+                data.Close = dClose;
+                data.Flag1 = bDelta;
+                data.Flag2 = bDeltaValue;
+                data.High = dHigh;
+                data.Flag3 = bVolume;
+                data.Low = dLow;
+                data.Open = dOpen;
+                data.Value1 = dPOC;
+                data.Volume = lVolume / VolumeDivider;
 
                 XArYUN(data);
             }
@@ -1825,7 +1825,7 @@ namespace pECZXKy {
                 try {
                     double bottom = cNALP.Bottom;
                     double price = xFSQey + (bottom - y) * (pLQMZF - xFSQey) / (cNALP.Height);
-                    double result = UjYxjw.pZTxrsy(price);
+                    double result = UjYxjw.Round(price);
 
                     return result;
                 } catch { }
@@ -1856,7 +1856,7 @@ namespace pECZXKy {
             var dt = BarsArray[0].TimeLastBar > DateTime.Now ? BarsArray[0].TimeLastBar : DateTime.Now;
             dt = pbsGLY > dt ? pbsGLY : dt;
 
-            LUGEWM = UVVwRk.XXTkmV(EOTNw, dt, !bool_7);
+            LUGEWM = PackGlobals.CheckLicenseByItem(EOTNw, dt, !bool_7);
 
             if (!LUGEWM) {
                 IHTZy = "Activation key for this indicator is not valid. Please, contact your distributor.";

@@ -52,7 +52,7 @@ namespace MarketProfitPack.UI
             try
             {
                 this.tbUserCode.Text = this.license.UserCode;
-                this.tbActivationKey.Text = LbzTOk.LiNpCs.BHypZy();
+                this.tbActivationKey.Text = LbzTOk.LicenseKeyFile.ReadLicenseKeyByDiskFile();
             }
             catch { }
 
@@ -109,7 +109,7 @@ namespace MarketProfitPack.UI
         {
             Process.Start(string.Format(
                 "mailto:payment@product-vendor.example?Subject=Trial license request MPP v.{0}&Body=Hello,%0D%0A%0D%0AHereby I request activation of trial version for 14 day period.%0D%0A%0D%0AMy user code is:%0D%0A{1}%0D%0A%0D%0ASincerely,%0D%0A%0D%0A", 
-                uzLbxZ.UVVwRk.Version,
+                uzLbxZ.PackGlobals.Version,
                 tbUserCode.Text));
         }
         
