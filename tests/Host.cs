@@ -6,6 +6,8 @@ using NinjaTrader.Cbi;
 using NinjaTrader.Data;
 using NinjaTrader.Gui.Chart;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 /// <summary>Ticks the tests make, and the one step a test takes in place of a passed licence check.</summary>
 static class Host
 {

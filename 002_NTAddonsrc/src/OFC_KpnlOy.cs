@@ -2267,7 +2267,7 @@ namespace NinjaTrader.Indicator {
 					}
 					break;
 				case EOFCViewMode.DeltaPercent:
-					highlight = ((Math.Abs (delta) == barData.Counters[5]) && (barData.Counters[2] > 0L));
+					highlight = ((Math.Abs (delta) == barData.Counters[5]) && (barData.Counters[5] > 0L));
 
 					int percent = (int)(volume > 0 ? ((double)delta / (double)volume) * 100 : 0);
 					text = ((long)(Math.Abs (percent))).ToString ();
@@ -2500,7 +2500,7 @@ namespace NinjaTrader.Indicator {
 				if (ActionBarHideOnHistorical == false || uffoOD >= (Bars.Count - 1)) {
 					int x = (int)(LoRqnn (lastDrawBar) + ChartControl.BarSpaceIntern / 2.0) + actionBarGap;
 
-					nMkmL.DrawLine (PenGridLine, x, cNALP.Top, x, cNALP.Height);
+					nMkmL.DrawLine (PenGridLine, x, cNALP.Top, x, cNALP.Bottom);
 
 					if (ActionBarHideOnHistorical == false || uffoOD == (Bars.Count - 1)) {
 						DrawBar (null, orderFlow.iSgIa (), -1, x, x + actionBarWidth, false);

@@ -131,9 +131,12 @@ namespace NinjaTrader.Gui.Chart
 
 		public event PaintEventHandler AfterPaint;
 
+		bool rescaled;
+
+		/// <summary>Takes the new auto-scale margins: the chart is painted again with them.</summary>
 		public void PerformAutoScale()
 		{
-			ChartPanel.Invalidate();
+			rescaled = true;
 		}
 
 		public int GetXByBarIdx(NinjaTrader.Data.Bars bars, int barIndex)
@@ -165,6 +168,13 @@ namespace NinjaTrader.Gui.Chart
 
 		/// <summary>Paints the whole chart; the window paints it on its panel, the host can paint it into a bitmap.</summary>
 		public void PaintChart(Graphics graphics)
+		{
+			rescaled = false;
+			Paint(graphics);
+			if (rescaled) Paint(graphics);
+		}
+
+		void Paint(Graphics graphics)
 		{
 			LastBarPainted = Bars.Count - 1;
 			FirstBarPainted = Math.Max(0, LastBarPainted - (CanvasRight - BarMarginLeft - BarMarginRight) / BarSpace);

@@ -334,6 +334,7 @@ namespace pECZXKy {
         /// Updates the indicator data series type from the chart label.
         /// </summary>
         private void UpdateChartLabel() {
+            if (Instrument == null) return;
             DtDyyy = ChartLabel
                 .Replace("<I>", Instrument.FullName)
                 .Replace("<N>", Instrument.MasterInstrument.Name)
@@ -1252,6 +1253,8 @@ namespace pECZXKy {
 
                     CreateStringFormats();
                 }
+
+                UpdateChartLabel();
 
                 if (!BlKxm) {
                     UjYxjw.InitVPProfileBars(BarsArray[0]);
