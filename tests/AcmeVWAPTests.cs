@@ -127,6 +127,26 @@ public class AcmeVWAPTests
 		}
 	}
 
+	[Fact]
+	public void PreviousSessionLevelsAreDrawnAcrossTheNextSession()
+	{
+		List<MarketTick> ticks = Host.Ticks("2026-12-07", "09:00:00 6000 1", "09:01:10 6004 2", "09:02:10 6001 1");
+		for (int minute = 10; minute < 50; minute++)
+			ticks.AddRange(Host.Ticks("2026-12-08", "09:" + minute + ":00 601" + minute % 3 + " 1"));
+		int[] counts = new int[2];
+		foreach (AVWAPPLDisplayStyle style in new[] { AVWAPPLDisplayStyle.None, AVWAPPLDisplayStyle.All })
+		{
+			AcmeVWAPValueChannel indicator = Run(ticks, i => { i.PrevLevelDisplayStyle = style; i.ShowNakedVWAPs = false; });
+			indicator.Plots[3].Pen.Color = Color.Orange;
+			using (Bitmap bitmap = new Bitmap(indicator.ChartControl.Width, indicator.ChartControl.Height))
+			{
+				using (Graphics graphics = Graphics.FromImage(bitmap)) indicator.ChartControl.PaintChart(graphics);
+				counts[style == AVWAPPLDisplayStyle.All ? 1 : 0] = Count(bitmap, Color.Orange);
+			}
+		}
+		Assert.True(counts[1] > counts[0] + 200);
+	}
+
 	static int Count(Bitmap bitmap, Color color)
 	{
 		int count = 0;
