@@ -12,6 +12,8 @@ using NinjaTrader.Cbi;
 using NinjaTrader.Data;
 using NinjaTrader.Gui.Chart;
 using System.Collections.Generic;
+using MarketProfitPack.Utility;
+using uzLbxZ;
 #endregion
 
 // This namespace holds all indicators and is required. Do not change it.
@@ -56,8 +58,8 @@ namespace NinjaTrader.Indicator
 
         public LT_DivDelta()
         {
-            IndicatorName = IndicatorTypes.Names[(int)IndicatorTypes.DivDelta];
-            IndicatorKind = IndicatorTypes.DivDelta;
+            IndicatorName = PackGlobals.IndicatorsNames[(int)PackGlobals.FrequencyDistribution];
+            IndicatorKind = PackGlobals.FrequencyDistribution;
             bOption1 = false;
             bOption2 = false;
             bOption3 = true;
@@ -476,8 +478,8 @@ namespace NinjaTrader.Indicator
         [XmlElement("ColorDeltaUp")]
         public string ColorDeltaUpXml
         {
-            get { return Utils.SerializableColor(_ColorDeltaUp); }
-            set { _ColorDeltaUp = Utils.FromSerializableColor(value); }
+            get { return ColorEx.ToString(_ColorDeltaUp); }
+            set { _ColorDeltaUp = ColorEx.Parse(value); }
         }
 
         private Color _ColorDeltaDown = Color.Red;
@@ -499,8 +501,8 @@ namespace NinjaTrader.Indicator
         [Browsable(false)]
         public string ColorDeltaDownXml
         {
-            get { return Utils.SerializableColor(_ColorDeltaDown); }
-            set { _ColorDeltaDown = Utils.FromSerializableColor(value); }
+            get { return ColorEx.ToString(_ColorDeltaDown); }
+            set { _ColorDeltaDown = ColorEx.Parse(value); }
         }
 
         private bool _ShowTotalVolume = true;
@@ -568,7 +570,7 @@ namespace NinjaTrader.Indicator
             DateTime T = Time[0].ToUniversalTime();
             T.ToLocalTime();
             DateTime SSo = DateTime.MinValue, SSc = DateTime.MinValue;
-            bool bOP = SessionInfo.CheckSession(T, out SSo, out SSc, true);
+            bool bOP = SessionInfo.GetSessionBeginEnd(T, out SSo, out SSc, true);
             if (SessionInfo.IsNewSession)
             {
                 // reset sums on session reset
@@ -645,19 +647,19 @@ namespace NinjaTrader.Indicator
             }
         }
 
-        protected override void ProcessTick(TickData tick)
+        protected override void ProcessTick(ProfileBar tick)
         {
-            if (tick != null && tick.BarIndex >= 0)
+            if (tick != null && tick.Index >= 0)
             {
                 EDeltaCalculationMode thisCalc = DeltaCalcMode;
-                if (tick.IsHistorical && DeltaCalcMode == EDeltaCalculationMode.BidAsk) thisCalc = EDeltaCalculationMode.UpDownTick;
-                if (thisCalc == EDeltaCalculationMode.TicksCount) tick.Volume = 1;
+                if (tick.Flag3 && DeltaCalcMode == EDeltaCalculationMode.BidAsk) thisCalc = EDeltaCalculationMode.UpDownTick;
                 if (((TradeFilterMode == ETradeFilterMode.OnlyLargerThan && tick.Volume <= TradeFilterSize)) || ((TradeFilterMode == ETradeFilterMode.OnlySmallerThan && tick.Volume >= TradeFilterSize)))
                 {
                     tick.Volume = 0;
                     return;
                 }
-                int iWhat = DeltaHelper.GetTradeSide(thisCalc, tick.Price, tick.Bid, tick.Ask, ref dOpenValue, ref iTickCounter);
+                if (thisCalc == EDeltaCalculationMode.TicksCount) tick.Volume = 1;
+                int iWhat = ProfileMath.ClassifyTick(thisCalc, tick.Value1, tick.Value2, tick.Value3, ref dOpenValue, ref iTickCounter);
                 if (iWhat == 2) return;
                 if (iWhat == 0) lTotalBVolume += tick.Volume; //BID
                 else
@@ -666,9 +668,9 @@ namespace NinjaTrader.Indicator
                 lTotalVolume += tick.Volume;
                 lTotalDelta = lTotalAVolume - lTotalBVolume;
 
-                if (tick.IsNewBar)
+                if (tick.Flag1)
                 {
-                    iTickFlag = tick.BarIndex;
+                    iTickFlag = tick.Index;
                 }
                 lTotalDeltaPrevSession = lTotalDeltaPrevSession + lTotalDelta - lTotalDeltaPrev;
                 lTotalDeltaPrev = lTotalDelta;
@@ -679,7 +681,7 @@ namespace NinjaTrader.Indicator
         void UpdatePlotValues()
         {
             Color deltaColor = lTotalDelta > 0 ? this.ColorDeltaUp : (lTotalDelta == 0 ? Color.Black : this.ColorDeltaDown);
-            base.PlotColors[2].Set(base.CurrentBar, deltaColor);
+            base.PlotColors[2].Set(0, deltaColor);
             listDataSeries[PLOT_DELTA].Set((double)lTotalDelta);
             listDataSeries[PLOT_VOLUME].Set((double)lTotalVolume);
             listDataSeries[PLOT_BID].Set((double)lTotalBVolume);
@@ -725,7 +727,7 @@ namespace NinjaTrader.Indicator
         [Description("")]
         [GridCategory("04: Alerts")]
         [Gui.Design.DisplayName("01: Delta")]
-        [Editor(typeof(SoundFileEditor), typeof(UITypeEditor))]
+        [Editor(typeof(Sound_EX_Editor_UI), typeof(UITypeEditor))]
         public string AlertSoundDeltaValue
         {
             get { return _alertSoundDeltaValue; }
