@@ -3,7 +3,7 @@ using System.ComponentModel;
 [TypeConverter(typeof(Utilities.DescriptionEnumConverter))]
 public enum EFIBOIBMode
 {
-    [Description("Custom")] FIBOCustom,
-    [Description("Martin Hale")] FIBOBelnodex,
-    [Description("Peter Stone")] FIBOSoltaza
+    [Description("Custom")] Manual,
+    [Description("Martin Hale")] FIBOTurek,
+    [Description("Peter Stone")] FIBODvorak
 }

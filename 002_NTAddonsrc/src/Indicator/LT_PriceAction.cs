@@ -9,6 +9,8 @@ using System.Drawing.Drawing2D;
 using System.Xml.Serialization;
 using NinjaTrader.Data;
 using NinjaTrader.Gui.Design;
+using MarketProfitPack.Utility;
+using uzLbxZ;
 using DisplayNameAttribute = NinjaTrader.Gui.Design.DisplayNameAttribute;
 #endregion
 
@@ -165,8 +167,8 @@ namespace NinjaTrader.Indicator
         [XmlElement("PenFormation123Line")]
         public string PenFormation123LineXml
         {
-            get { return Serialize.PenToString(_penFormation123Line); }
-            set { _penFormation123Line = Serialize.StringToPen(value); }
+            get { return PenEx.ToString(_penFormation123Line); }
+            set { _penFormation123Line = PenEx.Parse(value); }
         }
 
         private int _fillAlphaNormal = 192;
@@ -187,8 +189,8 @@ namespace NinjaTrader.Indicator
         [XmlElement("ColorFormation123FillUp")]
         public string ColorFormation123FillUpXml
         {
-            get { return Serialize.ColorToString(_colFormationFillUp); }
-            set { _colFormationFillUp = Serialize.StringToColor(value); }
+            get { return ColorEx.ToString(_colFormationFillUp); }
+            set { _colFormationFillUp = ColorEx.Parse(value); }
         }
 
         private Color _colFormationFillDown = Color.LightSalmon;
@@ -205,8 +207,8 @@ namespace NinjaTrader.Indicator
         [XmlElement("ColorFormation123FillDown")]
         public string ColorFormation123FillDownXml
         {
-            get { return Serialize.ColorToString(_colFormationFillDown); }
-            set { _colFormationFillDown = Serialize.StringToColor(value); }
+            get { return ColorEx.ToString(_colFormationFillDown); }
+            set { _colFormationFillDown = ColorEx.Parse(value); }
         }
 
         [Description]
@@ -351,8 +353,8 @@ namespace NinjaTrader.Indicator
         [XmlElement("ColorFIBOIBLine")]
         public string ColorFIBOIBLineXml
         {
-            get { return Serialize.ColorToString(_cols); }
-            set { _cols = Serialize.StringToColor(value); }
+            get { return ColorEx.ToString(_cols); }
+            set { _cols = ColorEx.Parse(value); }
         }
 
         private int _lwidth = 2;
@@ -560,8 +562,8 @@ namespace NinjaTrader.Indicator
         [XmlElement("PenPivotHiLoLineLow")]
         public string PenPivotHiLoLineLowXml
         {
-            get { return Serialize.PenToString(_PivotLoLine); }
-            set { _PivotLoLine = Serialize.StringToPen(value); }
+            get { return PenEx.ToString(_PivotLoLine); }
+            set { _PivotLoLine = PenEx.Parse(value); }
         }
 
         private Pen _PivotHiLine;
@@ -581,8 +583,8 @@ namespace NinjaTrader.Indicator
         [XmlElement("PenPivotHiLoLineHigh")]
         public string PenPivotHiLoLineHighXml
         {
-            get { return Serialize.PenToString(_PivotHiLine); }
-            set { _PivotHiLine = Serialize.StringToPen(value); }
+            get { return PenEx.ToString(_PivotHiLine); }
+            set { _PivotHiLine = PenEx.Parse(value); }
         }
 
         #endregion
@@ -859,7 +861,7 @@ namespace NinjaTrader.Indicator
 
             DateTime today = Time[0].ToUniversalTime();
             today.ToLocalTime();
-            bool acceptBar = SessionCalculator.GetCurrentSession(today, out _sessionStart, out _sessionFinish, true);
+            bool acceptBar = SessionCalculator.GetSessionBeginEnd(today, out _sessionStart, out _sessionFinish, true);
 
             if (SessionCalculator.IsNewSession)
             {
@@ -900,7 +902,7 @@ namespace NinjaTrader.Indicator
             _profileHigh = Math.Max(_profileHigh, High[0]);
 
             if (DataSettings.HistoricalData)
-                ProfileBuilder.AddBarVolume(DataSettings, NTIndicatorAPI, _profile, Low[0], High[0], Close[0], (long)Volume[0]);
+                ProfileMath.AddVolume(DataSettings, NTIndicatorAPI, _profile, Low[0], High[0], Close[0], (long)Volume[0]);
             else
             {
                 if (!_profile.ContainsKey(Close[0]))
@@ -1037,8 +1039,8 @@ namespace NinjaTrader.Indicator
                                 if (item == default(Formation))
                                     _formationOpenList.RemoveAt(i);
                                 else
-                                    if (NTIndicatorAPI.PriceEquals(item.Low, gapLow) &&
-                                        NTIndicatorAPI.PriceEquals(item.High, gapHigh))
+                                    if (NTIndicatorAPI.IsEqualTo(item.Low, gapLow) &&
+                                        NTIndicatorAPI.IsEqualTo(item.High, gapHigh))
                                     {
                                         item.IsSessionNew = true;
                                         _formationOpenList.RemoveAt(i);
@@ -1102,8 +1104,8 @@ namespace NinjaTrader.Indicator
                             if (Low[0] <= item.Low && High[0] > item.Low && High[0] < item.High)
                             {
                                 if (_formationPartial == null ||
-                                    !NTIndicatorAPI.PriceEquals(_formationPartial.Low, High[0]) ||
-                                    !NTIndicatorAPI.PriceEquals(_formationPartial.High, item.High))
+                                    !NTIndicatorAPI.IsEqualTo(_formationPartial.Low, High[0]) ||
+                                    !NTIndicatorAPI.IsEqualTo(_formationPartial.High, item.High))
                                 {
                                     Formation child = new Formation();
                                     child.IsSessionNew = false;
@@ -1123,8 +1125,8 @@ namespace NinjaTrader.Indicator
                             else if (High[0] >= item.High && Low[0] > item.Low && Low[0] < item.High)
                             {
                                 if (_formationPartial == null ||
-                                    !NTIndicatorAPI.PriceEquals(_formationPartial.Low, item.Low) ||
-                                    !NTIndicatorAPI.PriceEquals(_formationPartial.High, Low[0]))
+                                    !NTIndicatorAPI.IsEqualTo(_formationPartial.Low, item.Low) ||
+                                    !NTIndicatorAPI.IsEqualTo(_formationPartial.High, Low[0]))
                                 {
                                     Formation child = new Formation();
                                     child.IsSessionNew = false;
@@ -1195,20 +1197,20 @@ namespace NinjaTrader.Indicator
                     double high = _fiboCurrent.High;
                     double range = high - low;
 
-                    _fiboCurrent.High50 = NTIndicatorAPI.RoundToTickSize(range / 2.0 + low);
-                    _fiboCurrent.High150 = NTIndicatorAPI.RoundToTickSize(range / 2.0 + high);
+                    _fiboCurrent.High50 = NTIndicatorAPI.Round(range / 2.0 + low);
+                    _fiboCurrent.High150 = NTIndicatorAPI.Round(range / 2.0 + high);
 
-                    _fiboCurrent.High200 = NTIndicatorAPI.RoundToTickSize(range + high);
-                    _fiboCurrent.High300 = NTIndicatorAPI.RoundToTickSize(range * 2.0 + high);
+                    _fiboCurrent.High200 = NTIndicatorAPI.Round(range + high);
+                    _fiboCurrent.High300 = NTIndicatorAPI.Round(range * 2.0 + high);
 
-                    _fiboCurrent.Low150 = NTIndicatorAPI.RoundToTickSize(low - range / 2.0);
-                    _fiboCurrent.Low200 = NTIndicatorAPI.RoundToTickSize(low - range);
-                    _fiboCurrent.Low300 = NTIndicatorAPI.RoundToTickSize(low - range * 2.0);
+                    _fiboCurrent.Low150 = NTIndicatorAPI.Round(low - range / 2.0);
+                    _fiboCurrent.Low200 = NTIndicatorAPI.Round(low - range);
+                    _fiboCurrent.Low300 = NTIndicatorAPI.Round(low - range * 2.0);
 
-                    _fiboCurrent.High1618 = NTIndicatorAPI.RoundToTickSize(range * 0.618 + high);
-                    _fiboCurrent.Low1618 = NTIndicatorAPI.RoundToTickSize(low - range * 0.618);
-                    _fiboCurrent.High1272 = NTIndicatorAPI.RoundToTickSize(range * 0.272 + high);
-                    _fiboCurrent.Low1272 = NTIndicatorAPI.RoundToTickSize(low - range * 0.272);
+                    _fiboCurrent.High1618 = NTIndicatorAPI.Round(range * 0.618 + high);
+                    _fiboCurrent.Low1618 = NTIndicatorAPI.Round(low - range * 0.618);
+                    _fiboCurrent.High1272 = NTIndicatorAPI.Round(range * 0.272 + high);
+                    _fiboCurrent.Low1272 = NTIndicatorAPI.Round(low - range * 0.272);
                 }
                 _fiboCurrent.LastHiLoUpdateBar = _fiboCurrent.LastUpdateBar;
             }
@@ -1292,8 +1294,8 @@ namespace NinjaTrader.Indicator
                 int maxWidth = 10 * (ChartControl.BarWidth + ChartControl.BarSpace);
                 int levelsLeft = (int)((_profileHigh - _profileLow) / TickSize) + 1;
                 int right = rectangle.Right;
-                double price = NTIndicatorAPI.RoundToTickSize(_profileLow);
-                double priceEnd = NTIndicatorAPI.RoundToTickSize(_profileHigh + TickSize * 0.5);
+                double price = NTIndicatorAPI.Round(_profileLow);
+                double priceEnd = NTIndicatorAPI.Round(_profileHigh + TickSize * 0.5);
 
                 while (price < priceEnd)
                 {
@@ -1311,7 +1313,7 @@ namespace NinjaTrader.Indicator
                             myGraphics.DrawLine(pen, newRight, yTop, rectangle.Right, yTop);
                     }
                     right = newRight;
-                    price = NTIndicatorAPI.RoundToTickSize(price + TickSize);
+                    price = NTIndicatorAPI.Round(price + TickSize);
                 }
                 pen.Dispose();
             }
