@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
-using System.IO;
 using NinjaTrader.Data;
 using NinjaTrader.Gui.Chart;
 using NinjaTrader.Indicator;
@@ -22,15 +21,7 @@ public class AcmeVWAPTests
 	[Fact]
 	public void ExampleStartIsRefusedByTheLicenceGate()
 	{
-		List<MarketTick> ticks = ChartHost.LoadTicks(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ES-12-26.txt"));
-		ChartControl chart = ChartHost.Start(ChartHost.Create("AcmeVWAPValueChannel"), ChartHost.CreateInstrument(),
-			ChartHost.ParsePeriod("5Minute"), ticks.GetRange(0, 500));
-		foreach (MarketTick tick in ticks.GetRange(500, ticks.Count - 500)) ChartHost.Feed(chart, tick);
-		using (Bitmap bitmap = new Bitmap(chart.Width, chart.Height))
-		using (Graphics graphics = Graphics.FromImage(bitmap))
-			chart.PaintChart(graphics);
-
-		AcmeVWAPValueChannel indicator = (AcmeVWAPValueChannel)chart.Indicators[0];
+		AcmeVWAPValueChannel indicator = (AcmeVWAPValueChannel)Host.StartExample("AcmeVWAPValueChannel").Indicators[0];
 		Assert.Equal(0L, Host.GetField(indicator, "refID"));
 		Assert.Equal(0, indicator.VWAP.Count);
 		Assert.Contains("No licence", indicator.Summary);
@@ -122,18 +113,9 @@ public class AcmeVWAPTests
 		using (Bitmap bitmap = new Bitmap(indicator.ChartControl.Width, indicator.ChartControl.Height))
 		{
 			using (Graphics graphics = Graphics.FromImage(bitmap)) indicator.ChartControl.PaintChart(graphics);
-			Assert.True(Count(bitmap, Color.Magenta) > 10);
-			Assert.Equal(filled, Count(bitmap, Color.Blue) > 100);
+			Assert.True(Host.Count(bitmap, Color.Magenta) > 10);
+			Assert.Equal(filled, Host.Count(bitmap, Color.Blue) > 100);
 		}
-	}
-
-	static int Count(Bitmap bitmap, Color color)
-	{
-		int count = 0;
-		for (int x = 0; x < bitmap.Width; x++)
-			for (int y = 0; y < bitmap.Height; y++)
-				if (bitmap.GetPixel(x, y).ToArgb() == color.ToArgb()) count++;
-		return count;
 	}
 
 	[Fact]

@@ -28,15 +28,7 @@ public class DivDeltaTests
 	[Fact]
 	public void ExampleStartIsRefusedByTheLicenceGate()
 	{
-		List<MarketTick> ticks = ChartHost.LoadTicks(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ES-12-26.txt"));
-		ChartControl chart = ChartHost.Start(ChartHost.Create("LT_DivDelta"), ChartHost.CreateInstrument(),
-			ChartHost.ParsePeriod("5Minute"), ticks.GetRange(0, 500));
-		foreach (MarketTick tick in ticks.GetRange(500, ticks.Count - 500)) ChartHost.Feed(chart, tick);
-		using (Bitmap bitmap = new Bitmap(chart.Width, chart.Height))
-		using (Graphics graphics = Graphics.FromImage(bitmap))
-			chart.PaintChart(graphics);
-
-		LT_DivDelta indicator = (LT_DivDelta)chart.Indicators[0];
+		LT_DivDelta indicator = (LT_DivDelta)Host.StartExample("LT_DivDelta").Indicators[0];
 		Assert.False((bool)Host.GetField(indicator, "LUGEWM"));
 		for (int i = 0; i < indicator.Values.Length; i++) Assert.Equal(0, indicator.Values[i].Count);
 		Assert.Contains("Activation key", (string)Host.GetField(indicator, "IHTZy"));

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Globalization;
+using System.IO;
 using System.Reflection;
 using NinjaTrader.Cbi;
 using NinjaTrader.Data;
@@ -8,7 +10,7 @@ using NinjaTrader.Gui.Chart;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>Ticks the tests make, and the one step a test takes in place of a passed licence check.</summary>
+/// <summary>Ticks the tests make, the example's start, the one step a test takes in place of a passed licence check, pixels counted.</summary>
 static class Host
 {
 	/// <summary>Ticks from "HH:mm:ss price volume" entries on the given day; bid and ask around the price.</summary>
@@ -46,5 +48,27 @@ static class Host
 			if (field != null) return field.GetValue(target);
 		}
 		throw new MissingFieldException(target.GetType().Name, name);
+	}
+
+	/// <summary>The example's start: the shipped file's first 500 ticks as history, the rest live, then a paint.</summary>
+	public static ChartControl StartExample(string indicatorName)
+	{
+		List<MarketTick> ticks = ChartHost.LoadTicks(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ES-12-26.txt"));
+		ChartControl chart = ChartHost.Start(ChartHost.Create(indicatorName), ChartHost.CreateInstrument(),
+			ChartHost.ParsePeriod("5Minute"), ticks.GetRange(0, 500));
+		foreach (MarketTick tick in ticks.GetRange(500, ticks.Count - 500)) ChartHost.Feed(chart, tick);
+		using (Bitmap bitmap = new Bitmap(chart.Width, chart.Height))
+		using (Graphics graphics = Graphics.FromImage(bitmap))
+			chart.PaintChart(graphics);
+		return chart;
+	}
+
+	public static int Count(Bitmap bitmap, Color color)
+	{
+		int count = 0;
+		for (int x = 0; x < bitmap.Width; x++)
+			for (int y = 0; y < bitmap.Height; y++)
+				if (bitmap.GetPixel(x, y).ToArgb() == color.ToArgb()) count++;
+		return count;
 	}
 }

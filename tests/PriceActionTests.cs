@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
-using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Xml.Serialization;
@@ -43,15 +42,7 @@ public class PriceActionTests
 	[Fact]
 	public void ExampleStartIsRefusedByTheLicenceGate()
 	{
-		List<MarketTick> ticks = ChartHost.LoadTicks(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ES-12-26.txt"));
-		ChartControl chart = ChartHost.Start(ChartHost.Create("LT_PriceAction"), ChartHost.CreateInstrument(),
-			ChartHost.ParsePeriod("5Minute"), ticks.GetRange(0, 500));
-		foreach (MarketTick tick in ticks.GetRange(500, ticks.Count - 500)) ChartHost.Feed(chart, tick);
-		using (Bitmap bitmap = new Bitmap(chart.Width, chart.Height))
-		using (Graphics graphics = Graphics.FromImage(bitmap))
-			chart.PaintChart(graphics);
-
-		LT_PriceAction indicator = (LT_PriceAction)chart.Indicators[0];
+		LT_PriceAction indicator = (LT_PriceAction)Host.StartExample("LT_PriceAction").Indicators[0];
 		Assert.False((bool)Host.GetField(indicator, "LUGEWM"));
 		Assert.Empty((IList)Host.GetField(indicator, "_fiboList"));
 		Assert.Empty((IList)Host.GetField(indicator, "_pivotList"));
@@ -134,22 +125,13 @@ public class PriceActionTests
 		using (Graphics graphics = Graphics.FromImage(bitmap))
 		{
 			chart.PaintChart(graphics);
-			Assert.Equal(0, Count(bitmap, Color.FromArgb(255, 255, 255, 150)));
+			Assert.Equal(0, Host.Count(bitmap, Color.FromArgb(255, 255, 255, 150)));
 
 			onMouseMove.Invoke(chart.ChartPanel, new object[] { new MouseEventArgs(MouseButtons.None, 0, 600, chart.GetYByValue(indicator, 6001.75), 0) });
 			chart.PaintChart(graphics);
 			Assert.NotNull(Host.GetField(indicator, "_formationCurrent"));
-			Assert.True(Count(bitmap, Color.FromArgb(255, 255, 255, 150)) > 100);
+			Assert.True(Host.Count(bitmap, Color.FromArgb(255, 255, 255, 150)) > 100);
 		}
-	}
-
-	static int Count(Bitmap bitmap, Color color)
-	{
-		int count = 0;
-		for (int x = 0; x < bitmap.Width; x++)
-			for (int y = 0; y < bitmap.Height; y++)
-				if (bitmap.GetPixel(x, y).ToArgb() == color.ToArgb()) count++;
-		return count;
 	}
 
 	[Theory]
