@@ -198,26 +198,37 @@ namespace NinjaTrader.Data
 			return result;
 		}
 
-		/// <summary>Adds a tick to the last bar or opens a new one; true when a new bar was opened.</summary>
+		/// <summary>
+		/// Adds a tick to the last bar or opens a new one; true when a new bar was opened. A volume bar takes the trade
+		/// up to its volume, the rest of the trade opens the next bars.
+		/// </summary>
 		public bool Add(MarketTick tick)
 		{
 			DateTime sessionBegin, sessionEnd;
 			Session.GetNextBeginEnd(tick.Time, out sessionBegin, out sessionEnd);
 			DateTime time = BarTime(tick.Time, sessionBegin, sessionEnd);
-			Bar last = bars.Count > 0 ? bars[bars.Count - 1] : null;
-			if (last == null || last.SessionBegin != sessionBegin || IsComplete(last, tick, time))
+			bool opened = false;
+			long volume = tick.Volume;
+			do
 			{
-				bars.Add(new Bar { Time = time, Open = tick.Price, High = tick.Price, Low = tick.Price, Close = tick.Price,
-					Volume = tick.Volume, TickCount = 1, SessionBegin = sessionBegin, SessionEnd = sessionEnd });
-				return true;
+				Bar last = bars.Count > 0 ? bars[bars.Count - 1] : null;
+				if (last == null || last.SessionBegin != sessionBegin || IsComplete(last, tick, time))
+				{
+					last = new Bar { Open = tick.Price, High = tick.Price, Low = tick.Price, SessionBegin = sessionBegin, SessionEnd = sessionEnd };
+					bars.Add(last);
+					opened = true;
+				}
+				long part = Period.Id == PeriodType.Volume ? Math.Min(volume, Period.Value - last.Volume) : volume;
+				last.Time = time;
+				last.High = Math.Max(last.High, tick.Price);
+				last.Low = Math.Min(last.Low, tick.Price);
+				last.Close = tick.Price;
+				last.Volume += part;
+				last.TickCount++;
+				volume -= part;
 			}
-			last.Time = time;
-			last.High = Math.Max(last.High, tick.Price);
-			last.Low = Math.Min(last.Low, tick.Price);
-			last.Close = tick.Price;
-			last.Volume += tick.Volume;
-			last.TickCount++;
-			return false;
+			while (volume > 0);
+			return opened;
 		}
 
 		DateTime BarTime(DateTime tickTime, DateTime sessionBegin, DateTime sessionEnd)

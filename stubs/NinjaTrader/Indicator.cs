@@ -255,11 +255,15 @@ namespace NinjaTrader.Indicator
 			OnMarketData(new MarketDataEventArgs(MarketDataType.Last, tick.Price, tick.Volume, tick.Time));
 			for (int s = 0; s < barsArray.Count; s++)
 			{
-				int count = barsArray[s].Count;
-				FirstTickOfBar = count != seenCounts[s];
+				// a trade can open several volume bars: each new bar is updated in turn
+				int count = barsArray[s].Count, seen = seenCounts[s];
 				seenCounts[s] = count;
-				if (!CalculateOnBarClose) Process(s, count - 1);
-				else if (FirstTickOfBar && count > 1) Process(s, count - 2);
+				FirstTickOfBar = count != seen;
+				for (int bar = FirstTickOfBar ? seen : count - 1; bar < count; bar++)
+				{
+					if (!CalculateOnBarClose) Process(s, bar);
+					else if (FirstTickOfBar && bar > 0) Process(s, bar - 1);
+				}
 			}
 		}
 
