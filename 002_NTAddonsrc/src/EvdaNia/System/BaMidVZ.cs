@@ -193,6 +193,8 @@ namespace cWBlEhZ
 					writer.Flush();
 					
 					switch (period) {
+						case PeriodType.Second:
+						case PeriodType.Renko:
 						case PeriodType.Tick:
 							break;
 						case PeriodType.Minute:
