@@ -188,12 +188,12 @@ namespace NinjaTrader.Data
 			return bars.Count - 1;
 		}
 
-		/// <summary>Builds bars of the period from the instrument's ticks between the two times.</summary>
+		/// <summary>Builds bars of the period from the instrument's ticks of the days from one time to the other (NinjaTrader loads whole days).</summary>
 		public static Bars GetBars(Instrument instrument, Period period, DateTime from, DateTime to, Session session, bool splitAdjusted, bool dividendAdjusted)
 		{
 			Bars result = new Bars(instrument, period, session);
 			foreach (MarketTick tick in instrument.Ticks)
-				if (tick.Time >= from && tick.Time <= to)
+				if (tick.Time.Date >= from.Date && tick.Time.Date <= to.Date)
 					result.Add(tick);
 			return result;
 		}
@@ -205,6 +205,15 @@ namespace NinjaTrader.Data
 			Session.GetNextBeginEnd(tick.Time, out sessionBegin, out sessionEnd);
 			DateTime time = BarTime(tick.Time, sessionBegin, sessionEnd);
 			Bar last = bars.Count > 0 ? bars[bars.Count - 1] : null;
+			// a volume bar holds its period's volume exactly: the rest of a larger trade goes on in new bars
+			long room = last != null && last.SessionBegin == sessionBegin && last.Volume < Period.Value ? Period.Value - last.Volume : Period.Value;
+			if (Period.Id == PeriodType.Volume && tick.Volume > room)
+			{
+				bool opened = false;
+				for (long rest = tick.Volume, part = room; rest > 0; rest -= part, part = Math.Min(rest, Period.Value))
+					opened |= Add(new MarketTick { Time = tick.Time, Price = tick.Price, Volume = part, Bid = tick.Bid, Ask = tick.Ask });
+				return opened;
+			}
 			if (last == null || last.SessionBegin != sessionBegin || IsComplete(last, tick, time))
 			{
 				bars.Add(new Bar { Time = time, Open = tick.Price, High = tick.Price, Low = tick.Price, Close = tick.Price,
@@ -230,7 +239,8 @@ namespace NinjaTrader.Data
 				case PeriodType.Day: case PeriodType.Week: case PeriodType.Month: case PeriodType.Year: return sessionEnd;
 				default: return tickTime;
 			}
-			long periods = Math.Max(1, (long)Math.Ceiling((tickTime - sessionBegin).Ticks / (double)span.Ticks));
+			// a bar is stamped with its end: a tick at that very time opens the next bar
+			long periods = Math.Max(1, (tickTime - sessionBegin).Ticks / span.Ticks + 1);
 			DateTime end = sessionBegin.AddTicks(periods * span.Ticks);
 			return end < sessionEnd ? end : sessionEnd;
 		}
