@@ -1,6 +1,11 @@
 using System;
 using System.Reflection;
+using System.Windows.Forms;
+using iKEumy;
+using MarketProfitPack.Events;
+using NinjaTrader.Gui.Chart;
 using pECZXKy;
+using uzLbxZ;
 
 /// <summary>What a passed licence check of an LT pack indicator sets, and the start-up steps that follow it in XnQJjCy.OnStartUp.</summary>
 static class LTPack
@@ -11,9 +16,39 @@ static class LTPack
 		Host.SetField(indicator, "uNKblZy", false);
 		Host.SetField(indicator, "IHTZy", string.Empty);
 		Call(indicator, "uDEESBy");
+		ToolStripItem[] menu = (ToolStripItem[])Host.GetField(indicator, "pjyXIC");
+		if (menu != null)
+		{
+			string series = (string)Host.GetField(indicator, "DtDyyy");
+			Array.Resize(ref menu, menu.Length + 1);
+			menu[menu.Length - 1] = new ToolStripMenuItem(Host.GetField(indicator, "paGhPA") + " (" +
+				(string.IsNullOrEmpty(series) ? indicator.SessionType + " " + indicator.SessionValue : series) + ")") { Enabled = false };
+			Host.SetField(indicator, "pjyXIC", menu);
+		}
 		Call(indicator, "plndowy");
 		Host.SetField(indicator, "uzxdMs", true);
 		Call(indicator, "USHsoL");
+
+		// then the chart's settings, the instance's id and its lines with text
+		ProfileSettings settings = (ProfileSettings)Host.GetField(indicator, "kYDlk");
+		ChartControl chart = indicator.ChartControl;
+		chart.EquidistantBars = true;
+		if (!settings.ShowBars) chart.HorizontalGridLines = chart.VerticalGridLines = false;
+		if ((bool)Host.GetField(indicator, "JdemX"))
+		{
+			chart.AutoScaleMarginTypeRight = AutoScaleMarginType.Price;
+			chart.AutoScaleMarginUpperRight = chart.AutoScaleMarginLowerRight = 0;
+		}
+		Host.SetField(indicator, "UNPSufy", PackGlobals.NextRowId());
+		string key = string.Join("::", XnQJjCy.XXcEcg(), indicator.Instrument.FullName, Host.GetField(indicator, "paGhPA"),
+			settings.SessionType, settings.SessionValue, Host.GetField(indicator, "DtDyyy"));
+		int handle = chart.ParentForm.Handle.ToInt32();
+		Host.SetField(indicator, "linesWithTextKey", key);
+		Host.SetField(indicator, "LjJitO", handle);
+		UnERDzy.OnChanged += (NotifyHandler)Delegate.CreateDelegate(typeof(NotifyHandler), indicator,
+			typeof(XnQJjCy).GetMethod("ugoVSzy", BindingFlags.Instance | BindingFlags.NonPublic));
+		UnERDzy.OnPriceChanged += chart.Refresh;
+		UnERDzy.XgVqeBy(key, handle, indicator.LinesWithText);
 	}
 
 	public static object Call(object target, string name, params object[] args)
