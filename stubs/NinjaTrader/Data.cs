@@ -188,12 +188,12 @@ namespace NinjaTrader.Data
 			return bars.Count - 1;
 		}
 
-		/// <summary>Builds bars of the period from the instrument's ticks between the two times.</summary>
+		/// <summary>Builds bars of the period from the instrument's ticks of the days from one time to the other (NinjaTrader loads whole days).</summary>
 		public static Bars GetBars(Instrument instrument, Period period, DateTime from, DateTime to, Session session, bool splitAdjusted, bool dividendAdjusted)
 		{
 			Bars result = new Bars(instrument, period, session);
 			foreach (MarketTick tick in instrument.Ticks)
-				if (tick.Time >= from && tick.Time <= to)
+				if (tick.Time.Date >= from.Date && tick.Time.Date <= to.Date)
 					result.Add(tick);
 			return result;
 		}
@@ -241,7 +241,8 @@ namespace NinjaTrader.Data
 				case PeriodType.Day: case PeriodType.Week: case PeriodType.Month: case PeriodType.Year: return sessionEnd;
 				default: return tickTime;
 			}
-			long periods = Math.Max(1, (long)Math.Ceiling((tickTime - sessionBegin).Ticks / (double)span.Ticks));
+			// a bar is stamped with its end: a tick at that very time opens the next bar
+			long periods = Math.Max(1, (tickTime - sessionBegin).Ticks / span.Ticks + 1);
 			DateTime end = sessionBegin.AddTicks(periods * span.Ticks);
 			return end < sessionEnd ? end : sessionEnd;
 		}
