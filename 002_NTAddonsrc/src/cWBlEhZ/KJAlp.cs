@@ -3,16 +3,17 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using NinjaTrader.Data;
+using uzLbxZ;
 
 namespace cWBlEhZ
 {
   public class SessionTracker
   {
-    public SessionTracker(blfIyf settings) : this(settings, null)
+    public SessionTracker(ProfileSettings settings) : this(settings, null)
     {
     }
 
-    public SessionTracker(blfIyf settings, Bars bars)
+    public SessionTracker(ProfileSettings settings, Bars bars)
     {
       this.settings = settings;
       SetBars(bars);
@@ -29,9 +30,9 @@ namespace cWBlEhZ
     {
       if (bars != null && firstBarTime == DateTime.MinValue)
       {
-        firstBarTime = bQAQSBZ.ctrUos(bars);
+        firstBarTime = ProfileMath.GetFirstBarStartTime(bars);
         firstDate = firstBarTime.Date;
-        firstWeekStart = WeekStartsWithData ? firstDate : bQAQSBZ.BmsTzRZ(firstDate);
+        firstWeekStart = WeekStartsWithData ? firstDate : ProfileMath.GetWeekStart(firstDate);
         firstMonthStart = new DateTime(firstDate.Year, firstDate.Month, 1);
         firstYearStart = new DateTime(firstDate.Year, 1, 1);
         firstBarTime = firstBarTime.ToUniversalTime();
@@ -100,12 +101,12 @@ namespace cWBlEhZ
       return result;
     }
 
-    public bool TryGetSession(DateTime time, out DateTime sessionStart, out DateTime sessionEnd)
+    public bool GetSession(DateTime time, out DateTime sessionStart, out DateTime sessionEnd, bool addSession)
     {
       DateTime dateTime = time.ToUniversalTime();
       sessionStart = DateTime.MinValue;
       sessionEnd = DateTime.MinValue;
-      return FindSession(dateTime, out sessionStart, out sessionEnd, true) >= 0;
+      return FindSession(dateTime, out sessionStart, out sessionEnd, addSession) >= 0;
     }
 
     public bool IsInSession(DateTime time)
@@ -152,7 +153,7 @@ namespace cWBlEhZ
           }
           if (!flag)
           {
-            bars.Session.GetNextBeginEnd(dateTime3, ref sessionStart, ref sessionEnd);
+            bars.Session.GetNextBeginEnd(dateTime3, out sessionStart, out sessionEnd);
           }
           else
           {
@@ -165,7 +166,7 @@ namespace cWBlEhZ
           }
           sessionStart = sessionStart.ToUniversalTime();
           sessionEnd = sessionEnd.ToUniversalTime();
-          if (settings.SessionType == ESessionType.minutes)
+          if (settings.SessionType == ESessionType.Minute)
           {
             if (sessionStart < dateTime2 && dateTime2 <= sessionEnd)
             {
@@ -340,7 +341,7 @@ namespace cWBlEhZ
       }
     }
 
-    private blfIyf settings;
+    private ProfileSettings settings;
 
     private Bars bars;
 

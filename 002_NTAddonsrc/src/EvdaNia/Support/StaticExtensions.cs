@@ -10,6 +10,7 @@ using NinjaTrader.Data;
 using NinjaTrader.Cbi;
 using NinjaTrader.Gui.Chart;
 
+using uzLbxZ;
 namespace cWBlEhZ
 {
     public static class StaticExtensions
@@ -47,16 +48,16 @@ namespace cWBlEhZ
         public static double Midpoint(double first, double second) {
             return Math.Abs((first + second) * 0.5);
         }
-        public static long[] SumAroundPrice(BaMidVZ instrument, SortedList<double, long> profile, double price)
+        public static long[] SumAroundPrice(VPProfileBars instrument, SortedList<double, long> profile, double price)
 		{
 			if (instrument != null && profile != null && price > 0.0)
 			{
 				long[] sums = new long[3];
-				price = instrument.clQvSUZ(price);
+				price = instrument.Round(price);
 				foreach (double level in profile.Keys)
 				{
 					sums[0] += profile[level];
-					int comparison = instrument.BGXpYNZ(level, price);
+					int comparison = instrument.Compare(level, price);
 					if (comparison < 0)
 					{
 						sums[1] += profile[level];
@@ -70,7 +71,7 @@ namespace cWBlEhZ
 			}
 			return null;
 		}
-        public static double GetPointOfControl(BaMidVZ instrument, EVACalculation calculation, SortedList<double, long> volumes, SortedList<double, long> tpos)
+        public static double GetPointOfControl(VPProfileBars instrument, EVACalculation calculation, SortedList<double, long> volumes, SortedList<double, long> tpos)
         {
             if (instrument == null)
             {
@@ -81,7 +82,7 @@ namespace cWBlEhZ
             {
                 profile = tpos;
             }
-            else if (calculation == EVACalculation.Volume || calculation == EVACalculation.Undefined)
+            else if (calculation == EVACalculation.Volume || calculation == EVACalculation.VWAP)
             {
                 profile = volumes;
             }
@@ -92,7 +93,7 @@ namespace cWBlEhZ
                 {
                     return 0.0;
                 }
-                if (calculation == EVACalculation.Undefined)
+                if (calculation == EVACalculation.VWAP)
                 {
                     long total = 0L;
                     double weighted = 0.0;
@@ -154,17 +155,17 @@ namespace cWBlEhZ
             }
             return 0.0;
         }
-        public static double[] GetValueArea(BaMidVZ instrument, EVACalculation calculation, int innerPercent, int outerPercent, EVAAlgorithm algorithm, double price, SortedList<double, long> volumes, SortedList<double, long> tpos) {
+        public static double[] GetValueArea(VPProfileBars instrument, EVACalculation calculation, int innerPercent, int outerPercent, EVAAlgorithm algorithm, double price, SortedList<double, long> volumes, SortedList<double, long> tpos) {
             if (instrument == null) return null;
             SortedList<double, long> profile = null;
             if (calculation == EVACalculation.TPO) profile = tpos;
-            else if ((calculation == EVACalculation.Volume) || (calculation == EVACalculation.Undefined)) profile = volumes;
+            else if ((calculation == EVACalculation.Volume) || (calculation == EVACalculation.VWAP)) profile = volumes;
             if (profile != null && profile.Count != 0) {
                 IList<double> list = profile.Keys; if (list == null) return null;
                 long total = 0L; double low = double.MaxValue; double high = double.MinValue;
                 foreach (double key in list) {
                     double level = key; total += profile[level]; low = Math.Min(low, level); high = Math.Max(high, level);
-                } price = instrument.clQvSUZ(price);
+                } price = instrument.Round(price);
                 if (total != 0 && price >= low && price <= high) {
                     double[] array = new double[] { price, price, price, price };
                     double innerTarget = Math.Ceiling(total * (innerPercent / 100.0));
@@ -177,7 +178,7 @@ namespace cWBlEhZ
                     {
                         int upScanned = 0; int downScanned = 0;
                         long upVolume=0L; long downVolume=0L;
-                        double nextUp = instrument.clQvSUZ(areaHigh + instrument.TickSize); double nextDown = instrument.clQvSUZ(areaLow - instrument.TickSize);
+                        double nextUp = instrument.Round(areaHigh + instrument.TickSize); double nextDown = instrument.Round(areaLow - instrument.TickSize);
                         while (nextUp <= high)
                         {
                             if (upVolume != 0L) break;
@@ -193,12 +194,12 @@ namespace cWBlEhZ
                         nextDown = Math.Max(nextDown, low); nextUp = Math.Min(nextUp, high);
                         if (algorithm == EVAAlgorithm.Balanced)
                         {
-                            if (upSteps < downSteps || instrument.LqbprZ(areaLow, low))
+                            if (upSteps < downSteps || instrument.IsEqualTo(areaLow, low))
                             {
                                 areaVolume += upVolume; areaHigh = nextUp; upSteps += upScanned;
                                 continue;
                             }
-                            if (downSteps < upSteps || instrument.LqbprZ(areaHigh, high))
+                            if (downSteps < upSteps || instrument.IsEqualTo(areaHigh, high))
                             {
                                 areaVolume += downVolume; areaLow = nextDown; downSteps += downScanned;
                                 continue;
@@ -216,7 +217,7 @@ namespace cWBlEhZ
 								upSteps += upScanned;
 							}
                         }
-                        else if (algorithm == EVAAlgorithm.Traditional) {
+                        else if (algorithm == EVAAlgorithm.Greedy) {
                             if(downVolume > upVolume)
 							{
 								areaVolume += downVolume;
@@ -235,7 +236,7 @@ namespace cWBlEhZ
                 } return null;
             } return null;
         }
-		public static double GetMedianPrice(BaMidVZ instrument, EVACalculation calculation, SortedList<double, long> volumes, SortedList<double, long> tpos)
+		public static double GetMedianPrice(VPProfileBars instrument, EVACalculation calculation, SortedList<double, long> volumes, SortedList<double, long> tpos)
 		{
 			if (instrument == null)
 			{
@@ -246,7 +247,7 @@ namespace cWBlEhZ
 			{
 				profile = tpos;
 			}
-			else if (calculation == EVACalculation.Volume || calculation == EVACalculation.Undefined)
+			else if (calculation == EVACalculation.Volume || calculation == EVACalculation.VWAP)
 			{
 				profile = volumes;
 			}
@@ -257,7 +258,7 @@ namespace cWBlEhZ
 				{
 					return 0.0;
 				}
-				if (calculation == EVACalculation.Undefined)
+				if (calculation == EVACalculation.VWAP)
 				{
 					double weightedTotal = 0.0;
 					foreach (double level in keys)
@@ -295,24 +296,24 @@ namespace cWBlEhZ
 			}
 			return 0.0;
 		}
-        public static void AddVolume(blfIyf settings, BaMidVZ instrument, SortedList<double, long> profile, double low, double high, double close, long volume) {
+        public static void AddVolume(ProfileSettings settings, VPProfileBars instrument, SortedList<double, long> profile, double low, double high, double close, long volume) {
 			if (settings != null && instrument != null && profile != null) {
 				try {
                     int levels = 0;
-                    double level = instrument.clQvSUZ(low);
+                    double level = instrument.Round(low);
 					while (level <= high + 0.5 * instrument.TickSize)
 					{
 						if (!profile.ContainsKey(level))
 						{
 							profile.Add(level, 0L);
 						}
-						level = instrument.clQvSUZ(level + instrument.TickSize);
+						level = instrument.Round(level + instrument.TickSize);
 						levels++;
 					}
 					switch (settings.VolumeType)
 					{
 					case EVolumeType.VOC:
-						level = instrument.clQvSUZ(close);
+						level = instrument.Round(close);
 						if (!profile.ContainsKey(level))
 						{
 							profile.Add(level, 0L);
@@ -321,8 +322,8 @@ namespace cWBlEhZ
 						break;
 					case EVolumeType.VWTPO:
 					{
-						double first = instrument.clQvSUZ(low);
-						double last = instrument.clQvSUZ(high);
+						double first = instrument.Round(low);
+						double last = instrument.Round(high);
 						int steps = (int)Math.Round((last - first) / instrument.TickSize + 1.0, 0);
 						long share = (long)((double)volume / (double)steps);
 						long lastShare = volume - share * (long)(steps - 1);
@@ -336,7 +337,7 @@ namespace cWBlEhZ
 						while (level <= last + 0.5 * instrument.TickSize)
 						{
 							profile[level] += ((step == steps - 1) ? lastShare : share);
-							level = instrument.clQvSUZ(level + instrument.TickSize);
+							level = instrument.Round(level + instrument.TickSize);
 							step++;
 						}
 						break;
@@ -348,13 +349,13 @@ namespace cWBlEhZ
 				}
             }
         }
-        public static void AddTpo(BaMidVZ instrument, SortedList<double, long> profile, double low, double high)
+        public static void AddTpo(VPProfileBars instrument, SortedList<double, long> profile, double low, double high)
         {
 			if (instrument != null && profile != null)
 			{
 				try
 				{
-					double level = instrument.clQvSUZ(low);
+					double level = instrument.Round(low);
 					while (level <= high + 0.5 * instrument.TickSize)
 					{
 						if (!profile.ContainsKey(level))
@@ -362,7 +363,7 @@ namespace cWBlEhZ
 							profile.Add(level, 0L);
 						}
 						profile[level] += 1L;
-						level = instrument.clQvSUZ(level + instrument.TickSize);
+						level = instrument.Round(level + instrument.TickSize);
 					}
 				}
 				catch (Exception)
@@ -385,7 +386,7 @@ namespace cWBlEhZ
 			{
 				if (mode != EDeltaCalculationMode.TicksCount)
 				{
-					if (mode == EDeltaCalculationMode.Last)
+					if (mode == EDeltaCalculationMode.UpDownTick)
 					{
 						if (direction == -1)
 						{
@@ -443,6 +444,18 @@ namespace cWBlEhZ
 				dateTime = dateTime.AddDays(-1.0);
 			}
 			return dateTime;
+		}
+        /// <summary>
+        /// Compares two prices: 0 when they are closer than the tolerance, else -1 or 1 (used by the price comparers).
+        /// </summary>
+        public static int Compare(this double first, double second, double tolerance)
+		{
+			double difference = first - second;
+			if (Math.Abs(difference) < tolerance)
+			{
+				return 0;
+			}
+			return difference < 0.0 ? -1 : 1;
 		}
     }
     public class DescendingPriceComparer : IComparer<double>
@@ -522,7 +535,7 @@ namespace cWBlEhZ
             return description;
         }
         public EnumDescriptionConverter(Type type)
-			: base(type.GetType()) {
+			: base(type) {
             this.enumType = type;
         }
 		public override object ConvertTo(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value, Type destinationType)

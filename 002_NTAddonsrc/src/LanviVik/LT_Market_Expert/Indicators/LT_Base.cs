@@ -7,6 +7,7 @@ using NinjaTrader.Cbi;
 using NinjaTrader.Data;
 using NinjaTrader.Gui.Chart;
 using NinjaTrader.Gui.Design;
+using DisplayNameAttribute = NinjaTrader.Gui.Design.DisplayNameAttribute;
 using cWBlEhZ;
 
 namespace NinjaTrader.Indicator
@@ -16,12 +17,12 @@ namespace NinjaTrader.Indicator
     /// </summary>
     public abstract class LT_Base : Indicator
     {
-        protected cWBlEhZ.KJAlp MathHelper;
-        protected cWBlEhZ.BaMidVZ BarsStructureManager;
+        protected cWBlEhZ.SessionTracker MathHelper;
+        protected cWBlEhZ.VPProfileBars BarsStructureManager;
         protected System.Windows.Forms.Timer licenseTimer;
 
         #region Names
-        protected cWBlEhZ.blfIyf Config = new cWBlEhZ.blfIyf();
+        protected uzLbxZ.ProfileSettings Config = new uzLbxZ.ProfileSettings();
         protected DateTime ValidTime = DateTime.MinValue;
         protected int FirstProcessedBar = -1;
         protected int LicenseValue = -1;
@@ -152,7 +153,7 @@ namespace NinjaTrader.Indicator
             for (int i = 0; i < num; i++)
             {
                 string text = Enum.GetNames(enumType)[i];
-                items[i] = new LT_Base.MenuItemInfo("", cWBlEhZ.BgjALjZ.byypaF(enumType, text), "", i);
+                items[i] = new LT_Base.MenuItemInfo("", cWBlEhZ.EnumDescriptionConverter.GetDescription(enumType, text), "", i);
             }
             return items;
         }
@@ -435,9 +436,9 @@ namespace NinjaTrader.Indicator
                 return false;
             }
 
-            if (Config.UseTickData)
+            if (Config.DataType == EDataType.Tick)
             {
-                if (Config.DataType != EDataType.Minute)
+                if (Config.DataType == EDataType.EndOfDay)
                 {
                     ErrorMessage = "Tick data lze použít pouze s nastaveným typem dat Minute";
                     return false;
@@ -705,7 +706,7 @@ namespace NinjaTrader.Indicator
         protected virtual void OnInitialize()
         {}
 
-        protected virtual bool InitializeIndicator()
+        protected virtual bool OnVerify()
         {
             return true;
         }
@@ -738,27 +739,27 @@ namespace NinjaTrader.Indicator
 
         protected void AddItem(int id, DateTime time, double value1, double value2, double value3, double value4, double value5, double value6, double value7, long count, bool flag1, bool flag2, bool flag3)
         {
-            cWBlEhZ.BzclLXZ item = new cWBlEhZ.BzclLXZ();
+            cWBlEhZ.ProfileEntry item = new cWBlEhZ.ProfileEntry();
             if (item != null)
             {
-                item.ChBMiR = id;
-                item.bfNxSZZ = time.ToUniversalTime();
-                item.BChQsRZ = value7;
-                item.xmQSF = value6;
-                item.BioFbnZ = value2;
-                item.CjSzoR = flag1;
-                item.crFujaZ = flag2;
-                item.frGChZ = value4;
-                item.MOMoxZ = flag3;
-                item.BYnLeq = value3;
-                item.Nbjil = value1;
-                item.CdhhmBZ = value5;
-                item.AdivYmZ = count;
+                item.Index = id;
+                item.Time = time.ToUniversalTime();
+                item.Value7 = value7;
+                item.Value6 = value6;
+                item.Value2 = value2;
+                item.Flag1 = flag1;
+                item.Flag2 = flag2;
+                item.Value4 = value4;
+                item.Flag3 = flag3;
+                item.Value3 = value3;
+                item.Value1 = value1;
+                item.Value5 = value5;
+                item.Volume = count;
                 OnItemAdded(item);
             }
         }
 
-        protected virtual void OnItemAdded(cWBlEhZ.BzclLXZ item)
+        protected virtual void OnItemAdded(cWBlEhZ.ProfileEntry item)
         {}
 
         protected int GetXByBarIndex(int barIndex)
@@ -838,11 +839,11 @@ namespace NinjaTrader.Indicator
 
             if (BarsStructureManager == null)
             {
-                BarsStructureManager = new cWBlEhZ.BaMidVZ(Config);
+                BarsStructureManager = new cWBlEhZ.VPProfileBars(Config);
             }
             if (MathHelper == null)
             {
-                MathHelper = new cWBlEhZ.KJAlp(Config);
+                MathHelper = new cWBlEhZ.SessionTracker(Config);
             }
 
             // Controlled starting of indicator
@@ -861,10 +862,10 @@ namespace NinjaTrader.Indicator
                 // initialize current session and current bar
                 if (!dataInitialized)
                 {
-                    BarsStructureManager.CEsEQoZ(BarsArray[0]);
-                    MathHelper.CEsEQoZ(BarsArray[0]);
+                    BarsStructureManager.InitVPProfileBars(BarsArray[0]);
+                    MathHelper.SetBars(BarsArray[0]);
                     FirstProcessedBar = -1;
-                    ValidTime = cWBlEhZ.bQAQSBZ.ctrUos(BarsStructureManager.IndicatorBars).ToUniversalTime().AddMinutes(-1);
+                    ValidTime = uzLbxZ.ProfileMath.GetFirstBarStartTime(BarsStructureManager.IndicatorBars).ToUniversalTime().AddMinutes(-1);
                     dataInitialized = true;
                 }
 
@@ -928,7 +929,7 @@ namespace NinjaTrader.Indicator
                     chartControl.ChartStyle.Pen2.Color = Color.Black;
                 }
 
-                initializationFinished = InitializeIndicator();
+                initializationFinished = OnVerify();
                 if (!initializationFinished)
                 {
                     AttachToChart(null);
@@ -952,11 +953,11 @@ namespace NinjaTrader.Indicator
                     chartControl.AutoScaleMarginLowerRight = 0;
                 }
 
-                LicenseValue = Settings.AIYQrhZ();
+                LicenseValue = Settings.NextId();
 
                 // watermark
                 WatermarkText = ChartLabel.Replace("<I>", Instrument.FullName).Replace("<N>", Instrument.MasterInstrument.Name).
-                    Replace("<T>", cWBlEhZ.BgjALjZ.byypaF(Config.SessionType)).Replace("<V>", Config.SessionValue.ToString());
+                    Replace("<T>", cWBlEhZ.EnumDescriptionConverter.GetDescription(Config.SessionType)).Replace("<V>", Config.SessionValue.ToString());
             }
         }
 
@@ -975,11 +976,11 @@ namespace NinjaTrader.Indicator
 
             if (MathHelper != null)
             {
-                MathHelper.APypHG();
+                MathHelper.Reset();
             }
             if (BarsStructureManager != null)
             {
-                BarsStructureManager.APypHG();
+                BarsStructureManager.CleanUp();
             }
 
             // destroy stuff
@@ -1096,7 +1097,7 @@ namespace NinjaTrader.Indicator
             {
                 if (licenseValid && initializationFinished)
                 {
-                    if (Settings.bGTMvV == DateTime.MinValue || Settings.bGTMvV < DateTime.Now.Date)
+                    if (uzLbxZ.PackGlobals.lastActivationCheckTime == DateTime.MinValue || uzLbxZ.PackGlobals.lastActivationCheckTime < DateTime.Now.Date)
                     {
                         FileInfo licFile = new FileInfo(Settings.LicMan.LicenseFilePath);
                         if (!licFile.Exists)
