@@ -11,55 +11,6 @@ using NinjaTrader.Data;
 using ProfileBase;
 using ProfileCore;
 
-#region Access
-
-public enum EMPPVAType
-{
-	BracketRight,
-	BracketLeft,
-	Lines,
-	Disabled
-}
-
-public enum EMPPVolumeColorMode
-{
-	Fixed,
-	InsideOutsideVA,
-	Gradient,
-	HeatMap
-}
-
-public enum EMPPTPOColorMode
-{
-	TPOColors,
-	AsCandleBars,
-	AllLettersSameColor
-}
-
-public enum EMPPColoredBarsMode
-{
-	IB,
-	VA1,
-	VA2,
-	Disabled
-}
-
-public enum EMPPSinglesMode
-{
-	Inside,
-	BracketRight,
-	Disabled
-}
-
-public enum EMPPVolumePosition
-{
-	AfterTPOs,
-	BehindTPOs,
-	Disabled
-}
-
-#endregion
-
 namespace NinjaTrader.Indicator
 {
 	[Description("Market Profile Plus")]
@@ -898,7 +849,7 @@ namespace NinjaTrader.Indicator
 				if (!inSession)
 					continue;
 				
-				List<int> unitBarIndexes = barsData.GetUnitBarIndexes(barIndex);
+				List<int> unitBarIndexes = barsData.GetUnitBarsAtX(barIndex);
 				if (unitBarIndexes != null && unitBarIndexes.Count != 0)
 				{
 					for (int i = 0; i < unitBarIndexes.Count; i++)
@@ -948,7 +899,7 @@ namespace NinjaTrader.Indicator
 			if (sessionInfos == null)
 				sessionInfos = new List<SessionNode>();
 			
-			barsData.SetBars(BarsArray[0]);
+			barsData.InitVPProfileBars(BarsArray[0]);
 			sessionData.SetBars(BarsArray[0]);
 			
 			if (marketProfilePlus == null)
@@ -1124,13 +1075,13 @@ namespace NinjaTrader.Indicator
 					}
 					
 					// space for the close char
-					if (profile.IsComplete && barsData.PriceEquals(profile.ClosePrice, pocPrices[i]))
+					if (profile.IsComplete && barsData.IsEqualTo(profile.ClosePrice, pocPrices[i]))
 						node.pocLinePosX[i] += cell;
-					if (profile.IsComplete && barsData.PriceEquals(profile.ClosePrice, vaHighPrices[i]))
+					if (profile.IsComplete && barsData.IsEqualTo(profile.ClosePrice, vaHighPrices[i]))
 						node.vahLinePosX[i] += cell;
-					if (profile.IsComplete && barsData.PriceEquals(profile.ClosePrice, vaLowPrices[i]))
+					if (profile.IsComplete && barsData.IsEqualTo(profile.ClosePrice, vaLowPrices[i]))
 						node.valLinePosX[i] += cell;
-					if (profile.IsComplete && barsData.PriceEquals(profile.ClosePrice, meanPrices[i]))
+					if (profile.IsComplete && barsData.IsEqualTo(profile.ClosePrice, meanPrices[i]))
 						node.meanLinePosX[i] += cell;
 				}
 			}
@@ -1623,7 +1574,7 @@ namespace NinjaTrader.Indicator
 			if (x < xPos)
 				return -1;
 			
-			List<int> tpoIds = profile.TPOsByPrice[barsData.RoundToTick(lastMouseOverPrice)];
+			List<int> tpoIds = profile.TPOsByPrice[barsData.Round(lastMouseOverPrice)];
 			if (tpoIds == null)
 				return -1;
 			
@@ -1745,6 +1696,9 @@ namespace NinjaTrader.Indicator
 					if (ShowCumulativeSession && marketProfilePlus.CumulativeSession != null)
 					{
 						cumulativeSessionInfo = CreateSessionNode(marketProfilePlus.CumulativeSession, 0);
+					}
+					if (cumulativeSessionInfo != null)
+					{
 						
 						int cum_letterWidth = cumulativeSessionInfo.Right - cumulativeSessionInfo.Left + 1;
 						sessionCount += cum_letterWidth;
@@ -1782,9 +1736,9 @@ namespace NinjaTrader.Indicator
 						
 						SessionNode node = CreateSessionNode(i, right);
 						
-						if (sessionInfos.Count > 0)
+						if (node != null && sessionInfos.Count > 0)
 							node.Right = sessionInfos[0].Left;
-						else
+						else if (node != null)
 							node.Right = lastBarX;
 
 						sessionInfos.Insert(0, node);
@@ -1817,7 +1771,7 @@ namespace NinjaTrader.Indicator
 			if (size < 5)
 				return;
 			
-			for (double price = barsData.RoundToTick(chartMaxPrice) + TickSize * 0.5; price >= chartMinPrice - TickSize * 0.5; price -= 1d * TickSize)
+			for (double price = barsData.Round(chartMaxPrice) + TickSize * 0.5; price >= chartMinPrice - TickSize * 0.5; price -= 1d * TickSize)
 			{
 				int y = GetYByPrice(price);
 				chartGraphics.DrawLine(penMark, chartBounds.Left, y, chartBounds.Right, y);
@@ -1884,7 +1838,7 @@ namespace NinjaTrader.Indicator
 			int markId = (int)VA1Calculation;
 			if ((lastMouseOverSessionIndex >= 0) && (lastMouseOverSessionIndex <= marketProfilePlus.SessionList.Count))
 			{
-				double price = barsData.RoundToTick(lastMouseOverPrice);
+				double price = barsData.Round(lastMouseOverPrice);
 				TPOProfile profile = (lastMouseOverSessionIndex < marketProfilePlus.SessionList.Count) ? marketProfilePlus.SessionList[lastMouseOverSessionIndex] : marketProfilePlus.CumulativeSession;
 				string[] values = new string[]
 				{
@@ -1892,14 +1846,14 @@ namespace NinjaTrader.Indicator
 					string.Format("{0} {1}", profile.EndTime.ToLocalTime().AddHours((double)DisplayTimeOffset).ToShortDateString(), profile.EndTime.ToLocalTime().AddHours((double)DisplayTimeOffset).ToShortTimeString()), 
 					string.Format("{0:0} ({1:0}/{2:0})", profile.TPOCount[markId], profile.TPOCountAbove[markId], profile.TPOCountBelow[markId]), 
 					string.Format("{0:0}", profile.RotationFactor), 
-					string.Format("{0}", barsData.FormatPrice(profile.Range)), 
-					string.Format("{0}", barsData.FormatPrice(profile.IBRange)), 
+					string.Format("{0}", barsData.MidPrice(profile.Range)), 
+					string.Format("{0}", barsData.MidPrice(profile.IBRange)), 
 					string.Format("{0:0}", profile.Volume), 
-					string.Format("{0}", barsData.FormatPrice(profile.High)), 
-					string.Format("{0}", barsData.FormatPrice(profile.VAHigh[markId])), 
-					string.Format("{0}", barsData.FormatPrice(profile.POC[markId])), 
-					string.Format("{0}", barsData.FormatPrice(profile.VALow[markId])), 
-					string.Format("{0}", barsData.FormatPrice(profile.Low)), 
+					string.Format("{0}", barsData.MidPrice(profile.High)), 
+					string.Format("{0}", barsData.MidPrice(profile.VAHigh[markId])), 
+					string.Format("{0}", barsData.MidPrice(profile.POC[markId])), 
+					string.Format("{0}", barsData.MidPrice(profile.VALow[markId])), 
+					string.Format("{0}", barsData.MidPrice(profile.Low)), 
 					(profile.VolumeByPrice.ContainsKey(price) ? string.Format("{0:0} ({1:0.000}%)", profile.VolumeByPrice[price].ToString(), profile.Volume > 0L ? (double)profile.VolumeByPrice[price] / (double)profile.Volume * 100d : 0d) : "N/A"),
 				    (ShowTPO ? ((lastMouseOverTPOIndex < 0) ? "N/A" : marketProfilePlus.TPOList[lastMouseOverTPOIndex].Time.ToLocalTime().AddHours((double)DisplayTimeOffset).ToShortDateString() + " " + marketProfilePlus.TPOList[lastMouseOverTPOIndex].Time.ToLocalTime().AddHours((double)DisplayTimeOffset).ToShortTimeString()) : "N/A")
 				};
@@ -2012,7 +1966,7 @@ namespace NinjaTrader.Indicator
 					{
 						pointToDraw.AddLast(new TPOPointNew(pointPair[0], 8, profiles_b4_rightPos, clipBoundRight));
 						
-						if (!barsData.PriceEquals(pointPair[0], pointPair[1]))
+						if (!barsData.IsEqualTo(pointPair[0], pointPair[1]))
 							pointToDraw.AddLast(new TPOPointNew(pointPair[1], 8, profiles_b4_rightPos, clipBoundRight));
 					}
 				}
@@ -2523,8 +2477,8 @@ namespace NinjaTrader.Indicator
 				int pixelLength = Math.Max(1, Math.Abs(price2 - price1));
 				
 				int int5 = node.TPOPosX;
-				bool flag = barsData.PriceEquals(price, tprProfile.OpenPrice);
-				bool flag2 = barsData.PriceEquals(price, tprProfile.ClosePrice);
+				bool flag = barsData.IsEqualTo(price, tprProfile.OpenPrice);
+				bool flag2 = barsData.IsEqualTo(price, tprProfile.ClosePrice);
 				int l = node.TPOPosX < chartBounds.Left ? (chartBounds.Left - node.TPOPosX) / (letterPixel + margin) : 0;
 				for (int k = tprProfile.SplitLetters ? 0 : l; k < tprProfile.TPOsByPrice[price].Count; k++)
 				{
@@ -2593,7 +2547,7 @@ namespace NinjaTrader.Indicator
 					}
 					
 					// mark the open price of the TPO with a triangle
-					if (fixedTextSize && TPOShowOpenPrice && barsData.PriceEquals(price, marketProfilePlus.TPOList[int6].OpenPrice))
+					if (fixedTextSize && TPOShowOpenPrice && barsData.IsEqualTo(price, marketProfilePlus.TPOList[int6].OpenPrice))
 					{
 						num3 = ((num3 % 2 != 0) ? num3 : (num3 + 1));
 						Point[] points = new Point[3]
@@ -3527,7 +3481,7 @@ namespace NinjaTrader.Indicator
 		Color colorOpenAndClose_ = Color.RosyBrown;
 		Color lastPriceHighlightingColor = Color.Yellow;
 		int transparencyAmount = 20;
-		int transparencyOpacity;
+		int transparencyOpacity = 204;	// opacity of the default 20 % transparency
 		
 		int coloredBarWidth = 4;
 		LT_MarketProfilePlus_VolumeBars profileColors_;

@@ -13,7 +13,7 @@ using NinjaTrader.Gui.Chart;
 	public enum EMPPSinglesMode
 	{
 		[Description("Bracket on left")]
-		BracketLeft,
+		Inside,
 		[Description("Bracket on right")]
 		BracketRight,
 		[Description("Disabled")]

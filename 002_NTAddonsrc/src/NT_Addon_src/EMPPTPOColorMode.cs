@@ -13,7 +13,7 @@ using NinjaTrader.Gui.Chart;
 	public enum EMPPTPOColorMode
 	{
 		[Description("Each letter different color")]
-		EachLetterDifferentColor,
+		TPOColors,
 		[Description("All letters same color")]
 		AllLettersSameColor,
 		[Description("As candle bars")]

@@ -13,7 +13,7 @@ using NinjaTrader.Gui.Chart;
 	public enum EMPPVolumeColorMode
 	{
 		[Description("All color#1")]
-		OneColor,
+		Fixed,
 		[Description("Inside VA color#1, outside color#2")]
 		InsideOutsideVA,
 		[Description("Gradient between color#1 and color#2")]

@@ -13,7 +13,7 @@ using NinjaTrader.Gui.Chart;
 	public enum EMPPVolumePosition
 	{
 		[Description("Near TPOs")]
-		NearTPOs,
+		AfterTPOs,
 		[Description("Behind TPOs")]
 		BehindTPOs,
 		[Description("Disabled")]
