@@ -120,7 +120,7 @@ public static class ChartHost
 	/// <summary>A live tick reaches the instrument, the chart's bars, then each indicator.</summary>
 	public static void Feed(ChartControl chart, MarketTick tick)
 	{
-		chart.Bars.Instrument.Ticks.Add(tick);
+		chart.Bars.Instrument.Add(tick);
 		chart.Bars.Add(tick);
 		foreach (NinjaTrader.Indicator.Indicator indicator in chart.Indicators) indicator.ProcessTick(tick);
 		chart.ChartPanel.Invalidate();

@@ -131,6 +131,22 @@ public class MarketProfilePlusTests : IDisposable
 	}
 
 	[Fact]
+	public void LiveTicksGrowTheSessionAndOpenTheNext()
+	{
+		LT_MarketProfilePlus indicator = Run(Host.Ticks("2026-12-07", "08:31:00 6000.00 5", "08:40:00 6000.25 5"));
+		foreach (MarketTick tick in Host.Ticks("2026-12-07", "09:05:00 6001.00 5", "09:06:00 6001.25 5"))
+			ChartHost.Feed(indicator.ChartControl, tick);
+		foreach (MarketTick tick in Host.Ticks("2026-12-08", "08:31:00 6010.00 5", "08:32:00 6010.25 5"))
+			ChartHost.Feed(indicator.ChartControl, tick);
+		Paint(indicator.ChartControl);
+
+		MarketProfilePlusData data = Data(indicator);
+		Assert.Equal(2, data.SessionList.Count);
+		Assert.Equal("B", Letters(indicator, data.SessionList[0], 6001.00));
+		Assert.Equal(new[] { 6010.00, 6010.25 }, new[] { data.SessionList[1].Low, data.SessionList[1].High });
+	}
+
+	[Fact]
 	public void InitialBalanceIsTheFirstTwoTposAndOpeningRangeTheFirstTwoMinutes()
 	{
 		List<MarketTick> ticks = Host.Ticks("2026-12-07", "08:30:30 6000.50 5", "08:31:30 6001.00 5", "08:45:00 6002.00 5",

@@ -102,8 +102,22 @@ namespace NinjaTrader.Cbi
 		public string FullName { get; private set; }
 		public MasterInstrument MasterInstrument { get; private set; }
 
+		readonly List<Bars> liveBars = new List<Bars>();
+
 		/// <summary>The ticks this instrument has received so far; bars of every period are built from them.</summary>
 		public List<MarketTick> Ticks { get; private set; }
+
+		/// <summary>A live tick reaches the instrument: it is kept, and the bars loaded up to the present take it.</summary>
+		public void Add(MarketTick tick)
+		{
+			Ticks.Add(tick);
+			foreach (Bars bars in liveBars) bars.Add(tick);
+		}
+
+		internal void KeepUpdated(Bars bars)
+		{
+			liveBars.Add(bars);
+		}
 
 		public static Instrument GetInstrument(string fullName)
 		{

@@ -195,6 +195,9 @@ namespace NinjaTrader.Data
 			foreach (MarketTick tick in instrument.Ticks)
 				if (tick.Time.Date >= from.Date && tick.Time.Date <= to.Date)
 					result.Add(tick);
+			// bars loaded up to the present day go on taking the live ticks
+			if (instrument.Ticks.Count == 0 || to.Date >= instrument.Ticks[instrument.Ticks.Count - 1].Time.Date)
+				instrument.KeepUpdated(result);
 			return result;
 		}
 
