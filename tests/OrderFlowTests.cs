@@ -479,4 +479,36 @@ public class OrderFlowTests
 			i => { i.TradeFilterMode = mode; i.TradeFilterSize = 5; });
 		Assert.Equal(kept, Flow(indicator).XXHiLc(0).Volume.Sum());
 	}
+
+	[Fact]
+	public void ActivationDialogTakesAFullKeySavesItAndTheCheckAgainRefusesIt()
+	{
+		string key = new string('K', 112), userCode = null;
+		bool okForShortKey = true, checkedAgain = true;
+		MarketProfitPack.Common.RedrawHandler check = valid => checkedAgain = valid;
+		Timer timer = new Timer { Interval = 50 };
+		timer.Tick += (sender, e) =>
+		{
+			Form dialog = Application.OpenForms.OfType<MarketProfitPack.UI.DlgActivation>().FirstOrDefault(form => form.Visible);
+			if (dialog == null) return;
+			timer.Stop();
+			userCode = ((TextBox)Host.GetField(dialog, "tbUserCode")).Text;
+			TextBox activationKey = (TextBox)Host.GetField(dialog, "tbActivationKey");
+			Button ok = (Button)Host.GetField(dialog, "btnOK");
+			activationKey.Text = key.Substring(1);
+			okForShortKey = ok.Enabled;
+			activationKey.Text = key;
+			ok.PerformClick();
+		};
+		PackGlobals.CheckLicense += check;
+		timer.Start();
+		try { PackGlobals.umIqbTy(false); }
+		finally { PackGlobals.CheckLicense -= check; }
+
+		Assert.False(string.IsNullOrEmpty(userCode));
+		Assert.False(okForShortKey);
+		Assert.Equal(key, LbzTOk.LicenseKeyFile.ReadLicenseKeyByDiskFile());
+		Assert.False(checkedAgain);
+		LbzTOk.LicenseKeyFile.DeleteLicenseKeyOnDiskFile();
+	}
 }
