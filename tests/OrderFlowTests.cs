@@ -501,6 +501,7 @@ public class OrderFlowTests
 			ok.PerformClick();
 		};
 		PackGlobals.CheckLicense += check;
+		Directory.CreateDirectory(Path.GetDirectoryName(LbzTOk.LicenseKeyFile.Path));	// another test may have removed its user data folder
 		timer.Start();
 		try { PackGlobals.umIqbTy(false); }
 		finally { PackGlobals.CheckLicense -= check; }
