@@ -133,12 +133,8 @@ public class OrderFlowTests
 	[Fact]
 	public void ExampleStartIsRefusedByTheLicenceGate()
 	{
-		List<MarketTick> ticks = ChartHost.LoadTicks(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ES-12-26.txt"));
-		ChartControl chart = ChartHost.Start(ChartHost.Create("LT_OrderFlowChart"), ChartHost.CreateInstrument(),
-			ChartHost.ParsePeriod("5Minute"), ticks.GetRange(0, 500));
-		foreach (MarketTick tick in ticks.GetRange(500, ticks.Count - 500)) ChartHost.Feed(chart, tick);
+		ChartControl chart = Host.StartExample("LT_OrderFlowChart");
 		LT_OrderFlowChart indicator = (LT_OrderFlowChart)chart.Indicators[0];
-		Paint(indicator).Dispose();
 
 		Assert.False((bool)Host.GetField(indicator, "LUGEWM"));
 		Assert.StartsWith("Activation key for this indicator is not valid", (string)Host.GetField(indicator, "IHTZy"));
