@@ -113,16 +113,20 @@ public class MarketProfilePlusTests : IDisposable
 		Assert.Equal("A", Letters(indicator, session, 6001.00));
 	}
 
+	/// <summary>TPOs at 6000.00..6001.50: A all of it, B 6000.25..6001.00, C 6000.50; most volume at 6001.00.</summary>
+	static readonly string[] Rotation = { "08:31:00 6000.00 8", "08:40:00 6001.50 1", "09:05:00 6000.25 1", "09:10:00 6001.00 24", "09:35:00 6000.50 1" };
+
 	[Theory]
-	[InlineData(EVACalculation.TPO, 6000.50, 6000.25, 6001.00)]
-	[InlineData(EVACalculation.Volume, 6001.00, 6001.00, 6001.50)]
-	[InlineData(EVACalculation.VWAP, 6000.75, 6000.75, 6001.00)]
-	public void PocAndValueAreaOfEachCalculation(EVACalculation calculation, double poc, double vaLow, double vaHigh)
+	[InlineData(false, EVACalculation.TPO, 6000.50, 6000.25, 6001.00)]
+	[InlineData(false, EVACalculation.Volume, 6001.00, 6001.00, 6001.50)]
+	[InlineData(false, EVACalculation.VWAP, 6000.75, 6000.75, 6001.00)]
+	[InlineData(true, EVACalculation.TPO, 6002.00, 6001.00, 6002.00)]	// the value area grows down from a POC at the high
+	[InlineData(true, EVACalculation.Volume, 6000.00, 6000.00, 6001.00)]	// and up from a POC at the low
+	public void PocAndValueAreaOfEachCalculation(bool pocAtAnEnd, EVACalculation calculation, double poc, double vaLow, double vaHigh)
 	{
-		// TPOs at 6000.00..6001.50: A all of it, B 6000.25..6001.00, C 6000.50; most volume at 6001.00
-		List<MarketTick> ticks = Host.Ticks("2026-12-07", "08:31:00 6000.00 8", "08:40:00 6001.50 1", "09:05:00 6000.25 1",
-			"09:10:00 6001.00 24", "09:35:00 6000.50 1");
-		LT_MarketProfilePlus indicator = Run(ticks);
+		// the rotation, or A 6000.00..6002.00, B 6001.50..6002.00, C 6002.00 with most volume at 6000.00
+		LT_MarketProfilePlus indicator = Run(pocAtAnEnd ? Host.Ticks("2026-12-07", "08:31:00 6000.00 10", "08:40:00 6001.00 6",
+			"08:45:00 6002.00 2", "09:05:00 6001.50 1", "09:10:00 6002.00 2", "09:35:00 6002.00 2") : Host.Ticks("2026-12-07", Rotation));
 
 		TPOProfile session = Assert.Single(Data(indicator).SessionList);
 		Assert.Equal(poc, session.POC[(int)calculation]);

@@ -282,7 +282,7 @@ namespace uzLbxZ
 							}
 						}
 					}
-					else if (upSteps >= downSteps && !tickHelper.IsEqualTo(low, profile.Low))
+					else if ((upSteps >= downSteps || tickHelper.IsEqualTo(high, profile.High)) && !tickHelper.IsEqualTo(low, profile.Low))
 					{
 						if (downSteps >= upSteps && !tickHelper.IsEqualTo(high, profile.High))
 						{
@@ -304,7 +304,7 @@ namespace uzLbxZ
 							volume += downVolume;
 							low = nextLow;
 							downSteps += downCount;
-							continue;
+							if (!tickHelper.IsEqualTo(high, profile.High)) continue;
 						}
 					}
 					else
@@ -312,7 +312,7 @@ namespace uzLbxZ
 						volume += upVolume;
 						high = nextHigh;
 						upSteps += upCount;
-						continue;
+						if (!tickHelper.IsEqualTo(low, profile.Low)) continue;
 					}
 					if (!firstDone && high > 0.0)
 					{
