@@ -168,13 +168,7 @@ public class MarketProfilePlusTests : IDisposable
 	[Fact]
 	public void ExampleStartIsRefusedByTheLicenceGate()
 	{
-		List<MarketTick> ticks = ChartHost.LoadTicks(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ES-12-26.txt"));
-		ChartControl chart = ChartHost.Start(ChartHost.Create("LT_MarketProfilePlus"), ChartHost.CreateInstrument(),
-			ChartHost.ParsePeriod("5Minute"), ticks.GetRange(0, 500));
-		foreach (MarketTick tick in ticks.GetRange(500, ticks.Count - 500)) ChartHost.Feed(chart, tick);
-		Paint(chart);
-
-		LT_MarketProfilePlus indicator = (LT_MarketProfilePlus)chart.Indicators[0];
+		LT_MarketProfilePlus indicator = (LT_MarketProfilePlus)Host.StartExample("LT_MarketProfilePlus").Indicators[0];
 		Assert.False((bool)Host.GetField(indicator, "licenseValid"));
 		Assert.Contains("activation key is invalid", (string)Host.GetField(indicator, "ErrorMessage"));
 		Assert.Null(Data(indicator));
