@@ -1,4 +1,7 @@
 using System;
+using System.ComponentModel;
+using System.Linq;
+using System.Windows.Forms;
 using System.Reflection;
 using System.Windows.Forms;
 using iKEumy;
@@ -59,5 +62,18 @@ static class LTPack
 			if (method != null) return method.Invoke(target, args);
 		}
 		throw new MissingMethodException(target.GetType().Name, name);
+	}
+
+	/// <summary>The drop-down item of the menu or toolbar with the tool tip.</summary>
+	public static ToolStripDropDownItem Item(ToolStripItemCollection items, string toolTip)
+	{
+		return (ToolStripDropDownItem)items.Cast<ToolStripItem>().First(item => item.ToolTipText == toolTip);
+	}
+
+	/// <summary>Opens a drop-down as a click on its button does, and gives its item of the tag.</summary>
+	public static ToolStripMenuItem Open(ToolStripDropDownItem button, int tag)
+	{
+		Call(button.DropDown, "OnOpening", new CancelEventArgs());
+		return (ToolStripMenuItem)button.DropDown.Items[tag];
 	}
 }

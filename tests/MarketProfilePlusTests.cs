@@ -148,18 +148,6 @@ public class MarketProfilePlusTests : IDisposable
 		}
 	}
 
-	static ToolStripDropDownItem Item(ToolStripItemCollection items, string toolTip)
-	{
-		return (ToolStripDropDownItem)items.Cast<ToolStripItem>().First(item => item.ToolTipText == toolTip);
-	}
-
-	/// <summary>Opens a drop-down as a click on its button does, and gives its item of the tag.</summary>
-	static ToolStripMenuItem Open(ToolStripDropDownItem button, int tag)
-	{
-		LTPack.Call(button.DropDown, "OnOpening", new CancelEventArgs());
-		return (ToolStripMenuItem)button.DropDown.Items[tag];
-	}
-
 	static void Press(LT_MarketProfilePlus indicator, Keys keys)
 	{
 		LTPack.Call(indicator.ChartControl.ChartPanel, "OnKeyDown", new KeyEventArgs(keys));
@@ -447,7 +435,7 @@ public class MarketProfilePlusTests : IDisposable
 
 		Press(indicator, Keys.Shift | Keys.D);
 		Assert.Single(data.SessionList);
-		Open(Item(indicator.ChartControl.ContextMenuStrip.Items, "Market Profile Plus actions"), 5).PerformClick();
+		LTPack.Open(LTPack.Item(indicator.ChartControl.ContextMenuStrip.Items, "Market Profile Plus actions"), 5).PerformClick();
 		Assert.Equal(new[] { 0, 2, 4 }, data.SessionList.Select(session => session.FirstIndex));
 	}
 
@@ -465,7 +453,7 @@ public class MarketProfilePlusTests : IDisposable
 		{
 			PropertyInfo setting = typeof(LT_MarketProfilePlus).GetProperty(shown[i]);
 			bool was = (bool)setting.GetValue(indicator);
-			ToolStripMenuItem item = Open(Item(toolbar, "Visibility settings"), i);
+			ToolStripMenuItem item = LTPack.Open(LTPack.Item(toolbar, "Visibility settings"), i);
 			Assert.Equal(was, item.Checked);
 			item.PerformClick();
 			Assert.Equal(!was, setting.GetValue(indicator));
@@ -478,15 +466,15 @@ public class MarketProfilePlusTests : IDisposable
 		{
 			object target = entry[1] == "ColorMode" ? (object)indicator.VolumeBars : indicator;
 			PropertyInfo setting = target.GetType().GetProperty(entry[1]);
-			ToolStripDropDownItem button = Item(menu, entry[0]);
+			ToolStripDropDownItem button = LTPack.Item(menu, entry[0]);
 			int next = ((int)setting.GetValue(target) + 1) % button.DropDown.Items.Count;
-			Open(button, next).PerformClick();
+			LTPack.Open(button, next).PerformClick();
 			Assert.Equal(next, (int)setting.GetValue(target));
 		}
 
 		// the actions work on the session under the mouse
 		PointAt(indicator, 0, 6000.00);
-		Open(Item(menu, "Market Profile Plus actions"), 0).PerformClick();
+		LTPack.Open(LTPack.Item(menu, "Market Profile Plus actions"), 0).PerformClick();
 		Assert.True(Data(indicator).SessionList[0].SplitLetters);
 	}
 

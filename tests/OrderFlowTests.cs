@@ -258,18 +258,6 @@ public class OrderFlowTests
 		}
 	}
 
-	static ToolStripDropDownItem Item(ToolStripItemCollection items, string toolTip)
-	{
-		return (ToolStripDropDownItem)items.Cast<ToolStripItem>().First(item => item.ToolTipText == toolTip);
-	}
-
-	/// <summary>Opens a drop-down as a click on its button does, and gives its item of the tag.</summary>
-	static ToolStripMenuItem Open(ToolStripDropDownItem button, int tag)
-	{
-		LTPack.Call(button.DropDown, "OnOpening", new CancelEventArgs());
-		return (ToolStripMenuItem)button.DropDown.Items[tag];
-	}
-
 	[Fact]
 	public void ToolbarAndContextMenuSetTheViewModesAndTheVisibilitySettings()
 	{
@@ -277,11 +265,11 @@ public class OrderFlowTests
 		ChartControl chart = indicator.ChartControl;
 		ToolStripItemCollection toolbar = ((ToolStrip)chart.Controls.Find("tsrTool", false)[0]).Items, menu = chart.ContextMenuStrip.Items;
 
-		Open(Item(toolbar, "Footprint view mode"), (int)EOFCViewMode.GraduatedVolume).PerformClick();
+		LTPack.Open(LTPack.Item(toolbar, "Footprint view mode"), (int)EOFCViewMode.GraduatedVolume).PerformClick();
 		Assert.Equal(EOFCViewMode.GraduatedVolume, indicator.FootprintViewMode);
-		Assert.Equal("Graduated volume", Item(toolbar, "Footprint view mode").Text);
+		Assert.Equal("Graduated volume", LTPack.Item(toolbar, "Footprint view mode").Text);
 		Assert.Equal(68, chart.BarSpaceIntern);
-		Open(Item(menu, "Action Bar view mode"), (int)EOFCViewMode.BidAsk).PerformClick();
+		LTPack.Open(LTPack.Item(menu, "Action Bar view mode"), (int)EOFCViewMode.BidAsk).PerformClick();
 		Assert.Equal(EOFCViewMode.BidAsk, indicator.ActionBarViewMode);
 
 		string[] settings = ("TotalsShowSessionLetter TotalsShowAsk TotalsShowBid TotalsShowDelta TotalsShowMaximumDelta TotalsShowMinimumDelta " +
@@ -292,12 +280,12 @@ public class OrderFlowTests
 		{
 			PropertyInfo setting = typeof(LT_OrderFlowChart).GetProperty(settings[i]);
 			bool shown = (bool)setting.GetValue(indicator);
-			ToolStripMenuItem item = Open(Item(menu, "Visibility settings"), i);
+			ToolStripMenuItem item = LTPack.Open(LTPack.Item(menu, "Visibility settings"), i);
 			Assert.Equal(shown, item.Checked);
 			item.PerformClick();
 			Assert.Equal(!shown, setting.GetValue(indicator));
 		}
-		Assert.Equal(24, Item(toolbar, "Visibility settings").DropDown.Items.Count);
+		Assert.Equal(24, LTPack.Item(toolbar, "Visibility settings").DropDown.Items.Count);
 	}
 
 	static void Press(Control panel, string mouseEvent, int x, int y, Keys keys)
