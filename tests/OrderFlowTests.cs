@@ -158,11 +158,14 @@ public class OrderFlowTests
 	[InlineData("2Range")]
 	public void HistoryReplaysTheTicksIntoEachBar(string period)
 	{
+		// the session's last tick and volume bars are partial; the next session's trades are its own
 		List<MarketTick> ticks = Trades("08:30:10 6000 1", "08:31:10 6000.5 2", "08:33:10 6000.25 3", "08:35:00 6001 1",
-			"08:37:10 5999.5 2", "08:41:10 5999.75 6", "08:42:10 6000 1");
-		LT_OrderFlowChart indicator = Start(period, ticks);
+			"08:37:10 5999.5 2", "08:41:10 5999.75 6", "08:42:10 6000 2");
+		LT_OrderFlowChart indicator = Start(period, ticks.Concat(Host.Ticks("2026-12-08", "08:30:10 6001 1", "08:31:10 6001.25 2")).ToList());
+		// a live trade that completes a volume bar and opens the next
+		ChartHost.Feed(indicator.ChartControl, Host.Ticks("2026-12-08", "08:33:10 6001 3")[0]);
 
-		Assert.True(indicator.Bars.Count > 2);
+		Assert.True(indicator.Bars.Count > 3);
 		for (int bar = 0; bar < indicator.Bars.Count; bar++)
 			Assert.Equal(indicator.Bars.GetVolume(bar), Flow(indicator).XXHiLc(bar).Volume.Sum());
 		SortedList<double, long[]> session = Flow(indicator).ufEJOMy(0).utyZvZ;

@@ -1570,6 +1570,11 @@ namespace NinjaTrader.Indicator {
 					tradeVolume = 1L;
 				}
 
+				// a tick or volume bar ends at its last trade: a later trade (a new session's) is left for a later bar
+				if ((UjYxjw.IndicatorBars.Period.Id == PeriodType.Tick || UjYxjw.IndicatorBars.Period.Id == PeriodType.Volume) && tradeTime > barTime) {
+					break;
+				}
+
 				if (UjYxjw.IndicatorBars.Period.Id == PeriodType.Volume) {
 					if (carriedVolume > 0) {
 						tradeVolume = Math.Min (carriedVolume, UjYxjw.IndicatorBars.Period.Value);

@@ -148,6 +148,9 @@ namespace NinjaTrader.Data
 		public BarsType BarsType { get; private set; }
 		public int Count { get { return bars.Count; } }
 
+		/// <summary>The first bar that the last tick went into: a volume bar's trade can go on into the next bars.</summary>
+		internal int FirstBarOfTick { get; private set; }
+
 		/// <summary>The bar the indicator is processing now.</summary>
 		public int CurrentBar { get; set; }
 
@@ -212,6 +215,7 @@ namespace NinjaTrader.Data
 			DateTime time = BarTime(tick.Time, sessionBegin, sessionEnd);
 			bool opened = false;
 			long volume = tick.Volume;
+			FirstBarOfTick = -1;
 			do
 			{
 				Bar last = bars.Count > 0 ? bars[bars.Count - 1] : null;
@@ -221,6 +225,7 @@ namespace NinjaTrader.Data
 					bars.Add(last);
 					opened = true;
 				}
+				if (FirstBarOfTick < 0) FirstBarOfTick = bars.Count - 1;
 				long part = Period.Id == PeriodType.Volume ? Math.Min(volume, Period.Value - last.Volume) : volume;
 				last.Time = time;
 				last.High = Math.Max(last.High, tick.Price);

@@ -255,12 +255,12 @@ namespace NinjaTrader.Indicator
 			OnMarketData(new MarketDataEventArgs(MarketDataType.Last, tick.Price, tick.Volume, tick.Time));
 			for (int s = 0; s < barsArray.Count; s++)
 			{
-				// a trade can open several volume bars: each new bar is updated in turn
+				// a trade can complete a volume bar and open the next ones: each bar it went into is updated in turn
 				int count = barsArray[s].Count, seen = seenCounts[s];
 				seenCounts[s] = count;
-				FirstTickOfBar = count != seen;
-				for (int bar = FirstTickOfBar ? seen : count - 1; bar < count; bar++)
+				for (int bar = barsArray[s].FirstBarOfTick; bar < count; bar++)
 				{
+					FirstTickOfBar = bar >= seen;
 					if (!CalculateOnBarClose) Process(s, bar);
 					else if (FirstTickOfBar && bar > 0) Process(s, bar - 1);
 				}
