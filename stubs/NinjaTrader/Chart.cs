@@ -89,6 +89,7 @@ namespace NinjaTrader.Gui.Chart
 			VerticalGridLines = true;
 			ChartPanel = new Panel { Dock = DockStyle.Fill };
 			ChartPanel.Paint += (sender, e) => PaintChart(e.Graphics);
+			ChartPanel.MouseDown += (sender, e) => ChartPanel.Focus();   // a click gives the chart the keys, as in NinjaTrader
 			Controls.Add(ChartPanel);
 			Controls.Add(new ToolStrip { Name = "tsrTool", Dock = DockStyle.Top });
 			ContextMenuStrip = new ContextMenuStrip();
