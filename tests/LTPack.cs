@@ -76,4 +76,19 @@ static class LTPack
 		Call(button.DropDown, "OnOpening", new CancelEventArgs());
 		return (ToolStripMenuItem)button.DropDown.Items[tag];
 	}
+
+	/// <summary>Each item of the Show drop-down, in turn, is checked as its setting is and, clicked, turns it over.</summary>
+	public static void ClickEachSetting(object indicator, ToolStripDropDownItem show, string settings)
+	{
+		string[] names = settings.Split(' ');
+		for (int i = 0; i < names.Length; i++)
+		{
+			PropertyInfo setting = indicator.GetType().GetProperty(names[i]);
+			bool shown = (bool)setting.GetValue(indicator);
+			ToolStripMenuItem item = Open(show, i);
+			Xunit.Assert.Equal(shown, item.Checked);
+			item.PerformClick();
+			Xunit.Assert.Equal(!shown, setting.GetValue(indicator));
+		}
+	}
 }

@@ -446,18 +446,10 @@ public class MarketProfilePlusTests : IDisposable
 		ChartControl chart = indicator.ChartControl;
 		ToolStripItemCollection toolbar = ((ToolStrip)chart.Controls.Find("tsrTool", false)[0]).Items, menu = chart.ContextMenuStrip.Items;
 
-		string[] shown = ("ShowHLines ShowVLines ShowTPO ShowVirginLinesVA1 ShowVirginLinesVA2 ShowVirginSingles AdaptivePOCSize " +
+		LTPack.ClickEachSetting(indicator, LTPack.Item(toolbar, "Visibility settings"),
+			"ShowHLines ShowVLines ShowTPO ShowVirginLinesVA1 ShowVirginLinesVA2 ShowVirginSingles AdaptivePOCSize " +
 			"AdaptiveVolumeHistogramSize ShowMean HighlightLastPrice DBShow ShowCumulativeSession TPOShowOpenChar TPOShowCloseChar " +
-			"TPOShowOpenPrice TPOCharsByTime").Split(' ');
-		for (int i = 0; i < shown.Length; i++)
-		{
-			PropertyInfo setting = typeof(LT_MarketProfilePlus).GetProperty(shown[i]);
-			bool was = (bool)setting.GetValue(indicator);
-			ToolStripMenuItem item = LTPack.Open(LTPack.Item(toolbar, "Visibility settings"), i);
-			Assert.Equal(was, item.Checked);
-			item.PerformClick();
-			Assert.Equal(!was, setting.GetValue(indicator));
-		}
+			"TPOShowOpenPrice TPOCharsByTime");
 
 		// each mode menu sets its setting to the entry clicked
 		foreach (string[] entry in ("Volume profile position:VolumePosition,VA/POC type #1:VA1Type,VA/POC type #2:VA2Type," +

@@ -275,19 +275,11 @@ public class OrderFlowTests
 		LTPack.Open(LTPack.Item(menu, "Action Bar view mode"), (int)EOFCViewMode.BidAsk).PerformClick();
 		Assert.Equal(EOFCViewMode.BidAsk, indicator.ActionBarViewMode);
 
-		string[] settings = ("TotalsShowSessionLetter TotalsShowAsk TotalsShowBid TotalsShowDelta TotalsShowMaximumDelta TotalsShowMinimumDelta " +
+		LTPack.ClickEachSetting(indicator, LTPack.Item(menu, "Visibility settings"),
+			"TotalsShowSessionLetter TotalsShowAsk TotalsShowBid TotalsShowDelta TotalsShowMaximumDelta TotalsShowMinimumDelta " +
 			"TotalsShowCumulativeDelta TotalsShowCumulativeDeltaVolumeRatio TotalsShowVolume TotalsShowCumulativeVolume LeftShowPrice " +
 			"LeftShowTickTotalVolume LeftShowTickHistogram LeftShowHistogramBidFirst ActionBarShow ActionBarHideOnHistorical DrawCandleBars " +
-			"DrawGridLines DrawUnfinishedBusiness DrawInsideZeroBidAsk DrawInsideSameBidAsk VAShowPOCLine VAShowVA1Lines VAShowVA2Lines").Split(' ');
-		for (int i = 0; i < settings.Length; i++)
-		{
-			PropertyInfo setting = typeof(LT_OrderFlowChart).GetProperty(settings[i]);
-			bool shown = (bool)setting.GetValue(indicator);
-			ToolStripMenuItem item = LTPack.Open(LTPack.Item(menu, "Visibility settings"), i);
-			Assert.Equal(shown, item.Checked);
-			item.PerformClick();
-			Assert.Equal(!shown, setting.GetValue(indicator));
-		}
+			"DrawGridLines DrawUnfinishedBusiness DrawInsideZeroBidAsk DrawInsideSameBidAsk VAShowPOCLine VAShowVA1Lines VAShowVA2Lines");
 		Assert.Equal(24, LTPack.Item(toolbar, "Visibility settings").DropDown.Items.Count);
 	}
 
