@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using System.Reflection;
@@ -90,5 +91,12 @@ static class LTPack
 			item.PerformClick();
 			Xunit.Assert.Equal(!shown, setting.GetValue(indicator));
 		}
+	}
+
+	/// <summary>A colour, pen or font as a string, so that a setting read back can be compared with the one saved.</summary>
+	public static string Describe(object value)
+	{
+		return value is Pen ? ((Pen)value).Color.ToArgb() + " " + ((Pen)value).Width + " " + ((Pen)value).DashStyle
+			: value is Font ? ((Font)value).Name + " " + ((Font)value).Size + " " + ((Font)value).Style : ((Color)value).ToArgb().ToString();
 	}
 }

@@ -486,8 +486,6 @@ public class MarketProfilePlusTests : IDisposable
 	public void ColoursPensAndFontRoundTripThroughTheirXmlStrings()
 	{
 		LT_MarketProfilePlus saved = new LT_MarketProfilePlus(), loaded = new LT_MarketProfilePlus();
-		Func<object, string> describe = value => value is Pen ? ((Pen)value).Color.ToArgb() + " " + ((Pen)value).Width + " " + ((Pen)value).DashStyle
-			: value is Font ? ((Font)value).Name + " " + ((Font)value).Size + " " + ((Font)value).Style : ((Color)value).ToArgb().ToString();
 		int n = 0;
 		foreach (Func<LT_MarketProfilePlus, object> part in new Func<LT_MarketProfilePlus, object>[] { i => i, i => i.VolumeBars, i => i.ColorsIB, i => i.ColorsVA })
 		{
@@ -501,8 +499,8 @@ public class MarketProfilePlusTests : IDisposable
 				settings[k].SetValue(part(saved), settings[k].PropertyType == typeof(Color) ? color : settings[k].PropertyType == typeof(Pen)
 					? (object)new Pen(color, 3) { DashStyle = System.Drawing.Drawing2D.DashStyle.Dot } : new Font(FontFamily.GenericSerif, 9, FontStyle.Italic));
 				strings[k].SetValue(part(loaded), strings[k].GetValue(part(saved)));
-				Assert.NotEqual(describe(settings[k].GetValue(part(new LT_MarketProfilePlus()))), describe(settings[k].GetValue(part(loaded))));
-				Assert.Equal(describe(settings[k].GetValue(part(saved))), describe(settings[k].GetValue(part(loaded))));
+				Assert.NotEqual(LTPack.Describe(settings[k].GetValue(part(new LT_MarketProfilePlus()))), LTPack.Describe(settings[k].GetValue(part(loaded))));
+				Assert.Equal(LTPack.Describe(settings[k].GetValue(part(saved))), LTPack.Describe(settings[k].GetValue(part(loaded))));
 			}
 		}
 		Assert.Equal(29, n);

@@ -365,8 +365,6 @@ public class OrderFlowTests
 	public void ColoursPensAndFontsRoundTripThroughTheirXmlStrings()
 	{
 		LT_OrderFlowChart saved = new LT_OrderFlowChart(), loaded = new LT_OrderFlowChart();
-		Func<object, string> describe = value => value is Pen ? ((Pen)value).Color.ToArgb() + " " + ((Pen)value).Width + " " + ((Pen)value).DashStyle
-			: value is Font ? ((Font)value).Name + " " + ((Font)value).Size + " " + ((Font)value).Style : ((Color)value).ToArgb().ToString();
 		int n = 0;
 		foreach (PropertyInfo xml in typeof(LT_OrderFlowChart).GetProperties().Where(p => p.Name.EndsWith("Xml")))
 		{
@@ -375,8 +373,8 @@ public class OrderFlowTests
 			setting.SetValue(saved, setting.PropertyType == typeof(Color) ? color : setting.PropertyType == typeof(Pen)
 				? (object)new Pen(color, 3) { DashStyle = DashStyle.Dot } : new Font(FontFamily.GenericSerif, 9 + n, FontStyle.Italic));
 			xml.SetValue(loaded, xml.GetValue(saved));
-			Assert.NotEqual(describe(setting.GetValue(new LT_OrderFlowChart())), describe(setting.GetValue(loaded)));
-			Assert.Equal(describe(setting.GetValue(saved)), describe(setting.GetValue(loaded)));
+			Assert.NotEqual(LTPack.Describe(setting.GetValue(new LT_OrderFlowChart())), LTPack.Describe(setting.GetValue(loaded)));
+			Assert.Equal(LTPack.Describe(setting.GetValue(saved)), LTPack.Describe(setting.GetValue(loaded)));
 		}
 		Assert.Equal(17, n);
 	}
