@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
-using System.Windows.Forms;
 using System.Reflection;
 using System.Windows.Forms;
 using iKEumy;
