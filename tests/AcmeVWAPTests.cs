@@ -61,6 +61,17 @@ public class AcmeVWAPTests
 	}
 
 	[Fact]
+	public void LiveNewSessionVwapTakesNoBarOfTheSessionBefore()
+	{
+		AcmeVWAPValueChannel indicator = Run(Host.Ticks("2026-12-07", "09:00:00 6000 10", "09:01:10 6004 1"));
+		foreach (MarketTick tick in Host.Ticks("2026-12-08", "09:00:10 6020 1", "09:01:10 6022 1", "09:02:10 6024 1"))
+			ChartHost.Feed(indicator.ChartControl, tick);
+
+		// the new session's bars alone: (6020 + 6022) / 2
+		Assert.Equal(6021, (double)Host.GetField(indicator, "cVWAP"));
+	}
+
+	[Fact]
 	public void SessionSplitStartsARegularHoursChannelAtTheOpen()
 	{
 		List<MarketTick> ticks = Host.Ticks("2026-12-07", "17:30:00 6000 1", "18:00:00 6004 1");

@@ -201,6 +201,8 @@ namespace NinjaTrader.Indicator
 			if (channelBrush != null) 		channelBrush.Dispose();
 			if (sessionLevelPen != null) 	sessionLevelPen.Dispose();
 			if (nakedLevelPen != null) 		nakedLevelPen.Dispose();
+			if (formatLeft != null) 		formatLeft.Dispose();
+			if (formatCenter != null) 		formatCenter.Dispose();
 		}
 		
 		/// <summary>
@@ -304,7 +306,7 @@ namespace NinjaTrader.Indicator
 					{
 						Calculate(CurrentBar, Typical[0], Volume[0], High[0], Low[0]);
 					} else if (resolution == AVWAPResolution.High) {
-						if (FirstTickOfBar && current != null && CurrentBars[0] > 0) 
+						if (FirstTickOfBar && current != null && CurrentBars[0] > 0 && !doCalculation) // a bar before a new anchor is not its own
 						{
 							Calculate(CurrentBar - 1, Typical[1], Volume[1], High[1], Low[1]);
 						} else {
@@ -410,15 +412,13 @@ namespace NinjaTrader.Indicator
 				
 				if (current != null) 
 				{
-					GregorianCalendar gc = new GregorianCalendar(GregorianCalendarTypes.Localized);
+					// the first day of each one's week, so a week running into January stays one week
+					DateTime cws = current.AnchorTime.Date.AddDays(-(((int)current.AnchorTime.DayOfWeek - (int)weekStartDay + 7) % 7)),
+							bws = Time[0].Date.AddDays(-(((int)Time[0].DayOfWeek - (int)weekStartDay + 7) % 7));
 					
-					int cws = gc.GetWeekOfYear(current.AnchorTime, CalendarWeekRule.FirstDay, weekStartDay),
-							bws = gc.GetWeekOfYear(Time[0], CalendarWeekRule.FirstDay, weekStartDay);
+					bool newWeek = cws < bws;
 					
-					bool newYear = cws > bws && current.AnchorTime.Year < Time[0].Year,
-							newWeek = cws < bws && current.AnchorTime.Year == Time[0].Year;
-					
-					if (newWeek || newYear) {
+					if (newWeek) {
 						// weekly
 						DropAnchor(CurrentBars[0]);
 						performCalculation = true;
