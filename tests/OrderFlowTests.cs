@@ -143,6 +143,18 @@ public class OrderFlowTests
 	}
 
 	[Fact]
+	public void AChartItCannotUseIsLeftAsItWas()
+	{
+		LT_OrderFlowChart indicator = (LT_OrderFlowChart)ChartHost.Create("LT_OrderFlowChart");
+		ChartControl chart = ChartHost.Start(indicator, ChartHost.CreateInstrument(), ChartHost.ParsePeriod("4Renko"), Trades("08:30:10 6000 1", "08:31:10 6002 1"));
+		int barWidth = chart.BarWidth;
+		Color background = chart.BackColor;
+		indicator.Terminate();
+		Assert.Equal(barWidth, chart.BarWidth);
+		Assert.Equal(background, chart.BackColor);
+	}
+
+	[Fact]
 	public void LiveTradesAddUpAtTheBidAndAtTheAskOfEachPrice()
 	{
 		LT_OrderFlowChart indicator = Start("5Minute", Trades("08:30:10 6000 1"), i => i.DeltaCalcMode = EDeltaCalculationMode.BidAsk);
@@ -426,6 +438,28 @@ public class OrderFlowTests
 		Assert.Equal(new[] { low, high, 6000.25, 6002 }, ProfileMath.GetValueAreas(prices, EVACalculation.Volume, 68, 95, algorithm, poc, profile));
 	}
 
+	[Fact]
+	public void ValueAreaStepsOverAnEmptyPriceOfAFractionalTick()
+	{
+		NinjaTrader.Cbi.Instrument instrument = ChartHost.CreateInstrument();
+		instrument.MasterInstrument.TickSize = 0.1;
+		cWBlEhZ.VPProfileBars prices = new cWBlEhZ.VPProfileBars(new ProfileSettings { UseUnitBars = false }, new Bars(instrument, ChartHost.ParsePeriod("1Minute"), null));
+		SortedList<double, long> volumes = new SortedList<double, long> { { 99.9, 2 }, { 100.0, 10 }, { 100.2, 9 } };	// none at 100.1
+		Profiles.PriceProfile profile = new Profiles.PriceProfile(99.9, 100.2, null, volumes);
+
+		Assert.Equal(new[] { 100.0, 100.2, 99.9, 100.2 }, ProfileMath.GetValueAreas(prices, EVACalculation.Volume, 68, 95, EVAAlgorithm.Greedy, 100.0, profile));
+	}
+
+	[Fact]
+	public void PriceDataTakesTheBarsItIsGivenAgain()
+	{
+		cWBlEhZ.VPProfileBars prices = new cWBlEhZ.VPProfileBars(new ProfileSettings { UseUnitBars = false },
+			new Bars(ChartHost.CreateInstrument(), ChartHost.ParsePeriod("1Minute"), null));
+		Bars other = new Bars(ChartHost.CreateInstrument(), ChartHost.ParsePeriod("5Minute"), null);
+		prices.InitVPProfileBars(other);
+		Assert.Same(other, prices.UnitBars);
+	}
+
 	[Theory]
 	[InlineData(ESessionType.Day, 1, false, "08:30", "15:15", 0)]   // the instrument's trading hours
 	[InlineData(ESessionType.Day, 1, true, "09:30", "15:15", 0)]    // the indicator's session times
@@ -444,6 +478,16 @@ public class OrderFlowTests
 		Assert.Equal(time.Date.Add(TimeSpan.Parse(end)).ToUniversalTime(), sessionEnd);
 		Assert.True(sessions.GetSessionBeginEnd(time.AddMinutes(10), out sessionBegin, out sessionEnd, true));
 		Assert.False(sessions.IsNewSession);
+	}
+
+	[Fact]
+	public void WeekSessionsStartWithTheDataOnceTheManagerIsToldSo()
+	{
+		Bars bars = new Bars(ChartHost.CreateInstrument(), ChartHost.ParsePeriod("5Minute"), ChartHost.CreateInstrument().MasterInstrument.Session);
+		foreach (MarketTick tick in Host.Ticks("2026-12-08", "08:30:10 6000 1")) bars.Add(tick);
+		SessionManager sessions = new SessionManager(new ProfileSettings { SessionType = ESessionType.Week, SessionValue = 1 }, bars);
+		sessions.WeekStartsWithData = true;
+		Assert.Equal(new DateTime(2026, 12, 8).ToUniversalTime(), sessions.GetSessionBegin(new DateTime(2026, 12, 8, 10, 0, 0), true));
 	}
 
 	[Theory]

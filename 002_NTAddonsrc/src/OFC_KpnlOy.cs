@@ -1372,7 +1372,8 @@ namespace NinjaTrader.Indicator {
 		{
 			if (eIeFly == false || DBRRn () == false || FontGlobal == null) { return; }
 
-			SizeF textSize = ChartControl.CreateGraphics ().MeasureString ("00000000", FontGlobal);
+			SizeF textSize;
+			using (Graphics graphics = ChartControl.CreateGraphics ()) { textSize = graphics.MeasureString ("00000000", FontGlobal); }
 			leftPriceWidth = (int)(textSize.Width + 5);
 			leftVolumeWidth = (int)(textSize.Width + 5);
 
@@ -1387,7 +1388,8 @@ namespace NinjaTrader.Indicator {
 				actionBarMargin += width + (2 * actionBarGap);
 			}
 
-			int rowHeight = (int)FontGlobal.GetHeight (ChartControl.CreateGraphics ()) + 2;
+			int rowHeight;
+			using (Graphics graphics = ChartControl.CreateGraphics ()) { rowHeight = (int)FontGlobal.GetHeight (graphics) + 2; }
 			totalsPanelHeight = 0;
 			if (TotalsShowAsk == true) { totalsPanelHeight += rowHeight; }
 			if (TotalsShowBid == true) { totalsPanelHeight += rowHeight; }
@@ -2757,7 +2759,7 @@ namespace NinjaTrader.Indicator {
 			nMkmL.DrawLine (penBorder, left, cNALP.Bottom - totalsPanelHeight, left, cNALP.Bottom);
 			nMkmL.DrawLine (penBorder, right, cNALP.Bottom - totalsPanelHeight, right, cNALP.Bottom);
 
-			if (isActionBar == false && barData == null) { return; }
+			if (isActionBar == false && barData == null) { brushLabel.Dispose (); penSeparator.Dispose (); return; }
 
 			for (int i = 0; i < rows.Length; i++) {
 				if (rows [i].Visible == true) {

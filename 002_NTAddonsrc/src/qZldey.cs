@@ -290,6 +290,7 @@ namespace uzLbxZ
             }
             catch
             {
+                throw;	// a tick half applied leaves the bar, session and cumulative values wrong: the host reports it
             }
         }
 

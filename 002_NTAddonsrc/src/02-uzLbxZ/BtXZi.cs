@@ -11,7 +11,7 @@ namespace uzLbxZ
 				{
 					weekStartsWithData = value;
 
-					InitializeStartDates();
+					SetBars(bars);	// the sessions cut from the old week start go too
 				}
 			}
 		}
@@ -85,7 +85,7 @@ namespace uzLbxZ
 			{
 				for(int i=0;i<SessionTimes.Count;i++)
 				{
-					if(time > SessionTimes[i][0] && time <= SessionTimes[i][1])
+					if((bars.Period.Id != NinjaTrader.Data.PeriodType.Tick && time > SessionTimes[i][0] && time <= SessionTimes[i][1]) || (bars.Period.Id == NinjaTrader.Data.PeriodType.Tick && time >= SessionTimes[i][0] && time < SessionTimes[i][1]))
 						return true;
 				}
 
@@ -121,7 +121,7 @@ namespace uzLbxZ
 
 			int overlapIdx = FindSession(time, out begin, out end, addSession);
 			if(!addSession)
-				return begin <= dateTime && dateTime <= end;
+				return begin <= time && time <= end;
 
 			return overlapIdx >= 0;
 		}
@@ -177,7 +177,12 @@ namespace uzLbxZ
 						end = new System.DateTime(local_time.Year, local_time.Month, local_time.Day, settings.SessionEndTime.Hours, settings.SessionEndTime.Minutes, settings.SessionEndTime.Seconds);
 
 						if(settings.SessionEndTime <= settings.SessionStartTime)
-							end = end.AddDays(1);
+						{
+							if(local_time.TimeOfDay <= settings.SessionEndTime)
+								begin = begin.AddDays(-1);	// after midnight: the session began the day before
+							else
+								end = end.AddDays(1);
+						}
 					}
 
 					begin = begin.ToUniversalTime();

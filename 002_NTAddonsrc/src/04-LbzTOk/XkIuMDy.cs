@@ -21,7 +21,7 @@ namespace ukCQMx
 
 		public int BufferOverrun
 		{
-			get { return counter;			}
+			get { return overrunCount;			}
 		}
 
 		public int BufferSize
@@ -33,64 +33,64 @@ namespace ukCQMx
 		{
 			get
 			{
-				return Math.Abs(counter - counter);
+				return (writeWraps - readWraps) * buffer.Length + writeIndex - readIndex;
 			}
 		}
 
 		public bool IsEmpty
 		{
-			get { return counter >= counter && counter == counter;			}
+			get { return readWraps >= writeWraps && readIndex == writeIndex;			}
 		}
 
 		public bool HasItems
 		{
-			get { return counter < counter || counter != counter;			}
+			get { return readWraps < writeWraps || readIndex != writeIndex;			}
 		}
 
 		public RingBuffer(int size)
 		{
 			bufferOverrun = null;
-			counter = 0;
+			writeIndex = 0;
 			buffer = new T[size];
-			counter = 0;
-			counter = 0;
-			counter = 0;
-			counter = 0;
+			readIndex = 0;
+			writeWraps = 0;
+			readWraps = 0;
+			overrunCount = 0;
 		}
 
 		public void Enqueue(T item)
 		{
-			System.Threading.Interlocked.Increment(ref counter);
-			if(counter >= buffer.Length)
+			System.Threading.Interlocked.Increment(ref writeIndex);
+			if(writeIndex >= buffer.Length)
 			{
-				System.Threading.Interlocked.Exchange(ref counter, 0);
-				System.Threading.Interlocked.Increment(ref counter);
-				if(counter - counter > 1)
+				System.Threading.Interlocked.Exchange(ref writeIndex, 0);
+				System.Threading.Interlocked.Increment(ref writeWraps);
+				if(writeWraps - readWraps > 1)
 				{
-					counter++;
+					overrunCount++;
 					if(bufferOverrun != null)
 						bufferOverrun();
 				}
 			}
 
-			buffer[counter] = item;
+			buffer[writeIndex] = item;
 		}
 
 		public T Dequeue()
 		{
-			System.Threading.Interlocked.Increment(ref counter);
-			if(counter >= buffer.Length)
+			System.Threading.Interlocked.Increment(ref readIndex);
+			if(readIndex >= buffer.Length)
 			{
-				System.Threading.Interlocked.Exchange(ref counter, 0);
-				System.Threading.Interlocked.Increment(ref counter);
+				System.Threading.Interlocked.Exchange(ref readIndex, 0);
+				System.Threading.Interlocked.Increment(ref readWraps);
 			}
 
-			T result = buffer[counter];
+			T result = buffer[readIndex];
 
 			return result;
 		}
 
-		private int						counter;
+		private int						writeIndex, readIndex, writeWraps, readWraps, overrunCount;
 		private T[]						buffer;
 		private BufferOverrunHandler	bufferOverrun;
 	}

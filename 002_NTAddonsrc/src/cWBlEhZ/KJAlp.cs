@@ -60,7 +60,7 @@ namespace cWBlEhZ
       int i = 0;
       while (i < SessionTimes.Count)
       {
-        if (dateTime > SessionTimes[i][0] && dateTime <= SessionTimes[i][1])
+        if ((bars.Period.Id != 0 && dateTime > SessionTimes[i][0] && dateTime <= SessionTimes[i][1]) || (bars.Period.Id == 0 && dateTime >= SessionTimes[i][0] && dateTime < SessionTimes[i][1]))
         {
           return true;
         }
@@ -161,7 +161,14 @@ namespace cWBlEhZ
             sessionEnd = new DateTime(dateTime3.Year, dateTime3.Month, dateTime3.Day, settings.SessionEndTime.Hours, settings.SessionEndTime.Minutes, settings.SessionEndTime.Seconds);
             if (settings.SessionEndTime <= settings.SessionStartTime)
             {
-              sessionEnd = sessionEnd.AddDays(1.0);
+              if (dateTime3.TimeOfDay <= settings.SessionEndTime)
+              {
+                sessionStart = sessionStart.AddDays(-1.0);  // after midnight: the session began the day before
+              }
+              else
+              {
+                sessionEnd = sessionEnd.AddDays(1.0);
+              }
             }
           }
           sessionStart = sessionStart.ToUniversalTime();
@@ -320,7 +327,7 @@ namespace cWBlEhZ
         if (value != weekStartsWithData)
         {
           weekStartsWithData = value;
-          InitializeStartDates();
+          SetBars(bars);  // the sessions cut from the old week start go too
         }
       }
     }

@@ -16,8 +16,7 @@ namespace uzLbxZ
 
 		public static int NextRowId()
 		{
-			Interlocked.Increment(ref rowID);
-			return rowID;
+			return Interlocked.Increment(ref rowID);
 		}
 
 		static PackGlobals()

@@ -251,7 +251,7 @@ namespace uzLbxZ
 						upCount++;
 						if (upVolume == 0L)
 						{
-							nextHigh += tickHelper.TickSize;
+							nextHigh = tickHelper.Round(nextHigh + tickHelper.TickSize);
 						}
 					}
 					while (downVolume == 0L && nextLow >= profile.Low)
@@ -261,7 +261,7 @@ namespace uzLbxZ
 						downCount++;
 						if (downVolume == 0L)
 						{
-							nextLow -= tickHelper.TickSize;
+							nextLow = tickHelper.Round(nextLow - tickHelper.TickSize);
 						}
 					}
 					nextHigh = tickHelper.Round(Math.Min(nextHigh, profile.High));

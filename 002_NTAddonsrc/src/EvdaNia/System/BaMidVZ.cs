@@ -105,6 +105,7 @@ namespace cWBlEhZ
 			_internal_precision	= 0;
 			_tick_size			= 0;
 			_price_format		= string.Empty;
+			_unit_bars			= null;
 			IndicatorLoaded		= false;
 		}
 
@@ -164,14 +165,18 @@ namespace cWBlEhZ
 				return result;	// input bars invalid - nothing to do
 			}
 
-			StreamWriter writer = null;
+			TextWriter writer = null;
 			try {
 				// debug logging
 				string	path	= NinjaTrader.Cbi.Core.UserDataDir + @"trace\__bars__.log";
-				if (!File.Exists(path)) {
-					writer = new StreamWriter(path);
-				} else {
-					writer = File.CreateText(path);
+				try {
+					if (!File.Exists(path)) {
+						writer = new StreamWriter(path);
+					} else {
+						writer = File.CreateText(path);
+					}
+				} catch (IOException) {
+					writer = TextWriter.Null;	// no log to be had: the bars are loaded all the same
 				}
 				
 				PeriodType	period		= bars.Period.Id;
@@ -246,7 +251,7 @@ namespace cWBlEhZ
 				}
 				
 				// 调试日志
-				writer.WriteLine(result.ToString());
+				writer.WriteLine(result);
 				writer.Flush();
 				writer.Close();
 				writer.Dispose();
@@ -400,7 +405,7 @@ namespace cWBlEhZ
                 zero	= 0.001;
             } else if (TickSize < 1) {
                 // derive the precision from the length of the tick size text
-                zero	= Math.Pow(10, -(TickSize.ToString().Length - 1));
+                zero	= Math.Pow(10, -(TickDigits + 1));
             }
 			
 			return zero;
@@ -409,8 +414,8 @@ namespace cWBlEhZ
         /// Returns lower or upper price of the value cut off by using the TickDigits constant
 		/// </summary>
 		/// <returns>非舍入值</returns>
-		public double GetLowerPrice(double __val) { return (int)(__val * Math.Pow(10, TickDigits)) * Math.Pow(10, -TickDigits); }
-        public double GetUpperPrice(double __val) { return ((int)(__val * Math.Pow(10, TickDigits)) + 1) * Math.Pow(10, -TickDigits); }
+		public double GetLowerPrice(double __val) { return Math.Floor(Math.Round(__val * Math.Pow(10, TickDigits), 6)) * Math.Pow(10, -TickDigits); }
+        public double GetUpperPrice(double __val) { return (Math.Floor(Math.Round(__val * Math.Pow(10, TickDigits), 6)) + 1) * Math.Pow(10, -TickDigits); }
 
         /// <summary>
         /// Returns a price string format string appropriately constructed for the given TickSize.

@@ -194,9 +194,11 @@ namespace cWBlEhZ {
 								if((tick.AdivYmZ > 0L) && (this.settings.DeltaCalcMode == EDeltaCalculationMode.TicksCount)) {
 									tick.AdivYmZ = Math.Min(1L, tick.AdivYmZ);
 								}
-								this.currentBar.AdivYmZ[side] += tick.AdivYmZ;
-								this.currentBar.CCvdNH[tick.CdhhmBZ][side] += tick.AdivYmZ;
-								this.currentSession.bJZlrl[tick.CdhhmBZ][side] += tick.AdivYmZ;
+								if(side != 2) {	// a neutral tick has no side to count its volume on
+									this.currentBar.AdivYmZ[side] += tick.AdivYmZ;
+									this.currentBar.CCvdNH[tick.CdhhmBZ][side] += tick.AdivYmZ;
+									this.currentSession.bJZlrl[tick.CdhhmBZ][side] += tick.AdivYmZ;
+								}
 								if(tick.CjSzoR || (side != 2 && side != this.lastSide)) {
 									this.runVolume = 0L;
 								}
@@ -225,6 +227,7 @@ namespace cWBlEhZ {
 							}
 						}
 					} catch(Exception) {
+						throw;	// a tick half applied leaves the bar, session and cumulative values wrong: the host reports it
 					}
 				}
 			}
@@ -460,7 +463,9 @@ namespace cWBlEhZ {
 							}
 						}
 					}
-					this.actionBar.CCvdNH[price][side] += volume;
+					if(side != 2) {
+						this.actionBar.CCvdNH[price][side] += volume;
+					}
 					this.actionBar.AdivYmZ = new long[2] { 0L, 0L };
 					this.actionBar.AobsbnZ = new long[6] { 0L, 0L, 0L, 0L, 0L, 0L };
 					foreach(double key in this.actionBar.CCvdNH.Keys) {

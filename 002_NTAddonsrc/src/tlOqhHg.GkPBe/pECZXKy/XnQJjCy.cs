@@ -226,6 +226,7 @@ namespace pECZXKy {
         private Color savedAxisColor;
         private Color savedPenColor;
         private Color savedPen2Color;
+        private bool chartSaved;   // the settings above hold the chart's own: the chart was taken over and is to be given back
 
         #endregion
 
@@ -816,7 +817,7 @@ namespace pECZXKy {
         protected void LRUFfjy() {
             if (!DBRRn()) return;
 
-            if (eIeFly) {
+            if (eIeFly && chartSaved) {
                 if (!kYDlk.ShowBars) {
                     int currentBar = UjYxjw.IndicatorBars.CurrentBar;
                     UjYxjw.IndicatorBars.CurrentBar = UjYxjw.IndicatorBars.Count - 1;
@@ -1250,6 +1251,7 @@ namespace pECZXKy {
                     savedAxisColor = ChartControl.AxisColor;
                     savedPenColor = ChartControl.ChartStyle.Pen.Color;
                     savedPen2Color = ChartControl.ChartStyle.Pen2.Color;
+                    chartSaved = true;
 
                     CreateStringFormats();
                 }
@@ -1427,8 +1429,9 @@ namespace pECZXKy {
 
                 var size = graphics.MeasureString(message, font);
 
-                graphics.FillRectangle(new SolidBrush(Color.FromArgb(100, Color.Yellow)),
-                    rectangle.Right - 12 - size.Width, rectangle.Bottom - 12 - size.Height, size.Width + 4, size.Height + 4);
+                using (var brush2 = new SolidBrush(Color.FromArgb(100, Color.Yellow)))
+                    graphics.FillRectangle(brush2,
+                        rectangle.Right - 12 - size.Width, rectangle.Bottom - 12 - size.Height, size.Width + 4, size.Height + 4);
                 graphics.DrawString(message, font, brush1,
                     rectangle.Right - 10 - size.Width, rectangle.Bottom - 10 - size.Height);
 
@@ -1453,9 +1456,9 @@ namespace pECZXKy {
                 var rect = new Rectangle(rectangle.Right - 7 - (int)size.Width, top,
                         (int)size.Width + 2, (int)size.Height + 2);
 
-                graphics.FillRectangle(new SolidBrush(Color.FromArgb(80, Color.Yellow)), rect);
+                using (var brush2 = new SolidBrush(Color.FromArgb(80, Color.Yellow))) graphics.FillRectangle(brush2, rect);
                 graphics.DrawString(message, font, brush1, rect.Left + 2, rect.Top + 2);
-                graphics.DrawRectangle(new Pen(brush1.Color), rect);
+                using (var pen1 = new Pen(brush1.Color)) graphics.DrawRectangle(pen1, rect);
 
                 brush1.Dispose();
                 font.Dispose();
@@ -1547,8 +1550,8 @@ namespace pECZXKy {
                                     int y1 = (int)(top - size.Height / 2 - 1);
                                     var frame = new Rectangle(x1, y1, (int)(size.Width + 2), (int)(size.Height + 2));
 
-                                    graphics.FillRectangle(new SolidBrush(Color.Yellow), frame);
-                                    graphics.DrawRectangle(new Pen(Color.Black), frame);
+                                    using (var brush3 = new SolidBrush(Color.Yellow)) graphics.FillRectangle(brush3, frame);
+                                    using (var pen2 = new Pen(Color.Black)) graphics.DrawRectangle(pen2, frame);
                                     graphics.DrawString(text2, font1, brush2, x1 + 1, y1 + 1);
 
                                     font1.Dispose();
