@@ -310,6 +310,19 @@ public class MarketProfilePlusTests : IDisposable
 	}
 
 	[Fact]
+	public void VerticalLinesSeparateTheSessionsWhenTheFirstShownBeginsLeftOfTheChart()
+	{
+		List<MarketTick> ticks = new List<MarketTick>();
+		for (int day = 1; day <= 25; day++)	// 18 weekdays, more than the chart shows
+			ticks.AddRange(Host.Ticks("2026-11-" + day.ToString("00"), "08:31:00 6000.00 5", "08:32:00 6010.00 5", "09:01:00 6005.00 5"));
+		LT_MarketProfilePlus indicator = Run(ticks, i => { i.ShowVLines = true; i.ShowCumulativeSession = false; });
+		Bitmap chart = Paint(indicator.ChartControl);
+
+		Assert.True(X(indicator, 10, "Left") < 0 && X(indicator, 10, "Right") > 0);
+		Assert.Equal(Color.FromArgb(191, 191, 191).ToArgb(), chart.GetPixel(X(indicator, 17, "Left") - 1, 300).ToArgb());
+	}
+
+	[Fact]
 	public void VirginLinesRunOnUntilALaterSessionTradesThroughThem()
 	{
 		// 12-07: POC 6002.00 and singles 6000.75..6001.00; 12-08: POC 6011.00; 12-09 trades through 6002.00 only
@@ -480,6 +493,23 @@ public class MarketProfilePlusTests : IDisposable
 		Assert.Equal(Color.Black.ToArgb(), chart.GetPixel(300, 300).ToArgb());
 		Assert.InRange(Host.Count(chart, Over(Color.Black, 204, Color.DimGray)), 10000, 40000);	// the data box
 		Assert.True(Find(chart, Color.White, new Rectangle(100, 30, 100, 170)) >= 0);	// its values
+	}
+
+	[Fact]
+	public void WeekSessionsStartWithTheDataOnceTheTrackerIsToldSo()
+	{
+		Bars bars = new Bars(ChartHost.CreateInstrument(), ChartHost.ParsePeriod("5Minute"), ChartHost.CreateInstrument().MasterInstrument.Session);
+		foreach (MarketTick tick in Host.Ticks("2026-12-08", "08:30:10 6000 1")) bars.Add(tick);
+		cWBlEhZ.SessionTracker sessions = new cWBlEhZ.SessionTracker(new uzLbxZ.ProfileSettings { SessionType = ESessionType.Week, SessionValue = 1 }, bars);
+		sessions.WeekStartsWithData = true;
+		Assert.Equal(new DateTime(2026, 12, 8).ToUniversalTime(), sessions.GetSessionStart(new DateTime(2026, 12, 8, 10, 0, 0)));
+	}
+
+	[Fact]
+	public void IbValuesTypedAboveTheDefaultsAreKept()
+	{
+		LT_MarketProfilePlus.MP_IBValues values = (LT_MarketProfilePlus.MP_IBValues)TypeDescriptor.GetConverter(typeof(LT_MarketProfilePlus.MP_IBValues)).ConvertFrom("2.5; 3.5; 4.5");
+		Assert.Equal(new[] { 2.5, 3.5, 4.5 }, new[] { values.IB1, values.IB2, values.IB3 });
 	}
 
 	[Fact]

@@ -92,7 +92,11 @@ namespace NinjaTrader.Indicator
 						string[] parts = text.Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries);
 						if (parts.Length == 3)
 						{
-							return new MP_IBValues() { IB1 = double.Parse(parts[0].Trim()), IB2 = double.Parse(parts[1].Trim()), IB3 = double.Parse(parts[2].Trim()) };
+							MP_IBValues ibValues = new MP_IBValues() { IB1 = double.Parse(parts[0].Trim()), IB2 = double.Parse(parts[1].Trim()), IB3 = double.Parse(parts[2].Trim()) };
+							// each value is held between the others: set IB2 and IB1 again, now that IB3 no longer holds them at its default
+							ibValues.IB2 = double.Parse(parts[1].Trim());
+							ibValues.IB1 = double.Parse(parts[0].Trim());
+							return ibValues;
 						}
 					}
 					catch
@@ -1664,7 +1668,8 @@ namespace NinjaTrader.Indicator
 				}
 				else
 				{
-					SizeF sizeF = graphics.MeasureString("W", new Font("Courier", (float)fontSize, FontStyle.Regular, GraphicsUnit.Pixel));
+					SizeF sizeF;
+					using (Font font = new Font("Courier", (float)fontSize, FontStyle.Regular, GraphicsUnit.Pixel)) sizeF = graphics.MeasureString("W", font);
 					letterPixel = (int)Math.Floor((double)sizeF.Width) - 1;
 					fixedTextSize = true;
 				}
@@ -1786,7 +1791,9 @@ namespace NinjaTrader.Indicator
 			for (int i = 0; i < visibleSessions.Count; i++)
 			{
 				int x = sessionInfos[visibleSessions[i]].Left + vLineOffset;
-				if (x < chartBounds.Left || x > chartBounds.Right)
+				if (x < chartBounds.Left)
+					continue;
+				if (x > chartBounds.Right)
 					break;
 				
 				chartGraphics.DrawLine(dashPenGray, x, chartBounds.Top + 2, x, chartBounds.Bottom - 2);
@@ -2142,6 +2149,8 @@ namespace NinjaTrader.Indicator
 				RectangleF rectangleF = new RectangleF((float)sessionInfoNode.VolumeCPosX, (float)int3, (float)volLength, (float)pixelLength);
 
 				chartGraphics.FillRectangle(brushtpodcpndtbcn, rectangleF);
+				if (VolumeBars.ColorMode == EMPPVolumeColorMode.HeatMap)
+					brushtpodcpndtbcn.Dispose();
 			}		
 			
 			fillBrushOne.Dispose();
@@ -2527,7 +2536,7 @@ namespace NinjaTrader.Indicator
 					{
 						if (vej && HighlightLastPrice)
 						{
-							chartGraphics.FillRectangle(new SolidBrush(ColorLastPriceHighlight), rectangleF);
+							using (SolidBrush highlight = new SolidBrush(ColorLastPriceHighlight)) chartGraphics.FillRectangle(highlight, rectangleF);
 						}
 						else
 						{
@@ -2538,8 +2547,8 @@ namespace NinjaTrader.Indicator
 					{
 						if (vej && HighlightLastPrice) 
 						{
-							chartGraphics.FillRectangle(new SolidBrush(ColorLastPriceHighlight), rectangleF);
-							chartGraphics.DrawRectangle(new Pen(Color.Black), (int)rectangleF.Left, (int)rectangleF.Top, (int)rectangleF.Width, (int)rectangleF.Height);
+							using (SolidBrush highlight = new SolidBrush(ColorLastPriceHighlight)) chartGraphics.FillRectangle(highlight, rectangleF);
+							using (Pen frame = new Pen(Color.Black)) chartGraphics.DrawRectangle(frame, (int)rectangleF.Left, (int)rectangleF.Top, (int)rectangleF.Width, (int)rectangleF.Height);
 						}
 						
 						Font fontToUse = vej ? font2 : font;
@@ -2559,7 +2568,7 @@ namespace NinjaTrader.Indicator
 						chartGraphics.SmoothingMode = SmoothingMode.None;
 						chartGraphics.FillPolygon(fillBrush, points);
 						chartGraphics.SmoothingMode = sm;
-						chartGraphics.DrawRectangle(new Pen(fillBrush), (int)rectangleF.Left, (int)rectangleF.Top, (int)rectangleF.Width, (int)rectangleF.Height);
+						using (Pen frame = new Pen(fillBrush)) chartGraphics.DrawRectangle(frame, (int)rectangleF.Left, (int)rectangleF.Top, (int)rectangleF.Width, (int)rectangleF.Height);
 					}
 					
 					// close char behind the last TPO of a complete session
@@ -2606,11 +2615,15 @@ namespace NinjaTrader.Indicator
 			int width = e.ClipRectangle.Width - canvasWidth;
 
 			// clear old data
-			e.Graphics.FillRectangle(new SolidBrush(ChartControl.BackColor), left, top, width, height);
+			using (SolidBrush back = new SolidBrush(ChartControl.BackColor)) e.Graphics.FillRectangle(back, left, top, width, height);
 		
 			// draw seperator line and date
 			if (sessionInfos == null || marketProfilePlus == null)
+			{
+				fillBrush.Dispose();
+				glow.Dispose();
 				return;
+			}
 			
 			for (int i = 0; i < sessionInfos.Count; i++)
 			{
@@ -2643,8 +2656,11 @@ namespace NinjaTrader.Indicator
 				e.Graphics.DrawString(str, ChartControl.Font, fillBrush, pix - sizeOfDate.Width / 2f + 1f, (float)(top + 6));
 			}
 			
-			e.Graphics.FillRectangle(new SolidBrush(ChartControl.BackColor), e.ClipRectangle.Left, top + 6, ChartControl.MarginLeft, height - 6);
-			e.Graphics.FillRectangle(new SolidBrush(ChartControl.BackColor), chartBounds.Right, top + 6, e.ClipRectangle.Right - chartBounds.Right + 1, height - 6);
+			using (SolidBrush back = new SolidBrush(ChartControl.BackColor))
+			{
+				e.Graphics.FillRectangle(back, e.ClipRectangle.Left, top + 6, ChartControl.MarginLeft, height - 6);
+				e.Graphics.FillRectangle(back, chartBounds.Right, top + 6, e.ClipRectangle.Right - chartBounds.Right + 1, height - 6);
+			}
 			fillBrush.Dispose();
 			glow.Dispose();
 		}
@@ -3341,7 +3357,7 @@ namespace NinjaTrader.Indicator
 		public int TPOLength
 		{
 			get { return profileSettings.LengthTPO; }
-			set { profileSettings.LengthTPO = value; }
+			set { profileSettings.LengthTPO = Math.Max(1, value); }
 		}
 
 		[Description]

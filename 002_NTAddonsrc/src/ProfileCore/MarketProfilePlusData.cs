@@ -537,8 +537,10 @@ namespace ProfileCore
 					new XmlSerializer(typeof(sZBkDZ)).Serialize(writer, template);
 				}
 			}
-			catch (Exception)
+			catch (Exception e)
 			{
+				// the splits and merges would be lost on reload: the user is told
+				throw new IOException("The session splits and merges could not be saved to '" + GetTemplatePath() + "'.", e);
 			}
 		}
 

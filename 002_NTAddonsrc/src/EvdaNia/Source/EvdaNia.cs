@@ -485,12 +485,16 @@ namespace MarketProfitPack
 
 					if (text.Length == 3)
 					{
-						return new IBValues()
+						IBValues values = new IBValues()
 						{
 							IB1 = Double.Parse(text[0].Trim()),
 							IB2 = Double.Parse(text[1].Trim()),
 							IB3 = Double.Parse(text[2].Trim())
 						};
+						// each value is held between the others: set IB2 and IB1 again, now that IB3 no longer holds them at its default
+						values.IB2 = Double.Parse(text[1].Trim());
+						values.IB1 = Double.Parse(text[0].Trim());
+						return values;
 					}
 				}
 				catch
@@ -529,6 +533,15 @@ namespace MarketProfitPack
 				return true;
 			}
 			return base.CanConvertFrom(context, sourceType);
+		}
+
+		public override object ConvertFrom(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value)
+		{
+			if (value is string && context != null && context.PropertyDescriptor != null)
+			{
+				return context.PropertyDescriptor.GetValue(context.Instance);	// the text only says "Expand to Edit": the set stays as it is
+			}
+			return base.ConvertFrom(context, culture, value);
 		}
 	}
 

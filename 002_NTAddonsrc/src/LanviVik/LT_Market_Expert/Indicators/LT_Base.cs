@@ -1048,7 +1048,7 @@ namespace NinjaTrader.Indicator
                 SizeF sizeF = graphics.MeasureString(text, font);
                 RectangleF rectangleF = new RectangleF(bounds.Left + 3, bounds.Top + 2, sizeF.Width + 4, sizeF.Height + 2);
                 graphics.FillRectangle(solidBrush, rectangleF);
-                graphics.DrawRectangle(new Pen(Color.LightGray), rectangleF.Left, rectangleF.Top, rectangleF.Width, rectangleF.Height);
+                using (Pen pen = new Pen(Color.LightGray)) graphics.DrawRectangle(pen, rectangleF.Left, rectangleF.Top, rectangleF.Width, rectangleF.Height);
                 graphics.DrawString(text, font, solidBrush1, rectangleF, centerFormat);
 
                 if (!string.IsNullOrEmpty(WatermarkText))
@@ -1060,7 +1060,7 @@ namespace NinjaTrader.Indicator
                         sizeF = graphics.MeasureString(WatermarkText, font0);
                         rectangleF = new RectangleF(bounds.Left + 6 + width, bounds.Top + 2, sizeF.Width + 4, sizeF.Height + 2);
                         graphics.FillRectangle(solidBrush, rectangleF);
-                        graphics.DrawRectangle(new Pen(Color.Black), rectangleF.Left, rectangleF.Top, rectangleF.Width, rectangleF.Height);
+                        using (Pen pen = new Pen(Color.Black)) graphics.DrawRectangle(pen, rectangleF.Left, rectangleF.Top, rectangleF.Width, rectangleF.Height);
                         graphics.DrawString(WatermarkText, font0, solidBrush1, rectangleF, centerFormat);
 
                         font0.Dispose();
@@ -1084,7 +1084,7 @@ namespace NinjaTrader.Indicator
             Font font = new Font("Tahoma", 8f, FontStyle.Bold);
             SolidBrush solidBrush = new SolidBrush(Color.Red);
             SizeF sizeF = graphics.MeasureString(message, font);
-            graphics.FillRectangle(new SolidBrush(Color.FromArgb(100, Color.Yellow)), bounds.Right - 12 - sizeF.Width, bounds.Bottom - 12 - sizeF.Height, sizeF.Width + 4, sizeF.Height + 4);
+            using (SolidBrush back = new SolidBrush(Color.FromArgb(100, Color.Yellow))) graphics.FillRectangle(back, bounds.Right - 12 - sizeF.Width, bounds.Bottom - 12 - sizeF.Height, sizeF.Width + 4, sizeF.Height + 4);
             graphics.DrawString(message, font, solidBrush, bounds.Right - 10 - sizeF.Width, bounds.Bottom - 10 - sizeF.Height);
 
             solidBrush.Dispose();
