@@ -1303,13 +1303,14 @@ namespace NinjaTrader.Indicator
                     int width = volume == 0L ? 0 : (int)(maxWidth * ((double)volume / (double)maxVolume)) + 1;
                     int left = right;
                     int newRight = rectangle.Right - width + 1;
+                    levelsLeft--;
                     if (price >= _minLocal && price <= _maxLocal)
                     {
                         int yTop = GetYByPrice(price + NTIndicatorAPI.TickSize * 0.5);
                         int yBottom = GetYByPrice(price - NTIndicatorAPI.TickSize * 0.5);
                         myGraphics.DrawLine(pen, left, yBottom, newRight, yBottom);
                         myGraphics.DrawLine(pen, newRight, yBottom, newRight, yTop);
-                        if (--levelsLeft == 0)
+                        if (levelsLeft == 0)
                             myGraphics.DrawLine(pen, newRight, yTop, rectangle.Right, yTop);
                     }
                     right = newRight;
@@ -1433,12 +1434,15 @@ namespace NinjaTrader.Indicator
                     int x = rectangle.Left + 5;
                     int y = rectangle.Bottom - 20 - (int)size.Height;
 
-                    myGraphics.FillRectangle(new SolidBrush(Color.FromArgb(255, 255, 255, 150)),
-                        x, y, (int)size.Width + 4, (int)size.Height + 2);
-                    myGraphics.DrawString(res, _fontProfileInfo, new SolidBrush(Color.Black),
-                         x + 1, y + 1);
-                    myGraphics.DrawRectangle(new Pen(Color.Gray),
-                        x, y, (int)size.Width + 4, (int)size.Height + 2);
+                    using (SolidBrush back = new SolidBrush(Color.FromArgb(255, 255, 255, 150)))
+                        myGraphics.FillRectangle(back,
+                            x, y, (int)size.Width + 4, (int)size.Height + 2);
+                    using (SolidBrush text = new SolidBrush(Color.Black))
+                        myGraphics.DrawString(res, _fontProfileInfo, text,
+                             x + 1, y + 1);
+                    using (Pen frame = new Pen(Color.Gray))
+                        myGraphics.DrawRectangle(frame,
+                            x, y, (int)size.Width + 4, (int)size.Height + 2);
                 }
             }
         }
@@ -1742,8 +1746,8 @@ namespace NinjaTrader.Indicator
                         arrowPoints[2] = new Point(endX, y);
                         SmoothingMode oldMode = myGraphics.SmoothingMode;
                         myGraphics.SmoothingMode = SmoothingMode.HighQuality;
-                        myGraphics.FillPolygon(
-                            new SolidBrush(curPen.Color), arrowPoints);
+                        using (SolidBrush arrow = new SolidBrush(curPen.Color))
+                            myGraphics.FillPolygon(arrow, arrowPoints);
                         myGraphics.SmoothingMode = oldMode;
                     }
                     drawnPivotHighLowList.AddLast(item);

@@ -166,6 +166,7 @@ namespace cWBlEhZ
 			{
 				byte[] bytes = Encoding.UTF8.GetBytes(text);
 				bytes = md5.ComputeHash(bytes);
+				md5.Dispose();
 				StringBuilder stringBuilder = new StringBuilder();
 				byte[] array = bytes;
 				for (int i = 0; i < array.Length; i++)
@@ -197,6 +198,7 @@ namespace cWBlEhZ
 			{
 				byte[] bytes = Encoding.UTF8.GetBytes(text);
 				bytes = sha.ComputeHash(bytes);
+				sha.Dispose();
 				StringBuilder stringBuilder = new StringBuilder();
 				byte[] array = bytes;
 				for (int i = 0; i < array.Length; i++)

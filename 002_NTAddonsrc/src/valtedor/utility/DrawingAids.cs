@@ -119,7 +119,7 @@ namespace MarketProfitPack.Utility
         /// <returns>Current path of the sound file.</returns>
         public override object EditValue(System.ComponentModel.ITypeDescriptorContext context, IServiceProvider provider, object value)
         {
-            string FileName = value.ToString();
+            string FileName = Convert.ToString(value);
             if (!string.IsNullOrEmpty(FileName) && File.Exists(FileName))
             {
                 this.ofd.InitialDirectory = Path.GetDirectoryName(FileName);
@@ -169,7 +169,7 @@ namespace MarketProfitPack.Utility
         /// <returns>Current path of the zip file.</returns>
         public override object EditValue(System.ComponentModel.ITypeDescriptorContext context, IServiceProvider provider, object value)
         {
-            string FileName = value.ToString();
+            string FileName = Convert.ToString(value);
             if (!string.IsNullOrEmpty(FileName) && File.Exists(FileName))
             {
                 this.ofd.InitialDirectory = Path.GetDirectoryName(FileName);
@@ -219,7 +219,7 @@ namespace MarketProfitPack.Utility
         /// <returns>Current path of the executable.</returns>
         public override object EditValue(System.ComponentModel.ITypeDescriptorContext context, IServiceProvider provider, object value)
         {
-            string FileName = value.ToString();
+            string FileName = Convert.ToString(value);
             if (!string.IsNullOrEmpty(FileName) && File.Exists(FileName))
             {
                 this.ofd.InitialDirectory = Path.GetDirectoryName(FileName);

@@ -27,7 +27,7 @@ namespace Utilities
 			}
 			if (value is Enum)
 			{
-				return GetDescription((Enum)value);
+				return value;
 			}
 			return base.ConvertFrom(context, culture, value);
 		}
@@ -97,7 +97,7 @@ namespace Utilities
 					return fieldInfo.GetValue(fieldInfo.Name);
 				}
 			}
-			return description;
+			return Enum.Parse(type, description);
 		}
 	}
 }
