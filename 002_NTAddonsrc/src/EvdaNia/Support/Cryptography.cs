@@ -166,7 +166,6 @@ namespace cWBlEhZ
 			{
 				byte[] bytes = Encoding.UTF8.GetBytes(text);
 				bytes = md5.ComputeHash(bytes);
-				md5.Dispose();
 				StringBuilder stringBuilder = new StringBuilder();
 				byte[] array = bytes;
 				for (int i = 0; i < array.Length; i++)
@@ -198,7 +197,6 @@ namespace cWBlEhZ
 			{
 				byte[] bytes = Encoding.UTF8.GetBytes(text);
 				bytes = sha.ComputeHash(bytes);
-				sha.Dispose();
 				StringBuilder stringBuilder = new StringBuilder();
 				byte[] array = bytes;
 				for (int i = 0; i < array.Length; i++)
