@@ -439,6 +439,23 @@ public class OrderFlowTests
 	}
 
 	[Fact]
+	public void RingBufferHandsBackItsItemsInOrderAndCountsOverruns()
+	{
+		ukCQMx.RingBuffer<int> buffer = new ukCQMx.RingBuffer<int>(4);
+		int overruns = 0;
+		buffer.BufferOverrunEvent += () => overruns++;
+		buffer.Enqueue(1); buffer.Enqueue(2); buffer.Enqueue(3);
+		Assert.Equal(3, buffer.Count);
+		Assert.True(buffer.HasItems && !buffer.IsEmpty);
+		Assert.Equal(new[] { 1, 2, 3 }, new[] { buffer.Dequeue(), buffer.Dequeue(), buffer.Dequeue() });
+		Assert.True(buffer.IsEmpty && !buffer.HasItems);
+
+		for (int i = 0; i < 8; i++) buffer.Enqueue(i);	// the writer laps the reader
+		Assert.Equal(1, buffer.BufferOverrun);
+		Assert.Equal(1, overruns);
+	}
+
+	[Fact]
 	public void ValueAreaStepsOverAnEmptyPriceOfAFractionalTick()
 	{
 		NinjaTrader.Cbi.Instrument instrument = ChartHost.CreateInstrument();

@@ -47,6 +47,14 @@ namespace NinjaTrader.Indicator
 				
 				return base.CanConvertFrom(context, sourceType);
 			}
+			
+			public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
+			{
+				if (value is string && context != null && context.PropertyDescriptor != null)
+					return context.PropertyDescriptor.GetValue(context.Instance);	// the text only says "Expand to edit...": the set stays as it is
+				
+				return base.ConvertFrom(context, culture, value);
+			}
 		}
 		
 		internal class IBValuesConverter : ExpandableObjectConverter
@@ -2331,6 +2339,7 @@ namespace NinjaTrader.Indicator
 				SolidBrush br9 = new SolidBrush(ColorsIB.IBx1);
 				SolidBrush br11 = new SolidBrush(ColorsIB.IBx2);
 				SolidBrush br14 = new SolidBrush(ColorsIB.IBx3);
+				Pen pen5 = new Pen(br5.Color), pen8 = new Pen(br8.Color), pen9 = new Pen(br9.Color), pen11 = new Pen(br11.Color), pen14 = new Pen(br14.Color);
 				double[] allIBs = marketProfilePlus.GetIBRange(tpoProfile);
 				double[] openRange = marketProfilePlus.GetOpenRange(tpoProfile);
 				
@@ -2348,31 +2357,31 @@ namespace NinjaTrader.Indicator
 					int10 = GetYByPrice(va2Low - mark2);
 					width = Math.Max(1, Math.Abs(int10 - int3) + 1);
 					chartGraphics.FillRectangle(br14, node.ColoredBarsPosX, int3, w, width);
-					chartGraphics.DrawLine(new Pen(br14.Color), tpoXpos, int3, num4, int3);
-					chartGraphics.DrawLine(new Pen(br14.Color), tpoXpos, int10, num4, int10);
+					chartGraphics.DrawLine(pen14, tpoXpos, int3, num4, int3);
+					chartGraphics.DrawLine(pen14, tpoXpos, int10, num4, int10);
 					
 					int3 = GetYByPrice(va2High + mark1) + 1;
 					int10 = GetYByPrice(va2Low - mark1) - 1;
 					
 					width = Math.Max(1, Math.Abs(int10 - int3) + 1);
 					chartGraphics.FillRectangle(br11, node.ColoredBarsPosX, int3, w, width);
-					chartGraphics.DrawLine(new Pen(br11.Color), tpoXpos, int3, num4, int3);
-					chartGraphics.DrawLine(new Pen(br11.Color), tpoXpos, int10, num4, int10);
+					chartGraphics.DrawLine(pen11, tpoXpos, int3, num4, int3);
+					chartGraphics.DrawLine(pen11, tpoXpos, int10, num4, int10);
 					
 					int3 = GetYByPrice(va2High + mark0) + 1;
 					int10 = GetYByPrice(va2Low - mark0) - 1;
 					
 					width = Math.Max(1, Math.Abs(int10 - int3) + 1);
 					chartGraphics.FillRectangle(br9, node.ColoredBarsPosX, int3, w, width);
-					chartGraphics.DrawLine(new Pen(br9.Color), tpoXpos, int3, num4, int3);
-					chartGraphics.DrawLine(new Pen(br9.Color), tpoXpos, int10, num4, int10);
+					chartGraphics.DrawLine(pen9, tpoXpos, int3, num4, int3);
+					chartGraphics.DrawLine(pen9, tpoXpos, int10, num4, int10);
 					
 					int3 = GetYByPrice(va2Low + TickSize);
 					int10 = GetYByPrice(va2High - TickSize);
 					width = Math.Max(1, Math.Abs(int10 - int3) + 1);
 					chartGraphics.FillRectangle(br8, node.ColoredBarsPosX, int3, w, width);
-					chartGraphics.DrawLine(new Pen(br8.Color), tpoXpos, int3, num4, int3);
-					chartGraphics.DrawLine(new Pen(br8.Color), tpoXpos, int10, num4, int10);
+					chartGraphics.DrawLine(pen8, tpoXpos, int3, num4, int3);
+					chartGraphics.DrawLine(pen8, tpoXpos, int10, num4, int10);
 				}
 				
 				// Open Range
@@ -2383,8 +2392,8 @@ namespace NinjaTrader.Indicator
 
 					width = Math.Max(1, Math.Abs(int10 - int3) + 1);
 					chartGraphics.FillRectangle(br5, node.ColoredBarsPosX, int3, w, width);
-					chartGraphics.DrawLine(new Pen(br5.Color), tpoXpos, int3, num4, int3);
-					chartGraphics.DrawLine(new Pen(br5.Color), tpoXpos, int10, num4, int10);
+					chartGraphics.DrawLine(pen5, tpoXpos, int3, num4, int3);
+					chartGraphics.DrawLine(pen5, tpoXpos, int10, num4, int10);
 				}
 				
 				if (br14 != null) br14.Dispose();
@@ -2392,6 +2401,7 @@ namespace NinjaTrader.Indicator
 				if (br9 != null) br9.Dispose();
 				if (br8 != null) br8.Dispose();
 				if (br5 != null) br5.Dispose();
+				pen5.Dispose(); pen8.Dispose(); pen9.Dispose(); pen11.Dispose(); pen14.Dispose();
 			}
 			else if (ColoredBarsMode == EMPPColoredBarsMode.VA1 || ColoredBarsMode == EMPPColoredBarsMode.VA2)
 			{
@@ -2403,39 +2413,41 @@ namespace NinjaTrader.Indicator
 					SolidBrush brushPOC = new SolidBrush(ColorsVA.POCRange);
 					SolidBrush brushVA = new SolidBrush(ColorsVA.VARange);
 					SolidBrush brushHigh = new SolidBrush(ColorsVA.HighRange);
+					Pen penLow = new Pen(brushLow.Color), penPOC = new Pen(brushPOC.Color), penVA = new Pen(brushVA.Color), penHigh = new Pen(brushHigh.Color);
 					
 					int3 = GetYByPrice(tpoProfile.VALow[areaCalc] - TickSize * 0.5);
 					int10 = GetYByPrice(tpoProfile.Low - TickSize * 0.5);
 					width = Math.Abs(int3 - int10);
 					chartGraphics.FillRectangle(brushLow, node.ColoredBarsPosX, int3, w, width);
-					chartGraphics.DrawLine(new Pen(brushLow.Color), tpoXpos, int3, num4, int3);
-					chartGraphics.DrawLine(new Pen(brushLow.Color), tpoXpos, int10, num4, int10);
+					chartGraphics.DrawLine(penLow, tpoXpos, int3, num4, int3);
+					chartGraphics.DrawLine(penLow, tpoXpos, int10, num4, int10);
 					
 					int3 = GetYByPrice(tpoProfile.High + TickSize * 0.5);
 					int10 = GetYByPrice(tpoProfile.VAHigh[areaCalc] + TickSize * 0.5);
 					width = Math.Abs(int3 - int10);
 					chartGraphics.FillRectangle(brushHigh, node.ColoredBarsPosX, int3, w, width);
-					chartGraphics.DrawLine(new Pen(brushHigh.Color), tpoXpos, int3, num4, int3);
-					chartGraphics.DrawLine(new Pen(brushHigh.Color), tpoXpos, int10, num4, int10);
+					chartGraphics.DrawLine(penHigh, tpoXpos, int3, num4, int3);
+					chartGraphics.DrawLine(penHigh, tpoXpos, int10, num4, int10);
 					
 					int3 = GetYByPrice(tpoProfile.VAHigh[areaCalc] + TickSize * 0.5);
 					int10 = GetYByPrice(tpoProfile.VALow[areaCalc] - TickSize * 0.5);
 					width = Math.Abs(int3 - int10);
 					chartGraphics.FillRectangle(brushVA, node.ColoredBarsPosX, int3, w, width);
-					chartGraphics.DrawLine(new Pen(brushVA.Color), tpoXpos, int3, num4, int3);
-					chartGraphics.DrawLine(new Pen(brushVA.Color), tpoXpos, int10, num4, int10);
+					chartGraphics.DrawLine(penVA, tpoXpos, int3, num4, int3);
+					chartGraphics.DrawLine(penVA, tpoXpos, int10, num4, int10);
 					
 					int3 = GetYByPrice(tpoProfile.POC[areaCalc] + TickSize * 0.5);
 					int10 = GetYByPrice(tpoProfile.POC[areaCalc] - TickSize * 0.5);
 					width = Math.Abs(int3 - int10);
 					chartGraphics.FillRectangle(brushPOC, node.ColoredBarsPosX, int3, w, width);
-					chartGraphics.DrawLine(new Pen(brushPOC.Color), tpoXpos, int3, num4, int3);
-					chartGraphics.DrawLine(new Pen(brushPOC.Color), tpoXpos, int10, num4, int10);
+					chartGraphics.DrawLine(penPOC, tpoXpos, int3, num4, int3);
+					chartGraphics.DrawLine(penPOC, tpoXpos, int10, num4, int10);
 					
 					if (brushHigh != null) brushHigh.Dispose();
 					if (brushVA != null) brushVA.Dispose();
 					if (brushPOC != null) brushPOC.Dispose();
 					if (brushLow != null) brushLow.Dispose();
+					penHigh.Dispose(); penVA.Dispose(); penPOC.Dispose(); penLow.Dispose();
 				}
 			}
 		}

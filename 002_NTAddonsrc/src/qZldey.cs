@@ -254,11 +254,14 @@ namespace uzLbxZ
 
                         if (this.settings.DeltaCalcMode == EDeltaCalculationMode.TicksCount)
                             tick.Volume = Math.Min(1L, tick.Volume);
-                        this.currentBar.Volume[sideNumber] += tick.Volume;
-                        if (this.calculateProfiles)
+                        if (sideNumber != 2)	// a neutral tick has no side to count its volume on
                         {
-                            this.currentBar.PriceLevels[tick.Value1][sideNumber] += tick.Volume;
-                            this.currentSession.utyZvZ[tick.Value1][sideNumber] += tick.Volume;
+                            this.currentBar.Volume[sideNumber] += tick.Volume;
+                            if (this.calculateProfiles)
+                            {
+                                this.currentBar.PriceLevels[tick.Value1][sideNumber] += tick.Volume;
+                                this.currentSession.utyZvZ[tick.Value1][sideNumber] += tick.Volume;
+                            }
                         }
 
                         if (tick.Flag1 || (sideNumber != 2 && sideNumber != this.lastSide))

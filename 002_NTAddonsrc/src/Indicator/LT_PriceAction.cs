@@ -1292,7 +1292,7 @@ namespace NinjaTrader.Indicator
                     maxVolume = Math.Max(keyValuePair.Value, maxVolume);
 
                 int maxWidth = 10 * (ChartControl.BarWidth + ChartControl.BarSpace);
-                int levelsLeft = (int)((_profileHigh - _profileLow) / TickSize) + 1;
+                int levelsLeft = (int)Math.Round((_profileHigh - _profileLow) / TickSize) + 1;
                 int right = rectangle.Right;
                 double price = NTIndicatorAPI.Round(_profileLow);
                 double priceEnd = NTIndicatorAPI.Round(_profileHigh + TickSize * 0.5);

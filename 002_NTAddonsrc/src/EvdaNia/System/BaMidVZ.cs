@@ -404,7 +404,7 @@ namespace cWBlEhZ
             if (TickSize >= 1) {
                 zero	= 0.001;
             } else if (TickSize < 1) {
-                // derive the precision from the length of the tick size text
+                // one digit finer than the tick size
                 zero	= Math.Pow(10, -(TickDigits + 1));
             }
 			
