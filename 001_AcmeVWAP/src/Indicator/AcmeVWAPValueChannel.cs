@@ -140,15 +140,15 @@ namespace NinjaTrader.Indicator
 			tickDecimals = AcmeUtils.DecimalsForTickSize(TickSize);
 			tickFormat = "F" + tickDecimals;
 			
-			labelFont 		= new Font("Segoe UI Symbol", labelFontSize + 0F, FontStyle.Regular, GraphicsUnit.Pixel);
+			labelFont 		= new Font("Segoe UI Symbol", labelFontSize, FontStyle.Regular, GraphicsUnit.Pixel);
 			labelBrush 		= new SolidBrush(Plots[0].Pen.Color);
 			labelPen		= new Pen(Plots[0].Pen.Color, Plots[0].Pen.Width);
 			channelBrush 	= new SolidBrush(Plots[0].Pen.Color);
 			
-			sessionLevelPen = new Pen(Color.Empty, pvcLineThickness + 0F);
+			sessionLevelPen = new Pen(Color.Empty, pvcLineThickness);
 			sessionLevelPen.DashStyle = pvcLineStyle;
 			
-			nakedLevelPen 	= new Pen(Color.Empty, nvLineThickness + 0F);
+			nakedLevelPen 	= new Pen(Color.Empty, nvLineThickness);
 			nakedLevelPen.DashStyle = nvLineStyle;
 			
 			showValueRange = valueRange != AVWAPValueRange.None;
@@ -312,7 +312,7 @@ namespace NinjaTrader.Indicator
 						} else {
 							double pp = Typical[0], pv = Volume[0];
 							
-							cVWAP = anchorVolume>0 ? (anchorWeightedPrice) / anchorVolume : 0;
+							cVWAP = anchorVolume>0 ? anchorWeightedPrice / anchorVolume : 0;
 							cVWAPTime = Time[0];
 	
 							Adjust(ref cVWAP);
@@ -364,7 +364,7 @@ namespace NinjaTrader.Indicator
 				{
 					if (FirstTickOfBar) {
 						DateTime nt = resolution == AVWAPResolution.Maximum ? Time[0].AddSeconds(1) : Time[0];
-						DateTime start = DateTime.Now, next = DateTime.Now;
+						DateTime start, next;
 						barSession.GetNextBeginEnd(nt, out start, out next);
 						DropAnchor(CurrentBars[0], true, start, next);
 						performCalculation = true;
@@ -379,10 +379,10 @@ namespace NinjaTrader.Indicator
 				if (Bars.FirstBarOfSession) 
 				{
 					if (FirstTickOfBar) {
-						DateTime rthStart = DateTime.Now;
-						instrumentSession.GetNextBeginEnd(ts, out nextRTHBegin, out rthStart);
+						DateTime rthEnd;
+						instrumentSession.GetNextBeginEnd(ts, out nextRTHBegin, out rthEnd);
 	
-						DateTime barStart = DateTime.Now, next = DateTime.Now;
+						DateTime barStart, next;
 						barSession.GetNextBeginEnd(ts, out barStart, out next);
 						DropAnchor(bi, false, 
 							ts, 
@@ -401,7 +401,7 @@ namespace NinjaTrader.Indicator
 					 *      though ETH-Budget maintained across trading sessions 
 					 */
 					if (current != null && !current.IsRTH && current.AnchorBar != bi) { 
-						DateTime ns = DateTime.Now, ne = DateTime.Now;
+						DateTime ns, ne;
 						instrumentSession.GetNextBeginEnd(ts, out ns, out ne);
 						DropAnchor(bi, true, ns, ne);						
 						performCalculation = true;
@@ -490,7 +490,7 @@ namespace NinjaTrader.Indicator
 			anchorVolume += volume;
 			anchorWeightedPrice += price * volume;
 			
-			cVWAP = anchorVolume>0 ? (anchorWeightedPrice) / anchorVolume : 0;
+			cVWAP = anchorVolume>0 ? anchorWeightedPrice / anchorVolume : 0;
 			cVWAPTime = Time[0];
 			
 			Adjust(ref cVWAP);
@@ -622,7 +622,7 @@ namespace NinjaTrader.Indicator
 			SmoothingMode sm = graphics.SmoothingMode;
 			graphics.SmoothingMode = SmoothingMode.HighQuality;
 			TextRenderingHint th = graphics.TextRenderingHint;
-			graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.ClearTypeGridFit;
+			graphics.TextRenderingHint = TextRenderingHint.ClearTypeGridFit;
 		
 			try {
 				
@@ -688,11 +688,11 @@ namespace NinjaTrader.Indicator
 								
 								
 								if (showValueRange) {
-									double countBand = 0, band = 0, bandLevel = 0;
-									ValueRangeFor(cp, out countBand, out band, out bandLevel);
+									double upperBand, lowerBand, bandLevel;
+									ValueRangeFor(cp, out upperBand, out lowerBand, out bandLevel);
 									
-									cPriceUpperValueRange[pvc] = new PointF(xbi, (float)ChartControl.GetYByValue(this, countBand));
-									cPriceLowerValueRange[pvc] = new PointF(xbi, (float)ChartControl.GetYByValue(this, band));
+									cPriceUpperValueRange[pvc] = new PointF(xbi, (float)ChartControl.GetYByValue(this, upperBand));
+									cPriceLowerValueRange[pvc] = new PointF(xbi, (float)ChartControl.GetYByValue(this, lowerBand));
 								}
 							}
 	
@@ -751,11 +751,11 @@ namespace NinjaTrader.Indicator
 							if ((seg = GetLastRTH(vc.Ordinal)) != null) {
 								
 								AVWAPVCC cp = seg.Caboose;
-								double countBand = 0, band = 0, bandLevel = 0;
-								ValueRangeFor(cp, out countBand, out band, out bandLevel);
+								double upperBand, lowerBand, bandLevel;
+								ValueRangeFor(cp, out upperBand, out lowerBand, out bandLevel);
 	
-								DrawEnvelopeLevel(graphics, bounds, countBand, Plots[3].Pen.Color, "x"+bandLevel+"PH", vc);
-								DrawEnvelopeLevel(graphics, bounds, band, Plots[4].Pen.Color, "x"+bandLevel+"PL", vc);
+								DrawEnvelopeLevel(graphics, bounds, upperBand, Plots[3].Pen.Color, "x"+bandLevel+"PH", vc);
+								DrawEnvelopeLevel(graphics, bounds, lowerBand, Plots[4].Pen.Color, "x"+bandLevel+"PL", vc);
 				
 								if (!showNakedVWAPs || !seg.IsVWAPNaked) {
 									DrawEnvelopeLevel(graphics, bounds, cp.VWAP, Plots[0].Pen.Color, "PVWAP", vc);
@@ -799,7 +799,7 @@ namespace NinjaTrader.Indicator
 				if (showVWAPLabel) {
 					Color cl = Plots[0].Pen.Color;
 					DrawChannelLevel(graphics, cVWAP, 	cl, 	"VWAP", 
-						cxbi +  + offset, ChartControl.GetYByValue(this, cVWAP));
+						cxbi + offset, ChartControl.GetYByValue(this, cVWAP));
 				}
 				
 				
