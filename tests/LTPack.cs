@@ -48,10 +48,10 @@ static class LTPack
 		int handle = chart.ParentForm.Handle.ToInt32();
 		Host.SetField(indicator, "linesWithTextKey", key);
 		Host.SetField(indicator, "LjJitO", handle);
-		UnERDzy.OnChanged += (NotifyHandler)Delegate.CreateDelegate(typeof(NotifyHandler), indicator,
+		LineWithTextStore.OnChanged += (NotifyHandler)Delegate.CreateDelegate(typeof(NotifyHandler), indicator,
 			typeof(XnQJjCy).GetMethod("ugoVSzy", BindingFlags.Instance | BindingFlags.NonPublic));
-		UnERDzy.OnPriceChanged += chart.Refresh;
-		UnERDzy.XgVqeBy(key, handle, indicator.LinesWithText);
+		LineWithTextStore.OnPriceChanged += chart.Refresh;
+		LineWithTextStore.Load(key, handle, indicator.LinesWithText);
 	}
 
 	public static object Call(object target, string name, params object[] args)

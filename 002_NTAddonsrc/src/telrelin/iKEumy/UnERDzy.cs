@@ -9,7 +9,7 @@ namespace iKEumy
 	/// (workspace::instrument::indicator::session type::session value::data series) and the handle of its chart window;
 	/// its Visibility says which other indicators show it too.
 	/// </summary>
-	public static class UnERDzy
+	public static class LineWithTextStore
 	{
 		private class Entry
 		{
@@ -33,7 +33,7 @@ namespace iKEumy
 		/// <summary>
 		/// Moves the lines of a chart window to the window's new handle.
 		/// </summary>
-		public static void pVjlksy(int oldHandle, int newHandle)
+		public static void MoveToHandle(int oldHandle, int newHandle)
 		{
 			foreach (Entry entry in entries)
 				if (entry.Handle == oldHandle) entry.Handle = newHandle;
@@ -42,7 +42,7 @@ namespace iKEumy
 		/// <summary>
 		/// Loads the lines an indicator saved in its settings, unless its lines are loaded already.
 		/// </summary>
-		public static void XgVqeBy(string key, int handle, string data)
+		public static void Load(string key, int handle, string data)
 		{
 			if (!string.IsNullOrEmpty(data) && !entries.Exists(e => e.Key == key && e.Handle == handle))
 				foreach (LineWithText line in data.FromXml<List<LineWithText>>())
@@ -53,7 +53,7 @@ namespace iKEumy
 		/// <summary>
 		/// The lines the indicator of the key shows in the chart window of the handle.
 		/// </summary>
-		public static LinkedList<LineWithText> UEYkDXy(int handle, string key)
+		public static LinkedList<LineWithText> GetLines(int handle, string key)
 		{
 			LinkedList<LineWithText> result = new LinkedList<LineWithText>();
 			foreach (Entry entry in entries)
@@ -78,7 +78,7 @@ namespace iKEumy
 		/// <summary>
 		/// The lines as saved in the indicator's settings.
 		/// </summary>
-		public static string uCQuKay(LinkedList<LineWithText> lines)
+		public static string Serialize(LinkedList<LineWithText> lines)
 		{
 			return new List<LineWithText>(lines).ToXml();
 		}
@@ -86,7 +86,7 @@ namespace iKEumy
 		/// <summary>
 		/// Adds a line drawn by the indicator of the key in the chart window of the handle.
 		/// </summary>
-		public static void cXykM(string key, int handle, LineWithText line)
+		public static void Add(string key, int handle, LineWithText line)
 		{
 			entries.Add(new Entry { Key = key, Handle = handle, Line = line });
 			Changed();
@@ -95,12 +95,12 @@ namespace iKEumy
 		/// <summary>
 		/// A line was edited: the indicator that edited it now owns it.
 		/// </summary>
-		public static void pitAXx(string key, int handle, LineWithText line)
+		public static void Update(string key, int handle, LineWithText line)
 		{
 			Entry entry = entries.Find(e => e.Line == line);
 			if (entry == null)
 			{
-				cXykM(key, handle, line);
+				Add(key, handle, line);
 				return;
 			}
 			entry.Key = key;
@@ -108,7 +108,7 @@ namespace iKEumy
 			Changed();
 		}
 
-		public static void UTVkwk(LineWithText line)
+		public static void Remove(LineWithText line)
 		{
 			entries.RemoveAll(e => e.Line == line);
 			Changed();
@@ -117,7 +117,7 @@ namespace iKEumy
 		/// <summary>
 		/// A line was moved: the charts repaint.
 		/// </summary>
-		public static void uzkTvh()
+		public static void NotifyPriceChanged()
 		{
 			if (OnPriceChanged != null) OnPriceChanged();
 		}

@@ -2,12 +2,12 @@ namespace ukCQMx
 {
 	using System.Reflection;
 
-	public static class yJuFhy
+	public static class ReflectionHelper
 	{
 		/// <summary>
 		/// Sets a property or field of the object by its name, where the object has one of that name.
 		/// </summary>
-		public static void psAFRV(object target, string name, object value)
+		public static void SetMember(object target, string name, object value)
 		{
 			if (target == null) return;
 			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;

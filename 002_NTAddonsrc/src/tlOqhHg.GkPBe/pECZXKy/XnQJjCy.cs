@@ -1027,7 +1027,7 @@ namespace pECZXKy {
                 if (e.Y >= cNALP.Top && e.Y <= cNALP.Bottom) {
                     if (draggedLine != null) {
                         draggedLine.Price = UjYxjw.Round(pZdOpb(e.Y));
-                        UnERDzy.uzkTvh();
+                        LineWithTextStore.NotifyPriceChanged();
                     }
                 }
             }
@@ -1053,7 +1053,7 @@ namespace pECZXKy {
 
                     if (newDialog.ShowDialog() == DialogResult.OK) {
                         newLine.Price = UjYxjw.Round(pZdOpb(e.Y));
-                        UnERDzy.cXykM(linesWithTextKey, LjJitO, newLine);
+                        LineWithTextStore.Add(linesWithTextKey, LjJitO, newLine);
                     }
 
                     newDialog.Dispose();
@@ -1073,9 +1073,9 @@ namespace pECZXKy {
                                 var dialog = new ChartLines.LineWithTextPropertiesDialog(line);
 
                                 if (dialog.ShowDialog() == DialogResult.No) {
-                                    UnERDzy.UTVkwk(line);
+                                    LineWithTextStore.Remove(line);
                                 } else if (dialog.DialogResult == DialogResult.OK) {
-                                    UnERDzy.pitAXx(linesWithTextKey, LjJitO, line);
+                                    LineWithTextStore.Update(linesWithTextKey, LjJitO, line);
                                 }
 
                                 dialog.Dispose();
@@ -1085,7 +1085,7 @@ namespace pECZXKy {
                                 isShiftPressed = false;
                             } else if (isAltPressed) {
                                 line.TextPosition = (ELineWithTextPosition)(((int)line.TextPosition + 1) % Enum.GetValues(typeof(ELineWithTextPosition)).Length);
-                                UnERDzy.uzkTvh();
+                                LineWithTextStore.NotifyPriceChanged();
                             }
                             break;
                         }
@@ -1130,8 +1130,8 @@ namespace pECZXKy {
         protected void ugoVSzy() {
             if (!eIeFly) return;
 
-            lineList = UnERDzy.UEYkDXy(LjJitO, linesWithTextKey);
-            linesWithTextData = UnERDzy.uCQuKay(lineList);
+            lineList = LineWithTextStore.GetLines(LjJitO, linesWithTextKey);
+            linesWithTextData = LineWithTextStore.Serialize(lineList);
             ChartControl.Refresh();
         }
 
@@ -1342,15 +1342,15 @@ namespace pECZXKy {
                         XXcEcg(), UjYxjw.IndicatorBars.Instrument.FullName, paGhPA, kYDlk.SessionType, kYDlk.SessionValue, DtDyyy);
                     int handlePanelId = LjJitO;
                     LjJitO = eIeFly ? ChartControl.ParentForm.Handle.ToInt32() : 0;
-                    UnERDzy.pVjlksy(handlePanelId, LjJitO);
+                    LineWithTextStore.MoveToHandle(handlePanelId, LjJitO);
                 }
 
                 if (eIeFly) {
                     lineList.Clear();
-                    UnERDzy.OnChanged += ugoVSzy;
-                    UnERDzy.OnPriceChanged += ChartControl.Refresh;
-                    UnERDzy.XgVqeBy(linesWithTextKey, LjJitO, linesWithTextData);
-                    yJuFhy.psAFRV(UjYxjw.IndicatorBars, "ZOrder", 0);
+                    LineWithTextStore.OnChanged += ugoVSzy;
+                    LineWithTextStore.OnPriceChanged += ChartControl.Refresh;
+                    LineWithTextStore.Load(linesWithTextKey, LjJitO, linesWithTextData);
+                    ReflectionHelper.SetMember(UjYxjw.IndicatorBars, "ZOrder", 0);
 
                     ChartControl.Refresh();
                 }
@@ -1363,8 +1363,8 @@ namespace pECZXKy {
         protected sealed override void OnTermination() {
             if (eIeFly) {
                 ChartControl.AfterPaint -= iYYgoy;
-                UnERDzy.OnChanged -= ugoVSzy;
-                UnERDzy.OnPriceChanged -= ChartControl.Refresh;
+                LineWithTextStore.OnChanged -= ugoVSzy;
+                LineWithTextStore.OnPriceChanged -= ChartControl.Refresh;
 
                 lineList.Clear();
 
