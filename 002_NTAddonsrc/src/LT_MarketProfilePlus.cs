@@ -521,7 +521,7 @@ namespace NinjaTrader.Indicator
 
 		public LT_MarketProfilePlus()
 		{
-			indicatorName = MPConstants.IndicatorNames[(int)MPConstants.MarketProfilePlusId];
+			indicatorName = MPConstants.IndicatorNames[MPConstants.MarketProfilePlusId];
 			indicatorId = MPConstants.MarketProfilePlusId;
 			BelowBar = false;
 			UseTPOProfile = true;
@@ -1030,7 +1030,7 @@ namespace NinjaTrader.Indicator
 			SessionNode node = new SessionNode();
 			long maxTPOCount = marketProfilePlus.GetMaxTPOCount(profile, true);
 			int x = 0;
-			int volumeWidth = AdaptiveVolumeHistogramSize ? (int)((double)profile.MaxVolumeAtPrice / (double)maxVolumeAtPrice * volumeWidthPixel) : volumeWidthPixel;
+			int volumeWidth = AdaptiveVolumeHistogramSize ? (int)(profile.MaxVolumeAtPrice / (double)maxVolumeAtPrice * volumeWidthPixel) : volumeWidthPixel;
 			int cell = letterPixel + margin;
 			
 			node.Left = x;
@@ -1114,7 +1114,7 @@ namespace NinjaTrader.Indicator
 				node.VolumeWidth = volumeWidth;
 				
 				if (ShowTPO)
-					x += (int)Math.Max((long)(volumeWidth + cell), cell * (maxTPOCount + 1L));
+					x += (int)Math.Max(volumeWidth + cell, cell * (maxTPOCount + 1L));
 				else
 					x += volumeWidth + cell;
 			}
@@ -1593,13 +1593,13 @@ namespace NinjaTrader.Indicator
 			int tpoIndex;
 			if (profile.SplitLetters)
 			{
-				tpoIndex = profile.FirstIndex + (int)((double)(x - xPos) / (double)(letterPixel + margin));
+				tpoIndex = profile.FirstIndex + (int)((x - xPos) / (double)(letterPixel + margin));
 				if (!tpoIds.Contains(tpoIndex))
 					return -1;
 				return tpoIndex;
 			}
 			
-			tpoIndex = (int)((double)(x - xPos) / (double)(letterPixel + margin));
+			tpoIndex = (int)((x - xPos) / (double)(letterPixel + margin));
 			if (tpoIndex >= tpoIds.Count)
 				return -1;
 			return tpoIds[tpoIndex];
@@ -1677,7 +1677,7 @@ namespace NinjaTrader.Indicator
 				else
 				{
 					SizeF sizeF;
-					using (Font font = new Font("Courier", (float)fontSize, FontStyle.Regular, GraphicsUnit.Pixel)) sizeF = graphics.MeasureString("W", font);
+					using (Font font = new Font("Courier", fontSize, FontStyle.Regular, GraphicsUnit.Pixel)) sizeF = graphics.MeasureString("W", font);
 					letterPixel = (int)Math.Floor((double)sizeF.Width) - 1;
 					fixedTextSize = true;
 				}
@@ -1685,7 +1685,7 @@ namespace NinjaTrader.Indicator
 				// space between TPO characters: only with readable text
 				margin = fixedTextSize ? 2 : 0;
 				
-				cellPixel = AdaptivePOCSize ? (int)Math.Max((double)(ColoredBarsWidth + 4), letterPixel * 2 / 3d) : Math.Max(7, ColoredBarsWidth + 3);
+				cellPixel = AdaptivePOCSize ? (int)Math.Max(ColoredBarsWidth + 4, letterPixel * 2 / 3d) : Math.Max(7, ColoredBarsWidth + 3);
 				volumeWidthPixel = (int)Math.Max(60d, Math.Min(120d, VolumeHistogramWidth * ChartControl.BarSpaceIntern));
 				sessionGap = (int)Math.Max(20d, ChartControl.BarSpaceIntern);
 				SmoothingMode sm = graphics.SmoothingMode;
@@ -1846,7 +1846,7 @@ namespace NinjaTrader.Indicator
 			for (int i = 0; i < labels.Length; i++)
 			{
 				labelSize = chartGraphics.MeasureString(labels[i], DBTextFont, labelWidth, strF);
-				chartGraphics.DrawString(labels[i], DBTextFont, brush, separatorX - labelSize.Width - 1f, (float)(boxTop + i * rowHeight + 1));
+				chartGraphics.DrawString(labels[i], DBTextFont, brush, separatorX - labelSize.Width - 1f, boxTop + i * rowHeight + 1);
 			}
 			strF.Dispose();
 			
@@ -1857,8 +1857,8 @@ namespace NinjaTrader.Indicator
 				TPOProfile profile = (lastMouseOverSessionIndex < marketProfilePlus.SessionList.Count) ? marketProfilePlus.SessionList[lastMouseOverSessionIndex] : marketProfilePlus.CumulativeSession;
 				string[] values = new string[]
 				{
-					string.Format("{0} {1}", profile.StartTime.ToLocalTime().AddHours((double)DisplayTimeOffset).ToShortDateString(), profile.StartTime.ToLocalTime().AddHours((double)DisplayTimeOffset).ToShortTimeString()), 
-					string.Format("{0} {1}", profile.EndTime.ToLocalTime().AddHours((double)DisplayTimeOffset).ToShortDateString(), profile.EndTime.ToLocalTime().AddHours((double)DisplayTimeOffset).ToShortTimeString()), 
+					string.Format("{0} {1}", profile.StartTime.ToLocalTime().AddHours(DisplayTimeOffset).ToShortDateString(), profile.StartTime.ToLocalTime().AddHours(DisplayTimeOffset).ToShortTimeString()), 
+					string.Format("{0} {1}", profile.EndTime.ToLocalTime().AddHours(DisplayTimeOffset).ToShortDateString(), profile.EndTime.ToLocalTime().AddHours(DisplayTimeOffset).ToShortTimeString()), 
 					string.Format("{0:0} ({1:0}/{2:0})", profile.TPOCount[markId], profile.TPOCountAbove[markId], profile.TPOCountBelow[markId]), 
 					string.Format("{0:0}", profile.RotationFactor), 
 					string.Format("{0}", barsData.MidPrice(profile.Range)), 
@@ -1869,13 +1869,13 @@ namespace NinjaTrader.Indicator
 					string.Format("{0}", barsData.MidPrice(profile.POC[markId])), 
 					string.Format("{0}", barsData.MidPrice(profile.VALow[markId])), 
 					string.Format("{0}", barsData.MidPrice(profile.Low)), 
-					(profile.VolumeByPrice.ContainsKey(price) ? string.Format("{0:0} ({1:0.000}%)", profile.VolumeByPrice[price].ToString(), profile.Volume > 0L ? (double)profile.VolumeByPrice[price] / (double)profile.Volume * 100d : 0d) : "N/A"),
-				    (ShowTPO ? ((lastMouseOverTPOIndex < 0) ? "N/A" : marketProfilePlus.TPOList[lastMouseOverTPOIndex].Time.ToLocalTime().AddHours((double)DisplayTimeOffset).ToShortDateString() + " " + marketProfilePlus.TPOList[lastMouseOverTPOIndex].Time.ToLocalTime().AddHours((double)DisplayTimeOffset).ToShortTimeString()) : "N/A")
+					(profile.VolumeByPrice.ContainsKey(price) ? string.Format("{0:0} ({1:0.000}%)", profile.VolumeByPrice[price].ToString(), profile.Volume > 0L ? profile.VolumeByPrice[price] / (double)profile.Volume * 100d : 0d) : "N/A"),
+				    (ShowTPO ? ((lastMouseOverTPOIndex < 0) ? "N/A" : marketProfilePlus.TPOList[lastMouseOverTPOIndex].Time.ToLocalTime().AddHours(DisplayTimeOffset).ToShortDateString() + " " + marketProfilePlus.TPOList[lastMouseOverTPOIndex].Time.ToLocalTime().AddHours(DisplayTimeOffset).ToShortTimeString()) : "N/A")
 				};
 				
 				for (int i = 0; i < values.Length; i++)
 				{
-					chartGraphics.DrawString(values[i], DBTextFont, brush, (float)(separatorX + 1), (float)(boxTop + i * rowHeight + 1));
+					chartGraphics.DrawString(values[i], DBTextFont, brush, separatorX + 1, boxTop + i * rowHeight + 1);
 				}
 			}
 			
@@ -2099,7 +2099,7 @@ namespace NinjaTrader.Indicator
 			double maximumVolume = 0d;
 			foreach (double priceTick in tpoProfile.VolumeByPrice.Keys)
 			{
-				maximumVolume = Math.Max(maximumVolume, (double)tpoProfile.VolumeByPrice[priceTick]);
+				maximumVolume = Math.Max(maximumVolume, tpoProfile.VolumeByPrice[priceTick]);
 			}
 		
 			if (maximumVolume <= 0d)
@@ -2108,7 +2108,7 @@ namespace NinjaTrader.Indicator
 			int alpha = VolumePosition == EMPPVolumePosition.BehindTPOs ? 100 : transparencyOpacity;
 			SolidBrush fillBrushOne = new SolidBrush(Color.FromArgb(alpha, VolumeBars.Color1));
 			SolidBrush fillBrushTwo = new SolidBrush(Color.FromArgb(alpha, VolumeBars.Color2));
-			LinearGradientBrush fillBrushMix = new LinearGradientBrush(new PointF((float)sessionInfoNode.VolumeCPosX, 0f), new PointF((float)(sessionInfoNode.VolumeCPosX + volumeWidthPixel), 0f), Color.FromArgb(alpha, VolumeBars.Color1), Color.FromArgb(alpha, VolumeBars.Color2));
+			LinearGradientBrush fillBrushMix = new LinearGradientBrush(new PointF(sessionInfoNode.VolumeCPosX, 0f), new PointF(sessionInfoNode.VolumeCPosX + volumeWidthPixel, 0f), Color.FromArgb(alpha, VolumeBars.Color1), Color.FromArgb(alpha, VolumeBars.Color2));
 			
 			double tick1 = Math.Min(tpoProfile.Low, chartMinPrice);
 			double tick2 = Math.Max(tpoProfile.High, chartMaxPrice);
@@ -2154,7 +2154,7 @@ namespace NinjaTrader.Indicator
 				int pixelLength = Math.Max(1, Math.Abs(int4 - int3) + 1);
 				int volLength = Math.Max(1, (int)(int2 / maximumVolume * sessionInfoNode.VolumeWidth));
 			
-				RectangleF rectangleF = new RectangleF((float)sessionInfoNode.VolumeCPosX, (float)int3, (float)volLength, (float)pixelLength);
+				RectangleF rectangleF = new RectangleF(sessionInfoNode.VolumeCPosX, int3, volLength, pixelLength);
 
 				chartGraphics.FillRectangle(brushtpodcpndtbcn, rectangleF);
 				if (VolumeBars.ColorMode == EMPPVolumeColorMode.HeatMap)
@@ -2197,7 +2197,7 @@ namespace NinjaTrader.Indicator
 					int brushLW = ColoredBarsWidth;
 					int brushHeight = valYPos - vahYPos + 1;
 					
-					RectangleF rect = new RectangleF((float)node.vaPosX[i], (float)vahYPos, (float)brushLW, (float)brushHeight);
+					RectangleF rect = new RectangleF(node.vaPosX[i], vahYPos, brushLW, brushHeight);
 					
 					int num = node.vaPosX[i] + (vas[i] == EMPPVAType.BracketRight ? ColoredBarsWidth : 0);
 					
@@ -2253,7 +2253,7 @@ namespace NinjaTrader.Indicator
 					int num3 = GetYByPrice(profile.POC[nArray2[i]] - TickSize * 0.5) - num;
 					int num4 = cellPixel;
 					int num5 = num3 - num2 + 1;
-					RectangleF rectangleF = new RectangleF((float)node.pocPosX[i], (float)num2, (float)num4, (float)num5);
+					RectangleF rectangleF = new RectangleF(node.pocPosX[i], num2, num4, num5);
 					chartGraphics.FillRectangle(fillBrushWhite, rectangleF);
 					chartGraphics.DrawRectangle(PenPOC, rectangleF.Left, rectangleF.Top, rectangleF.Width, rectangleF.Height);
 				}
@@ -2298,7 +2298,7 @@ namespace NinjaTrader.Indicator
 					int num3 = GetYByPrice(tPOProfilesById.Mean[nArray2[i]] - TickSize * 0.5) - num;
 					int num4 = cellPixel;
 					int num5 = num3 - num2 + 1;
-					RectangleF rectangleF = new RectangleF((float)sessionInfoNode.meanPosX[i], (float)num2, (float)num4, (float)num5);
+					RectangleF rectangleF = new RectangleF(sessionInfoNode.meanPosX[i], num2, num4, num5);
 					chartGraphics.FillRectangle(fillBrushWhite, rectangleF);
 					chartGraphics.DrawRectangle(PenMean, rectangleF.Left, rectangleF.Top, rectangleF.Width, rectangleF.Height);
 				} 
@@ -2474,8 +2474,8 @@ namespace NinjaTrader.Indicator
 			
 			if (fixedTextSize)
 			{
-				font = new Font("Courier", (float)fontSize, FontStyle.Regular, GraphicsUnit.Pixel);
-				font2 = new Font("Courier", (float)fontSize, FontStyle.Bold, GraphicsUnit.Pixel);
+				font = new Font("Courier", fontSize, FontStyle.Regular, GraphicsUnit.Pixel);
+				font2 = new Font("Courier", fontSize, FontStyle.Bold, GraphicsUnit.Pixel);
 			}
 			
 			double tick1 = Math.Min(tprProfile.Low, chartMinPrice);
@@ -2519,9 +2519,9 @@ namespace NinjaTrader.Indicator
 						break;
 					}
 					
-					RectangleF rectangleF = new RectangleF((float)int5, (float)price1, (float)letterPixel, (float)pixelLength);
+					RectangleF rectangleF = new RectangleF(int5, price1, letterPixel, pixelLength);
 					
-					RectangleF rectangleF2 = new RectangleF((float)int5, (float)(price1 - 1), (float)letterPixel, (float)(pixelLength + 2));
+					RectangleF rectangleF2 = new RectangleF(int5, price1 - 1, letterPixel, pixelLength + 2);
 					
 					fillBrush.Color = ((k == 0 && int6 == tprProfile.FirstIndex && flag && TPOShowOpenChar) ? ColorOpenClose : GetTPOColor(int6, tprProfile));
 					
@@ -2650,7 +2650,7 @@ namespace NinjaTrader.Indicator
 
 					SizeF sizeOfDate = e.Graphics.MeasureString(str, ChartControl.Font);
 					
-					e.Graphics.DrawString(str, ChartControl.Font, fillBrush, pix - sizeOfDate.Width / 2f + 1f, (float)(top + 6));
+					e.Graphics.DrawString(str, ChartControl.Font, fillBrush, pix - sizeOfDate.Width / 2f + 1f, top + 6);
 				}
 			}
 			
@@ -2665,7 +2665,7 @@ namespace NinjaTrader.Indicator
 				
 				SizeF sizeOfDate = e.Graphics.MeasureString(str, ChartControl.Font);
 				
-				e.Graphics.DrawString(str, ChartControl.Font, fillBrush, pix - sizeOfDate.Width / 2f + 1f, (float)(top + 6));
+				e.Graphics.DrawString(str, ChartControl.Font, fillBrush, pix - sizeOfDate.Width / 2f + 1f, top + 6);
 			}
 			
 			using (SolidBrush back = new SolidBrush(ChartControl.BackColor))

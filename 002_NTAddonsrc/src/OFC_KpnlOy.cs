@@ -163,7 +163,7 @@ namespace NinjaTrader.Indicator {
 		public LT_OrderFlowChart ()
 		{
 			// Default colour scheme
-			paGhPA = PackGlobals.IndicatorsNames [(int)PackGlobals.MarketProfile];
+			paGhPA = PackGlobals.IndicatorsNames [PackGlobals.MarketProfile];
 			EOTNw = PackGlobals.MarketProfile;
 
 			// No UI buttons
@@ -1924,7 +1924,7 @@ namespace NinjaTrader.Indicator {
 				return Color.White;
 			}
 
-			int alpha = OpacityMin + (int)(175.0 * ((double)value / (double)maximum));
+			int alpha = OpacityMin + (int)(175.0 * (value / (double)maximum));
 
 			alpha = Math.Max (Math.Min (alpha, OpacityMax), 0);
 
@@ -2067,7 +2067,7 @@ namespace NinjaTrader.Indicator {
 					int priceBottom = pKnzpG (price - (TickSize * 0.5));
 					int priceHeight = priceBottom - priceTop - 1;
 
-					cell = new RectangleF ((float)cellLeft, (float)(priceTop + 1), (float)cellWidth, priceHeight);
+					cell = new RectangleF (cellLeft, priceTop + 1, cellWidth, priceHeight);
 					nMkmL.FillRectangle (brushBarBackground, cell);
 				}
 
@@ -2127,7 +2127,7 @@ namespace NinjaTrader.Indicator {
 				int cellBottom = pKnzpG (price - (TickSize * 0.5));
 				int cellHeight = cellBottom - cellTop - 1;
 
-				cell = new RectangleF ((float)cellLeft, (float)(cellTop + 1), (float)cellWidth, cellHeight);
+				cell = new RectangleF (cellLeft, cellTop + 1, cellWidth, cellHeight);
 
 				bid = barData.PriceLevels [price] [0];
 				ask = barData.PriceLevels [price] [1];
@@ -2237,7 +2237,7 @@ namespace NinjaTrader.Indicator {
 						maximum = barData.Counters [2];
 
 						if (volume > 0 && maximum > 0) {
-							int histogramWidth = (int)Math.Max (1.0, ((double)volume / (double)maximum) * cell.Width);
+							int histogramWidth = (int)Math.Max (1.0, (volume / (double)maximum) * cell.Width);
 							System.Drawing.RectangleF histogramCell = new RectangleF (cell.Left, cell.Top, histogramWidth, cell.Height);
 
 							brushCell.Color = GetShadedColor (volume, maximum, delta > 0 ? ColorFootprintUp : ColorFootprintDown);
@@ -2276,7 +2276,7 @@ namespace NinjaTrader.Indicator {
 				case EOFCViewMode.DeltaPercent:
 					highlight = ((Math.Abs (delta) == barData.Counters[5]) && (barData.Counters[5] > 0L));
 
-					int percent = (int)(volume > 0 ? ((double)delta / (double)volume) * 100 : 0);
+					int percent = (int)(volume > 0 ? (delta / (double)volume) * 100 : 0);
 					text = ((long)(Math.Abs (percent))).ToString ();
 
 					brushCell.Color = GetShadedColor (Math.Abs (percent), 100, percent > 0 ? ColorFootprintUp : ColorFootprintDown);
@@ -2324,7 +2324,7 @@ namespace NinjaTrader.Indicator {
 						maximum = (isActionBar ? barData.Counters [2] : profile.UdGJwN [2]);
 
 						if (volume != 0L && maximum != 0L) {
-							int histogramWidth = (int)Math.Max (1.0, ((double)volume / (double)maximum) * cell.Width);
+							int histogramWidth = (int)Math.Max (1.0, (volume / (double)maximum) * cell.Width);
 							cell = new RectangleF (cell.Left, cell.Top, histogramWidth, cell.Height);
 
 							brushCell.Color = GetShadedColor (volume, maximum, delta > 0 ? ColorFootprintUp : ColorFootprintDown);
@@ -2651,7 +2651,7 @@ namespace NinjaTrader.Indicator {
 					columnRight = columnLeft;
 					columnLeft = columnRight - leftVolumeWidth;
 
-					System.Drawing.RectangleF volumeCell = new RectangleF ((float)columnLeft, (float)rowTop, (float)leftVolumeWidth, (float)rowHeight);
+					System.Drawing.RectangleF volumeCell = new RectangleF (columnLeft, rowTop, leftVolumeWidth, rowHeight);
 
 					if (volumes != null) {
 						text = (bid + ask).ToString ();
@@ -2668,7 +2668,7 @@ namespace NinjaTrader.Indicator {
 					columnLeft = cNALP.Left;
 					columnRight = leftPriceWidth;
 
-					System.Drawing.RectangleF priceCell = new RectangleF ((float)columnLeft, (float)rowTop, (float)(leftPriceWidth - 1), (float)rowHeight);
+					System.Drawing.RectangleF priceCell = new RectangleF (columnLeft, rowTop, leftPriceWidth - 1, rowHeight);
 					text = Instrument.MasterInstrument.FormatPrice (price);
 
 					nMkmL.FillRectangle (brushBackground, priceCell);
@@ -2767,7 +2767,7 @@ namespace NinjaTrader.Indicator {
 
 					brushCell.Color = Color.White;
 
-					System.Drawing.RectangleF cell = new RectangleF ((float)left + 1, (float)rowTop, (float)width, (float)rowHeight);
+					System.Drawing.RectangleF cell = new RectangleF ((float)left + 1, rowTop, width, rowHeight);
 
 					int row = i;
 					switch (row) {
@@ -3006,7 +3006,7 @@ namespace NinjaTrader.Indicator {
 				int top = pKnzpG (poc + TickSize * 0.5);
 				int bottom = pKnzpG (poc - TickSize * 0.5);
 				int height = bottom - top - 1;
-				RectangleF rect = new RectangleF ((float)left, (float)(top + 1), (float)width, (float)height);
+				RectangleF rect = new RectangleF (left, top + 1, width, height);
 
 				nMkmL.FillRectangle (brushBase, rect);
 				nMkmL.FillRectangle (brushPOC, rect);
@@ -3017,7 +3017,7 @@ namespace NinjaTrader.Indicator {
 					int top = pKnzpG (va1Line1 + TickSize * 0.5);
 					int bottom = pKnzpG (va1Line1 - TickSize * 0.5);
 					int height = bottom - top - 1;
-					RectangleF rect = new RectangleF ((float)left, (float)(top + 1), (float)width, (float)height);
+					RectangleF rect = new RectangleF (left, top + 1, width, height);
 
 					nMkmL.FillRectangle (brushBase, rect);
 					nMkmL.FillRectangle (brushVA1, rect);
@@ -3027,7 +3027,7 @@ namespace NinjaTrader.Indicator {
 					int top = pKnzpG (va1Line2 + TickSize * 0.5);
 					int bottom = pKnzpG (va1Line2 - TickSize * 0.5);
 					int height = bottom - top - 1;
-					RectangleF rect = new RectangleF ((float)left, (float)(top + 1), (float)width, (float)height);
+					RectangleF rect = new RectangleF (left, top + 1, width, height);
 
 					nMkmL.FillRectangle (brushBase, rect);
 					nMkmL.FillRectangle (brushVA1, rect);
@@ -3039,7 +3039,7 @@ namespace NinjaTrader.Indicator {
 					int top = pKnzpG (va2Line1 + TickSize * 0.5);
 					int bottom = pKnzpG (va2Line1 - TickSize * 0.5);
 					int height = bottom - top - 1;
-					RectangleF rect = new RectangleF ((float)left, (float)(top + 1), (float)width, (float)height);
+					RectangleF rect = new RectangleF (left, top + 1, width, height);
 
 					nMkmL.FillRectangle (brushBase, rect);
 					nMkmL.FillRectangle (brushVA2, rect);
@@ -3049,7 +3049,7 @@ namespace NinjaTrader.Indicator {
 					int top = pKnzpG (va2Line2 + TickSize * 0.5);
 					int bottom = pKnzpG (va2Line2 - TickSize * 0.5);
 					int height = bottom - top - 1;
-					RectangleF rect = new RectangleF ((float)left, (float)(top + 1), (float)width, (float)height);
+					RectangleF rect = new RectangleF (left, top + 1, width, height);
 
 					nMkmL.FillRectangle (brushBase, rect);
 					nMkmL.FillRectangle (brushVA2, rect);

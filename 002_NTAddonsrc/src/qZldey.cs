@@ -225,7 +225,7 @@ namespace uzLbxZ
                         if (this.calculateProfiles)
                         {
                             price = this.indicator.Round(low);
-                            for (; price <= high + (double)this.indicator.TickSize * 0.5; price = this.indicator.Round(price + (double)this.indicator.TickSize))
+                            for (; price <= high + this.indicator.TickSize * 0.5; price = this.indicator.Round(price + this.indicator.TickSize))
                             {
                                 if (!this.currentBar.PriceLevels.ContainsKey(price))
                                     this.currentBar.PriceLevels.Add(price, new long[2]);
@@ -235,7 +235,7 @@ namespace uzLbxZ
                                 this.currentSession.UbieCa = Math.Min(this.currentSession.UbieCa, low);
                                 this.currentSession.XvWfqxy = Math.Max(this.currentSession.XvWfqxy, high);
                                 price = this.indicator.Round(this.currentSession.UbieCa);
-                                for (; price <= this.currentSession.XvWfqxy + (double)this.indicator.TickSize * 0.5; price = this.indicator.Round(price + (double)this.indicator.TickSize))
+                                for (; price <= this.currentSession.XvWfqxy + this.indicator.TickSize * 0.5; price = this.indicator.Round(price + this.indicator.TickSize))
                                 {
                                     if (!this.currentSession.utyZvZ.ContainsKey(price))
                                         this.currentSession.utyZvZ.Add(price, new long[2]);
@@ -485,7 +485,7 @@ namespace uzLbxZ
             this.actionBar.Low = low;
             this.actionBar.High = high;
             this.actionBar.PriceLevels = new SortedList<double, long[]>();
-            for (double key = this.indicator.Round(low); key <= high + (double)this.indicator.TickSize * 0.5; key = this.indicator.Round(key + (double)this.indicator.TickSize))
+            for (double key = this.indicator.Round(low); key <= high + this.indicator.TickSize * 0.5; key = this.indicator.Round(key + this.indicator.TickSize))
             {
                 if (!this.actionBar.PriceLevels.ContainsKey(key))
                     this.actionBar.PriceLevels.Add(key, new long[2]);
@@ -529,23 +529,23 @@ namespace uzLbxZ
                 int levelCount = 0;
                 if (price > this.actionBar.High)
                 {
-                    ticksBeyond = (int)(this.indicator.Round(Math.Abs(price - this.actionBar.High)) / (double)this.indicator.TickSize);
+                    ticksBeyond = (int)(this.indicator.Round(Math.Abs(price - this.actionBar.High)) / this.indicator.TickSize);
                     levelCount = this.actionBar.PriceLevels.Count + ticksBeyond;
                     if (levelCount > this.settings.ActionBarContinuationBarSize)
-                        this.actionBar.Low += (double)(levelCount - this.settings.ActionBarContinuationBarSize) * (double)this.indicator.TickSize;
+                        this.actionBar.Low += (levelCount - this.settings.ActionBarContinuationBarSize) * this.indicator.TickSize;
                     this.actionBar.High = price;
                 }
                 else if (price < this.actionBar.Low)
                 {
-                    ticksBeyond = (int)(this.indicator.Round(Math.Abs(price - this.actionBar.Low)) / (double)this.indicator.TickSize);
+                    ticksBeyond = (int)(this.indicator.Round(Math.Abs(price - this.actionBar.Low)) / this.indicator.TickSize);
                     levelCount = this.actionBar.PriceLevels.Count + ticksBeyond;
                     this.actionBar.Low = price;
                     if (levelCount > this.settings.ActionBarContinuationBarSize)
-                        this.actionBar.High -= (double)(levelCount - this.settings.ActionBarContinuationBarSize) * (double)this.indicator.TickSize;
+                        this.actionBar.High -= (levelCount - this.settings.ActionBarContinuationBarSize) * this.indicator.TickSize;
                 }
                 double rangeLow = Math.Min(previousLow, this.actionBar.Low);
                 double rangeHigh = Math.Max(previousHigh, this.actionBar.High);
-                for (double level = rangeLow; level <= this.indicator.Round(rangeHigh + (double)this.indicator.TickSize * 0.5); level = this.indicator.Round(level + (double)this.indicator.TickSize))
+                for (double level = rangeLow; level <= this.indicator.Round(rangeHigh + this.indicator.TickSize * 0.5); level = this.indicator.Round(level + this.indicator.TickSize))
                 {
                     if ((level < this.actionBar.Low || level > this.actionBar.High) && this.actionBar.PriceLevels.ContainsKey(level))
                         this.actionBar.PriceLevels.Remove(level);

@@ -26,7 +26,7 @@ namespace uzLbxZ
 			get { return sessionTimes;			}
 		}
 
-		public SessionManager(ProfileSettings settings): this(settings, (NinjaTrader.Data.Bars)null)
+		public SessionManager(ProfileSettings settings): this(settings, null)
 		{
 		}
 

@@ -21,7 +21,7 @@ namespace uzLbxZ
 
 			foreach(double d in PriceLevels.Keys)
 			{
-				price = (double)d;
+				price = d;
 
 				stringB.AppendFormat(
 									"[{3:0.0000}] {0,5:0} x {1,-5:0} | {2:0}\r\n",

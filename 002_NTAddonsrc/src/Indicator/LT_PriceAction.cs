@@ -592,7 +592,7 @@ namespace NinjaTrader.Indicator
         public LT_PriceAction()
 			: base()
 		{
-            ValueGridCategoryName = IndicatorCategories.Names[(int)IndicatorCategories.Visual];
+            ValueGridCategoryName = IndicatorCategories.Names[IndicatorCategories.Visual];
             ValueGridCategory = IndicatorCategories.Visual;
             Menu = null;
             ChartMenu = null;
@@ -1300,7 +1300,7 @@ namespace NinjaTrader.Indicator
                 while (price < priceEnd)
                 {
                     long volume = _profile.ContainsKey(price) ? _profile[price] : 0L;
-                    int width = volume == 0L ? 0 : (int)(maxWidth * ((double)volume / (double)maxVolume)) + 1;
+                    int width = volume == 0L ? 0 : (int)(maxWidth * (volume / (double)maxVolume)) + 1;
                     int left = right;
                     int newRight = rectangle.Right - width + 1;
                     levelsLeft--;
@@ -1484,7 +1484,7 @@ namespace NinjaTrader.Indicator
                     !item.IsSessionNew)
                     endX = rectangle.Right;
 
-                RectangleF rRange = new RectangleF((float)startX, (float)highY + 1,
+                RectangleF rRange = new RectangleF(startX, (float)highY + 1,
                     (float)endX - startX, (float)lowY - highY - 1);
 
                 if (Formation123FillArea &&

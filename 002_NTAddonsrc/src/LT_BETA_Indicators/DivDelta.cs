@@ -58,7 +58,7 @@ namespace NinjaTrader.Indicator
 
         public LT_DivDelta()
         {
-            IndicatorName = PackGlobals.IndicatorsNames[(int)PackGlobals.FrequencyDistribution];
+            IndicatorName = PackGlobals.IndicatorsNames[PackGlobals.FrequencyDistribution];
             IndicatorKind = PackGlobals.FrequencyDistribution;
             bOption1 = false;
             bOption2 = false;
@@ -233,7 +233,7 @@ namespace NinjaTrader.Indicator
             listDataSeries[PLOT_VOLUME].Set(0);
             listDataSeries[PLOT_BID].Set(0);
             listDataSeries[PLOT_ASK].Set(0);
-            listDataSeries[PLOT_CDELTA].Set((double)lTotalDeltaPrevSession);
+            listDataSeries[PLOT_CDELTA].Set(lTotalDeltaPrevSession);
             listDataSeries[PLOT_REVDELTA].Set(0);
         }
 
@@ -300,7 +300,7 @@ namespace NinjaTrader.Indicator
                 {
                     if (lPeriodOver > 0)
                     {
-                        vol = Math.Min(lPeriodOver, (long)periodValue);
+                        vol = Math.Min(lPeriodOver, periodValue);
                         lPeriodOver -= vol;
                     }
                     else
@@ -599,7 +599,7 @@ namespace NinjaTrader.Indicator
                 {
                     if (lPeriodOver > 0)
                     {
-                        vol = Math.Min(lPeriodOver, (long)DataProvider.IndicatorBars.Period.Value);
+                        vol = Math.Min(lPeriodOver, DataProvider.IndicatorBars.Period.Value);
                         lPeriodOver -= vol;
                     }
                     else
@@ -682,12 +682,12 @@ namespace NinjaTrader.Indicator
         {
             Color deltaColor = lTotalDelta > 0 ? this.ColorDeltaUp : (lTotalDelta == 0 ? Color.Black : this.ColorDeltaDown);
             base.PlotColors[2].Set(0, deltaColor);
-            listDataSeries[PLOT_DELTA].Set((double)lTotalDelta);
-            listDataSeries[PLOT_VOLUME].Set((double)lTotalVolume);
-            listDataSeries[PLOT_BID].Set((double)lTotalBVolume);
-            listDataSeries[PLOT_ASK].Set((double)lTotalAVolume);
-            listDataSeries[PLOT_CDELTA].Set((double)lTotalDeltaPrevSession);
-            listDataSeries[PLOT_REVDELTA].Set((double)Math.Abs(lTotalDelta));
+            listDataSeries[PLOT_DELTA].Set(lTotalDelta);
+            listDataSeries[PLOT_VOLUME].Set(lTotalVolume);
+            listDataSeries[PLOT_BID].Set(lTotalBVolume);
+            listDataSeries[PLOT_ASK].Set(lTotalAVolume);
+            listDataSeries[PLOT_CDELTA].Set(lTotalDeltaPrevSession);
+            listDataSeries[PLOT_REVDELTA].Set(Math.Abs(lTotalDelta));
         }
 
         void ChartControlContextMenu_Opening(object sender, System.ComponentModel.CancelEventArgs e)

@@ -325,7 +325,7 @@ namespace ProfileCore
 			if (profile == null || profile.FirstIndex < 0 || profile.FirstIndex >= tpoList.Count)
 				return string.Empty;
 
-			DateTime start = profile.StartTime.ToLocalTime().AddHours((double)settings.DisplayTimeOffset);
+			DateTime start = profile.StartTime.ToLocalTime().AddHours(settings.DisplayTimeOffset);
 			if (settings.SessionType == ESessionType.Minute || !tpoList[profile.FirstIndex].IsFirstOfSession)
 				return start.ToShortDateString() + " " + start.ToShortTimeString();
 

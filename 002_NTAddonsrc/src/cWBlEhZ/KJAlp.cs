@@ -177,11 +177,11 @@ namespace cWBlEhZ
           {
             if (sessionStart < dateTime2 && dateTime2 <= sessionEnd)
             {
-              while (sessionStart.AddMinutes((double)settings.SessionValue) < time)
+              while (sessionStart.AddMinutes(settings.SessionValue) < time)
               {
-                sessionStart = sessionStart.AddMinutes((double)settings.SessionValue);
+                sessionStart = sessionStart.AddMinutes(settings.SessionValue);
               }
-              sessionEnd = ((sessionStart.AddMinutes((double)settings.SessionValue) < sessionEnd) ? sessionStart.AddMinutes((double)settings.SessionValue) : sessionEnd);
+              sessionEnd = ((sessionStart.AddMinutes(settings.SessionValue) < sessionEnd) ? sessionStart.AddMinutes(settings.SessionValue) : sessionEnd);
             }
           }
           else if (settings.SessionType == ESessionType.Day)
@@ -192,27 +192,27 @@ namespace cWBlEhZ
               int num = 0;
               if (timeSpan.TotalMilliseconds < 0.0)
               {
-                num = ((timeSpan.TotalDays - (double)timeSpan.Days > 0.0 && flag) ? (timeSpan.Days - 1) : timeSpan.Days);
+                num = ((timeSpan.TotalDays - timeSpan.Days > 0.0 && flag) ? (timeSpan.Days - 1) : timeSpan.Days);
               }
               else
               {
                 num = timeSpan.Days;
               }
               num %= settings.SessionValue;
-              sessionStart = sessionStart.AddDays((double)(-(double)num));
-              sessionEnd = sessionEnd.AddDays((double)(settings.SessionValue - num - 1));
+              sessionStart = sessionStart.AddDays(-num);
+              sessionEnd = sessionEnd.AddDays(settings.SessionValue - num - 1);
             }
           }
           else if (settings.SessionType == ESessionType.Week)
           {
             int num2 = 7 * settings.SessionValue;
             DateTime dateTime4 = firstWeekStart.ToLocalTime();
-            while (dateTime4.AddDays((double)num2) <= dateTime3)
+            while (dateTime4.AddDays(num2) <= dateTime3)
             {
-              dateTime4 = dateTime4.AddDays((double)num2);
+              dateTime4 = dateTime4.AddDays(num2);
             }
             DateTime dateTime5 = new DateTime(dateTime4.Year, dateTime4.Month, dateTime4.Day, 0, 0, 0);
-            DateTime dateTime6 = dateTime5.AddDays((double)num2);
+            DateTime dateTime6 = dateTime5.AddDays(num2);
             if (flag)
             {
               dateTime = dateTime6;

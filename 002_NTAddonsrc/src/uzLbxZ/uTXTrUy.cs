@@ -136,7 +136,7 @@ namespace uzLbxZ
 						totalVolume += counts[price];
 						weightedSum += counts[price] * price;
 					}
-					return weightedSum / (double)totalVolume;
+					return weightedSum / totalVolume;
 				}
 				var middle = Math.Round(GetMidpoint(profile.Low, profile.High), tickHelper.TickDigits);
 				long maxCount = 0L;
@@ -378,7 +378,7 @@ namespace uzLbxZ
 				{
 					total += counts[price];
 				}
-				var half = (double)total * 0.5;
+				var half = total * 0.5;
 				var sum = 0.0;
 				foreach (double price in prices)
 				{
@@ -425,9 +425,9 @@ namespace uzLbxZ
 								var roundedLow = tickHelper.Round(low);
 								var roundedHigh = tickHelper.Round(high);
 								var levelCount = (int)Math.Round((roundedHigh - roundedLow) / tickHelper.TickSize + 1.0, 0);
-								var share = (long)((double)volume / (double)levelCount);
-								var lastShare = volume - share * (long)(levelCount - 1);
-								if (volume <= (long)levels)
+								var share = (long)(volume / (double)levelCount);
+								var lastShare = volume - share * (levelCount - 1);
+								if (volume <= levels)
 								{
 									share = 1L;
 									lastShare = 1L;

@@ -282,11 +282,11 @@ namespace cWBlEhZ
 				{
 					total += profile[level];
 				}
-				double half = (double)total * 0.5;
+				double half = total * 0.5;
 				double sum = 0.0;
 				foreach (double level in keys)
 				{
-					sum += (double)profile[level];
+					sum += profile[level];
 					if (sum >= half)
 					{
 						return level;
@@ -325,9 +325,9 @@ namespace cWBlEhZ
 						double first = instrument.Round(low);
 						double last = instrument.Round(high);
 						int steps = (int)Math.Round((last - first) / instrument.TickSize + 1.0, 0);
-						long share = (long)((double)volume / (double)steps);
-						long lastShare = volume - share * (long)(steps - 1);
-						if (volume <= (long)levels)
+						long share = (long)(volume / (double)steps);
+						long lastShare = volume - share * (steps - 1);
+						if (volume <= levels)
 						{
 							share = 1L;
 							lastShare = 1L;

@@ -74,7 +74,7 @@ namespace cWBlEhZ
 				              "  [", 
 				              time.ToLocalTime(), index, high, low, open, close, volume, startBar, endBar));
 			foreach (double key in prices.Keys) {
-				double price = (double)key;
+				double price = key;
 				s.AppendFormat("\r\n    [{0:#.0000}] TPO={1,-3:0} {2}", 
 				               price, bars[price], prices[price]);
 			}

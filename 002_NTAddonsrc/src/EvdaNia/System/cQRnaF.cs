@@ -81,7 +81,7 @@ namespace cWBlEhZ
 				              tpoCount[0], tpoPOC[0], tpoSegment[0]
 				));
 			foreach (double key in tpos.Keys) {
-				double price = (double)key;
+				double price = key;
 				s.AppendFormat("    {0:0.0000}: volume={1:0} C({2:0})",
 				               price, volumes[price], tpos[price]);
 
