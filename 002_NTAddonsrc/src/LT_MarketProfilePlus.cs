@@ -2036,44 +2036,44 @@ namespace NinjaTrader.Indicator
 			if (SinglesMode == EMPPSinglesMode.Disabled || profile.Singles.Count == 0)
 				return;
 			
-			int int1 = 0;
-			int int2 = 0;
-			int int3 = 0;
+			int lineLeftX = 0;
+			int lineRightX = 0;
+			int bracketX = 0;
 			
 			for (int i = 0; i < profile.Singles.Count; i++)
 			{
 				int lineY = GetYByPrice(profile.Singles[i][1] + TickSize * 0.5);
-				int int4 = GetYByPrice(profile.Singles[i][1] + TickSize * 0.2);
-				int int5 = GetYByPrice(profile.Singles[i][0] - TickSize * 0.2);
+				int bracketTopY = GetYByPrice(profile.Singles[i][1] + TickSize * 0.2);
+				int bracketBottomY = GetYByPrice(profile.Singles[i][0] - TickSize * 0.2);
 				int lineY1 = GetYByPrice(profile.Singles[i][0] - TickSize * 0.5);
 				
 				if (SinglesMode == EMPPSinglesMode.Inside)
 				{
 					// render inside
-					int1 = sessionInfoNode.ColoredBarsPosX;
-					int2 = !profile.SplitLetters || !ShowTPO ? int1 + ColoredBarsWidth + 5 : int1 + (int)(marketProfilePlus.GetMaxTPOCount(profile, true) * (letterPixel + margin));
-					int3 = int1 - 5;
+					lineLeftX = sessionInfoNode.ColoredBarsPosX;
+					lineRightX = !profile.SplitLetters || !ShowTPO ? lineLeftX + ColoredBarsWidth + 5 : lineLeftX + (int)(marketProfilePlus.GetMaxTPOCount(profile, true) * (letterPixel + margin));
+					bracketX = lineLeftX - 5;
 				}
 				else if (SinglesMode == EMPPSinglesMode.BracketRight)
 				{
-					int1 = sessionInfoNode.ColoredBarsPosX;
-					int2 = int1 + ColoredBarsWidth + (ShowTPO ? (int)((marketProfilePlus.GetMaxTPOCount(profile, false) - 1L) * (letterPixel + margin)) : 0);
-					int3 = int2 + (ShowTPO ? letterPixel + margin : 5);
+					lineLeftX = sessionInfoNode.ColoredBarsPosX;
+					lineRightX = lineLeftX + ColoredBarsWidth + (ShowTPO ? (int)((marketProfilePlus.GetMaxTPOCount(profile, false) - 1L) * (letterPixel + margin)) : 0);
+					bracketX = lineRightX + (ShowTPO ? letterPixel + margin : 5);
 				}
 				
-				chartGraphics.DrawLine(PenSingles, int1, lineY, int2, lineY);
-				chartGraphics.DrawLine(PenSingles, int1, lineY1, int2, lineY1);
-				chartGraphics.DrawLine(PenSingles, int3, int4, int3, int5);
+				chartGraphics.DrawLine(PenSingles, lineLeftX, lineY, lineRightX, lineY);
+				chartGraphics.DrawLine(PenSingles, lineLeftX, lineY1, lineRightX, lineY1);
+				chartGraphics.DrawLine(PenSingles, bracketX, bracketTopY, bracketX, bracketBottomY);
 				
 				if (SinglesMode == EMPPSinglesMode.Inside)
 				{
-					chartGraphics.DrawLine(PenSingles, int3, int4, int1, lineY);
-					chartGraphics.DrawLine(PenSingles, int3, int5, int1, lineY1);
+					chartGraphics.DrawLine(PenSingles, bracketX, bracketTopY, lineLeftX, lineY);
+					chartGraphics.DrawLine(PenSingles, bracketX, bracketBottomY, lineLeftX, lineY1);
 				}
 				else if (SinglesMode == EMPPSinglesMode.BracketRight)
 				{
-					chartGraphics.DrawLine(PenSingles, int2, lineY, int3, int4);
-					chartGraphics.DrawLine(PenSingles, int2, lineY1, int3, int5);
+					chartGraphics.DrawLine(PenSingles, lineRightX, lineY, bracketX, bracketTopY);
+					chartGraphics.DrawLine(PenSingles, lineRightX, lineY1, bracketX, bracketBottomY);
 				}
 			}
 		}
@@ -2113,52 +2113,52 @@ namespace NinjaTrader.Indicator
 			double tick1 = Math.Min(tpoProfile.Low, chartMinPrice);
 			double tick2 = Math.Max(tpoProfile.High, chartMaxPrice);
 		
-			Brush brushtpodcpndtbcn = fillBrushOne;
+			Brush barBrush = fillBrushOne;
 			
-			foreach (double dbtt in tpoProfile.VolumeByPrice.Keys)
+			foreach (double priceLevel in tpoProfile.VolumeByPrice.Keys)
 			{
-				if (dbtt < tick1) continue;
-				if (dbtt > tick2) return;
+				if (priceLevel < tick1) continue;
+				if (priceLevel > tick2) return;
 				
-				long int2 = tpoProfile.VolumeByPrice[dbtt];
-				if (int2 == 0) continue;
+				long volumeAtPrice = tpoProfile.VolumeByPrice[priceLevel];
+				if (volumeAtPrice == 0) continue;
 
-				brushtpodcpndtbcn = fillBrushOne;
+				barBrush = fillBrushOne;
 				
 				if (VolumeBars.ColorMode == EMPPVolumeColorMode.Fixed) 
 				{
-					brushtpodcpndtbcn = fillBrushOne;
+					barBrush = fillBrushOne;
 				} 
 				else if (VolumeBars.ColorMode == EMPPVolumeColorMode.InsideOutsideVA)
 				{
-					if (dbtt < tpoProfile.VALow[nVAAlgo] || dbtt > tpoProfile.VAHigh[nVAAlgo]) brushtpodcpndtbcn = fillBrushTwo;
+					if (priceLevel < tpoProfile.VALow[nVAAlgo] || priceLevel > tpoProfile.VAHigh[nVAAlgo]) barBrush = fillBrushTwo;
 				} 
 				else if (VolumeBars.ColorMode == EMPPVolumeColorMode.Gradient)
 				{
-					brushtpodcpndtbcn = fillBrushMix;
+					barBrush = fillBrushMix;
 				} 
 				else if (VolumeBars.ColorMode == EMPPVolumeColorMode.HeatMap)
 				{
-					double d1 = int2 / maximumVolume;
-					brushtpodcpndtbcn = new SolidBrush(ProfileHelpers.ColorHelper.GetHeatMapColor(d1));
+					double d1 = volumeAtPrice / maximumVolume;
+					barBrush = new SolidBrush(ProfileHelpers.ColorHelper.GetHeatMapColor(d1));
 				}
 				
-				int int3 = GetYByPrice(dbtt + TickSize * 0.5) + 1;
-				int int4 = GetYByPrice(dbtt - TickSize * 0.5) - 1;
+				int barTopY = GetYByPrice(priceLevel + TickSize * 0.5) + 1;
+				int barBottomY = GetYByPrice(priceLevel - TickSize * 0.5) - 1;
 
 				if (VolumeBars.ColorMode == EMPPVolumeColorMode.HeatMap) 
 				{
-					int3--;
+					barTopY--;
 				}
 			
-				int pixelLength = Math.Max(1, Math.Abs(int4 - int3) + 1);
-				int volLength = Math.Max(1, (int)(int2 / maximumVolume * sessionInfoNode.VolumeWidth));
+				int pixelLength = Math.Max(1, Math.Abs(barBottomY - barTopY) + 1);
+				int volLength = Math.Max(1, (int)(volumeAtPrice / maximumVolume * sessionInfoNode.VolumeWidth));
 			
-				RectangleF rectangleF = new RectangleF(sessionInfoNode.VolumeCPosX, int3, volLength, pixelLength);
+				RectangleF rectangleF = new RectangleF(sessionInfoNode.VolumeCPosX, barTopY, volLength, pixelLength);
 
-				chartGraphics.FillRectangle(brushtpodcpndtbcn, rectangleF);
+				chartGraphics.FillRectangle(barBrush, rectangleF);
 				if (VolumeBars.ColorMode == EMPPVolumeColorMode.HeatMap)
-					brushtpodcpndtbcn.Dispose();
+					barBrush.Dispose();
 			}		
 			
 			fillBrushOne.Dispose();
@@ -2211,19 +2211,19 @@ namespace NinjaTrader.Indicator
 				}
 				else if (EMPPVAType.Lines == vas[i])
 				{
-					int int3 = node.vahLinePosX[i] + Math.Max(2, letterPixel / 2);
-					int int4 = node.valLinePosX[i] + Math.Max(2, letterPixel / 2);
+					int vahLineStartX = node.vahLinePosX[i] + Math.Max(2, letterPixel / 2);
+					int valLineStartX = node.valLinePosX[i] + Math.Max(2, letterPixel / 2);
 					int vahLine = GetYByPrice(profile.VAHigh[vaCalc[i]]);
 					int valLine = GetYByPrice(profile.VALow[vaCalc[i]]);
 					
-					if (int3 < canvasRight)
+					if (vahLineStartX < canvasRight)
 					{
-						chartGraphics.DrawLine(PenVAH, int3, vahLine, Math.Min(node.Right, canvasRight), vahLine);
+						chartGraphics.DrawLine(PenVAH, vahLineStartX, vahLine, Math.Min(node.Right, canvasRight), vahLine);
 					}
 					
-					if (int4 >= canvasRight) continue;
+					if (valLineStartX >= canvasRight) continue;
 					
-					chartGraphics.DrawLine(PenVAL, int4, valLine, Math.Min(node.Right, canvasRight), valLine);
+					chartGraphics.DrawLine(PenVAL, valLineStartX, valLine, Math.Min(node.Right, canvasRight), valLine);
 				}
 			}
 		}
@@ -2251,9 +2251,9 @@ namespace NinjaTrader.Indicator
 					int num = (int)(PenPOC.Width - 1f);
 					int num2 = GetYByPrice(profile.POC[nArray2[i]] + TickSize * 0.5) + num;
 					int num3 = GetYByPrice(profile.POC[nArray2[i]] - TickSize * 0.5) - num;
-					int num4 = cellPixel;
-					int num5 = num3 - num2 + 1;
-					RectangleF rectangleF = new RectangleF(node.pocPosX[i], num2, num4, num5);
+					int boxWidth = cellPixel;
+					int boxHeight = num3 - num2 + 1;
+					RectangleF rectangleF = new RectangleF(node.pocPosX[i], num2, boxWidth, boxHeight);
 					chartGraphics.FillRectangle(fillBrushWhite, rectangleF);
 					chartGraphics.DrawRectangle(PenPOC, rectangleF.Left, rectangleF.Top, rectangleF.Width, rectangleF.Height);
 				}
@@ -2296,9 +2296,9 @@ namespace NinjaTrader.Indicator
 					int num = (int)(PenMean.Width - 1f);
 					int num2 = GetYByPrice(tPOProfilesById.Mean[nArray2[i]] + TickSize * 0.5) + num;
 					int num3 = GetYByPrice(tPOProfilesById.Mean[nArray2[i]] - TickSize * 0.5) - num;
-					int num4 = cellPixel;
-					int num5 = num3 - num2 + 1;
-					RectangleF rectangleF = new RectangleF(sessionInfoNode.meanPosX[i], num2, num4, num5);
+					int boxWidth = cellPixel;
+					int boxHeight = num3 - num2 + 1;
+					RectangleF rectangleF = new RectangleF(sessionInfoNode.meanPosX[i], num2, boxWidth, boxHeight);
 					chartGraphics.FillRectangle(fillBrushWhite, rectangleF);
 					chartGraphics.DrawRectangle(PenMean, rectangleF.Left, rectangleF.Top, rectangleF.Width, rectangleF.Height);
 				} 
@@ -2323,13 +2323,13 @@ namespace NinjaTrader.Indicator
 			if (ColoredBarsMode == EMPPColoredBarsMode.Disabled)
 				return;
 			
-			int int3 = 0;
-			int int10 = 0;
+			int bandTopY = 0;
+			int bandBottomY = 0;
 			int width = 0;
 			
 			int w = ColoredBarsWidth;
 			int tpoXpos = node.ColoredBarsPosX + w;
-			int num4 = tpoXpos + letterPixel;
+			int markerEndX = tpoXpos + letterPixel;
 			
 			// IB
 			if (ColoredBarsMode == EMPPColoredBarsMode.IB && ColorsIB != null)
@@ -2339,7 +2339,7 @@ namespace NinjaTrader.Indicator
 				SolidBrush br9 = new SolidBrush(ColorsIB.IBx1);
 				SolidBrush br11 = new SolidBrush(ColorsIB.IBx2);
 				SolidBrush br14 = new SolidBrush(ColorsIB.IBx3);
-				Pen pen5 = new Pen(br5.Color), pen8 = new Pen(br8.Color), pen9 = new Pen(br9.Color), pen11 = new Pen(br11.Color), pen14 = new Pen(br14.Color);
+				Pen penOpenRange = new Pen(br5.Color), penIB = new Pen(br8.Color), penIBx1 = new Pen(br9.Color), penIBx2 = new Pen(br11.Color), penIBx3 = new Pen(br14.Color);
 				double[] allIBs = marketProfilePlus.GetIBRange(tpoProfile);
 				double[] openRange = marketProfilePlus.GetOpenRange(tpoProfile);
 				
@@ -2353,47 +2353,47 @@ namespace NinjaTrader.Indicator
 					double va2High = allIBs[0] + TickSize * 0.5;
 					double va2Low = allIBs[1] - TickSize * 0.5;
 					
-					int3 = GetYByPrice(va2High + mark2);
-					int10 = GetYByPrice(va2Low - mark2);
-					width = Math.Max(1, Math.Abs(int10 - int3) + 1);
-					chartGraphics.FillRectangle(br14, node.ColoredBarsPosX, int3, w, width);
-					chartGraphics.DrawLine(pen14, tpoXpos, int3, num4, int3);
-					chartGraphics.DrawLine(pen14, tpoXpos, int10, num4, int10);
+					bandTopY = GetYByPrice(va2High + mark2);
+					bandBottomY = GetYByPrice(va2Low - mark2);
+					width = Math.Max(1, Math.Abs(bandBottomY - bandTopY) + 1);
+					chartGraphics.FillRectangle(br14, node.ColoredBarsPosX, bandTopY, w, width);
+					chartGraphics.DrawLine(penIBx3, tpoXpos, bandTopY, markerEndX, bandTopY);
+					chartGraphics.DrawLine(penIBx3, tpoXpos, bandBottomY, markerEndX, bandBottomY);
 					
-					int3 = GetYByPrice(va2High + mark1) + 1;
-					int10 = GetYByPrice(va2Low - mark1) - 1;
+					bandTopY = GetYByPrice(va2High + mark1) + 1;
+					bandBottomY = GetYByPrice(va2Low - mark1) - 1;
 					
-					width = Math.Max(1, Math.Abs(int10 - int3) + 1);
-					chartGraphics.FillRectangle(br11, node.ColoredBarsPosX, int3, w, width);
-					chartGraphics.DrawLine(pen11, tpoXpos, int3, num4, int3);
-					chartGraphics.DrawLine(pen11, tpoXpos, int10, num4, int10);
+					width = Math.Max(1, Math.Abs(bandBottomY - bandTopY) + 1);
+					chartGraphics.FillRectangle(br11, node.ColoredBarsPosX, bandTopY, w, width);
+					chartGraphics.DrawLine(penIBx2, tpoXpos, bandTopY, markerEndX, bandTopY);
+					chartGraphics.DrawLine(penIBx2, tpoXpos, bandBottomY, markerEndX, bandBottomY);
 					
-					int3 = GetYByPrice(va2High + mark0) + 1;
-					int10 = GetYByPrice(va2Low - mark0) - 1;
+					bandTopY = GetYByPrice(va2High + mark0) + 1;
+					bandBottomY = GetYByPrice(va2Low - mark0) - 1;
 					
-					width = Math.Max(1, Math.Abs(int10 - int3) + 1);
-					chartGraphics.FillRectangle(br9, node.ColoredBarsPosX, int3, w, width);
-					chartGraphics.DrawLine(pen9, tpoXpos, int3, num4, int3);
-					chartGraphics.DrawLine(pen9, tpoXpos, int10, num4, int10);
+					width = Math.Max(1, Math.Abs(bandBottomY - bandTopY) + 1);
+					chartGraphics.FillRectangle(br9, node.ColoredBarsPosX, bandTopY, w, width);
+					chartGraphics.DrawLine(penIBx1, tpoXpos, bandTopY, markerEndX, bandTopY);
+					chartGraphics.DrawLine(penIBx1, tpoXpos, bandBottomY, markerEndX, bandBottomY);
 					
-					int3 = GetYByPrice(va2Low + TickSize);
-					int10 = GetYByPrice(va2High - TickSize);
-					width = Math.Max(1, Math.Abs(int10 - int3) + 1);
-					chartGraphics.FillRectangle(br8, node.ColoredBarsPosX, int3, w, width);
-					chartGraphics.DrawLine(pen8, tpoXpos, int3, num4, int3);
-					chartGraphics.DrawLine(pen8, tpoXpos, int10, num4, int10);
+					bandTopY = GetYByPrice(va2Low + TickSize);
+					bandBottomY = GetYByPrice(va2High - TickSize);
+					width = Math.Max(1, Math.Abs(bandBottomY - bandTopY) + 1);
+					chartGraphics.FillRectangle(br8, node.ColoredBarsPosX, bandTopY, w, width);
+					chartGraphics.DrawLine(penIB, tpoXpos, bandTopY, markerEndX, bandTopY);
+					chartGraphics.DrawLine(penIB, tpoXpos, bandBottomY, markerEndX, bandBottomY);
 				}
 				
 				// Open Range
 				if (openRange != null)
 				{
-					int3 = GetYByPrice(openRange[1] + TickSize * 0.5);
-					int10 = GetYByPrice(openRange[0] - TickSize * 0.5);
+					bandTopY = GetYByPrice(openRange[1] + TickSize * 0.5);
+					bandBottomY = GetYByPrice(openRange[0] - TickSize * 0.5);
 
-					width = Math.Max(1, Math.Abs(int10 - int3) + 1);
-					chartGraphics.FillRectangle(br5, node.ColoredBarsPosX, int3, w, width);
-					chartGraphics.DrawLine(pen5, tpoXpos, int3, num4, int3);
-					chartGraphics.DrawLine(pen5, tpoXpos, int10, num4, int10);
+					width = Math.Max(1, Math.Abs(bandBottomY - bandTopY) + 1);
+					chartGraphics.FillRectangle(br5, node.ColoredBarsPosX, bandTopY, w, width);
+					chartGraphics.DrawLine(penOpenRange, tpoXpos, bandTopY, markerEndX, bandTopY);
+					chartGraphics.DrawLine(penOpenRange, tpoXpos, bandBottomY, markerEndX, bandBottomY);
 				}
 				
 				if (br14 != null) br14.Dispose();
@@ -2401,7 +2401,7 @@ namespace NinjaTrader.Indicator
 				if (br9 != null) br9.Dispose();
 				if (br8 != null) br8.Dispose();
 				if (br5 != null) br5.Dispose();
-				pen5.Dispose(); pen8.Dispose(); pen9.Dispose(); pen11.Dispose(); pen14.Dispose();
+				penOpenRange.Dispose(); penIB.Dispose(); penIBx1.Dispose(); penIBx2.Dispose(); penIBx3.Dispose();
 			}
 			else if (ColoredBarsMode == EMPPColoredBarsMode.VA1 || ColoredBarsMode == EMPPColoredBarsMode.VA2)
 			{
@@ -2415,33 +2415,33 @@ namespace NinjaTrader.Indicator
 					SolidBrush brushHigh = new SolidBrush(ColorsVA.HighRange);
 					Pen penLow = new Pen(brushLow.Color), penPOC = new Pen(brushPOC.Color), penVA = new Pen(brushVA.Color), penHigh = new Pen(brushHigh.Color);
 					
-					int3 = GetYByPrice(tpoProfile.VALow[areaCalc] - TickSize * 0.5);
-					int10 = GetYByPrice(tpoProfile.Low - TickSize * 0.5);
-					width = Math.Abs(int3 - int10);
-					chartGraphics.FillRectangle(brushLow, node.ColoredBarsPosX, int3, w, width);
-					chartGraphics.DrawLine(penLow, tpoXpos, int3, num4, int3);
-					chartGraphics.DrawLine(penLow, tpoXpos, int10, num4, int10);
+					bandTopY = GetYByPrice(tpoProfile.VALow[areaCalc] - TickSize * 0.5);
+					bandBottomY = GetYByPrice(tpoProfile.Low - TickSize * 0.5);
+					width = Math.Abs(bandTopY - bandBottomY);
+					chartGraphics.FillRectangle(brushLow, node.ColoredBarsPosX, bandTopY, w, width);
+					chartGraphics.DrawLine(penLow, tpoXpos, bandTopY, markerEndX, bandTopY);
+					chartGraphics.DrawLine(penLow, tpoXpos, bandBottomY, markerEndX, bandBottomY);
 					
-					int3 = GetYByPrice(tpoProfile.High + TickSize * 0.5);
-					int10 = GetYByPrice(tpoProfile.VAHigh[areaCalc] + TickSize * 0.5);
-					width = Math.Abs(int3 - int10);
-					chartGraphics.FillRectangle(brushHigh, node.ColoredBarsPosX, int3, w, width);
-					chartGraphics.DrawLine(penHigh, tpoXpos, int3, num4, int3);
-					chartGraphics.DrawLine(penHigh, tpoXpos, int10, num4, int10);
+					bandTopY = GetYByPrice(tpoProfile.High + TickSize * 0.5);
+					bandBottomY = GetYByPrice(tpoProfile.VAHigh[areaCalc] + TickSize * 0.5);
+					width = Math.Abs(bandTopY - bandBottomY);
+					chartGraphics.FillRectangle(brushHigh, node.ColoredBarsPosX, bandTopY, w, width);
+					chartGraphics.DrawLine(penHigh, tpoXpos, bandTopY, markerEndX, bandTopY);
+					chartGraphics.DrawLine(penHigh, tpoXpos, bandBottomY, markerEndX, bandBottomY);
 					
-					int3 = GetYByPrice(tpoProfile.VAHigh[areaCalc] + TickSize * 0.5);
-					int10 = GetYByPrice(tpoProfile.VALow[areaCalc] - TickSize * 0.5);
-					width = Math.Abs(int3 - int10);
-					chartGraphics.FillRectangle(brushVA, node.ColoredBarsPosX, int3, w, width);
-					chartGraphics.DrawLine(penVA, tpoXpos, int3, num4, int3);
-					chartGraphics.DrawLine(penVA, tpoXpos, int10, num4, int10);
+					bandTopY = GetYByPrice(tpoProfile.VAHigh[areaCalc] + TickSize * 0.5);
+					bandBottomY = GetYByPrice(tpoProfile.VALow[areaCalc] - TickSize * 0.5);
+					width = Math.Abs(bandTopY - bandBottomY);
+					chartGraphics.FillRectangle(brushVA, node.ColoredBarsPosX, bandTopY, w, width);
+					chartGraphics.DrawLine(penVA, tpoXpos, bandTopY, markerEndX, bandTopY);
+					chartGraphics.DrawLine(penVA, tpoXpos, bandBottomY, markerEndX, bandBottomY);
 					
-					int3 = GetYByPrice(tpoProfile.POC[areaCalc] + TickSize * 0.5);
-					int10 = GetYByPrice(tpoProfile.POC[areaCalc] - TickSize * 0.5);
-					width = Math.Abs(int3 - int10);
-					chartGraphics.FillRectangle(brushPOC, node.ColoredBarsPosX, int3, w, width);
-					chartGraphics.DrawLine(penPOC, tpoXpos, int3, num4, int3);
-					chartGraphics.DrawLine(penPOC, tpoXpos, int10, num4, int10);
+					bandTopY = GetYByPrice(tpoProfile.POC[areaCalc] + TickSize * 0.5);
+					bandBottomY = GetYByPrice(tpoProfile.POC[areaCalc] - TickSize * 0.5);
+					width = Math.Abs(bandTopY - bandBottomY);
+					chartGraphics.FillRectangle(brushPOC, node.ColoredBarsPosX, bandTopY, w, width);
+					chartGraphics.DrawLine(penPOC, tpoXpos, bandTopY, markerEndX, bandTopY);
+					chartGraphics.DrawLine(penPOC, tpoXpos, bandBottomY, markerEndX, bandBottomY);
 					
 					if (brushHigh != null) brushHigh.Dispose();
 					if (brushVA != null) brushVA.Dispose();
@@ -2459,23 +2459,23 @@ namespace NinjaTrader.Indicator
 				return;
 			
 			int num = (int)marketProfilePlus.GetMaxTPOCount(tprProfile, true);
-			int num2 = num * (letterPixel + margin);
+			int profileWidth = num * (letterPixel + margin);
 			
 			if (node.TPOPosX > chartBounds.Right)
 				return;
 			
-			if (node.TPOPosX + num2 < chartBounds.Left)
+			if (node.TPOPosX + profileWidth < chartBounds.Left)
 				return;
 			
 			Font font = null;
-			Font font2 = null;
+			Font boldFont = null;
 			SolidBrush fillBrush = new SolidBrush(Color.Black);
-			int num3 = (int)Math.Max(5d, Math.Min(fontSize * 0.4, 13d));
+			int triangleSize = (int)Math.Max(5d, Math.Min(fontSize * 0.4, 13d));
 			
 			if (fixedTextSize)
 			{
 				font = new Font("Courier", fontSize, FontStyle.Regular, GraphicsUnit.Pixel);
-				font2 = new Font("Courier", fontSize, FontStyle.Bold, GraphicsUnit.Pixel);
+				boldFont = new Font("Courier", fontSize, FontStyle.Bold, GraphicsUnit.Pixel);
 			}
 			
 			double tick1 = Math.Min(tprProfile.Low, chartMinPrice);
@@ -2497,40 +2497,40 @@ namespace NinjaTrader.Indicator
 				
 				int pixelLength = Math.Max(1, Math.Abs(price2 - price1));
 				
-				int int5 = node.TPOPosX;
+				int letterX = node.TPOPosX;
 				bool flag = barsData.IsEqualTo(price, tprProfile.OpenPrice);
-				bool flag2 = barsData.IsEqualTo(price, tprProfile.ClosePrice);
+				bool isClosePrice = barsData.IsEqualTo(price, tprProfile.ClosePrice);
 				int l = node.TPOPosX < chartBounds.Left ? (chartBounds.Left - node.TPOPosX) / (letterPixel + margin) : 0;
 				for (int k = tprProfile.SplitLetters ? 0 : l; k < tprProfile.TPOsByPrice[price].Count; k++)
 				{
-					int int6 = tprProfile.TPOsByPrice[price][k];
+					int tpoIndex = tprProfile.TPOsByPrice[price][k];
 					
 					if (tprProfile.SplitLetters)
  					{
-						int5 = node.TPOPosX + (int6 - tprProfile.FirstIndex) * (letterPixel + margin);
+						letterX = node.TPOPosX + (tpoIndex - tprProfile.FirstIndex) * (letterPixel + margin);
 					}
 					else
 					{
-						int5 = node.TPOPosX + k * (letterPixel + margin);
+						letterX = node.TPOPosX + k * (letterPixel + margin);
 					}
 					
-					if (int5 > chartBounds.Right)
+					if (letterX > chartBounds.Right)
 					{
 						break;
 					}
 					
-					RectangleF rectangleF = new RectangleF(int5, price1, letterPixel, pixelLength);
+					RectangleF rectangleF = new RectangleF(letterX, price1, letterPixel, pixelLength);
 					
-					RectangleF rectangleF2 = new RectangleF(int5, price1 - 1, letterPixel, pixelLength + 2);
+					RectangleF textRect = new RectangleF(letterX, price1 - 1, letterPixel, pixelLength + 2);
 					
-					fillBrush.Color = ((k == 0 && int6 == tprProfile.FirstIndex && flag && TPOShowOpenChar) ? ColorOpenClose : GetTPOColor(int6, tprProfile));
+					fillBrush.Color = ((k == 0 && tpoIndex == tprProfile.FirstIndex && flag && TPOShowOpenChar) ? ColorOpenClose : GetTPOColor(tpoIndex, tprProfile));
 					
-					string msg = ((k != 0 || int6 != tprProfile.FirstIndex || !flag || !TPOShowOpenChar) ? GetTPOChar(int6, tprProfile) : TPOOpenChar);
-					bool vej = false;
+					string msg = ((k != 0 || tpoIndex != tprProfile.FirstIndex || !flag || !TPOShowOpenChar) ? GetTPOChar(tpoIndex, tprProfile) : TPOOpenChar);
+					bool isLiveLastPrice = false;
 
-					if (int6 == tprProfile.LastIndex && flag2)
+					if (tpoIndex == tprProfile.LastIndex && isClosePrice)
 					{
-						vej = !tprProfile.IsComplete;
+						isLiveLastPrice = !tprProfile.IsComplete;
 						if (!HighlightLastPrice)
 						{
 							fillBrush.Color = ColorOpenClose;
@@ -2546,7 +2546,7 @@ namespace NinjaTrader.Indicator
 					
 					if (!fixedTextSize)
 					{
-						if (vej && HighlightLastPrice)
+						if (isLiveLastPrice && HighlightLastPrice)
 						{
 							using (SolidBrush highlight = new SolidBrush(ColorLastPriceHighlight)) chartGraphics.FillRectangle(highlight, rectangleF);
 						}
@@ -2557,25 +2557,25 @@ namespace NinjaTrader.Indicator
 					}
 					else
 					{
-						if (vej && HighlightLastPrice) 
+						if (isLiveLastPrice && HighlightLastPrice) 
 						{
 							using (SolidBrush highlight = new SolidBrush(ColorLastPriceHighlight)) chartGraphics.FillRectangle(highlight, rectangleF);
 							using (Pen frame = new Pen(Color.Black)) chartGraphics.DrawRectangle(frame, (int)rectangleF.Left, (int)rectangleF.Top, (int)rectangleF.Width, (int)rectangleF.Height);
 						}
 						
-						Font fontToUse = vej ? font2 : font;
-						chartGraphics.DrawString(msg, fontToUse, fillBrush, rectangleF2);
+						Font fontToUse = isLiveLastPrice ? boldFont : font;
+						chartGraphics.DrawString(msg, fontToUse, fillBrush, textRect);
 					}
 					
 					// mark the open price of the TPO with a triangle
-					if (fixedTextSize && TPOShowOpenPrice && barsData.IsEqualTo(price, marketProfilePlus.TPOList[int6].OpenPrice))
+					if (fixedTextSize && TPOShowOpenPrice && barsData.IsEqualTo(price, marketProfilePlus.TPOList[tpoIndex].OpenPrice))
 					{
-						num3 = ((num3 % 2 != 0) ? num3 : (num3 + 1));
+						triangleSize = ((triangleSize % 2 != 0) ? triangleSize : (triangleSize + 1));
 						Point[] points = new Point[3]
 						{
-							new Point(int5 + 1, price1),
-							new Point(int5 + 1, price1 + num3 - 1),
-							new Point((int)(int5 + num3 * 0.6 + 1d), (int)Math.Floor(price1 + num3 / 2d))
+							new Point(letterX + 1, price1),
+							new Point(letterX + 1, price1 + triangleSize - 1),
+							new Point((int)(letterX + triangleSize * 0.6 + 1d), (int)Math.Floor(price1 + triangleSize / 2d))
 						};
 						chartGraphics.SmoothingMode = SmoothingMode.None;
 						chartGraphics.FillPolygon(fillBrush, points);
@@ -2584,7 +2584,7 @@ namespace NinjaTrader.Indicator
 					}
 					
 					// close char behind the last TPO of a complete session
-					if (int6 == tprProfile.LastIndex && !tprProfile.SplitLetters && tprProfile.IsComplete && flag2 && TPOShowCloseChar)
+					if (tpoIndex == tprProfile.LastIndex && !tprProfile.SplitLetters && tprProfile.IsComplete && isClosePrice && TPOShowCloseChar)
 					{
 						rectangleF = new RectangleF(rectangleF.Left + (letterPixel + margin), rectangleF.Top, rectangleF.Width, rectangleF.Height);
 						fillBrush.Color = ColorOpenClose;
@@ -2604,7 +2604,7 @@ namespace NinjaTrader.Indicator
 			
 			if (fillBrush != null) fillBrush.Dispose();
 			if (font != null) font.Dispose();
-			if (font2 != null) font2.Dispose();
+			if (boldFont != null) boldFont.Dispose();
 		}
 		
 		// Draws the session separators and dates on the x axis

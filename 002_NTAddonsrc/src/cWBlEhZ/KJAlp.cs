@@ -128,20 +128,20 @@ namespace cWBlEhZ
       {
         bool flag = settings.UseSessionTimes && settings.DataType != EDataType.EndOfDay;
         DateTime dateTime = DateTime.MinValue;
-        DateTime dateTime2 = time.ToUniversalTime();
-        DateTime dateTime3 = dateTime2.ToLocalTime();
-        if (dateTime2 < firstBarTime)
+        DateTime utcTime = time.ToUniversalTime();
+        DateTime localTime = utcTime.ToLocalTime();
+        if (utcTime < firstBarTime)
         {
           result = -1;
         }
         else
         {
-          if (dateTime2 <= lastSessionEnd)
+          if (utcTime <= lastSessionEnd)
           {
             int i = 0;
             while (i < SessionTimes.Count)
             {
-              if ((bars.Period.Id != 0 && dateTime2 > SessionTimes[i][0] && dateTime2 <= SessionTimes[i][1]) || (bars.Period.Id == 0 && dateTime2 >= SessionTimes[i][0] && dateTime2 < SessionTimes[i][1]))
+              if ((bars.Period.Id != 0 && utcTime > SessionTimes[i][0] && utcTime <= SessionTimes[i][1]) || (bars.Period.Id == 0 && utcTime >= SessionTimes[i][0] && utcTime < SessionTimes[i][1]))
               {
                 sessionStart = SessionTimes[i][0];
                 sessionEnd = SessionTimes[i][1];
@@ -153,15 +153,15 @@ namespace cWBlEhZ
           }
           if (!flag)
           {
-            bars.Session.GetNextBeginEnd(dateTime3, out sessionStart, out sessionEnd);
+            bars.Session.GetNextBeginEnd(localTime, out sessionStart, out sessionEnd);
           }
           else
           {
-            sessionStart = new DateTime(dateTime3.Year, dateTime3.Month, dateTime3.Day, settings.SessionStartTime.Hours, settings.SessionStartTime.Minutes, settings.SessionStartTime.Seconds);
-            sessionEnd = new DateTime(dateTime3.Year, dateTime3.Month, dateTime3.Day, settings.SessionEndTime.Hours, settings.SessionEndTime.Minutes, settings.SessionEndTime.Seconds);
+            sessionStart = new DateTime(localTime.Year, localTime.Month, localTime.Day, settings.SessionStartTime.Hours, settings.SessionStartTime.Minutes, settings.SessionStartTime.Seconds);
+            sessionEnd = new DateTime(localTime.Year, localTime.Month, localTime.Day, settings.SessionEndTime.Hours, settings.SessionEndTime.Minutes, settings.SessionEndTime.Seconds);
             if (settings.SessionEndTime <= settings.SessionStartTime)
             {
-              if (dateTime3.TimeOfDay <= settings.SessionEndTime)
+              if (localTime.TimeOfDay <= settings.SessionEndTime)
               {
                 sessionStart = sessionStart.AddDays(-1.0);  // after midnight: the session began the day before
               }
@@ -175,7 +175,7 @@ namespace cWBlEhZ
           sessionEnd = sessionEnd.ToUniversalTime();
           if (settings.SessionType == ESessionType.Minute)
           {
-            if (sessionStart < dateTime2 && dateTime2 <= sessionEnd)
+            if (sessionStart < utcTime && utcTime <= sessionEnd)
             {
               while (sessionStart.AddMinutes(settings.SessionValue) < time)
               {
@@ -205,76 +205,76 @@ namespace cWBlEhZ
           }
           else if (settings.SessionType == ESessionType.Week)
           {
-            int num2 = 7 * settings.SessionValue;
-            DateTime dateTime4 = firstWeekStart.ToLocalTime();
-            while (dateTime4.AddDays(num2) <= dateTime3)
+            int periodDays = 7 * settings.SessionValue;
+            DateTime weekStart = firstWeekStart.ToLocalTime();
+            while (weekStart.AddDays(periodDays) <= localTime)
             {
-              dateTime4 = dateTime4.AddDays(num2);
+              weekStart = weekStart.AddDays(periodDays);
             }
-            DateTime dateTime5 = new DateTime(dateTime4.Year, dateTime4.Month, dateTime4.Day, 0, 0, 0);
-            DateTime dateTime6 = dateTime5.AddDays(num2);
+            DateTime weekSessionStart = new DateTime(weekStart.Year, weekStart.Month, weekStart.Day, 0, 0, 0);
+            DateTime weekSessionEnd = weekSessionStart.AddDays(periodDays);
             if (flag)
             {
-              dateTime = dateTime6;
-              dateTime5 = new DateTime(dateTime5.Year, dateTime5.Month, dateTime5.Day, settings.SessionStartTime.Hours, settings.SessionStartTime.Minutes, settings.SessionStartTime.Seconds);
-              dateTime6 = new DateTime(dateTime6.Year, dateTime6.Month, dateTime6.Day, settings.SessionEndTime.Hours, settings.SessionEndTime.Minutes, settings.SessionEndTime.Seconds);
+              dateTime = weekSessionEnd;
+              weekSessionStart = new DateTime(weekSessionStart.Year, weekSessionStart.Month, weekSessionStart.Day, settings.SessionStartTime.Hours, settings.SessionStartTime.Minutes, settings.SessionStartTime.Seconds);
+              weekSessionEnd = new DateTime(weekSessionEnd.Year, weekSessionEnd.Month, weekSessionEnd.Day, settings.SessionEndTime.Hours, settings.SessionEndTime.Minutes, settings.SessionEndTime.Seconds);
             }
             else
             {
-              dateTime = dateTime6;
+              dateTime = weekSessionEnd;
             }
-            sessionStart = dateTime5.ToUniversalTime();
-            sessionEnd = dateTime6.ToUniversalTime();
+            sessionStart = weekSessionStart.ToUniversalTime();
+            sessionEnd = weekSessionEnd.ToUniversalTime();
           }
           else if (settings.SessionType == ESessionType.Month)
           {
-            DateTime dateTime8 = firstMonthStart.ToLocalTime();
-            while (dateTime8.AddMonths(settings.SessionValue) <= dateTime3)
+            DateTime monthStart = firstMonthStart.ToLocalTime();
+            while (monthStart.AddMonths(settings.SessionValue) <= localTime)
             {
-              dateTime8 = dateTime8.AddMonths(settings.SessionValue);
+              monthStart = monthStart.AddMonths(settings.SessionValue);
             }
-            DateTime dateTime9 = new DateTime(dateTime8.Year, dateTime8.Month, dateTime8.Day, 0, 0, 0);
-            DateTime dateTime10 = dateTime9.AddMonths(settings.SessionValue);
+            DateTime monthSessionStart = new DateTime(monthStart.Year, monthStart.Month, monthStart.Day, 0, 0, 0);
+            DateTime monthSessionEnd = monthSessionStart.AddMonths(settings.SessionValue);
             if (flag)
             {
-              dateTime = dateTime10;
-              dateTime9 = new DateTime(dateTime9.Year, dateTime9.Month, dateTime9.Day, settings.SessionStartTime.Hours, settings.SessionStartTime.Minutes, settings.SessionStartTime.Seconds);
-              dateTime10 = new DateTime(dateTime10.Year, dateTime10.Month, dateTime10.Day, settings.SessionEndTime.Hours, settings.SessionEndTime.Minutes, settings.SessionEndTime.Seconds);
+              dateTime = monthSessionEnd;
+              monthSessionStart = new DateTime(monthSessionStart.Year, monthSessionStart.Month, monthSessionStart.Day, settings.SessionStartTime.Hours, settings.SessionStartTime.Minutes, settings.SessionStartTime.Seconds);
+              monthSessionEnd = new DateTime(monthSessionEnd.Year, monthSessionEnd.Month, monthSessionEnd.Day, settings.SessionEndTime.Hours, settings.SessionEndTime.Minutes, settings.SessionEndTime.Seconds);
             }
             else
             {
-              dateTime = dateTime10;
+              dateTime = monthSessionEnd;
             }
-            sessionStart = dateTime9.ToUniversalTime();
-            sessionEnd = dateTime10.ToUniversalTime();
+            sessionStart = monthSessionStart.ToUniversalTime();
+            sessionEnd = monthSessionEnd.ToUniversalTime();
           }
           else if (settings.SessionType == ESessionType.Year)
           {
-            DateTime dateTime12 = firstYearStart.ToLocalTime();
-            while (dateTime12.AddYears(settings.SessionValue) <= dateTime3)
+            DateTime yearStart = firstYearStart.ToLocalTime();
+            while (yearStart.AddYears(settings.SessionValue) <= localTime)
             {
-              dateTime12 = dateTime12.AddYears(settings.SessionValue);
+              yearStart = yearStart.AddYears(settings.SessionValue);
             }
-            DateTime dateTime13 = new DateTime(dateTime12.Year, 1, 1, 0, 0, 0);
-            DateTime dateTime14 = dateTime13.AddYears(settings.SessionValue);
+            DateTime yearSessionStart = new DateTime(yearStart.Year, 1, 1, 0, 0, 0);
+            DateTime yearSessionEnd = yearSessionStart.AddYears(settings.SessionValue);
             if (flag)
             {
-              dateTime = dateTime14;
-              dateTime13 = new DateTime(dateTime13.Year, dateTime13.Month, dateTime13.Day, settings.SessionStartTime.Hours, settings.SessionStartTime.Minutes, settings.SessionStartTime.Seconds);
-              dateTime14 = new DateTime(dateTime14.Year, dateTime14.Month, dateTime14.Day, settings.SessionEndTime.Hours, settings.SessionEndTime.Minutes, settings.SessionEndTime.Seconds);
+              dateTime = yearSessionEnd;
+              yearSessionStart = new DateTime(yearSessionStart.Year, yearSessionStart.Month, yearSessionStart.Day, settings.SessionStartTime.Hours, settings.SessionStartTime.Minutes, settings.SessionStartTime.Seconds);
+              yearSessionEnd = new DateTime(yearSessionEnd.Year, yearSessionEnd.Month, yearSessionEnd.Day, settings.SessionEndTime.Hours, settings.SessionEndTime.Minutes, settings.SessionEndTime.Seconds);
             }
             else
             {
-              dateTime = dateTime14;
+              dateTime = yearSessionEnd;
             }
-            sessionStart = dateTime13.ToUniversalTime();
-            sessionEnd = dateTime14.ToUniversalTime();
+            sessionStart = yearSessionStart.ToUniversalTime();
+            sessionEnd = yearSessionEnd.ToUniversalTime();
           }
           if (sessionEnd <= lastSessionEnd)
           {
             result = -1;
           }
-          else if (dateTime2 <= sessionStart || dateTime2 > sessionEnd)
+          else if (utcTime <= sessionStart || utcTime > sessionEnd)
           {
             result = -1;
           }
@@ -297,7 +297,7 @@ namespace cWBlEhZ
               });
               lastSessionEnd = dateTime.ToUniversalTime();
               isNewSession = true;
-              if ((bars.Period.Id != 0 && dateTime2 > sessionStart && dateTime2 <= sessionEnd) || (bars.Period.Id == 0 && dateTime2 >= sessionStart && dateTime2 < sessionEnd))
+              if ((bars.Period.Id != 0 && utcTime > sessionStart && utcTime <= sessionEnd) || (bars.Period.Id == 0 && utcTime >= sessionStart && utcTime < sessionEnd))
               {
                 result = SessionTimes.Count - 1;
               }

@@ -737,23 +737,23 @@ namespace NinjaTrader.Indicator
             return Config != null && Settings.LicMan != null;
         }
 
-        protected void AddItem(int id, DateTime time, double value1, double value2, double value3, double value4, double value5, double value6, double value7, long count, bool flag1, bool flag2, bool flag3)
+        protected void AddItem(int id, DateTime time, double openPrice, double closePrice, double lowPrice, double highPrice, double unusedValue5, double unusedValue6, double unusedValue7, long count, bool isNewUnitBar, bool isFirstBarOfSession, bool isHistorical)
         {
             cWBlEhZ.ProfileEntry item = new cWBlEhZ.ProfileEntry();
             if (item != null)
             {
                 item.Index = id;
                 item.Time = time.ToUniversalTime();
-                item.Value7 = value7;
-                item.Value6 = value6;
-                item.Value2 = value2;
-                item.Flag1 = flag1;
-                item.Flag2 = flag2;
-                item.Value4 = value4;
-                item.Flag3 = flag3;
-                item.Value3 = value3;
-                item.Value1 = value1;
-                item.Value5 = value5;
+                item.Value7 = unusedValue7;
+                item.Value6 = unusedValue6;
+                item.Value2 = closePrice;
+                item.Flag1 = isNewUnitBar;
+                item.Flag2 = isFirstBarOfSession;
+                item.Value4 = highPrice;
+                item.Flag3 = isHistorical;
+                item.Value3 = lowPrice;
+                item.Value1 = openPrice;
+                item.Value5 = unusedValue5;
                 item.Volume = count;
                 OnItemAdded(item);
             }
@@ -1053,17 +1053,17 @@ namespace NinjaTrader.Indicator
 
                 if (!string.IsNullOrEmpty(WatermarkText))
                 {
-                    Font font0 = new Font(base.ChartControl.Font.FontFamily.Name, base.ChartControl.Font.Size, FontStyle.Bold);
-                    if (font0 != null)
+                    Font watermarkFont = new Font(base.ChartControl.Font.FontFamily.Name, base.ChartControl.Font.Size, FontStyle.Bold);
+                    if (watermarkFont != null)
                     {
                         int width = (int)(sizeF.Width + 4);
-                        sizeF = graphics.MeasureString(WatermarkText, font0);
+                        sizeF = graphics.MeasureString(WatermarkText, watermarkFont);
                         rectangleF = new RectangleF(bounds.Left + 6 + width, bounds.Top + 2, sizeF.Width + 4, sizeF.Height + 2);
                         graphics.FillRectangle(solidBrush, rectangleF);
                         using (Pen pen = new Pen(Color.Black)) graphics.DrawRectangle(pen, rectangleF.Left, rectangleF.Top, rectangleF.Width, rectangleF.Height);
-                        graphics.DrawString(WatermarkText, font0, solidBrush1, rectangleF, centerFormat);
+                        graphics.DrawString(WatermarkText, watermarkFont, solidBrush1, rectangleF, centerFormat);
 
-                        font0.Dispose();
+                        watermarkFont.Dispose();
                     }
                 }
 

@@ -199,9 +199,9 @@ namespace NinjaTrader.Indicator
         /// Hands on a unit bar: index, time, open, close, low, high, three unused values, volume, a new unit bar, the
         /// first bar of a session, a historical bar.
         /// </summary>
-        protected void AssignChartPoint(int id, DateTime time, double value1, double value2, double value3, double value4, double value5, double value6, double value7, long count, bool flag1, bool flag2, bool flag3)
+        protected void AssignChartPoint(int id, DateTime time, double openPrice, double closePrice, double lowPrice, double highPrice, double unusedValue5, double unusedValue6, double unusedValue7, long count, bool isNewUnitBar, bool isFirstBarOfSession, bool isHistorical)
         {
-            AddItem(id, time, value1, value2, value3, value4, value5, value6, value7, count, flag1, flag2, flag3);
+            AddItem(id, time, openPrice, closePrice, lowPrice, highPrice, unusedValue5, unusedValue6, unusedValue7, count, isNewUnitBar, isFirstBarOfSession, isHistorical);
         }
 
         protected virtual void AddTPO(TPOPoint tpo)
