@@ -18,7 +18,7 @@ public class DivDeltaTests
 		if (configure != null) configure(indicator);
 		ChartHost.Start(indicator, ChartHost.CreateInstrument(), ChartHost.ParsePeriod("1Minute"), history, started =>
 		{
-			LTPack.PassLicenceCheck((XnQJjCy)started);
+			LTPack.PassLicenceCheck((LT_IndicatorTemplate)started);
 			// the refusal's LRUFfjy ran OnReset, which put an empty series under the plots; a passed start keeps theirs
 			LTPack.Call(started, "SetDataSeries");
 		});
@@ -31,7 +31,7 @@ public class DivDeltaTests
 		LT_DivDelta indicator = (LT_DivDelta)Host.StartExample("LT_DivDelta").Indicators[0];
 		Assert.False((bool)Host.GetField(indicator, "LUGEWM"));
 		for (int i = 0; i < indicator.Values.Length; i++) Assert.Equal(0, indicator.Values[i].Count);
-		Assert.Contains("Activation key", (string)Host.GetField(indicator, "IHTZy"));
+		Assert.Contains("Activation key", (string)Host.GetField(indicator, "errorMessage"));
 	}
 
 	// 09:00 bar: up 2, up 3, down 5, up 1; 09:01 bar: same price 4 (still up), down 2

@@ -13,43 +13,43 @@ using uzLbxZ;
 /// <summary>What a passed licence check of an LT pack indicator sets, and the start-up steps that follow it in XnQJjCy.OnStartUp.</summary>
 static class LTPack
 {
-	public static void PassLicenceCheck(XnQJjCy indicator)
+	public static void PassLicenceCheck(LT_IndicatorTemplate indicator)
 	{
 		Host.SetField(indicator, "LUGEWM", true);
-		Host.SetField(indicator, "uNKblZy", false);
-		Host.SetField(indicator, "IHTZy", string.Empty);
-		Call(indicator, "uDEESBy");
-		ToolStripItem[] menu = (ToolStripItem[])Host.GetField(indicator, "pjyXIC");
+		Host.SetField(indicator, "hasError", false);
+		Host.SetField(indicator, "errorMessage", string.Empty);
+		Call(indicator, "InitializeContextMenus");
+		ToolStripItem[] menu = (ToolStripItem[])Host.GetField(indicator, "contextMenuItems");
 		if (menu != null)
 		{
-			string series = (string)Host.GetField(indicator, "DtDyyy");
+			string series = (string)Host.GetField(indicator, "chartLabelText");
 			Array.Resize(ref menu, menu.Length + 1);
-			menu[menu.Length - 1] = new ToolStripMenuItem(Host.GetField(indicator, "paGhPA") + " (" +
+			menu[menu.Length - 1] = new ToolStripMenuItem(Host.GetField(indicator, "indicatorName") + " (" +
 				(string.IsNullOrEmpty(series) ? indicator.SessionType + " " + indicator.SessionValue : series) + ")") { Enabled = false };
-			Host.SetField(indicator, "pjyXIC", menu);
+			Host.SetField(indicator, "contextMenuItems", menu);
 		}
-		Call(indicator, "plndowy");
-		Host.SetField(indicator, "uzxdMs", true);
-		Call(indicator, "USHsoL");
+		Call(indicator, "Activate");
+		Host.SetField(indicator, "initializationFinished", true);
+		Call(indicator, "OnStarted");
 
 		// then the chart's settings, the instance's id and its lines with text
-		ProfileSettings settings = (ProfileSettings)Host.GetField(indicator, "kYDlk");
+		ProfileSettings settings = (ProfileSettings)Host.GetField(indicator, "profileSettings");
 		ChartControl chart = indicator.ChartControl;
 		chart.EquidistantBars = true;
 		if (!settings.ShowBars) chart.HorizontalGridLines = chart.VerticalGridLines = false;
-		if ((bool)Host.GetField(indicator, "JdemX"))
+		if ((bool)Host.GetField(indicator, "useCustomAutoScale"))
 		{
 			chart.AutoScaleMarginTypeRight = AutoScaleMarginType.Price;
 			chart.AutoScaleMarginUpperRight = chart.AutoScaleMarginLowerRight = 0;
 		}
-		Host.SetField(indicator, "UNPSufy", PackGlobals.NextRowId());
-		string key = string.Join("::", XnQJjCy.XXcEcg(), indicator.Instrument.FullName, Host.GetField(indicator, "paGhPA"),
-			settings.SessionType, settings.SessionValue, Host.GetField(indicator, "DtDyyy"));
+		Host.SetField(indicator, "instanceId", PackGlobals.NextRowId());
+		string key = string.Join("::", LT_IndicatorTemplate.GetWorkspaceName(), indicator.Instrument.FullName, Host.GetField(indicator, "indicatorName"),
+			settings.SessionType, settings.SessionValue, Host.GetField(indicator, "chartLabelText"));
 		int handle = chart.ParentForm.Handle.ToInt32();
 		Host.SetField(indicator, "linesWithTextKey", key);
-		Host.SetField(indicator, "LjJitO", handle);
+		Host.SetField(indicator, "chartWindowHandle", handle);
 		LineWithTextStore.OnChanged += (NotifyHandler)Delegate.CreateDelegate(typeof(NotifyHandler), indicator,
-			typeof(XnQJjCy).GetMethod("ugoVSzy", BindingFlags.Instance | BindingFlags.NonPublic));
+			typeof(LT_IndicatorTemplate).GetMethod("ReloadLinesWithText", BindingFlags.Instance | BindingFlags.NonPublic));
 		LineWithTextStore.OnPriceChanged += chart.Refresh;
 		LineWithTextStore.Load(key, handle, indicator.LinesWithText);
 	}

@@ -44,9 +44,9 @@ public class OrderFlowTests
 		foreach (MarketTick tick in Trades(entries)) ChartHost.Feed(indicator.ChartControl, tick);
 	}
 
-	static qZldey Flow(LT_OrderFlowChart indicator)
+	static OrderFlowEngine Flow(LT_OrderFlowChart indicator)
 	{
-		return (qZldey)Host.GetField(indicator, "orderFlow");
+		return (OrderFlowEngine)Host.GetField(indicator, "orderFlow");
 	}
 
 	/// <summary>"price:bid x ask" of each price of a bar.</summary>
@@ -88,13 +88,13 @@ public class OrderFlowTests
 
 	static int Y(LT_OrderFlowChart indicator, double price)
 	{
-		return (int)LTPack.Call(indicator, "pKnzpG", price);
+		return (int)LTPack.Call(indicator, "GetYByValue", price);
 	}
 
 	/// <summary>The row of a price from one fraction to another of the width of a bar's cells.</summary>
 	static Rectangle Cell(LT_OrderFlowChart indicator, int bar, double price, double from, double to)
 	{
-		int half = (int)(indicator.ChartControl.BarSpaceIntern / 2), left = (int)LTPack.Call(indicator, "LoRqnn", bar) - half + 7;
+		int half = (int)(indicator.ChartControl.BarSpaceIntern / 2), left = (int)LTPack.Call(indicator, "GetXByBarIndex", bar) - half + 7;
 		return Row(indicator, price, left + (int)((2 * half - 7) * from), left + (int)((2 * half - 7) * to));
 	}
 
@@ -137,8 +137,8 @@ public class OrderFlowTests
 		LT_OrderFlowChart indicator = (LT_OrderFlowChart)chart.Indicators[0];
 
 		Assert.False((bool)Host.GetField(indicator, "LUGEWM"));
-		Assert.StartsWith("Activation key for this indicator is not valid", (string)Host.GetField(indicator, "IHTZy"));
-		Assert.Null(Flow(indicator).XXHiLc(0));
+		Assert.StartsWith("Activation key for this indicator is not valid", (string)Host.GetField(indicator, "errorMessage"));
+		Assert.Null(Flow(indicator).GetBar(0));
 		Assert.Equal(8, chart.ContextMenuStrip.Items.Count);
 	}
 
@@ -160,7 +160,7 @@ public class OrderFlowTests
 		LT_OrderFlowChart indicator = Start("5Minute", Trades("08:30:10 6000 1"), i => i.DeltaCalcMode = EDeltaCalculationMode.BidAsk);
 		Feed(indicator, "08:35:10 6000 5", "08:35:20 6000 3 b", "08:35:30 6000.25 2", "08:35:40 5999.75 4 b");
 
-		Assert.Equal("5999.75:4x0 6000:3x5 6000.25:0x2", Levels(Flow(indicator).XXHiLc(1)));
+		Assert.Equal("5999.75:4x0 6000:3x5 6000.25:0x2", Levels(Flow(indicator).GetBar(1)));
 	}
 
 	[Theory]
@@ -179,8 +179,8 @@ public class OrderFlowTests
 
 		Assert.True(indicator.Bars.Count > 3);
 		for (int bar = 0; bar < indicator.Bars.Count; bar++)
-			Assert.Equal(indicator.Bars.GetVolume(bar), Flow(indicator).XXHiLc(bar).Volume.Sum());
-		SortedList<double, long[]> session = Flow(indicator).ufEJOMy(0).utyZvZ;
+			Assert.Equal(indicator.Bars.GetVolume(bar), Flow(indicator).GetBar(bar).Volume.Sum());
+		SortedList<double, long[]> session = Flow(indicator).GetSession(0).PriceLevels;
 		foreach (IGrouping<double, MarketTick> price in ticks.GroupBy(t => t.Price))
 			Assert.Equal(price.Sum(t => t.Volume), session[price.Key].Sum());
 	}
@@ -204,7 +204,7 @@ public class OrderFlowTests
 			Assert.Equal(hues, string.Join(" ", new[] { 5994, 5993, 5993.5 }.Select(price =>
 				"" + Hue(bitmap, Cell(indicator, 1, price, 0.05, 0.2)) + Hue(bitmap, Cell(indicator, 1, price, 0.92, 1)))));
 			// bar 1's POC, 1st and 2nd value area lie in the session's profile, below its own cells
-			double[] levels = Flow(indicator).XXHiLc(1).Levels;
+			double[] levels = Flow(indicator).GetBar(1).Levels;
 			Assert.Equal(new[] { 5990, 5989.75, 5990.5, 5989.25, 5991 }, levels);
 			Assert.Equal("YCCMM", string.Concat(levels.Select(price => char.ToUpper(Hue(bitmap, Cell(indicator, 1, price, 0.3, 0.7))))));
 		}
@@ -246,7 +246,7 @@ public class OrderFlowTests
 		using (Bitmap bitmap = Paint(indicator))
 		using (Graphics graphics = Graphics.FromImage(bitmap))
 		{
-			int bottom = ((Rectangle)Host.GetField(indicator, "cNALP")).Bottom, height = (int)indicator.FontGlobal.GetHeight(graphics) + 2;
+			int bottom = ((Rectangle)Host.GetField(indicator, "chartBounds")).Bottom, height = (int)indicator.FontGlobal.GetHeight(graphics) + 2;
 			Func<int, int, char> total = (bar, row) =>
 			{
 				Rectangle cell = Cell(indicator, bar, 0, -0.1, 0.2);
@@ -265,10 +265,10 @@ public class OrderFlowTests
 		LT_OrderFlowChart indicator = Start("5Minute", Trades("08:30:10 6000 1"), i => { i.ActionBarMode = mode; i.ActionBarContinuationBarSize = 2; });
 		Feed(indicator, "08:35:10 6000.5 2", "08:35:20 6000 3", "08:35:30 6000.25 4", "08:35:40 5999.5 1");
 
-		Assert.Equal(levels, Levels(Flow(indicator).iSgIa()));
+		Assert.Equal(levels, Levels(Flow(indicator).GetActionBar()));
 		using (Bitmap bitmap = Paint(indicator))
 		{
-			int left = (int)LTPack.Call(indicator, "LoRqnn", 1) + (int)(indicator.ChartControl.BarSpaceIntern / 2) + 10;
+			int left = (int)LTPack.Call(indicator, "GetXByBarIndex", 1) + (int)(indicator.ChartControl.BarSpaceIntern / 2) + 10;
 			Assert.Equal('R', Hue(bitmap, Row(indicator, 5999.5, left + 9, left + 20)));
 		}
 	}
@@ -413,8 +413,8 @@ public class OrderFlowTests
 	{
 		LT_OrderFlowChart indicator = Start("5Minute", Trades("08:30:10 6000 1", "08:35:10 6000.25 2", "08:35:20 6000 3", "08:35:30 6000 4",
 			"08:35:40 6000.5 1", "08:35:50 6000.5 5"), i => i.DeltaCalcMode = mode);
-		OrderFlowProfile bar = Flow(indicator).XXHiLc(1);
-		SortedList<int, long[]> cumulative = Flow(indicator).ufEJOMy(1).XKEMmUy;
+		OrderFlowProfile bar = Flow(indicator).GetBar(1);
+		SortedList<int, long[]> cumulative = Flow(indicator).GetSession(1).CumulativeByBar;
 
 		Assert.Equal(flow, string.Format("{0} volume {1} runs {2} most {3} cumulative {4} {5}", Levels(bar), string.Join("/", bar.Volume),
 			string.Join("/", bar.DeltaRange), string.Join("/", bar.Counters), string.Join("/", cumulative[0]), string.Join("/", cumulative[1])));
@@ -515,7 +515,7 @@ public class OrderFlowTests
 	{
 		LT_OrderFlowChart indicator = Start("5Minute", Trades("08:30:10 6000 2", "08:30:20 6000.25 5", "08:30:30 6000.5 8"),
 			i => { i.TradeFilterMode = mode; i.TradeFilterSize = 5; });
-		Assert.Equal(kept, Flow(indicator).XXHiLc(0).Volume.Sum());
+		Assert.Equal(kept, Flow(indicator).GetBar(0).Volume.Sum());
 	}
 
 	[Fact]

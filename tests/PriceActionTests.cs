@@ -18,7 +18,7 @@ public class PriceActionTests
 		LT_PriceAction indicator = (LT_PriceAction)ChartHost.Create("LT_PriceAction");
 		if (configure != null) configure(indicator);
 		ChartHost.Start(indicator, ChartHost.CreateInstrument(), ChartHost.ParsePeriod("1Minute"), history,
-			started => LTPack.PassLicenceCheck((XnQJjCy)started), session);
+			started => LTPack.PassLicenceCheck((LT_IndicatorTemplate)started), session);
 		return indicator;
 	}
 
@@ -46,7 +46,7 @@ public class PriceActionTests
 		Assert.False((bool)Host.GetField(indicator, "LUGEWM"));
 		Assert.Empty((IList)Host.GetField(indicator, "_fiboList"));
 		Assert.Empty((IList)Host.GetField(indicator, "_pivotList"));
-		Assert.Contains("Activation key", (string)Host.GetField(indicator, "IHTZy"));
+		Assert.Contains("Activation key", (string)Host.GetField(indicator, "errorMessage"));
 	}
 
 	[Fact]
@@ -188,8 +188,8 @@ public class PriceActionTests
 		indicator.SessionValue = 1;
 		ChartHost.Start(indicator, ChartHost.CreateInstrument(), ChartHost.ParsePeriod("5Minute"), Bars(Nine, "6000 6001"));
 
-		Assert.True((bool)Host.GetField(indicator, "uNKblZy"));
-		Assert.StartsWith("Session Value has to be greater", (string)Host.GetField(indicator, "IHTZy"));
+		Assert.True((bool)Host.GetField(indicator, "hasError"));
+		Assert.StartsWith("Session Value has to be greater", (string)Host.GetField(indicator, "errorMessage"));
 	}
 
 	static object[] Members(object item, params string[] names)

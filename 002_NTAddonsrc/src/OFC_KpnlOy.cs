@@ -18,7 +18,7 @@ namespace NinjaTrader.Indicator {
 	/// Order flow chart indicator
 	/// </summary>
 	[Description ("Order Flow Chart")]
-	public class LT_OrderFlowChart : XnQJjCy
+	public class LT_OrderFlowChart : LT_IndicatorTemplate
 	{
 		#region Opacities
 
@@ -29,7 +29,7 @@ namespace NinjaTrader.Indicator {
 
 		#region Variables
 
-		private qZldey orderFlow = null;
+		private OrderFlowEngine orderFlow = null;
 
 		private List<Color> tpoColors = null;
 
@@ -163,31 +163,31 @@ namespace NinjaTrader.Indicator {
 		public LT_OrderFlowChart ()
 		{
 			// Default colour scheme
-			paGhPA = PackGlobals.IndicatorsNames [PackGlobals.MarketProfile];
+			indicatorName = PackGlobals.IndicatorsNames [PackGlobals.MarketProfile];
 			EOTNw = PackGlobals.MarketProfile;
 
 			// No UI buttons
-			pjyXIC = null;
-			XZqYWBy = null;
+			contextMenuItems = null;
+			toolBarItems = null;
 
-			JdemX = true;
-			UDyKHK = true;
+			useCustomAutoScale = true;
+			restoreChartSettings = true;
 
-			uyDaFU = false;
-			XagaPC = true;
-			XKVeecy = true;
-			uioDELy = true;
-			ufTufe = true;
-			LohVjdy = true;
+			allowRenkoPeriod = false;
+			allowRangePeriod = true;
+			allowVolumePeriod = true;
+			allowTickPeriod = true;
+			allowSecondPeriod = true;
+			allowMinutePeriod = true;
 
-			pdNnio = true;
+			allowDayPeriod = true;
 
 			// Data settings
-			kYDlk.ShowBars = false;
-			kYDlk.UseUnitBars = true;
-			kYDlk.DataType = EDataType.Tick;
-			kYDlk.DeltaCalcMode = EDeltaCalculationMode.UpDownTick;
-			kYDlk.TradeFilterMode = ETradeFilterMode.None;
+			profileSettings.ShowBars = false;
+			profileSettings.UseUnitBars = true;
+			profileSettings.DataType = EDataType.Tick;
+			profileSettings.DeltaCalcMode = EDeltaCalculationMode.UpDownTick;
+			profileSettings.TradeFilterMode = ETradeFilterMode.None;
 		}
 
 		#region General
@@ -198,10 +198,10 @@ namespace NinjaTrader.Indicator {
 		[Gui.Design.DisplayNameAttribute ("01: Delta calculation mode"), Description (""), GridCategory ("02: Settings")]
 		public EDeltaCalculationMode DeltaCalcMode {
 			get {
-				return kYDlk.DeltaCalcMode;
+				return profileSettings.DeltaCalcMode;
 			}
 			set {
-				kYDlk.DeltaCalcMode = value;
+				profileSettings.DeltaCalcMode = value;
 			}
 		}
 
@@ -220,10 +220,10 @@ namespace NinjaTrader.Indicator {
 		[Gui.Design.DisplayNameAttribute ("03: Trade filter mode"), Description (""), GridCategory ("02: Settings")]
 		public ETradeFilterMode TradeFilterMode {
 			get {
-				return kYDlk.TradeFilterMode;
+				return profileSettings.TradeFilterMode;
 			}
 			set {
-				kYDlk.TradeFilterMode = value;
+				profileSettings.TradeFilterMode = value;
 			}
 		}
 
@@ -233,10 +233,10 @@ namespace NinjaTrader.Indicator {
 		[Gui.Design.DisplayNameAttribute ("04: Trade filter size"), Description (""), GridCategory ("02: Settings")]
 		public int TradeFilterSize {
 			get {
-				return kYDlk.TradeFilterSize;
+				return profileSettings.TradeFilterSize;
 			}
 			set {
-				kYDlk.TradeFilterSize = Math.Max (value, 1);
+				profileSettings.TradeFilterSize = Math.Max (value, 1);
 			}
 		}
 
@@ -699,10 +699,10 @@ namespace NinjaTrader.Indicator {
 		[Gui.Design.DisplayNameAttribute ("03: Action bar mode"), Description (""), GridCategory ("05: Action Bar")]
 		public EOFCActionBarMode ActionBarMode {
 			get {
-				return kYDlk.ActionBarMode;
+				return profileSettings.ActionBarMode;
 			}
 			set {
-				kYDlk.ActionBarMode = value;
+				profileSettings.ActionBarMode = value;
 			}
 		}
 
@@ -712,10 +712,10 @@ namespace NinjaTrader.Indicator {
 		[Gui.Design.DisplayNameAttribute ("04: Continuation bar size"), Description (""), GridCategory ("05: Action Bar")]
 		public int ActionBarContinuationBarSize {
 			get {
-				return kYDlk.ActionBarContinuationBarSize;
+				return profileSettings.ActionBarContinuationBarSize;
 			}
 			set {
-				kYDlk.ActionBarContinuationBarSize = Math.Max (value, 1);
+				profileSettings.ActionBarContinuationBarSize = Math.Max (value, 1);
 			}
 		}
 
@@ -944,8 +944,8 @@ namespace NinjaTrader.Indicator {
 		/// </summary>
 		[Gui.Design.DisplayNameAttribute ("02: TPO length (minutes)"), Description (""), GridCategory ("08: TPO")]
 		public int TPOLength {
-			get { return kYDlk.LengthTPO; }
-			set { kYDlk.LengthTPO = value; }
+			get { return profileSettings.LengthTPO; }
+			set { profileSettings.LengthTPO = value; }
 		}
 
 		#endregion
@@ -958,10 +958,10 @@ namespace NinjaTrader.Indicator {
 		[Gui.Design.DisplayNameAttribute ("01: Calculation mode"), Description (""), GridCategory ("09: Value Area")]
 		public EVACalculation VACalculation {
 			get {
-				return kYDlk.VACalculation;
+				return profileSettings.VACalculation;
 			}
 			set {
-				kYDlk.VACalculation = value;
+				profileSettings.VACalculation = value;
 			}
 		}
 
@@ -971,11 +971,11 @@ namespace NinjaTrader.Indicator {
 		[Gui.Design.DisplayNameAttribute ("02: 1st VA size (%)"), Description (""), GridCategory ("09: Value Area")]
 		public int VA1Size {
 			get {
-				return kYDlk.VASize;
+				return profileSettings.VASize;
 			}
 			set {
 				// Must be smaller than VA2 size and greater than zero
-				kYDlk.VASize = Math.Min (Math.Max (1, value), VA2Size - 1);
+				profileSettings.VASize = Math.Min (Math.Max (1, value), VA2Size - 1);
 			}
 		}
 
@@ -985,11 +985,11 @@ namespace NinjaTrader.Indicator {
 		[Gui.Design.DisplayNameAttribute ("03: 2nd VA size (%)"), Description (""), GridCategory ("09: Value Area")]
 		public int VA2Size {
 			get {
-				return kYDlk.VA2Size;
+				return profileSettings.VA2Size;
 			}
 			set {
 				// Must be greater than VA1 size and less than or equal to 100
-				kYDlk.VA2Size = Math.Min (Math.Max (VA1Size + 1, value), 100);
+				profileSettings.VA2Size = Math.Min (Math.Max (VA1Size + 1, value), 100);
 			}
 		}
 
@@ -999,10 +999,10 @@ namespace NinjaTrader.Indicator {
 		[Gui.Design.DisplayNameAttribute ("04: Algorithm"), Description (""), GridCategory ("09: Value Area")]
 		public EVAAlgorithm VAAlgorithm {
 			get {
-				return kYDlk.VAAlgorithm;
+				return profileSettings.VAAlgorithm;
 			}
 			set {
-				kYDlk.VAAlgorithm = value;
+				profileSettings.VAAlgorithm = value;
 			}
 		}
 
@@ -1212,12 +1212,12 @@ namespace NinjaTrader.Indicator {
 
 				alertDeltaValues.Clear ();
 
-				string[] strs = alertDeltaValuesText.Split (new char[] { ';', ' ', ',' });
+				string[] entries = alertDeltaValuesText.Split (new char[] { ';', ' ', ',' });
 				try {
-					foreach (string v in strs) {
-						long val = 0;
-						if (long.TryParse (v, out val) == true) {
-							alertDeltaValues.Add (val);
+					foreach (string entry in entries) {
+						long deltaValue = 0;
+						if (long.TryParse (entry, out deltaValue) == true) {
+							alertDeltaValues.Add (deltaValue);
 						}
 					}
 				} catch { }
@@ -1228,7 +1228,7 @@ namespace NinjaTrader.Indicator {
 
 		#endregion
 
-		protected override void sOIun ()
+		protected override void OnCreateResources ()
 		{
 			if (tpoColors == null) {
 				tpoColors = new List<Color> ();
@@ -1283,7 +1283,7 @@ namespace NinjaTrader.Indicator {
 			brushBarBackground = new SolidBrush (ColorBarBackground);
 		}
 
-		protected override void barzt ()
+		protected override void OnDisposeResources ()
 		{
 			if (tpoColors != null) { tpoColors.Clear (); }
 
@@ -1302,16 +1302,16 @@ namespace NinjaTrader.Indicator {
 			if (brushBarBackground != null) { brushBarBackground.Dispose (); }
 		}
 
-		protected override void UJErhiy ()
+		protected override void OnActivate ()
 		{
 			ApplyFootprintViewMode ();
 			ApplyActionBarViewMode ();
 		}
 
-		protected override void XgEknPy ()
+		protected override void OnDeactivate ()
 		{
 			if (orderFlow != null) {
-				orderFlow.XwQiOM ();
+				orderFlow.Reset ();
 			}
 		}
 
@@ -1343,13 +1343,13 @@ namespace NinjaTrader.Indicator {
 
 		private void ApplyFootprintViewMode ()
 		{
-			if (eIeFly == false || DBRRn () == false) { return; }
+			if (isOnChart == false || IsReady () == false) { return; }
 
 			barWidth = GetBarWidth (FootprintViewMode);
 			ChartControl.BarSpaceIntern = barWidth;
 
-			if (XZqYWBy != null) {
-				XZqYWBy [1].Text = Utilities.DescriptionEnumConverter.GetDescription (FootprintViewMode);
+			if (toolBarItems != null) {
+				toolBarItems [1].Text = Utilities.DescriptionEnumConverter.GetDescription (FootprintViewMode);
 			}
 
 			UpdateLayout ();
@@ -1357,12 +1357,12 @@ namespace NinjaTrader.Indicator {
 
 		private void ApplyActionBarViewMode ()
 		{
-			if (eIeFly == false || DBRRn () == false) { return; }
+			if (isOnChart == false || IsReady () == false) { return; }
 
 			actionBarWidth = GetBarWidth (ActionBarViewMode);
 
-			if (XZqYWBy != null) {
-				XZqYWBy [2].Text = Utilities.DescriptionEnumConverter.GetDescription (ActionBarViewMode);
+			if (toolBarItems != null) {
+				toolBarItems [2].Text = Utilities.DescriptionEnumConverter.GetDescription (ActionBarViewMode);
 			}
 
 			UpdateLayout ();
@@ -1370,7 +1370,7 @@ namespace NinjaTrader.Indicator {
 
 		private void UpdateLayout ()
 		{
-			if (eIeFly == false || DBRRn () == false || FontGlobal == null) { return; }
+			if (isOnChart == false || IsReady () == false || FontGlobal == null) { return; }
 
 			SizeF textSize;
 			using (Graphics graphics = ChartControl.CreateGraphics ()) { textSize = graphics.MeasureString ("00000000", FontGlobal); }
@@ -1404,16 +1404,16 @@ namespace NinjaTrader.Indicator {
 
 			ChartControl.BarMarginLeft = leftPanelWidth;
 			ChartControl.BarMarginRight = ChartControl.Width - ChartControl.CanvasRight - ChartControl.ChartPanel.Margin.Horizontal + actionBarMargin;
-			ucxMJI = FontGlobal.GetHeight () + 2f;
-			UBHmaa = totalsPanelHeight;
-			mAwpQy = 0;
+			maxTickHeight = FontGlobal.GetHeight () + 2f;
+			bottomTextHeight = totalsPanelHeight;
+			topTextHeight = 0;
 			ChartControl.Refresh ();
 		}
 
-		protected override void uDEESBy ()
+		protected override void InitializeContextMenus ()
 		{
-			pjyXIC = null;
-			XZqYWBy = null;
+			contextMenuItems = null;
+			toolBarItems = null;
 
 			// Tool strip buttons
 			ToolStripDropDownButton buttonFootprint = new ToolStripDropDownButton ();
@@ -1434,37 +1434,37 @@ namespace NinjaTrader.Indicator {
 			menuActionBar.Opening += new CancelEventHandler (ActionBarMenuOpening);
 			menuShow.Opening += new CancelEventHandler (VisibilityMenuOpening);
 
-			pHKEkz[] visibilityItems = new pHKEkz[] {
-				new pHKEkz ("", "Totals: Session Letter", "", 0),
-				new pHKEkz ("", "Totals: Ask", "", 1),
-				new pHKEkz ("", "Totals: Bid", "", 2),
-				new pHKEkz ("", "Totals: Delta", "", 3),
-				new pHKEkz ("", "Totals: Max Delta", "", 4),
-				new pHKEkz ("", "Totals: Min Delta", "", 5),
-				new pHKEkz ("", "Totals: Cum. Delta", "", 6),
-				new pHKEkz ("", "Totals: Cum. Delta/Volume", "", 7),
-				new pHKEkz ("", "Totals: Volume", "", 8),
-				new pHKEkz ("", "Totals: Cum. Volume", "", 9),
-				new pHKEkz ("", "Left: Price", "", 10),
-				new pHKEkz ("", "Left: Total Volume", "", 11),
-				new pHKEkz ("", "Left: Bid/Ask Histogram", "", 12),
-				new pHKEkz ("", "Left: Bid In Histogram First", "", 13),
-				new pHKEkz ("", "Action Bar", "", 14),
-				new pHKEkz ("", "Action Bar: Hide On Historical Data", "", 15),
-				new pHKEkz ("", "Candle Bars", "", 16),
-				new pHKEkz ("", "Grid Lines", "", 17),
-				new pHKEkz ("", "Unfinished Business", "", 18),
-				new pHKEkz ("", "Zero Bid/Ask Inside Bar", "", 19),
-				new pHKEkz ("", "Bid=Ask Inside Bar", "", 20),
-				new pHKEkz ("", "Point Of Control Line", "", 21),
-				new pHKEkz ("", "1st Value Area Lines", "", 22),
-				new pHKEkz ("", "2nd Value Area Lines", "", 23)
+			MenuEntry[] visibilityItems = new MenuEntry[] {
+				new MenuEntry ("", "Totals: Session Letter", "", 0),
+				new MenuEntry ("", "Totals: Ask", "", 1),
+				new MenuEntry ("", "Totals: Bid", "", 2),
+				new MenuEntry ("", "Totals: Delta", "", 3),
+				new MenuEntry ("", "Totals: Max Delta", "", 4),
+				new MenuEntry ("", "Totals: Min Delta", "", 5),
+				new MenuEntry ("", "Totals: Cum. Delta", "", 6),
+				new MenuEntry ("", "Totals: Cum. Delta/Volume", "", 7),
+				new MenuEntry ("", "Totals: Volume", "", 8),
+				new MenuEntry ("", "Totals: Cum. Volume", "", 9),
+				new MenuEntry ("", "Left: Price", "", 10),
+				new MenuEntry ("", "Left: Total Volume", "", 11),
+				new MenuEntry ("", "Left: Bid/Ask Histogram", "", 12),
+				new MenuEntry ("", "Left: Bid In Histogram First", "", 13),
+				new MenuEntry ("", "Action Bar", "", 14),
+				new MenuEntry ("", "Action Bar: Hide On Historical Data", "", 15),
+				new MenuEntry ("", "Candle Bars", "", 16),
+				new MenuEntry ("", "Grid Lines", "", 17),
+				new MenuEntry ("", "Unfinished Business", "", 18),
+				new MenuEntry ("", "Zero Bid/Ask Inside Bar", "", 19),
+				new MenuEntry ("", "Bid=Ask Inside Bar", "", 20),
+				new MenuEntry ("", "Point Of Control Line", "", 21),
+				new MenuEntry ("", "1st Value Area Lines", "", 22),
+				new MenuEntry ("", "2nd Value Area Lines", "", 23)
 			};
-			pHKEkz[] viewModeItems = pORSCg (typeof (EOFCViewMode));
+			MenuEntry[] viewModeItems = CreateMenuItems (typeof (EOFCViewMode));
 
-			GbLYs (viewModeItems, menuFootprint, new EventHandler (FootprintViewModeClick), false);
-			GbLYs (viewModeItems, menuActionBar, new EventHandler (ActionBarViewModeClick), false);
-			GbLYs (visibilityItems, menuShow, new EventHandler (VisibilityMenuClick), true);
+			AddMenuItems (viewModeItems, menuFootprint, new EventHandler (FootprintViewModeClick), false);
+			AddMenuItems (viewModeItems, menuActionBar, new EventHandler (ActionBarViewModeClick), false);
+			AddMenuItems (visibilityItems, menuShow, new EventHandler (VisibilityMenuClick), true);
 
 			buttonFootprint.Text = "Footprint";
 			buttonFootprint.ToolTipText = "Footprint view mode";
@@ -1490,14 +1490,14 @@ namespace NinjaTrader.Indicator {
 			menuItemShow.ToolTipText = "Visibility settings";
 			menuItemShow.DropDown = menuShow;
 
-			pjyXIC = new ToolStripItem[] {
+			contextMenuItems = new ToolStripItem[] {
 				new ToolStripSeparator (),
 				menuItemShow,
 				menuItemActionBar,
 				menuItemFootprint
 			};
 
-			XZqYWBy = new ToolStripItem[] {
+			toolBarItems = new ToolStripItem[] {
 				new ToolStripSeparator (),
 				buttonFootprint,
 				buttonActionBar,
@@ -1507,15 +1507,15 @@ namespace NinjaTrader.Indicator {
 
 		protected void LoadHistoricalBar (int barIndex)
 		{
-			if (UjYxjw == null || UjYxjw.UnitBars == null || UjYxjw.UnitBars.Count == 0) { return; }
+			if (barsData == null || barsData.UnitBars == null || barsData.UnitBars.Count == 0) { return; }
 
-			if (barIndex < 0 || barIndex >= UjYxjw.IndicatorBars.Count) { return; }
+			if (barIndex < 0 || barIndex >= barsData.IndicatorBars.Count) { return; }
 
-			if (UjYxjw.UnitBars.Period.Id != PeriodType.Tick) { return; }
+			if (barsData.UnitBars.Period.Id != PeriodType.Tick) { return; }
 
 			if (LoadHistoricalData == false) { return; }
 
-			IBar bar = UjYxjw.IndicatorBars.Get (barIndex);
+			IBar bar = barsData.IndicatorBars.Get (barIndex);
 			if (bar == null) { return; }
 
 			DateTime barTime = bar.Time.ToUniversalTime ();
@@ -1525,45 +1525,45 @@ namespace NinjaTrader.Indicator {
 
 			bool repeatTrade = false;
 
-			if (UjYxjw.IndicatorBars.Period.Id != PeriodType.Volume && UjYxjw.IndicatorBars.Period.Id != PeriodType.Range) {
-				if (UjYxjw.IndicatorBars.Period.Id == PeriodType.Renko) {
+			if (barsData.IndicatorBars.Period.Id != PeriodType.Volume && barsData.IndicatorBars.Period.Id != PeriodType.Range) {
+				if (barsData.IndicatorBars.Period.Id == PeriodType.Renko) {
 					if (barIndex == 0) {
-						renkoLow = bar.Open - (UjYxjw.IndicatorBars.Period.Value * UjYxjw.TickSize);
-						renkoHigh = bar.Open + (UjYxjw.IndicatorBars.Period.Value * UjYxjw.TickSize);
+						renkoLow = bar.Open - (barsData.IndicatorBars.Period.Value * barsData.TickSize);
+						renkoHigh = bar.Open + (barsData.IndicatorBars.Period.Value * barsData.TickSize);
 					} else {
-						IBar previousBar = UjYxjw.IndicatorBars.Get (barIndex - 1);
+						IBar previousBar = barsData.IndicatorBars.Get (barIndex - 1);
 
 						if (previousBar.Open < previousBar.Close) {
-							renkoLow = previousBar.Low - (UjYxjw.IndicatorBars.Period.Value * UjYxjw.TickSize);
-							renkoHigh = previousBar.High + (UjYxjw.IndicatorBars.Period.Value * UjYxjw.TickSize);
+							renkoLow = previousBar.Low - (barsData.IndicatorBars.Period.Value * barsData.TickSize);
+							renkoHigh = previousBar.High + (barsData.IndicatorBars.Period.Value * barsData.TickSize);
 						} else {
-							renkoLow = previousBar.Low - (UjYxjw.IndicatorBars.Period.Value * UjYxjw.TickSize);
-							renkoHigh = previousBar.High + (UjYxjw.IndicatorBars.Period.Value * UjYxjw.TickSize);
+							renkoLow = previousBar.Low - (barsData.IndicatorBars.Period.Value * barsData.TickSize);
+							renkoHigh = previousBar.High + (barsData.IndicatorBars.Period.Value * barsData.TickSize);
 						}
 
 						repeatTrade = true;
 					}
-				} else if (UjYxjw.IndicatorBars.Period.Id == PeriodType.Tick) {
-					remainingTicks = UjYxjw.IndicatorBars.Period.Value;
+				} else if (barsData.IndicatorBars.Period.Id == PeriodType.Tick) {
+					remainingTicks = barsData.IndicatorBars.Period.Value;
 				} else if (unitBarIndex == 0) {
-					DateTime firstTradeTime = UjYxjw.UnitBars.Get (unitBarIndex).Time.ToUniversalTime ();
+					DateTime firstTradeTime = barsData.UnitBars.Get (unitBarIndex).Time.ToUniversalTime ();
 					if (firstTradeTime >= barTime) {
 						return;
 					}
-					if (barIndex > 0 && firstTradeTime < UjYxjw.IndicatorBars.GetTimeEnd (barIndex - 1).ToUniversalTime ()) {
+					if (barIndex > 0 && firstTradeTime < barsData.IndicatorBars.GetTimeEnd (barIndex - 1).ToUniversalTime ()) {
 						return;
 					}
 				}
 			}
 
-			while (unitBarIndex < UjYxjw.UnitBars.Count)
+			while (unitBarIndex < barsData.UnitBars.Count)
 			{
-				IBar unitBar = UjYxjw.UnitBars.Get (unitBarIndex);
+				IBar unitBar = barsData.UnitBars.Get (unitBarIndex);
 				if (unitBar == null) { break; }
 
 				DateTime tradeTime = unitBar.Time.ToUniversalTime ();
-				double tradePrice = UjYxjw.UnitBars.GetClose (unitBarIndex);
-				long unitVolume = UjYxjw.UnitBars.GetVolume (unitBarIndex);
+				double tradePrice = barsData.UnitBars.GetClose (unitBarIndex);
+				long unitVolume = barsData.UnitBars.GetVolume (unitBarIndex);
 				long tradeVolume = unitVolume;
 
 				bool lastTradeOfBar = false;
@@ -1573,29 +1573,29 @@ namespace NinjaTrader.Indicator {
 				}
 
 				// a tick or volume bar ends at its last trade: a later trade (a new session's) is left for a later bar
-				if ((UjYxjw.IndicatorBars.Period.Id == PeriodType.Tick || UjYxjw.IndicatorBars.Period.Id == PeriodType.Volume) && tradeTime > barTime) {
+				if ((barsData.IndicatorBars.Period.Id == PeriodType.Tick || barsData.IndicatorBars.Period.Id == PeriodType.Volume) && tradeTime > barTime) {
 					break;
 				}
 
-				if (UjYxjw.IndicatorBars.Period.Id == PeriodType.Volume) {
+				if (barsData.IndicatorBars.Period.Id == PeriodType.Volume) {
 					if (carriedVolume > 0) {
-						tradeVolume = Math.Min (carriedVolume, UjYxjw.IndicatorBars.Period.Value);
+						tradeVolume = Math.Min (carriedVolume, barsData.IndicatorBars.Period.Value);
 						carriedVolume -= tradeVolume;
 					} else {
-						if (barVolume + unitVolume >= UjYxjw.IndicatorBars.Period.Value) {
-							tradeVolume = UjYxjw.IndicatorBars.Period.Value - barVolume;
+						if (barVolume + unitVolume >= barsData.IndicatorBars.Period.Value) {
+							tradeVolume = barsData.IndicatorBars.Period.Value - barVolume;
 						}
 						carriedVolume = unitVolume - tradeVolume;
 					}
-				} else if (UjYxjw.IndicatorBars.Period.Id == PeriodType.Range) {
+				} else if (barsData.IndicatorBars.Period.Id == PeriodType.Range) {
 					if (tradePrice < bar.Low || tradePrice > bar.High) {
 						break;
 					}
-				} else if (UjYxjw.IndicatorBars.Period.Id == PeriodType.Renko) {
+				} else if (barsData.IndicatorBars.Period.Id == PeriodType.Renko) {
 					if (tradePrice <= renkoLow || tradePrice >= renkoHigh) {
 						lastTradeOfBar = true;
 					}
-				} else if (UjYxjw.IndicatorBars.Period.Id == PeriodType.Tick) {
+				} else if (barsData.IndicatorBars.Period.Id == PeriodType.Tick) {
 					if (remainingTicks-- == 0) {
 						break;
 					}
@@ -1603,12 +1603,12 @@ namespace NinjaTrader.Indicator {
 					break;
 				}
 
-				UKAqCk (barIndex, tradeTime, bar.Open, bar.Close, bar.Low, bar.High, tradePrice, 0.0, 0.0, tradeVolume, firstTradeOfBar, firstTradeOfSession, true);
+				AddTrade (barIndex, tradeTime, bar.Open, bar.Close, bar.Low, bar.High, tradePrice, 0.0, 0.0, tradeVolume, firstTradeOfBar, firstTradeOfSession, true);
 
 				firstTradeOfSession = false;
 				firstTradeOfBar = false;
 				barVolume += tradeVolume;
-				pbsGLY = tradeTime;
+				lastProcessedTime = tradeTime;
 				sessionTradeCount++;
 
 				if (carriedVolume > 0) {
@@ -1626,7 +1626,7 @@ namespace NinjaTrader.Indicator {
 			}
 		}
 
-		protected override void ZXXjc ()
+		protected override void OnSkinChanged ()
 		{
 			if (UsedSkin == EUsedSkin.DarkSkin) {
 				ColorBackgroundLeft = Color.DimGray;
@@ -1640,21 +1640,21 @@ namespace NinjaTrader.Indicator {
 		/// <summary>
 		/// Reset the alerts and raise new ones for delta values, cumulative delta, unfinished business and inside bars
 		/// </summary>
-		protected override void XBpyyky ()
+		protected override void CheckIndicatorAlerts ()
 		{
-			ResetAlert (UNPSufy + "_Alert_CD_Reverse");
-			ResetAlert (UNPSufy + "_Alert_CD_Order");
-			ResetAlert (UNPSufy + "_Alert_OrderLow");
-			ResetAlert (UNPSufy + "_Alert_OrderHigh");
-			ResetAlert (UNPSufy + "_Alert_DeltaValue");
-			ResetAlert (UNPSufy + "_Alert_InsideZero");
-			ResetAlert (UNPSufy + "_Alert_InsideSame");
+			ResetAlert (instanceId + "_Alert_CD_Reverse");
+			ResetAlert (instanceId + "_Alert_CD_Order");
+			ResetAlert (instanceId + "_Alert_OrderLow");
+			ResetAlert (instanceId + "_Alert_OrderHigh");
+			ResetAlert (instanceId + "_Alert_DeltaValue");
+			ResetAlert (instanceId + "_Alert_InsideZero");
+			ResetAlert (instanceId + "_Alert_InsideSame");
 
-			pnmuHly profile = orderFlow.ufEJOMy (CurrentBar);
+			OrderFlowSession profile = orderFlow.GetSession (CurrentBar);
 			if (profile == null) { return; }
 
 			try {
-				OrderFlowProfile barData = orderFlow.XXHiLc (CurrentBar);
+				OrderFlowProfile barData = orderFlow.GetBar (CurrentBar);
 				if (barData == null) { return; }
 
 				long delta = barData.Volume [1] - barData.Volume [0];
@@ -1662,9 +1662,9 @@ namespace NinjaTrader.Indicator {
 				// Send notification when delta value is reached downwards, or is greater than value specified
 				foreach (long value in alertDeltaValues) {
 					if ((value <= 0 && delta < value && lastDelta >= value) || (value >= 0 && delta > value && lastDelta <= value)) {
-						Alert (UNPSufy + "_Alert_DeltaValue", Priority.Medium,
+						Alert (instanceId + "_Alert_DeltaValue", Priority.Medium,
 							string.Format ("{0}Delta is {3} than {1} ({2})",
-								string.IsNullOrEmpty (DtDyyy) ? "" : "[" + DtDyyy + "] ",
+								string.IsNullOrEmpty (chartLabelText) ? "" : "[" + chartLabelText + "] ",
 								value, delta, delta < value ? "lower" : "greater"),
 							AlertSoundDeltaValue, 0, Color.Gold, Color.Black);
 						break;
@@ -1674,11 +1674,11 @@ namespace NinjaTrader.Indicator {
 				lastDelta = delta;
 			} catch { }
 
-			if (FirstTickOfBar == true && CurrentBar > profile.uCOPE) {
+			if (FirstTickOfBar == true && CurrentBar > profile.FirstBar) {
 				try {
-					if (CurrentBar > profile.uCOPE + 1) {
-						long cumulativeDelta = profile.XKEMmUy [CurrentBar - 1] [0];
-						long previousCumulativeDelta = profile.XKEMmUy [CurrentBar - 2] [0];
+					if (CurrentBar > profile.FirstBar + 1) {
+						long cumulativeDelta = profile.CumulativeByBar [CurrentBar - 1] [0];
+						long previousCumulativeDelta = profile.CumulativeByBar [CurrentBar - 2] [0];
 
 						long absoluteDelta = Math.Abs (cumulativeDelta);
 						int digits = absoluteDelta.ToString ().Length;
@@ -1686,30 +1686,30 @@ namespace NinjaTrader.Indicator {
 						int previousDigits = absolutePreviousDelta.ToString ().Length;
 
 						if ((cumulativeDelta >= 0 && previousCumulativeDelta < 0) || (cumulativeDelta < 0 && previousCumulativeDelta >= 0)) {
-							Alert (UNPSufy + "_Alert_CD_Reverse", Priority.Medium,
-								string.Format ("{0}Cumulative delta reversed value from {1} to {2}", string.IsNullOrEmpty (DtDyyy) ? "" : "[" + DtDyyy + "] ", previousCumulativeDelta, cumulativeDelta),
+							Alert (instanceId + "_Alert_CD_Reverse", Priority.Medium,
+								string.Format ("{0}Cumulative delta reversed value from {1} to {2}", string.IsNullOrEmpty (chartLabelText) ? "" : "[" + chartLabelText + "] ", previousCumulativeDelta, cumulativeDelta),
 								AlertSoundCumulativeDelta, 0, Color.Yellow, Color.Black);
 						} else if (digits != previousDigits) {
-							Alert (UNPSufy + "_Alert_CD_Order", Priority.Medium,
-								string.Format ("{0}Cumulative delta order {1} from {2} to {3}", (string.IsNullOrEmpty (DtDyyy) ? "" : "[" + DtDyyy + "] "),
+							Alert (instanceId + "_Alert_CD_Order", Priority.Medium,
+								string.Format ("{0}Cumulative delta order {1} from {2} to {3}", (string.IsNullOrEmpty (chartLabelText) ? "" : "[" + chartLabelText + "] "),
 									digits > previousDigits ? "increased" : "decreased",
 									Math.Abs (previousCumulativeDelta).ToString ().Length, Math.Abs (cumulativeDelta).ToString ().Length),
 								AlertSoundCumulativeDelta, 0, Color.Yellow, Color.Black);
 						}
 					}
 
-					OrderFlowProfile previousBar = orderFlow.XXHiLc (CurrentBar - 1);
+					OrderFlowProfile previousBar = orderFlow.GetBar (CurrentBar - 1);
 					if (previousBar == null) { return; }
 
 					if (previousBar.PriceLevels [Low [1]] [0] > 0 && previousBar.PriceLevels [Low [1]] [1] > 0) {
-						Alert (UNPSufy + "_Alert_OrderLow", Priority.Medium,
-							string.Format ("{0}Unfinished business at low", (string.IsNullOrEmpty (DtDyyy) ? "" : "[" + DtDyyy + "] ")),
+						Alert (instanceId + "_Alert_OrderLow", Priority.Medium,
+							string.Format ("{0}Unfinished business at low", (string.IsNullOrEmpty (chartLabelText) ? "" : "[" + chartLabelText + "] ")),
 							AlertSoundLow, 0, System.Drawing.Color.Orange, System.Drawing.Color.Black);
 					}
 
 					if (previousBar.PriceLevels [High [1]] [0] > 0 && previousBar.PriceLevels [High [1]] [1] > 0) {
-						Alert (UNPSufy + "_Alert_OrderHigh", Priority.Medium,
-							string.Format ("{0}Unfinished business at high", (string.IsNullOrEmpty (DtDyyy) ? "" : "[" + DtDyyy + "] ")),
+						Alert (instanceId + "_Alert_OrderHigh", Priority.Medium,
+							string.Format ("{0}Unfinished business at high", (string.IsNullOrEmpty (chartLabelText) ? "" : "[" + chartLabelText + "] ")),
 							AlertSoundHigh, 0, System.Drawing.Color.Orange, System.Drawing.Color.Black);
 					}
 
@@ -1718,24 +1718,24 @@ namespace NinjaTrader.Indicator {
 					bool sameBidAskAlerted = false;
 
 					foreach (double price in previousBar.PriceLevels.Keys) {
-						if (UjYxjw.Compare (price, Low [1]) != 0 && UjYxjw.Compare (price, High [1]) != 0) {
+						if (barsData.Compare (price, Low [1]) != 0 && barsData.Compare (price, High [1]) != 0) {
 							if (previousBar.PriceLevels [price] [0] == 0 && !zeroBidAlerted) {
-								Alert (UNPSufy + "_Alert_InsideZero", Priority.Medium,
-									string.Format ("{0}Zero Bid inside bar", (string.IsNullOrEmpty (DtDyyy) ? "" : "[" + DtDyyy + "] ")),
+								Alert (instanceId + "_Alert_InsideZero", Priority.Medium,
+									string.Format ("{0}Zero Bid inside bar", (string.IsNullOrEmpty (chartLabelText) ? "" : "[" + chartLabelText + "] ")),
 									AlertSoundInsideZero, 0, System.Drawing.Color.Orange, System.Drawing.Color.Black);
 								zeroBidAlerted = true;
 							}
 
 							if (previousBar.PriceLevels [price] [1] == 0 && !zeroAskAlerted) {
-								Alert (UNPSufy + "_Alert_InsideZero", Priority.Medium,
-									string.Format ("{0}Zero Ask inside bar", (string.IsNullOrEmpty (DtDyyy) ? "" : "[" + DtDyyy + "] ")),
+								Alert (instanceId + "_Alert_InsideZero", Priority.Medium,
+									string.Format ("{0}Zero Ask inside bar", (string.IsNullOrEmpty (chartLabelText) ? "" : "[" + chartLabelText + "] ")),
 									AlertSoundInsideZero, 0, System.Drawing.Color.Orange, System.Drawing.Color.Black);
 								zeroAskAlerted = true;
 							}
 
 							if (previousBar.PriceLevels [price] [0] == previousBar.PriceLevels [price] [1] && !sameBidAskAlerted) {
-								Alert (UNPSufy + "_Alert_InsideSame", Priority.Medium,
-									string.Format ("{0}Bid=Ask inside bar", (string.IsNullOrEmpty (DtDyyy) ? "" : "[" + DtDyyy + "] ")),
+								Alert (instanceId + "_Alert_InsideSame", Priority.Medium,
+									string.Format ("{0}Bid=Ask inside bar", (string.IsNullOrEmpty (chartLabelText) ? "" : "[" + chartLabelText + "] ")),
 									AlertSoundInsideSame, 0, System.Drawing.Color.Orange, System.Drawing.Color.Black);
 
 								sameBidAskAlerted = true;
@@ -1746,21 +1746,21 @@ namespace NinjaTrader.Indicator {
 			}
 		}
 
-		protected override void upHlwl ()
+		protected override void OnInitialize ()
 		{
 		}
 
 		/// <summary>
-		/// An implementation of onBarsUpdate()
+		/// Creates the order flow data when the indicator starts.
 		/// </summary>
-		protected override bool uUTpKJ ()
+		protected override bool InitializeIndicatorData ()
 		{
 			// Create the order flow data object
 			if (orderFlow == null) {
-				orderFlow = new qZldey (
-					kYDlk,
-					UjYxjw,
-					UjYxjf,
+				orderFlow = new OrderFlowEngine (
+					profileSettings,
+					barsData,
+					sessionData,
 					true
 					);
 			}
@@ -1780,7 +1780,7 @@ namespace NinjaTrader.Indicator {
 		/// <summary>
 		/// An implementation of onBarUpdate()
 		/// </summary>
-		protected override void LBAnVx ()
+		protected override void OnUpdate ()
 		{
 			if (orderFlow == null) { return; }
 
@@ -1788,10 +1788,10 @@ namespace NinjaTrader.Indicator {
 
 			DateTime sessionBegin = DateTime.MinValue;
 			DateTime sessionEnd = DateTime.MinValue;
-			bool inSession = UjYxjf.GetSessionBeginEnd (barTime, out sessionBegin, out sessionEnd, true);
+			bool inSession = sessionData.GetSessionBeginEnd (barTime, out sessionBegin, out sessionEnd, true);
 
-			if (CurrentBar > ufIncWy) {
-				if (UjYxjf.IsNewSession) {
+			if (CurrentBar > lastProcessedBar) {
+				if (sessionData.IsNewSession) {
 					sessionTradeCount = 0;
 					firstTradeOfSession = true;
 					carriedVolume = 0;
@@ -1803,63 +1803,63 @@ namespace NinjaTrader.Indicator {
 				lastDelta = 0;
 			}
 
-			ufIncWy = CurrentBar;
+			lastProcessedBar = CurrentBar;
 
 			if (inSession == false) { return; }
 
-			if (kYDlk.HistoricalData) {
+			if (profileSettings.HistoricalData) {
 				LoadHistoricalBar (CurrentBar);
 				return;
 			}
 
 			// Only enter every tick when more processing is required
-			if (uvqKyoy == true && FirstTickOfBar == false) {
+			if (waitingForNewBar == true && FirstTickOfBar == false) {
 				return;
 			}
 
 			// Enter trade into the order flow
 			if (lastPrice != 0 && lastPrice >= Low [0] && lastPrice <= High [0]) {
 				// Skip trades older than the last processed one
-				if (lastTradeTime < pbsGLY) {
+				if (lastTradeTime < lastProcessedTime) {
 					return;
 				}
 
 				long tradeVolume = lastVolume;
-				if (UjYxjw.IndicatorBars.Period.Id == PeriodType.Volume) {
+				if (barsData.IndicatorBars.Period.Id == PeriodType.Volume) {
 					if (carriedVolume > 0) {
-						tradeVolume = Math.Min (carriedVolume, UjYxjw.IndicatorBars.Period.Value);
+						tradeVolume = Math.Min (carriedVolume, barsData.IndicatorBars.Period.Value);
 						carriedVolume -= tradeVolume;
 					} else {
-						if ((barVolume + lastVolume) > UjYxjw.IndicatorBars.Period.Value) {
-							tradeVolume = UjYxjw.IndicatorBars.Period.Value - barVolume;
+						if ((barVolume + lastVolume) > barsData.IndicatorBars.Period.Value) {
+							tradeVolume = barsData.IndicatorBars.Period.Value - barVolume;
 						}
 						carriedVolume = lastVolume - tradeVolume;
 					}
 				}
 
-				UKAqCk (CurrentBar, lastTradeTime, Open [0], Close [0], Low [0], High [0], lastPrice, lastBid, lastAsk, tradeVolume, firstTradeOfBar, firstTradeOfSession, false);
+				AddTrade (CurrentBar, lastTradeTime, Open [0], Close [0], Low [0], High [0], lastPrice, lastBid, lastAsk, tradeVolume, firstTradeOfBar, firstTradeOfSession, false);
 
 				firstTradeOfSession = false;
 				firstTradeOfBar = false;
 
 				barVolume += tradeVolume;
-				pbsGLY = lastTradeTime;
+				lastProcessedTime = lastTradeTime;
 				tradeIndex++;
 				sessionTradeCount++;
 			}
 		}
 
-		protected override void LnXwmc ()
+		protected override void OnTerminate ()
 		{
 			if (orderFlow != null) {
-				orderFlow.XwQiOM ();
+				orderFlow.Reset ();
 			}
 		}
 
 		/// <summary>
 		/// Called when new trade data is arrived to be added to the orderflow
 		/// </summary>
-		protected override void XArYUN (ProfileBar trade)
+		protected override void OnTradeAdded (ProfileBar trade)
 		{
 			if (trade == null) { return; }
 
@@ -1869,7 +1869,7 @@ namespace NinjaTrader.Indicator {
 				trade.Volume = 0;
 			}
 
-			orderFlow.XArYUN (trade);
+			orderFlow.AddTrade (trade);
 		}
 
 		/// <summary>
@@ -1878,7 +1878,7 @@ namespace NinjaTrader.Indicator {
 		/// <param name="e"></param>
 		protected override void OnMarketData (NinjaTrader.Data.MarketDataEventArgs e)
 		{
-			if (DBRRn () && LUGEWM && uzxdMs) {
+			if (IsReady () && LUGEWM && initializationFinished) {
 
 				if (e.MarketDataType == MarketDataType.Ask) {
 					lastAsk = e.Price;
@@ -1894,12 +1894,12 @@ namespace NinjaTrader.Indicator {
 
 		private int GetTPOIndex (int barIndex)
 		{
-			pnmuHly profile = orderFlow.ufEJOMy (barIndex);
+			OrderFlowSession profile = orderFlow.GetSession (barIndex);
 			if (profile == null) { return -1; }
 
-			DateTime barTime = UjYxjw.IndicatorBars.GetTime (barIndex).ToUniversalTime ();
+			DateTime barTime = barsData.IndicatorBars.GetTime (barIndex).ToUniversalTime ();
 
-			TimeSpan timeSpan = barTime - profile.LmRinC.AddMinutes (1.0);
+			TimeSpan timeSpan = barTime - profile.StartTime.AddMinutes (1.0);
 
 			return (int)((double)(int)timeSpan.TotalMinutes / TPOLength);
 		}
@@ -1931,17 +1931,17 @@ namespace NinjaTrader.Indicator {
 			return Color.FromArgb (alpha, color);
 		}
 
-		public override void pbZjyAy (System.Drawing.Graphics graphics, System.Drawing.Rectangle bounds, double minPrice, double maxPrice)
+		public override void PlotIndicator (System.Drawing.Graphics graphics, System.Drawing.Rectangle bounds, double minPrice, double maxPrice)
 		{
-			if (eIeFly == false) { return; }
+			if (isOnChart == false) { return; }
 			if (InHitTest == true) { return; }
 
 			// Calculate the bar to start drawing at
-			firstDrawBar = Math.Max (MNQwoy - 1, 0);
+			firstDrawBar = Math.Max (firstPaintedBarIndex - 1, 0);
 
 			// Calculate the bar to stop drawing at
-			lastDrawBar = uffoOD;
-			if (ActionBarShow == true && ActionBarHideOnHistorical == true && uffoOD < Count - 1) {
+			lastDrawBar = lastPaintedBarIndex;
+			if (ActionBarShow == true && ActionBarHideOnHistorical == true && lastPaintedBarIndex < Count - 1) {
 				lastDrawBar += 1;
 			}
 
@@ -1949,45 +1949,45 @@ namespace NinjaTrader.Indicator {
 			DrawHorizontalGridLines ();
 			DrawBars ();
 			DrawActionBar ();
-			XjMeLhy (nMkmL, cNALP);
+			DrawLinesWithText (chartGraphics, chartBounds);
 			DrawLeftPanel ();
 			DrawTotalsPanel ();
 		}
 
 		private void DrawVerticalGridLines ()
 		{
-			if (eIeFly == false) { return; }
+			if (isOnChart == false) { return; }
 
 			if (DrawGridLines == false) { return; }
 			if (PenGridLine == null) { return; }
 
 			for (int i = lastDrawBar; i >= firstDrawBar; i--) {
-				int x = (int)(LoRqnn (i) + (ChartControl.BarSpaceIntern * 0.5));
+				int x = (int)(GetXByBarIndex (i) + (ChartControl.BarSpaceIntern * 0.5));
 
-				nMkmL.DrawLine (PenGridLine, x, cNALP.Bottom, x, cNALP.Top);
+				chartGraphics.DrawLine (PenGridLine, x, chartBounds.Bottom, x, chartBounds.Top);
 			}
 		}
 
 		private void DrawHorizontalGridLines ()
 		{
-			if (eIeFly == false) { return; }
+			if (isOnChart == false) { return; }
 
 			if (DrawGridLines == false) { return; }
 			if (PenGridLine == null) { return; }
 
-			double startPrice = Instrument.MasterInstrument.Round2TickSize (pLQMZF) + (TickSize * 0.5);
+			double startPrice = Instrument.MasterInstrument.Round2TickSize (chartMaxPrice) + (TickSize * 0.5);
 
-			for (double price = startPrice; price > xFSQey; price -= TickSize) {
-				int y = pKnzpG (price);
+			for (double price = startPrice; price > chartMinPrice; price -= TickSize) {
+				int y = GetYByValue (price);
 
-				nMkmL.DrawLine (PenGridLine, cNALP.Left, y, cNALP.Right, y);
+				chartGraphics.DrawLine (PenGridLine, chartBounds.Left, y, chartBounds.Right, y);
 			}
 		}
 
 
-		private void DrawBar (pnmuHly profile, OrderFlowProfile barData, int barIndex, int left, int right, bool drawText)
+		private void DrawBar (OrderFlowSession profile, OrderFlowProfile barData, int barIndex, int left, int right, bool drawText)
 		{
-			if (eIeFly == false) { return; }
+			if (isOnChart == false) { return; }
 
 			if (left > right) { return; }
 
@@ -2039,10 +2039,10 @@ namespace NinjaTrader.Indicator {
 						candleBottom = open;
 					}
 
-					int candleTopY = pKnzpG (candleTop + (TickSize * 0.5)) + 1;
-					int candleBottomY = pKnzpG (candleBottom - (TickSize * 0.5)) - 1;
+					int candleTopY = GetYByValue (candleTop + (TickSize * 0.5)) + 1;
+					int candleBottomY = GetYByValue (candleBottom - (TickSize * 0.5)) - 1;
 
-					nMkmL.FillRectangle (candleBrush, left + 1, candleTopY, candleWidth, candleBottomY - candleTopY + 1);
+					chartGraphics.FillRectangle (candleBrush, left + 1, candleTopY, candleWidth, candleBottomY - candleTopY + 1);
 
 					cellLeft += candleWidth + 1;
 				}
@@ -2053,8 +2053,8 @@ namespace NinjaTrader.Indicator {
 				}
 			}
 
-			int barTop = pKnzpG (high + (TickSize * 0.5));
-			int barBottom = pKnzpG (low - (TickSize * 0.5));
+			int barTop = GetYByValue (high + (TickSize * 0.5));
+			int barBottom = GetYByValue (low - (TickSize * 0.5));
 			int cellWidth = right - cellLeft;
 
 			int middle = (int)Math.Floor (((double)cellLeft + right) / 2.0);
@@ -2062,19 +2062,19 @@ namespace NinjaTrader.Indicator {
 			Pen pen = barData != null && (barData.Volume [1] + barData.Volume [0]) > 0L ? penBorderTraded : penBorder;
 
 			if (!drawText) {
-				for (double price = low; price < UjYxjw.Round (high + 0.5 * TickSize); price = UjYxjw.Round (price + TickSize)) {
-					int priceTop = pKnzpG (price + (TickSize * 0.5));
-					int priceBottom = pKnzpG (price - (TickSize * 0.5));
+				for (double price = low; price < barsData.Round (high + 0.5 * TickSize); price = barsData.Round (price + TickSize)) {
+					int priceTop = GetYByValue (price + (TickSize * 0.5));
+					int priceBottom = GetYByValue (price - (TickSize * 0.5));
 					int priceHeight = priceBottom - priceTop - 1;
 
 					cell = new RectangleF (cellLeft, priceTop + 1, cellWidth, priceHeight);
-					nMkmL.FillRectangle (brushBarBackground, cell);
+					chartGraphics.FillRectangle (brushBarBackground, cell);
 				}
 
-				nMkmL.DrawRectangle (pen, cellLeft - 1, barTop, right - cellLeft + 1, barBottom - barTop);
+				chartGraphics.DrawRectangle (pen, cellLeft - 1, barTop, right - cellLeft + 1, barBottom - barTop);
 
 				if (!isActionBar && FootprintViewMode == EOFCViewMode.BidAskLadder || isActionBar && ActionBarViewMode == EOFCViewMode.BidAskLadder) {
-					nMkmL.DrawLine (pen, middle, barTop, middle, barBottom);
+					chartGraphics.DrawLine (pen, middle, barTop, middle, barBottom);
 				}
 			}
 
@@ -2089,7 +2089,7 @@ namespace NinjaTrader.Indicator {
 			if (barData.PriceLevels.Count == 0) { return; }
 
 			string separator = "x";
-			SizeF separatorSize = nMkmL.MeasureString (separator, FontGlobal);
+			SizeF separatorSize = chartGraphics.MeasureString (separator, FontGlobal);
 
 			long bid = 0L;
 			long ask = 0L;
@@ -2103,9 +2103,9 @@ namespace NinjaTrader.Indicator {
 
 			string text = "0";
 
-			bool showUnfinished = DrawUnfinishedBusiness && !isActionBar && barIndex != ufIncWy;
-			bool showInsideZero = DrawInsideZeroBidAsk && !isActionBar && barIndex != ufIncWy;
-			bool showInsideSame = DrawInsideSameBidAsk && !isActionBar && barIndex != ufIncWy;
+			bool showUnfinished = DrawUnfinishedBusiness && !isActionBar && barIndex != lastProcessedBar;
+			bool showInsideZero = DrawInsideZeroBidAsk && !isActionBar && barIndex != lastProcessedBar;
+			bool showInsideSame = DrawInsideSameBidAsk && !isActionBar && barIndex != lastProcessedBar;
 
 			bool hasZeroBid = false;
 			bool hasZeroAsk = false;
@@ -2123,8 +2123,8 @@ namespace NinjaTrader.Indicator {
 
 				brushCell.Color = Color.FromArgb (150, Color.White);
 
-				int cellTop = pKnzpG (price + (TickSize * 0.5));
-				int cellBottom = pKnzpG (price - (TickSize * 0.5));
+				int cellTop = GetYByValue (price + (TickSize * 0.5));
+				int cellBottom = GetYByValue (price - (TickSize * 0.5));
 				int cellHeight = cellBottom - cellTop - 1;
 
 				cell = new RectangleF (cellLeft, cellTop + 1, cellWidth, cellHeight);
@@ -2144,7 +2144,7 @@ namespace NinjaTrader.Indicator {
 					fillCell = false;
 					drawValue = false;
 					highlight = ((volume == barData.Counters[2]) && (barData.Counters[2] > 0L));
-					maximum = (isActionBar ? barData.Counters [2] : profile.UdGJwN [2]);
+					maximum = (isActionBar ? barData.Counters [2] : profile.LevelExtremes [2]);
 
 					if (delta > 0) {
 						brushCell.Color = GetShadedColor (volume, maximum, ColorFootprintUp);
@@ -2153,12 +2153,12 @@ namespace NinjaTrader.Indicator {
 					}
 
 					if (!drawText) {
-						nMkmL.FillRectangle (brushWhite, cell);
-						nMkmL.FillRectangle (brushCell, cell);
+						chartGraphics.FillRectangle (brushWhite, cell);
+						chartGraphics.FillRectangle (brushCell, cell);
 					}
 
 					if (drawText) {
-						nMkmL.DrawString (separator, FontGlobal, brushText, cell, uoysbHy);
+						chartGraphics.DrawString (separator, FontGlobal, brushText, cell, centerFormat);
 					}
 
 					if (cell.Width - separatorSize.Width > 4f) {
@@ -2168,8 +2168,8 @@ namespace NinjaTrader.Indicator {
 						RectangleF askCell = new RectangleF (cell.Left + sideWidth + separatorSize.Width, cell.Top, sideWidth, cell.Height);
 
 						if (drawText) {
-							nMkmL.DrawString (bid.ToString (), FontGlobal, brushText, bidCell, uoysSXy);
-							nMkmL.DrawString (ask.ToString (), FontGlobal, brushText, askCell, uoysbwy);
+							chartGraphics.DrawString (bid.ToString (), FontGlobal, brushText, bidCell, rightFormat);
+							chartGraphics.DrawString (ask.ToString (), FontGlobal, brushText, askCell, leftFormat);
 						}
 					}
 
@@ -2183,22 +2183,22 @@ namespace NinjaTrader.Indicator {
 					RectangleF bidLadderCell = new RectangleF (cell.Left, cell.Top, middle - cell.Left, cell.Height);
 					RectangleF askLadderCell = new RectangleF (middle + 1, cell.Top, cell.Right - middle - 1f, cell.Height);
 
-					maximum = (isActionBar ? barData.Counters [0] : profile.UFVLMGy [0]);
+					maximum = (isActionBar ? barData.Counters [0] : profile.BarMaxima [0]);
 
 					brushCell.Color = bid >= ask ? GetShadedColor (bid, maximum, ColorFootprintDown) : Color.White;
 
 					if (!drawText) {
-						nMkmL.FillRectangle (brushWhite, bidLadderCell);
-						nMkmL.FillRectangle (brushCell, bidLadderCell);
+						chartGraphics.FillRectangle (brushWhite, bidLadderCell);
+						chartGraphics.FillRectangle (brushCell, bidLadderCell);
 					}
 
-					maximum = (isActionBar ? barData.Counters [1] : profile.UFVLMGy [1]);
+					maximum = (isActionBar ? barData.Counters [1] : profile.BarMaxima [1]);
 
 					brushCell.Color = ask >= bid ? GetShadedColor (ask, maximum, ColorFootprintUp) : Color.White;
 
 					if (!drawText) {
-						nMkmL.FillRectangle (brushWhite, askLadderCell);
-						nMkmL.FillRectangle (brushCell, askLadderCell);
+						chartGraphics.FillRectangle (brushWhite, askLadderCell);
+						chartGraphics.FillRectangle (brushCell, askLadderCell);
 					}
 
 					if (cell.Width < 4f) {
@@ -2211,16 +2211,16 @@ namespace NinjaTrader.Indicator {
 					askLadderCell = new RectangleF (middle + 2, cell.Top, cell.Right - middle - 2f, cell.Height);
 
 					if (drawText) {
-						nMkmL.DrawString (bid.ToString (), (bid < ask || bid <= 0) ? FontGlobal : FontBidAskHigh, brushText, bidLadderCell, uoysSXy);
+						chartGraphics.DrawString (bid.ToString (), (bid < ask || bid <= 0) ? FontGlobal : FontBidAskHigh, brushText, bidLadderCell, rightFormat);
 
 						if (highlightLadder == true && bid >= ask) {
-							nMkmL.DrawRectangle (PenHighestCell, bidLadderCell.Left + penOffset - 1, bidLadderCell.Top + penOffset - 1, bidLadderCell.Width + 2 - 2 * penOffset, bidLadderCell.Height + 2 - 2 * penOffset);
+							chartGraphics.DrawRectangle (PenHighestCell, bidLadderCell.Left + penOffset - 1, bidLadderCell.Top + penOffset - 1, bidLadderCell.Width + 2 - 2 * penOffset, bidLadderCell.Height + 2 - 2 * penOffset);
 						}
 
-						nMkmL.DrawString (ask.ToString (), (ask < bid || ask <= 0) ? FontGlobal : FontBidAskHigh, brushText, askLadderCell, uoysbwy);
+						chartGraphics.DrawString (ask.ToString (), (ask < bid || ask <= 0) ? FontGlobal : FontBidAskHigh, brushText, askLadderCell, leftFormat);
 
 						if (highlightLadder == true && ask >= bid) {
-							nMkmL.DrawRectangle (PenHighestCell, askLadderCell.Left + penOffset - 1, askLadderCell.Top + penOffset - 1, askLadderCell.Width + 2 - 2 * penOffset, askLadderCell.Height + 2 - 2 * penOffset);
+							chartGraphics.DrawRectangle (PenHighestCell, askLadderCell.Left + penOffset - 1, askLadderCell.Top + penOffset - 1, askLadderCell.Width + 2 - 2 * penOffset, askLadderCell.Height + 2 - 2 * penOffset);
 						}
 					}
 
@@ -2231,8 +2231,8 @@ namespace NinjaTrader.Indicator {
 					highlight = false;
 
 					if (!drawText) {
-						nMkmL.FillRectangle (brushWhite, cell);
-						nMkmL.FillRectangle (brushCell, cell);
+						chartGraphics.FillRectangle (brushWhite, cell);
+						chartGraphics.FillRectangle (brushCell, cell);
 					} else {
 						maximum = barData.Counters [2];
 
@@ -2242,20 +2242,20 @@ namespace NinjaTrader.Indicator {
 
 							brushCell.Color = GetShadedColor (volume, maximum, delta > 0 ? ColorFootprintUp : ColorFootprintDown);
 
-							nMkmL.FillRectangle (brushWhite, histogramCell);
-							nMkmL.FillRectangle (brushCell, histogramCell);
-							nMkmL.DrawLine (PenGridLine, histogramCell.Right, histogramCell.Top, histogramCell.Right, histogramCell.Bottom);
+							chartGraphics.FillRectangle (brushWhite, histogramCell);
+							chartGraphics.FillRectangle (brushCell, histogramCell);
+							chartGraphics.DrawLine (PenGridLine, histogramCell.Right, histogramCell.Top, histogramCell.Right, histogramCell.Bottom);
 						}
 
-						nMkmL.DrawString (separator, FontGlobal, brushText, cell, uoysbHy);
+						chartGraphics.DrawString (separator, FontGlobal, brushText, cell, centerFormat);
 
 						if (cell.Width - separatorSize.Width > 4f) {
 							sideWidth = (int)((cell.Width - separatorSize.Width) / 2f);
 							RectangleF bidCell = new RectangleF (cell.Left, cell.Top, sideWidth + 1f, cell.Height);
 							RectangleF askCell = new RectangleF (cell.Left + sideWidth + separatorSize.Width, cell.Top, sideWidth, cell.Height);
 
-							nMkmL.DrawString (bid.ToString (), FontGlobal, brushText, bidCell, uoysSXy);
-							nMkmL.DrawString (ask.ToString (), FontGlobal, brushText, askCell, uoysbwy);
+							chartGraphics.DrawString (bid.ToString (), FontGlobal, brushText, bidCell, rightFormat);
+							chartGraphics.DrawString (ask.ToString (), FontGlobal, brushText, askCell, leftFormat);
 						}
 					}
 					break;
@@ -2264,11 +2264,11 @@ namespace NinjaTrader.Indicator {
 					text = delta.ToString ();
 
 					if (delta > 0) {
-						maximum = (isActionBar ? barData.Counters [4] : profile.LZiCDyy [1]);
+						maximum = (isActionBar ? barData.Counters [4] : profile.BarDeltaExtremes [1]);
 
 						brushCell.Color = GetShadedColor (delta, maximum, ColorFootprintUp);
 					} else if (delta < 0) {
-						maximum = (isActionBar ? barData.Counters [3] : profile.LZiCDyy [0]);
+						maximum = (isActionBar ? barData.Counters [3] : profile.BarDeltaExtremes [0]);
 
 						brushCell.Color = GetShadedColor (-delta, -maximum, ColorFootprintDown);
 					}
@@ -2283,7 +2283,7 @@ namespace NinjaTrader.Indicator {
 					break;
 				case EOFCViewMode.GraduatedVolume:
 					highlight = ((volume == barData.Counters[2]) && (barData.Counters[2] > 0L));
-					maximum = (isActionBar ? barData.Counters [2] : profile.UdGJwN [2]);
+					maximum = (isActionBar ? barData.Counters [2] : profile.LevelExtremes [2]);
 					text = volume.ToString ();
 
 					brushCell.Color = GetShadedColor (volume, maximum, ColorVolume);
@@ -2293,18 +2293,18 @@ namespace NinjaTrader.Indicator {
 					text = volume.ToString ();
 
 					if (delta > 0) {
-						maximum = (isActionBar ? barData.Counters [4] : profile.LZiCDyy [1]);
+						maximum = (isActionBar ? barData.Counters [4] : profile.BarDeltaExtremes [1]);
 
 						brushCell.Color = GetShadedColor (delta, maximum, ColorFootprintUp);
 					} else if (delta < 0) {
-						maximum = (isActionBar ? barData.Counters [3] : profile.LZiCDyy [0]);
+						maximum = (isActionBar ? barData.Counters [3] : profile.BarDeltaExtremes [0]);
 
 						brushCell.Color = GetShadedColor (-delta, -maximum, ColorFootprintDown);
 					}
 					break;
 				case EOFCViewMode.HighLowVolume:
 					highlight = ((volume == barData.Counters[2]) && (barData.Counters[2] > 0L));
-					maximum = (isActionBar ? barData.Counters [2] : profile.UdGJwN [2]);
+					maximum = (isActionBar ? barData.Counters [2] : profile.LevelExtremes [2]);
 					text = volume.ToString ();
 
 					if (ask > bid) {
@@ -2321,7 +2321,7 @@ namespace NinjaTrader.Indicator {
 					highlight = ((volume == barData.Counters[2]) && (barData.Counters[2] > 0L));
 
 					if (drawText) {
-						maximum = (isActionBar ? barData.Counters [2] : profile.UdGJwN [2]);
+						maximum = (isActionBar ? barData.Counters [2] : profile.LevelExtremes [2]);
 
 						if (volume != 0L && maximum != 0L) {
 							int histogramWidth = (int)Math.Max (1.0, (volume / (double)maximum) * cell.Width);
@@ -2329,9 +2329,9 @@ namespace NinjaTrader.Indicator {
 
 							brushCell.Color = GetShadedColor (volume, maximum, delta > 0 ? ColorFootprintUp : ColorFootprintDown);
 
-							nMkmL.FillRectangle (brushWhite, cell);
-							nMkmL.FillRectangle (brushCell, cell);
-							nMkmL.DrawLine (PenGridLine, cell.Right, cell.Top, cell.Right, cell.Bottom);
+							chartGraphics.FillRectangle (brushWhite, cell);
+							chartGraphics.FillRectangle (brushCell, cell);
+							chartGraphics.DrawLine (PenGridLine, cell.Right, cell.Top, cell.Right, cell.Bottom);
 						}
 					}
 					break;
@@ -2339,34 +2339,34 @@ namespace NinjaTrader.Indicator {
 
 				if (!drawText) {
 					if (fillCell) {
-						nMkmL.FillRectangle (brushWhite, cell);
-						nMkmL.FillRectangle (brushCell, cell);
+						chartGraphics.FillRectangle (brushWhite, cell);
+						chartGraphics.FillRectangle (brushCell, cell);
 					}
 				} else {
 					if (drawValue) {
-						nMkmL.DrawString (text, FontGlobal, brushText, cell, uoysSXy);
+						chartGraphics.DrawString (text, FontGlobal, brushText, cell, rightFormat);
 					}
 
 					if (highlight) {
-						nMkmL.DrawRectangle (PenHighestCell, cell.Left + penOffset - 1, cell.Top + penOffset - 1, cell.Width + 2 - 2 * penOffset, cell.Height + 2 - 2 * penOffset);
+						chartGraphics.DrawRectangle (PenHighestCell, cell.Left + penOffset - 1, cell.Top + penOffset - 1, cell.Width + 2 - 2 * penOffset, cell.Height + 2 - 2 * penOffset);
 					}
 
 					if (showUnfinished == true) {
-						if (UjYxjw.Compare (price, low) == 0 || UjYxjw.Compare (price, high) == 0) {
+						if (barsData.Compare (price, low) == 0 || barsData.Compare (price, high) == 0) {
 							if (bid > 0 && ask > 0) {
 								Color color = (bid > ask) ? ColorCandleDown : ((bid == ask) ? ColorCandleNeutral : ColorCandleUp);
 								cell = new RectangleF (cellLeft + 1, cellTop + 1, 8f, cellHeight - 1);
 								using (SolidBrush markerBrush = new SolidBrush (color)) {
-									nMkmL.FillEllipse (markerBrush, cell);
+									chartGraphics.FillEllipse (markerBrush, cell);
 								}
 								using (Pen markerPen = new Pen (Color.Black)) {
-									nMkmL.DrawEllipse (markerPen, cell);
+									chartGraphics.DrawEllipse (markerPen, cell);
 								}
 							}
 						}
 					}
 
-					if (showInsideZero == true && UjYxjw.Compare (price, low) != 0 && UjYxjw.Compare (price, high) != 0) {
+					if (showInsideZero == true && barsData.Compare (price, low) != 0 && barsData.Compare (price, high) != 0) {
 						if (bid == 0 || ask == 0) {
 							if (bid == 0) {
 								hasZeroBid = true;
@@ -2378,7 +2378,7 @@ namespace NinjaTrader.Indicator {
 						}
 					}
 
-					if (showInsideSame == true && UjYxjw.Compare (price, low) != 0 && UjYxjw.Compare (price, high) != 0 && bid == ask) {
+					if (showInsideSame == true && barsData.Compare (price, low) != 0 && barsData.Compare (price, high) != 0 && bid == ask) {
 						hasSameBidAsk = true;
 					}
 				}
@@ -2399,12 +2399,12 @@ namespace NinjaTrader.Indicator {
 				arrow [1] = new Point (arrowX - 4, arrowTip - 7);
 				arrow [2] = new Point (arrowX + 4, arrowTip - 7);
 
-				nMkmL.DrawLine (arrowPen, arrowX, lineBottom, arrowX, lineTop);
+				chartGraphics.DrawLine (arrowPen, arrowX, lineBottom, arrowX, lineTop);
 
-				SmoothingMode smoothingMode = nMkmL.SmoothingMode;
-				nMkmL.SmoothingMode = SmoothingMode.HighQuality;
-				nMkmL.FillPolygon (arrowBrush, arrow);
-				nMkmL.SmoothingMode = smoothingMode;
+				SmoothingMode smoothingMode = chartGraphics.SmoothingMode;
+				chartGraphics.SmoothingMode = SmoothingMode.HighQuality;
+				chartGraphics.FillPolygon (arrowBrush, arrow);
+				chartGraphics.SmoothingMode = smoothingMode;
 
 				arrowBrush.Dispose ();
 				arrowPen.Dispose ();
@@ -2425,12 +2425,12 @@ namespace NinjaTrader.Indicator {
 				arrow [1] = new Point (arrowX - 4, arrowTip - 7);
 				arrow [2] = new Point (arrowX + 4, arrowTip - 7);
 
-				nMkmL.DrawLine (arrowPen, arrowX, lineBottom, arrowX, lineTop);
+				chartGraphics.DrawLine (arrowPen, arrowX, lineBottom, arrowX, lineTop);
 
-				SmoothingMode smoothingMode = nMkmL.SmoothingMode;
-				nMkmL.SmoothingMode = SmoothingMode.HighQuality;
-				nMkmL.FillPolygon (arrowBrush, arrow);
-				nMkmL.SmoothingMode = smoothingMode;
+				SmoothingMode smoothingMode = chartGraphics.SmoothingMode;
+				chartGraphics.SmoothingMode = SmoothingMode.HighQuality;
+				chartGraphics.FillPolygon (arrowBrush, arrow);
+				chartGraphics.SmoothingMode = smoothingMode;
 
 				arrowBrush.Dispose ();
 				arrowPen.Dispose ();
@@ -2451,12 +2451,12 @@ namespace NinjaTrader.Indicator {
 				arrow [1] = new Point (arrowX - 4, arrowTip - 7);
 				arrow [2] = new Point (arrowX + 4, arrowTip - 7);
 
-				nMkmL.DrawLine (arrowPen, arrowX, lineBottom, arrowX, lineTop);
+				chartGraphics.DrawLine (arrowPen, arrowX, lineBottom, arrowX, lineTop);
 
-				SmoothingMode smoothingMode = nMkmL.SmoothingMode;
-				nMkmL.SmoothingMode = SmoothingMode.HighQuality;
-				nMkmL.FillPolygon (arrowBrush, arrow);
-				nMkmL.SmoothingMode = smoothingMode;
+				SmoothingMode smoothingMode = chartGraphics.SmoothingMode;
+				chartGraphics.SmoothingMode = SmoothingMode.HighQuality;
+				chartGraphics.FillPolygon (arrowBrush, arrow);
+				chartGraphics.SmoothingMode = smoothingMode;
 
 				arrowBrush.Dispose ();
 				arrowPen.Dispose ();
@@ -2465,10 +2465,10 @@ namespace NinjaTrader.Indicator {
 
 		private void DrawBars ()
 		{
-			if (eIeFly == false) { return; }
+			if (isOnChart == false) { return; }
 
 			// Calculate the right edge of the last bar
-			double barRight = Math.Floor (LoRqnn (lastDrawBar) + (ChartControl.BarSpaceIntern * 0.5));
+			double barRight = Math.Floor (GetXByBarIndex (lastDrawBar) + (ChartControl.BarSpaceIntern * 0.5));
 			double barLeft = barRight;
 
 			// Draw order flow for each bar
@@ -2476,7 +2476,7 @@ namespace NinjaTrader.Indicator {
 				barRight = barLeft;
 
 				// Calculate the bar's left
-				barLeft = Math.Floor (LoRqnn (i) - (ChartControl.BarSpaceIntern * 0.5));
+				barLeft = Math.Floor (GetXByBarIndex (i) - (ChartControl.BarSpaceIntern * 0.5));
 
 				// Don't draw order flow over the left panel
 				if (barRight < leftPanelWidth) { break; }
@@ -2484,8 +2484,8 @@ namespace NinjaTrader.Indicator {
 				NinjaTrader.Data.IBar bar = Bars.Get (i);
 				if (bar == null) { break; }
 
-				OrderFlowProfile barData = orderFlow.XXHiLc (i);
-				pnmuHly profile = orderFlow.ufEJOMy (i);
+				OrderFlowProfile barData = orderFlow.GetBar (i);
+				OrderFlowSession profile = orderFlow.GetSession (i);
 
 				DrawBar (profile, barData, i, (int)barLeft, (int)barRight, false);
 
@@ -2499,19 +2499,19 @@ namespace NinjaTrader.Indicator {
 
 		private void DrawActionBar ()
 		{
-			if (eIeFly == false) { return; }
+			if (isOnChart == false) { return; }
 
 			if (PenGridLine == null) { return; }
 
 			if (ActionBarShow == true) {
-				if (ActionBarHideOnHistorical == false || uffoOD >= (Bars.Count - 1)) {
-					int x = (int)(LoRqnn (lastDrawBar) + ChartControl.BarSpaceIntern / 2.0) + actionBarGap;
+				if (ActionBarHideOnHistorical == false || lastPaintedBarIndex >= (Bars.Count - 1)) {
+					int x = (int)(GetXByBarIndex (lastDrawBar) + ChartControl.BarSpaceIntern / 2.0) + actionBarGap;
 
-					nMkmL.DrawLine (PenGridLine, x, cNALP.Top, x, cNALP.Bottom);
+					chartGraphics.DrawLine (PenGridLine, x, chartBounds.Top, x, chartBounds.Bottom);
 
-					if (ActionBarHideOnHistorical == false || uffoOD == (Bars.Count - 1)) {
-						DrawBar (null, orderFlow.iSgIa (), -1, x, x + actionBarWidth, false);
-						DrawBar (null, orderFlow.iSgIa (), -1, x, x + actionBarWidth, true);
+					if (ActionBarHideOnHistorical == false || lastPaintedBarIndex == (Bars.Count - 1)) {
+						DrawBar (null, orderFlow.GetActionBar (), -1, x, x + actionBarWidth, false);
+						DrawBar (null, orderFlow.GetActionBar (), -1, x, x + actionBarWidth, true);
 					}
 				}
 			}
@@ -2519,7 +2519,7 @@ namespace NinjaTrader.Indicator {
 
 		private void DrawLeftPanel ()
 		{
-			if (eIeFly == false) { return; }
+			if (isOnChart == false) { return; }
 
 			if (PenGridLine == null) { return; }
 
@@ -2538,20 +2538,20 @@ namespace NinjaTrader.Indicator {
 			}
 
 			string text = string.Empty;
-			double price = UjYxjw.Round (pLQMZF);
-			double lowestPrice = UjYxjw.Round (xFSQey);
+			double price = barsData.Round (chartMaxPrice);
+			double lowestPrice = barsData.Round (chartMinPrice);
 
-			nMkmL.FillRectangle (brushBackground, cNALP.Left, cNALP.Top, leftPanelWidth, cNALP.Height);
+			chartGraphics.FillRectangle (brushBackground, chartBounds.Left, chartBounds.Top, leftPanelWidth, chartBounds.Height);
 
-			pnmuHly profile = orderFlow.ufEJOMy (Math.Max (uffoOD, 0));
+			OrderFlowSession profile = orderFlow.GetSession (Math.Max (lastPaintedBarIndex, 0));
 
 			int columnRight = leftPanelWidth;
 			int columnLeft = columnRight;
 			int x = 0;
 
 			while (price >= lowestPrice - TickSize * 0.5) {
-				int rowTop = pKnzpG (price + TickSize * 0.5);
-				int rowBottom = pKnzpG (price - TickSize * 0.5);
+				int rowTop = GetYByValue (price + TickSize * 0.5);
+				int rowBottom = GetYByValue (price - TickSize * 0.5);
 				int rowHeight = rowBottom - rowTop + 1;
 
 				long[] volumes = null;
@@ -2562,15 +2562,15 @@ namespace NinjaTrader.Indicator {
 				long maxBid = 0L;
 				long maxVolume = 0L;
 
-				if (profile != null && profile.utyZvZ.TryGetValue (price, out volumes)) {
+				if (profile != null && profile.PriceLevels.TryGetValue (price, out volumes)) {
 					ask = volumes [1];
 					bid = volumes [0];
 
 					volume = ask + bid;
 
-					maxAsk = profile.uuLHley [1];
-					maxBid = profile.uuLHley [0];
-					maxVolume = profile.uuLHley [2];
+					maxAsk = profile.PriceLevelMaxima [1];
+					maxBid = profile.PriceLevelMaxima [0];
+					maxVolume = profile.PriceLevelMaxima [2];
 				}
 
 				columnRight = leftPanelWidth;
@@ -2590,8 +2590,8 @@ namespace NinjaTrader.Indicator {
 								double ratio = (double)volume / maxVolume;
 								brushFirst.Color = GetShadedColor (volume, maxVolume, uhzeuky.HeatColorMap.GetColor (ratio));
 
-								nMkmL.FillRectangle (brushWhite, x, rowTop, histogramWidth, rowHeight);
-								nMkmL.FillRectangle (brushFirst, x, rowTop, histogramWidth, rowHeight);
+								chartGraphics.FillRectangle (brushWhite, x, rowTop, histogramWidth, rowHeight);
+								chartGraphics.FillRectangle (brushFirst, x, rowTop, histogramWidth, rowHeight);
 							} else if (LeftShowTickHistogramMode == EOFCTickHistogramMode.BidAsk) {
 
 								long firstVolume = (LeftShowHistogramBidFirst) ? bid : ask;
@@ -2626,20 +2626,20 @@ namespace NinjaTrader.Indicator {
 
 								if (firstWidth > 0) {
 
-									nMkmL.FillRectangle (brushWhite, x, rowTop, firstWidth, rowHeight);
-									nMkmL.FillRectangle (brushFirst, x, rowTop, firstWidth, rowHeight);
+									chartGraphics.FillRectangle (brushWhite, x, rowTop, firstWidth, rowHeight);
+									chartGraphics.FillRectangle (brushFirst, x, rowTop, firstWidth, rowHeight);
 
 									x += firstWidth;
-									nMkmL.DrawLine (PenGridLine, x, rowTop, x, rowBottom);
+									chartGraphics.DrawLine (PenGridLine, x, rowTop, x, rowBottom);
 									x++;
 								}
 								if (secondWidth > 0) {
-									nMkmL.FillRectangle (brushWhite, x, rowTop, secondWidth, rowHeight);
-									nMkmL.FillRectangle (brushSecond, x, rowTop, secondWidth, rowHeight);
+									chartGraphics.FillRectangle (brushWhite, x, rowTop, secondWidth, rowHeight);
+									chartGraphics.FillRectangle (brushSecond, x, rowTop, secondWidth, rowHeight);
 
 									x += secondWidth;
 									if (x < columnRight) {
-										nMkmL.DrawLine (PenGridLine, x, rowTop, x, rowBottom);
+										chartGraphics.DrawLine (PenGridLine, x, rowTop, x, rowBottom);
 									}
 								}
 							}
@@ -2658,48 +2658,48 @@ namespace NinjaTrader.Indicator {
 
 						brushVolume.Color = GetShadedColor (volume, maxVolume, ColorVolume);
 
-						nMkmL.FillRectangle (brushWhite, volumeCell);
-						nMkmL.FillRectangle (brushVolume, volumeCell);
-						nMkmL.DrawString (text, FontGlobal, brushText, volumeCell, uoysSXy);
+						chartGraphics.FillRectangle (brushWhite, volumeCell);
+						chartGraphics.FillRectangle (brushVolume, volumeCell);
+						chartGraphics.DrawString (text, FontGlobal, brushText, volumeCell, rightFormat);
 					}
 				}
 
 				if (LeftShowPrice == true) {
-					columnLeft = cNALP.Left;
+					columnLeft = chartBounds.Left;
 					columnRight = leftPriceWidth;
 
 					System.Drawing.RectangleF priceCell = new RectangleF (columnLeft, rowTop, leftPriceWidth - 1, rowHeight);
 					text = Instrument.MasterInstrument.FormatPrice (price);
 
-					nMkmL.FillRectangle (brushBackground, priceCell);
-					nMkmL.DrawString (text, FontGlobal, brushPrice, priceCell, uoysSXy);
+					chartGraphics.FillRectangle (brushBackground, priceCell);
+					chartGraphics.DrawString (text, FontGlobal, brushPrice, priceCell, rightFormat);
 				}
 
 				if (DrawGridLines == true) {
-					nMkmL.DrawLine (PenGridLine, cNALP.Left, rowTop, leftPanelWidth, rowTop);
+					chartGraphics.DrawLine (PenGridLine, chartBounds.Left, rowTop, leftPanelWidth, rowTop);
 				}
 
-				price = UjYxjw.Round (price - TickSize);
+				price = barsData.Round (price - TickSize);
 			}
 
-			x = cNALP.Left;
+			x = chartBounds.Left;
 
 			if (LeftShowPrice == true) {
 				x += leftPriceWidth + 1;
 
-				nMkmL.DrawLine (PenGridLine, x - 1, cNALP.Top, x - 1, cNALP.Bottom);
+				chartGraphics.DrawLine (PenGridLine, x - 1, chartBounds.Top, x - 1, chartBounds.Bottom);
 			}
 
 			if (LeftShowTickTotalVolume == true) {
 				x += leftVolumeWidth + 1;
 
-				nMkmL.DrawLine (PenGridLine, x - 1, cNALP.Top, x - 1, cNALP.Bottom);
+				chartGraphics.DrawLine (PenGridLine, x - 1, chartBounds.Top, x - 1, chartBounds.Bottom);
 			}
 
 			if (LeftShowTickHistogram == true) {
 				x += leftHistogramWidth + 1;
 
-				nMkmL.DrawLine (PenGridLine, x - 1, cNALP.Top, x - 1, cNALP.Bottom);
+				chartGraphics.DrawLine (PenGridLine, x - 1, chartBounds.Top, x - 1, chartBounds.Bottom);
 			}
 
 			brushPrice.Dispose ();
@@ -2709,9 +2709,9 @@ namespace NinjaTrader.Indicator {
 			brushVolume.Dispose ();
 		}
 
-		private void DrawBarTotals (pnmuHly profile, OrderFlowProfile barData, int barIndex, int left, int right, TotalsRow[] rows)
+		private void DrawBarTotals (OrderFlowSession profile, OrderFlowProfile barData, int barIndex, int left, int right, TotalsRow[] rows)
 		{
-			if (eIeFly == false) { return; }
+			if (isOnChart == false) { return; }
 
 			if (left > right) { return; }
 
@@ -2725,8 +2725,8 @@ namespace NinjaTrader.Indicator {
 
 			bool isActionBar = barIndex < 0;
 
-			int rowHeight = (int)FontGlobal.GetHeight (nMkmL) + 2;
-			int rowTop = cNALP.Bottom;
+			int rowHeight = (int)FontGlobal.GetHeight (chartGraphics) + 2;
+			int rowTop = chartBounds.Bottom;
 
 			int width = right - left;
 
@@ -2736,7 +2736,7 @@ namespace NinjaTrader.Indicator {
 
 			if (profile != null && !isActionBar) {
 				tpoIndex = GetTPOIndex (barIndex);
-				TimeSpan timeSpan = profile.psiLQN - profile.LmRinC;
+				TimeSpan timeSpan = profile.EndTime - profile.StartTime;
 				tpoCount = (int)(timeSpan.TotalMinutes / TPOLength);
 			}
 
@@ -2750,14 +2750,14 @@ namespace NinjaTrader.Indicator {
 			long cumulativeDelta = 0L;
 			long cumulativeVolume = 0L;
 			if (profile != null) {
-				if (profile.XKEMmUy.ContainsKey (barIndex)) {
-					cumulativeDelta = profile.XKEMmUy [barIndex] [0];
-					cumulativeVolume = profile.XKEMmUy [barIndex] [1];
+				if (profile.CumulativeByBar.ContainsKey (barIndex)) {
+					cumulativeDelta = profile.CumulativeByBar [barIndex] [0];
+					cumulativeVolume = profile.CumulativeByBar [barIndex] [1];
 				}
 			}
 
-			nMkmL.DrawLine (penBorder, left, cNALP.Bottom - totalsPanelHeight, left, cNALP.Bottom);
-			nMkmL.DrawLine (penBorder, right, cNALP.Bottom - totalsPanelHeight, right, cNALP.Bottom);
+			chartGraphics.DrawLine (penBorder, left, chartBounds.Bottom - totalsPanelHeight, left, chartBounds.Bottom);
+			chartGraphics.DrawLine (penBorder, right, chartBounds.Bottom - totalsPanelHeight, right, chartBounds.Bottom);
 
 			if (isActionBar == false && barData == null) { brushLabel.Dispose (); penSeparator.Dispose (); return; }
 
@@ -2783,7 +2783,7 @@ namespace NinjaTrader.Indicator {
 					case 1:
 						text = volume.ToString ();
 						if (profile != null && isActionBar == false) {
-							brushCell.Color = GetShadedColor (volume, profile.UFVLMGy [2], ColorVolume);
+							brushCell.Color = GetShadedColor (volume, profile.BarMaxima [2], ColorVolume);
 						}
 						break;
 					case 2:
@@ -2799,7 +2799,7 @@ namespace NinjaTrader.Indicator {
 						} else {
 							text = cumulativeDelta.ToString ();
 							if (profile != null) {
-								brushCell.Color = GetShadedColor (Math.Abs (cumulativeDelta), Math.Abs ((cumulativeDelta > 0) ? profile.XSMAgzy [1] : profile.XSMAgzy [0]), ((cumulativeDelta > 0) ? ColorFootprintUp : ColorFootprintDown));
+								brushCell.Color = GetShadedColor (Math.Abs (cumulativeDelta), Math.Abs ((cumulativeDelta > 0) ? profile.CumulativeDeltaExtremes [1] : profile.CumulativeDeltaExtremes [0]), ((cumulativeDelta > 0) ? ColorFootprintUp : ColorFootprintDown));
 							}
 						}
 						break;
@@ -2811,7 +2811,7 @@ namespace NinjaTrader.Indicator {
 								long minDelta = (barData.DeltaRange [0] > 0) ? (-barData.DeltaRange [0]) : 0;
 								text = minDelta.ToString ();
 								if (profile != null) {
-									brushCell.Color = GetShadedColor (barData.DeltaRange [0], profile.UFVLMGy [3], ColorFootprintDown);
+									brushCell.Color = GetShadedColor (barData.DeltaRange [0], profile.BarMaxima [3], ColorFootprintDown);
 								}
 							}
 						}
@@ -2823,7 +2823,7 @@ namespace NinjaTrader.Indicator {
 							if (barData != null) {
 								text = barData.DeltaRange [1].ToString ();
 								if (profile != null) {
-									brushCell.Color = GetShadedColor (barData.DeltaRange [1], profile.UFVLMGy [4], ColorFootprintUp);
+									brushCell.Color = GetShadedColor (barData.DeltaRange [1], profile.BarMaxima [4], ColorFootprintUp);
 								}
 							}
 						}
@@ -2832,9 +2832,9 @@ namespace NinjaTrader.Indicator {
 						text = delta.ToString ();
 						if (profile != null) {
 							if (delta > 0) {
-								brushCell.Color = GetShadedColor (delta, profile.LZiCDyy [1], ColorFootprintUp);
+								brushCell.Color = GetShadedColor (delta, profile.BarDeltaExtremes [1], ColorFootprintUp);
 							} else if (delta < 0) {
-								brushCell.Color = GetShadedColor (-delta, -profile.LZiCDyy [0], ColorFootprintDown);
+								brushCell.Color = GetShadedColor (-delta, -profile.BarDeltaExtremes [0], ColorFootprintDown);
 							}
 						}
 						break;
@@ -2843,9 +2843,9 @@ namespace NinjaTrader.Indicator {
 							text = barData.Volume [0].ToString ();
 							if (profile != null) {
 								if (delta > 0) {
-									brushCell.Color = GetShadedColor (delta, profile.LZiCDyy [1], ColorFootprintUp);
+									brushCell.Color = GetShadedColor (delta, profile.BarDeltaExtremes [1], ColorFootprintUp);
 								} else if (delta < 0) {
-									brushCell.Color = GetShadedColor (-delta, -profile.LZiCDyy [0], ColorFootprintDown);
+									brushCell.Color = GetShadedColor (-delta, -profile.BarDeltaExtremes [0], ColorFootprintDown);
 								}
 							}
 						}
@@ -2855,9 +2855,9 @@ namespace NinjaTrader.Indicator {
 							text = barData.Volume [1].ToString ();
 							if (profile != null) {
 								if (delta > 0) {
-									brushCell.Color = GetShadedColor (delta, profile.LZiCDyy [1], ColorFootprintUp);
+									brushCell.Color = GetShadedColor (delta, profile.BarDeltaExtremes [1], ColorFootprintUp);
 								} else if (delta < 0) {
-									brushCell.Color = GetShadedColor (-delta, -profile.LZiCDyy [0], ColorFootprintDown);
+									brushCell.Color = GetShadedColor (-delta, -profile.BarDeltaExtremes [0], ColorFootprintDown);
 								}
 							}
 						}
@@ -2871,9 +2871,9 @@ namespace NinjaTrader.Indicator {
 							}
 
 							using (SolidBrush brushMode = new SolidBrush (Color.LightYellow)) {
-								nMkmL.FillRectangle (brushMode, cell);
+								chartGraphics.FillRectangle (brushMode, cell);
 							}
-							nMkmL.DrawString (text, FontGlobal, brushText, cell, uoysbHy);
+							chartGraphics.DrawString (text, FontGlobal, brushText, cell, centerFormat);
 
 							text = string.Empty;
 						} else {
@@ -2886,24 +2886,24 @@ namespace NinjaTrader.Indicator {
 					}
 
 					if (string.IsNullOrEmpty (text) == false) {
-						nMkmL.FillRectangle (brushWhite, cell);
-						nMkmL.FillRectangle (brushCell, cell);
+						chartGraphics.FillRectangle (brushWhite, cell);
+						chartGraphics.FillRectangle (brushCell, cell);
 						if (row == 9) {
 							if (isActionBar == false) {
-								nMkmL.DrawString (text, FontGlobal, brushWhite, cell, uoysbHy);
+								chartGraphics.DrawString (text, FontGlobal, brushWhite, cell, centerFormat);
 							}
 						} else {
-							nMkmL.DrawString (text, FontGlobal, brushText, cell, uoysSXy);
+							chartGraphics.DrawString (text, FontGlobal, brushText, cell, rightFormat);
 						}
 					}
 
-					nMkmL.DrawLine (penBorder, left, rowTop, left, cNALP.Bottom);
-					nMkmL.DrawLine (penBorder, right, rowTop, right, cNALP.Bottom);
-					nMkmL.DrawLine (penBorder, left, rowTop, right, rowTop);
+					chartGraphics.DrawLine (penBorder, left, rowTop, left, chartBounds.Bottom);
+					chartGraphics.DrawLine (penBorder, right, rowTop, right, chartBounds.Bottom);
+					chartGraphics.DrawLine (penBorder, left, rowTop, right, rowTop);
 				}
 			}
 
-			nMkmL.DrawLine (penSeparator, left, rowTop, right, rowTop);
+			chartGraphics.DrawLine (penSeparator, left, rowTop, right, rowTop);
 
 			brushLabel.Dispose ();
 			penSeparator.Dispose ();
@@ -2931,54 +2931,54 @@ namespace NinjaTrader.Indicator {
             SolidBrush brushLabel = new SolidBrush (color);
             Pen penSeparator = new Pen (brushLabel, 1f);
 
-            nMkmL.FillRectangle (brushTotalsBackground, cNALP.Left, cNALP.Bottom - totalsPanelHeight, cNALP.Width, totalsPanelHeight);
+            chartGraphics.FillRectangle (brushTotalsBackground, chartBounds.Left, chartBounds.Bottom - totalsPanelHeight, chartBounds.Width, totalsPanelHeight);
 
-            int rowHeight = (int)FontGlobal.GetHeight (nMkmL) + 2;
-            int rowTop = cNALP.Bottom;
+            int rowHeight = (int)FontGlobal.GetHeight (chartGraphics) + 2;
+            int rowTop = chartBounds.Bottom;
             for (int i = 0; i < rows.Length; i++) {
                 if (rows [i].Visible == true) {
                     rowTop -= rowHeight;
-                    nMkmL.DrawLine (penSeparator, cNALP.Left, rowTop, cNALP.Right, rowTop);
+                    chartGraphics.DrawLine (penSeparator, chartBounds.Left, rowTop, chartBounds.Right, rowTop);
                 }
             }
 
-            int barRight = (int)Math.Floor (LoRqnn (lastDrawBar) + ChartControl.BarSpaceIntern * 0.5);
+            int barRight = (int)Math.Floor (GetXByBarIndex (lastDrawBar) + ChartControl.BarSpaceIntern * 0.5);
             int barLeft = barRight;
 
             if (ActionBarShow == true) {
-                if (ActionBarHideOnHistorical == false || uffoOD == (Bars.Count - 1)) {
+                if (ActionBarHideOnHistorical == false || lastPaintedBarIndex == (Bars.Count - 1)) {
                     int actionBarLeft = barRight + actionBarGap;
-                    DrawBarTotals (null, orderFlow.iSgIa (), -1, actionBarLeft, actionBarLeft + actionBarWidth, rows);
+                    DrawBarTotals (null, orderFlow.GetActionBar (), -1, actionBarLeft, actionBarLeft + actionBarWidth, rows);
                 }
             }
 
             for (int i = lastDrawBar; i >= firstDrawBar; i--) {
                 barRight = barLeft;
-                barLeft = (int)Math.Floor (LoRqnn (i) - ChartControl.BarSpaceIntern * 0.5);
+                barLeft = (int)Math.Floor (GetXByBarIndex (i) - ChartControl.BarSpaceIntern * 0.5);
 
                 if (barRight >= leftPanelWidth) {
-                    OrderFlowProfile barData = orderFlow.XXHiLc (i);
-                    pnmuHly profile = orderFlow.ufEJOMy (i);
+                    OrderFlowProfile barData = orderFlow.GetBar (i);
+                    OrderFlowSession profile = orderFlow.GetSession (i);
                     DrawBarTotals (profile, barData, i, barLeft, barRight, rows);
                 }
             }
 
-            rowTop = cNALP.Bottom;
+            rowTop = chartBounds.Bottom;
             for (int i = 0; i < rows.Length; i++) {
                 if (rows [i].Visible == true) {
                     rowTop -= rowHeight;
 
                     if (leftPanelWidth > 0) {
-                        System.Drawing.RectangleF labelCell = new System.Drawing.Rectangle (cNALP.Left, rowTop, leftPanelWidth, rowHeight);
-                        nMkmL.FillRectangle (brushTotalsBackground, labelCell);
-                        nMkmL.DrawString (rows [i].Label, FontGlobal, brushLabel, labelCell, uoysbwy);
+                        System.Drawing.RectangleF labelCell = new System.Drawing.Rectangle (chartBounds.Left, rowTop, leftPanelWidth, rowHeight);
+                        chartGraphics.FillRectangle (brushTotalsBackground, labelCell);
+                        chartGraphics.DrawString (rows [i].Label, FontGlobal, brushLabel, labelCell, leftFormat);
                     }
 
-                    nMkmL.DrawLine (penSeparator, cNALP.Left, rowTop, leftPanelWidth, rowTop);
+                    chartGraphics.DrawLine (penSeparator, chartBounds.Left, rowTop, leftPanelWidth, rowTop);
                 }
             }
 
-            nMkmL.DrawLine (penBorder, leftPanelWidth, rowTop, leftPanelWidth, cNALP.Bottom);
+            chartGraphics.DrawLine (penBorder, leftPanelWidth, rowTop, leftPanelWidth, chartBounds.Bottom);
 
             brushLabel.Dispose ();
             penSeparator.Dispose ();
@@ -2986,7 +2986,7 @@ namespace NinjaTrader.Indicator {
 
 	    private void DrawValueArea (double poc, double va1Line1, double va1Line2, double va2Line1, double va2Line2, int left, int right)
 		{
-			if (eIeFly == false) { return; }
+			if (isOnChart == false) { return; }
 
 			if (left >= right) { return; }
 			if (poc <= 0.0) { return; }
@@ -3002,57 +3002,57 @@ namespace NinjaTrader.Indicator {
 			SolidBrush brushVA1 = new SolidBrush (Color.FromArgb (150, VAColorVA1));
 			SolidBrush brushVA2 = new SolidBrush (Color.FromArgb (150, VAColorVA2));
 
-			if (VAShowPOCLine == true && poc < pLQMZF + TickSize && poc > xFSQey - TickSize) {
-				int top = pKnzpG (poc + TickSize * 0.5);
-				int bottom = pKnzpG (poc - TickSize * 0.5);
+			if (VAShowPOCLine == true && poc < chartMaxPrice + TickSize && poc > chartMinPrice - TickSize) {
+				int top = GetYByValue (poc + TickSize * 0.5);
+				int bottom = GetYByValue (poc - TickSize * 0.5);
 				int height = bottom - top - 1;
 				RectangleF rect = new RectangleF (left, top + 1, width, height);
 
-				nMkmL.FillRectangle (brushBase, rect);
-				nMkmL.FillRectangle (brushPOC, rect);
+				chartGraphics.FillRectangle (brushBase, rect);
+				chartGraphics.FillRectangle (brushPOC, rect);
 			}
 
 			if (VAShowVA1Lines == true) {
-                if (va1Line1 < pLQMZF + TickSize && va1Line1 > xFSQey - TickSize) {
-					int top = pKnzpG (va1Line1 + TickSize * 0.5);
-					int bottom = pKnzpG (va1Line1 - TickSize * 0.5);
+                if (va1Line1 < chartMaxPrice + TickSize && va1Line1 > chartMinPrice - TickSize) {
+					int top = GetYByValue (va1Line1 + TickSize * 0.5);
+					int bottom = GetYByValue (va1Line1 - TickSize * 0.5);
 					int height = bottom - top - 1;
 					RectangleF rect = new RectangleF (left, top + 1, width, height);
 
-					nMkmL.FillRectangle (brushBase, rect);
-					nMkmL.FillRectangle (brushVA1, rect);
+					chartGraphics.FillRectangle (brushBase, rect);
+					chartGraphics.FillRectangle (brushVA1, rect);
 				}
 
-                if (va1Line2 < pLQMZF + TickSize && va1Line2 > xFSQey - TickSize) {
-					int top = pKnzpG (va1Line2 + TickSize * 0.5);
-					int bottom = pKnzpG (va1Line2 - TickSize * 0.5);
+                if (va1Line2 < chartMaxPrice + TickSize && va1Line2 > chartMinPrice - TickSize) {
+					int top = GetYByValue (va1Line2 + TickSize * 0.5);
+					int bottom = GetYByValue (va1Line2 - TickSize * 0.5);
 					int height = bottom - top - 1;
 					RectangleF rect = new RectangleF (left, top + 1, width, height);
 
-					nMkmL.FillRectangle (brushBase, rect);
-					nMkmL.FillRectangle (brushVA1, rect);
+					chartGraphics.FillRectangle (brushBase, rect);
+					chartGraphics.FillRectangle (brushVA1, rect);
 				}
 			}
 
 			if (VAShowVA2Lines == true) {
-                if (va2Line1 < pLQMZF + TickSize && va2Line1 > xFSQey - TickSize) {
-					int top = pKnzpG (va2Line1 + TickSize * 0.5);
-					int bottom = pKnzpG (va2Line1 - TickSize * 0.5);
+                if (va2Line1 < chartMaxPrice + TickSize && va2Line1 > chartMinPrice - TickSize) {
+					int top = GetYByValue (va2Line1 + TickSize * 0.5);
+					int bottom = GetYByValue (va2Line1 - TickSize * 0.5);
 					int height = bottom - top - 1;
 					RectangleF rect = new RectangleF (left, top + 1, width, height);
 
-					nMkmL.FillRectangle (brushBase, rect);
-					nMkmL.FillRectangle (brushVA2, rect);
+					chartGraphics.FillRectangle (brushBase, rect);
+					chartGraphics.FillRectangle (brushVA2, rect);
 				}
 
-                if (va2Line2 < pLQMZF + TickSize && va2Line2 > xFSQey - TickSize) {
-					int top = pKnzpG (va2Line2 + TickSize * 0.5);
-					int bottom = pKnzpG (va2Line2 - TickSize * 0.5);
+                if (va2Line2 < chartMaxPrice + TickSize && va2Line2 > chartMinPrice - TickSize) {
+					int top = GetYByValue (va2Line2 + TickSize * 0.5);
+					int bottom = GetYByValue (va2Line2 - TickSize * 0.5);
 					int height = bottom - top - 1;
 					RectangleF rect = new RectangleF (left, top + 1, width, height);
 
-					nMkmL.FillRectangle (brushBase, rect);
-					nMkmL.FillRectangle (brushVA2, rect);
+					chartGraphics.FillRectangle (brushBase, rect);
+					chartGraphics.FillRectangle (brushVA2, rect);
 				}
 			}
 
@@ -3066,22 +3066,22 @@ namespace NinjaTrader.Indicator {
 		{
 			bool[] visibility = new bool[24] { TotalsShowSessionLetter, TotalsShowAsk, TotalsShowBid, TotalsShowDelta, TotalsShowMaximumDelta, TotalsShowMinimumDelta, TotalsShowCumulativeDelta, TotalsShowCumulativeDeltaVolumeRatio, TotalsShowVolume, TotalsShowCumulativeVolume, LeftShowPrice, LeftShowTickTotalVolume, LeftShowTickHistogram, LeftShowHistogramBidFirst, ActionBarShow, ActionBarHideOnHistorical, DrawCandleBars, DrawGridLines, DrawUnfinishedBusiness, DrawInsideZeroBidAsk, DrawInsideSameBidAsk, VAShowPOCLine, VAShowVA1Lines, VAShowVA2Lines };
 
-			UBIvjF (sender, e, visibility);
+			UpdateCheckedItems (sender, e, visibility);
 		}
 
 		private void FootprintMenuOpening (object sender, CancelEventArgs e)
 		{
-			LzuiDH (sender, e, (int)FootprintViewMode);
+			UpdateRadioItems (sender, e, (int)FootprintViewMode);
 		}
 
 		private void ActionBarMenuOpening (object sender, CancelEventArgs e)
 		{
-			LzuiDH (sender, e, (int)ActionBarViewMode);
+			UpdateRadioItems (sender, e, (int)ActionBarViewMode);
 		}
 
 		private void VisibilityMenuClick (object sender, EventArgs e)
 		{
-			if (eIeFly && DBRRn () && LUGEWM && uzxdMs) {
+			if (isOnChart && IsReady () && LUGEWM && initializationFinished) {
 
 				ToolStripMenuItem toolStripMenuItem = sender as ToolStripMenuItem;
 				if (toolStripMenuItem == null) { return; }
@@ -3169,7 +3169,7 @@ namespace NinjaTrader.Indicator {
 
 		private void FootprintViewModeClick (object sender, EventArgs e)
 		{
-			int mode = UYzirG (sender, e, true);
+			int mode = HandleRadioItemClick (sender, e, true);
 			if (mode >= 0) {
 				FootprintViewMode = (EOFCViewMode)mode;
 				ApplyFootprintViewMode ();
@@ -3178,7 +3178,7 @@ namespace NinjaTrader.Indicator {
 
 		private void ActionBarViewModeClick (object sender, EventArgs e)
 		{
-			int mode = UYzirG (sender, e, true);
+			int mode = HandleRadioItemClick (sender, e, true);
 			if (mode >= 0) {
 				ActionBarViewMode = (EOFCViewMode)mode;
 				ApplyActionBarViewMode ();

@@ -4,42 +4,42 @@ using System.Text;
 
 namespace uzLbxZ
 {
-    public class pnmuHly
+    public class OrderFlowSession
     {
-        public DateTime LmRinC;
-        public DateTime psiLQN;
-        public int uCOPE;
-        public int uGoDPR;
-        public SortedList<int, long[]> XKEMmUy = new SortedList<int, long[]>();
+        public DateTime StartTime;
+        public DateTime EndTime;
+        public int FirstBar;
+        public int LastBar;
+        public SortedList<int, long[]> CumulativeByBar = new SortedList<int, long[]>();
 
-        public SortedList<double, long[]> utyZvZ;
-        public double UbieCa;
-        public double XvWfqxy;
-        public long[] XSMAgzy = new long[2];
-        public long[] uuLHley = new long[3];
-        public long[] UFVLMGy = new long[5];
-        public long[] LZiCDyy = new long[2];
-        public long[] UdGJwN = new long[5];
+        public SortedList<double, long[]> PriceLevels;
+        public double Low;
+        public double High;
+        public long[] CumulativeDeltaExtremes = new long[2];
+        public long[] PriceLevelMaxima = new long[3];
+        public long[] BarMaxima = new long[5];
+        public long[] BarDeltaExtremes = new long[2];
+        public long[] LevelExtremes = new long[5];
 
         public override string ToString()
         {
             StringBuilder sBuilder = new StringBuilder();
 
-            sBuilder.AppendFormat(" StartTime: {0}\r\n", this.LmRinC.ToLocalTime());
-            sBuilder.AppendFormat("   EndTime: {0}\r\n", this.psiLQN.ToLocalTime());
-            sBuilder.AppendFormat("      Bars: {0:0}-{1:0}\r\n", this.uCOPE, this.uGoDPR);
+            sBuilder.AppendFormat(" StartTime: {0}\r\n", this.StartTime.ToLocalTime());
+            sBuilder.AppendFormat("   EndTime: {0}\r\n", this.EndTime.ToLocalTime());
+            sBuilder.AppendFormat("      Bars: {0:0}-{1:0}\r\n", this.FirstBar, this.LastBar);
 
             return sBuilder.ToString();
         }
     }
 
-    public class qZldey
+    public class OrderFlowEngine
     {
         private ProfileSettings settings;
         private SessionManager sessionTemplate;
         private cWBlEhZ.VPProfileBars indicator;
-        private List<pnmuHly> sessions = new List<pnmuHly>();
-        private pnmuHly currentSession;
+        private List<OrderFlowSession> sessions = new List<OrderFlowSession>();
+        private OrderFlowSession currentSession;
         private OrderFlowProfile currentBar;
         private PriceBarProfile actionBar;
         private SortedList<int, OrderFlowProfile> bars = new SortedList<int, OrderFlowProfile>();
@@ -58,16 +58,16 @@ namespace uzLbxZ
         private long[] barDeltaExtremesAtBarStart = new long[2];
         private long[] levelDeltaExtremesAtBarStart = new long[2];
 
-        public qZldey(bool calculateProfiles)
+        public OrderFlowEngine(bool calculateProfiles)
         {
             this.settings = null;
             this.sessionTemplate = null;
             this.indicator = null;
             this.calculateProfiles = calculateProfiles;
-            this.XwQiOM();
+            this.Reset();
         }
 
-        public qZldey(ProfileSettings settings, cWBlEhZ.VPProfileBars indicator, SessionManager sessionTemplate, bool calculateProfiles)
+        public OrderFlowEngine(ProfileSettings settings, cWBlEhZ.VPProfileBars indicator, SessionManager sessionTemplate, bool calculateProfiles)
             : this(calculateProfiles)
         {
             this.settings = settings;
@@ -78,11 +78,11 @@ namespace uzLbxZ
             {
                 this.tradeCounts = new SortedList<double, long>();
                 this.volumes = new SortedList<double, long>();
-                this.XwQiOM();
+                this.Reset();
             }
         }
 
-        public void XwQiOM()
+        public void Reset()
         {
             if (this.bars != null)
                 this.bars.Clear();
@@ -108,55 +108,55 @@ namespace uzLbxZ
             this.levelDeltaExtremesAtBarStart = new long[2];
         }
 
-        public int XeptZuy(int barIndex)
+        public int GetSessionIndex(int barIndex)
         {
             if (this.sessions != null && this.sessions.Count != 0)
             {
                 DateTime utcTime = this.indicator.IndicatorBars.GetTime(barIndex).ToUniversalTime();
                 for (int index = 0; index < this.sessions.Count; ++index)
                 {
-                    if ((this.sessions[index].uCOPE <= barIndex && barIndex <= this.sessions[index].uGoDPR) || (this.sessions[index].LmRinC <= utcTime && utcTime < this.sessions[index].psiLQN))
+                    if ((this.sessions[index].FirstBar <= barIndex && barIndex <= this.sessions[index].LastBar) || (this.sessions[index].StartTime <= utcTime && utcTime < this.sessions[index].EndTime))
                         return index;
                 }
             }
             return -1;
         }
 
-        public pnmuHly ufEJOMy(int barIndex)
+        public OrderFlowSession GetSession(int barIndex)
         {
-            int sessionIndex = this.XeptZuy(barIndex);
+            int sessionIndex = this.GetSessionIndex(barIndex);
             if (sessionIndex < 0)
                 return null;
             return this.sessions[sessionIndex];
         }
 
-        public PriceBarProfile iSgIa()
+        public PriceBarProfile GetActionBar()
         {
             if (!this.calculateProfiles)
                 return null;
             return this.actionBar;
         }
 
-        public OrderFlowProfile XXHiLc(int barIndex)
+        public OrderFlowProfile GetBar(int barIndex)
         {
             if (this.bars == null || this.bars.Count == 0)
                 return null;
-            OrderFlowProfile baBarData = null;
-            this.bars.TryGetValue(barIndex, out baBarData);
-            return baBarData;
+            OrderFlowProfile bar = null;
+            this.bars.TryGetValue(barIndex, out bar);
+            return bar;
         }
 
-        public void XArYUN(ProfileBar tick)
+        public void AddTrade(ProfileBar tick)
         {
             if (this.bars == null || this.sessions == null || tick == null || tick.Index < this.lastBarIndex)
                 return;
 
-            bool isNewBar = (!this.wasRealtime && !tick.Flag3);
+            bool becameRealtime = (!this.wasRealtime && !tick.Flag3);
             this.wasRealtime = !tick.Flag3;
 
             try
             {
-                if ((tick.Flag3 && tick.Flag1) || isNewBar)
+                if ((tick.Flag3 && tick.Flag1) || becameRealtime)
                     this.UpdateValueArea(this.lastBarIndex);
                 if (this.sessions.Count == 0 || tick.Flag2)
                     this.currentSession = this.StartSession(tick.Index);
@@ -171,7 +171,7 @@ namespace uzLbxZ
                         if (tick.Index - this.lastBarIndex > 1 && this.bars.Count > 0 && !tick.Flag2)
                         {
                             int gapIndex = this.lastBarIndex;
-                            bool copyValueArea = this.lastBarIndex >= this.currentSession.uCOPE;
+                            bool copyValueArea = this.lastBarIndex >= this.currentSession.FirstBar;
                             while (++gapIndex < tick.Index)
                             {
                                 if (!this.bars.ContainsKey(gapIndex))
@@ -193,8 +193,8 @@ namespace uzLbxZ
                                         this.bars.Add(gapIndex, gapBar);
                                     }
                                 }
-                                if (!this.currentSession.XKEMmUy.ContainsKey(gapIndex))
-                                    this.currentSession.XKEMmUy.Add(gapIndex, new long[] { this.cumulative[0], this.cumulative[1] });
+                                if (!this.currentSession.CumulativeByBar.ContainsKey(gapIndex))
+                                    this.currentSession.CumulativeByBar.Add(gapIndex, new long[] { this.cumulative[0], this.cumulative[1] });
                                 this.lastBarIndex = gapIndex;
                             }
                         }
@@ -204,21 +204,21 @@ namespace uzLbxZ
                             newBar.PriceLevels = new SortedList<double, long[]>();
                             this.bars.Add(tick.Index, newBar);
                             this.currentBar = newBar;
-                            if (!this.currentSession.XKEMmUy.ContainsKey(tick.Index))
-                                this.currentSession.XKEMmUy.Add(tick.Index, new long[] { this.cumulative[0], this.cumulative[1] });
+                            if (!this.currentSession.CumulativeByBar.ContainsKey(tick.Index))
+                                this.currentSession.CumulativeByBar.Add(tick.Index, new long[] { this.cumulative[0], this.cumulative[1] });
                             this.sideRun = 0L;
                             this.cumulativeAtBarStart = new long[] { this.cumulative[0], this.cumulative[1] };
                             if (this.calculateProfiles)
                             {
-                                this.barDeltaExtremesAtBarStart = new long[] { this.currentSession.LZiCDyy[0], this.currentSession.LZiCDyy[1] };
-                                this.levelDeltaExtremesAtBarStart = new long[] { this.currentSession.UdGJwN[3], this.currentSession.UdGJwN[4] };
+                                this.barDeltaExtremesAtBarStart = new long[] { this.currentSession.BarDeltaExtremes[0], this.currentSession.BarDeltaExtremes[1] };
+                                this.levelDeltaExtremesAtBarStart = new long[] { this.currentSession.LevelExtremes[3], this.currentSession.LevelExtremes[4] };
                             }
                         }
                     }
 
                     if (this.bars.Count != 0 && this.bars.ContainsKey(tick.Index) && this.currentBar != null)
                     {
-                        this.currentSession.uGoDPR = tick.Index;
+                        this.currentSession.LastBar = tick.Index;
                         this.lastBarIndex = tick.Index;
                         this.lastTickTime = tick.Time;
 
@@ -230,15 +230,15 @@ namespace uzLbxZ
                                 if (!this.currentBar.PriceLevels.ContainsKey(price))
                                     this.currentBar.PriceLevels.Add(price, new long[2]);
                             }
-                            if (low < this.currentSession.UbieCa || high > this.currentSession.XvWfqxy)
+                            if (low < this.currentSession.Low || high > this.currentSession.High)
                             {
-                                this.currentSession.UbieCa = Math.Min(this.currentSession.UbieCa, low);
-                                this.currentSession.XvWfqxy = Math.Max(this.currentSession.XvWfqxy, high);
-                                price = this.indicator.Round(this.currentSession.UbieCa);
-                                for (; price <= this.currentSession.XvWfqxy + this.indicator.TickSize * 0.5; price = this.indicator.Round(price + this.indicator.TickSize))
+                                this.currentSession.Low = Math.Min(this.currentSession.Low, low);
+                                this.currentSession.High = Math.Max(this.currentSession.High, high);
+                                price = this.indicator.Round(this.currentSession.Low);
+                                for (; price <= this.currentSession.High + this.indicator.TickSize * 0.5; price = this.indicator.Round(price + this.indicator.TickSize))
                                 {
-                                    if (!this.currentSession.utyZvZ.ContainsKey(price))
-                                        this.currentSession.utyZvZ.Add(price, new long[2]);
+                                    if (!this.currentSession.PriceLevels.ContainsKey(price))
+                                        this.currentSession.PriceLevels.Add(price, new long[2]);
                                     if (!this.tradeCounts.ContainsKey(price))
                                         this.tradeCounts.Add(price, 0L);
                                     if (!this.volumes.ContainsKey(price))
@@ -260,7 +260,7 @@ namespace uzLbxZ
                             if (this.calculateProfiles)
                             {
                                 this.currentBar.PriceLevels[tick.Value1][sideNumber] += tick.Volume;
-                                this.currentSession.utyZvZ[tick.Value1][sideNumber] += tick.Volume;
+                                this.currentSession.PriceLevels[tick.Value1][sideNumber] += tick.Volume;
                             }
                         }
 
@@ -297,51 +297,51 @@ namespace uzLbxZ
             }
         }
 
-        private pnmuHly StartSession(int barIndex)
+        private OrderFlowSession StartSession(int barIndex)
         {
             if (this.settings == null || this.sessionTemplate == null || (this.indicator == null || barIndex < 0) || barIndex >= this.indicator.IndicatorBars.Count)
                 return null;
 
-            pnmuHly prevSub = null;
-            DateTime utcTime1;
-            DateTime utcTime2;
-            this.sessionTemplate.GetSessionBeginEnd(this.indicator.IndicatorBars.GetTime(barIndex).ToUniversalTime(), out utcTime1, out utcTime2, true);
+            OrderFlowSession session = null;
+            DateTime sessionBegin;
+            DateTime sessionEnd;
+            this.sessionTemplate.GetSessionBeginEnd(this.indicator.IndicatorBars.GetTime(barIndex).ToUniversalTime(), out sessionBegin, out sessionEnd, true);
 
             if (this.sessions.Count > 0)
             {
-                pnmuHly baSessionData = this.sessions[this.sessions.Count - 1];
-                if (baSessionData != null)
+                OrderFlowSession previousSession = this.sessions[this.sessions.Count - 1];
+                if (previousSession != null)
                 {
-                    while (barIndex - 1 > baSessionData.uGoDPR)
+                    while (barIndex - 1 > previousSession.LastBar)
                     {
-                        int nextBar = baSessionData.uGoDPR + 1;
-                        DateTime utcTime3 = this.indicator.IndicatorBars.GetTime(nextBar).ToUniversalTime();
-                        if (utcTime3 > baSessionData.psiLQN)
+                        int nextBar = previousSession.LastBar + 1;
+                        DateTime nextBarTime = this.indicator.IndicatorBars.GetTime(nextBar).ToUniversalTime();
+                        if (nextBarTime > previousSession.EndTime)
                             break;
                         if (!this.bars.ContainsKey(nextBar))
                         {
-                            OrderFlowProfile subUvbwqay = new OrderFlowProfile();
-                            if (subUvbwqay != null)
+                            OrderFlowProfile fillerBar = new OrderFlowProfile();
+                            if (fillerBar != null)
                             {
-                                subUvbwqay.PriceLevels = new SortedList<double, long[]>();
-                                if (this.bars.ContainsKey(baSessionData.uGoDPR))
+                                fillerBar.PriceLevels = new SortedList<double, long[]>();
+                                if (this.bars.ContainsKey(previousSession.LastBar))
                                 {
-                                    subUvbwqay.Levels[0] = this.bars[baSessionData.uGoDPR].Levels[0];
-                                    subUvbwqay.Levels[1] = this.bars[baSessionData.uGoDPR].Levels[1];
-                                    subUvbwqay.Levels[2] = this.bars[baSessionData.uGoDPR].Levels[2];
-                                    subUvbwqay.Levels[3] = this.bars[baSessionData.uGoDPR].Levels[3];
-                                    subUvbwqay.Levels[4] = this.bars[baSessionData.uGoDPR].Levels[4];
+                                    fillerBar.Levels[0] = this.bars[previousSession.LastBar].Levels[0];
+                                    fillerBar.Levels[1] = this.bars[previousSession.LastBar].Levels[1];
+                                    fillerBar.Levels[2] = this.bars[previousSession.LastBar].Levels[2];
+                                    fillerBar.Levels[3] = this.bars[previousSession.LastBar].Levels[3];
+                                    fillerBar.Levels[4] = this.bars[previousSession.LastBar].Levels[4];
                                 }
-                                this.bars.Add(nextBar, subUvbwqay);
+                                this.bars.Add(nextBar, fillerBar);
                             }
                         }
-                        if (!baSessionData.XKEMmUy.ContainsKey(nextBar))
-                            baSessionData.XKEMmUy.Add(nextBar, new long[] { this.cumulative[0], this.cumulative[1] });
-                        int lastBar = baSessionData.uGoDPR;
-                        baSessionData.uGoDPR = lastBar + 1;
+                        if (!previousSession.CumulativeByBar.ContainsKey(nextBar))
+                            previousSession.CumulativeByBar.Add(nextBar, new long[] { this.cumulative[0], this.cumulative[1] });
+                        int lastBar = previousSession.LastBar;
+                        previousSession.LastBar = lastBar + 1;
                         this.UpdateValueArea(lastBar);
                     }
-                    this.UpdateValueArea(baSessionData.uGoDPR);
+                    this.UpdateValueArea(previousSession.LastBar);
                 }
             }
 
@@ -356,22 +356,22 @@ namespace uzLbxZ
             this.tickDirection = 0;
             this.lastPrice = 0.0;
 
-            prevSub = new pnmuHly();
-            if (prevSub != null)
+            session = new OrderFlowSession();
+            if (session != null)
             {
-                prevSub.LmRinC = utcTime1;
-                prevSub.psiLQN = utcTime2;
-                prevSub.uCOPE = barIndex;
-                prevSub.uGoDPR = barIndex;
+                session.StartTime = sessionBegin;
+                session.EndTime = sessionEnd;
+                session.FirstBar = barIndex;
+                session.LastBar = barIndex;
 
-                prevSub.utyZvZ = new SortedList<double, long[]>();
-                prevSub.UbieCa = double.MaxValue;
-                prevSub.XvWfqxy = double.MinValue;
+                session.PriceLevels = new SortedList<double, long[]>();
+                session.Low = double.MaxValue;
+                session.High = double.MinValue;
 
-                this.sessions.Add(prevSub);
+                this.sessions.Add(session);
             }
 
-            return prevSub;
+            return session;
 
         }
 
@@ -381,12 +381,12 @@ namespace uzLbxZ
                 return;
             if (!this.bars.ContainsKey(barIndex))
                 return;
-            pnmuHly baSessionData = this.ufEJOMy(barIndex);
-            if (baSessionData == null)
+            OrderFlowSession session = this.GetSession(barIndex);
+            if (session == null)
                 return;
             if (!this.calculateProfiles)
                 return;
-            Profiles.PriceProfile profile = new Profiles.PriceProfile(baSessionData.UbieCa, baSessionData.XvWfqxy, this.tradeCounts, this.volumes);
+            Profiles.PriceProfile profile = new Profiles.PriceProfile(session.Low, session.High, this.tradeCounts, this.volumes);
             double pointOfControl = this.indicator.Round(ProfileMath.GetPointOfControl(this.indicator, this.settings.VACalculation, profile));
             double[] valueArea = ProfileMath.GetValueAreas(this.indicator, this.settings.VACalculation, this.settings.VASize, this.settings.VA2Size, this.settings.VAAlgorithm, pointOfControl, profile);
 
@@ -401,7 +401,7 @@ namespace uzLbxZ
             }
         }
 
-        private void UpdateStatistics(pnmuHly session, OrderFlowProfile bar, double price, int barIndex)
+        private void UpdateStatistics(OrderFlowSession session, OrderFlowProfile bar, double price, int barIndex)
         {
             if (session == null || bar == null)
                 return;
@@ -426,49 +426,49 @@ namespace uzLbxZ
                     bar.Counters[4] = Math.Max(bar.Counters[4], levelDelta);
                     bar.Counters[5] = Math.Max(bar.Counters[5], Math.Abs(levelDelta));
                 }
-                long sessionSell = session.utyZvZ[price][0];
-                long sessionBuy = session.utyZvZ[price][1];
+                long sessionSell = session.PriceLevels[price][0];
+                long sessionBuy = session.PriceLevels[price][1];
                 long sessionVolume = sessionBuy + sessionSell;
-                session.uuLHley[0] = Math.Max(session.uuLHley[0], sessionSell);
-                session.uuLHley[1] = Math.Max(session.uuLHley[1], sessionBuy);
-                session.uuLHley[2] = Math.Max(session.uuLHley[2], sessionVolume);
-                session.UFVLMGy[0] = Math.Max(session.UFVLMGy[0], barSell);
-                session.UFVLMGy[1] = Math.Max(session.UFVLMGy[1], barBuy);
-                session.UFVLMGy[2] = Math.Max(session.UFVLMGy[2], barVolume);
-                session.UFVLMGy[3] = Math.Max(session.UFVLMGy[3], bar.DeltaRange[0]);
-                session.UFVLMGy[4] = Math.Max(session.UFVLMGy[4], bar.DeltaRange[1]);
+                session.PriceLevelMaxima[0] = Math.Max(session.PriceLevelMaxima[0], sessionSell);
+                session.PriceLevelMaxima[1] = Math.Max(session.PriceLevelMaxima[1], sessionBuy);
+                session.PriceLevelMaxima[2] = Math.Max(session.PriceLevelMaxima[2], sessionVolume);
+                session.BarMaxima[0] = Math.Max(session.BarMaxima[0], barSell);
+                session.BarMaxima[1] = Math.Max(session.BarMaxima[1], barBuy);
+                session.BarMaxima[2] = Math.Max(session.BarMaxima[2], barVolume);
+                session.BarMaxima[3] = Math.Max(session.BarMaxima[3], bar.DeltaRange[0]);
+                session.BarMaxima[4] = Math.Max(session.BarMaxima[4], bar.DeltaRange[1]);
                 long barLevelSell = bar.PriceLevels[price][0];
                 long barLevelBuy = bar.PriceLevels[price][1];
                 long barLevelVolume = barLevelBuy + barLevelSell;
-                session.UdGJwN[0] = Math.Max(session.UdGJwN[0], barLevelSell);
-                session.UdGJwN[1] = Math.Max(session.UdGJwN[1], barLevelBuy);
-                session.UdGJwN[2] = Math.Max(session.UdGJwN[2], barLevelVolume);
-                session.UdGJwN[3] = Math.Min(this.levelDeltaExtremesAtBarStart[0], bar.Counters[3]);
-                session.UdGJwN[4] = Math.Max(this.levelDeltaExtremesAtBarStart[1], bar.Counters[4]);
+                session.LevelExtremes[0] = Math.Max(session.LevelExtremes[0], barLevelSell);
+                session.LevelExtremes[1] = Math.Max(session.LevelExtremes[1], barLevelBuy);
+                session.LevelExtremes[2] = Math.Max(session.LevelExtremes[2], barLevelVolume);
+                session.LevelExtremes[3] = Math.Min(this.levelDeltaExtremesAtBarStart[0], bar.Counters[3]);
+                session.LevelExtremes[4] = Math.Max(this.levelDeltaExtremesAtBarStart[1], bar.Counters[4]);
             }
             this.cumulative[0] = this.cumulativeAtBarStart[0] + barDelta;
-            session.XKEMmUy[barIndex][0] = this.cumulative[0];
+            session.CumulativeByBar[barIndex][0] = this.cumulative[0];
             this.cumulative[1] = this.cumulativeAtBarStart[1] + barVolume;
-            session.XKEMmUy[barIndex][1] = this.cumulative[1];
+            session.CumulativeByBar[barIndex][1] = this.cumulative[1];
             if (this.calculateProfiles)
             {
                 if (this.cumulative[0] < 0L)
                 {
-                    session.XSMAgzy[0] = Math.Min(session.XSMAgzy[0], this.cumulative[0]);
+                    session.CumulativeDeltaExtremes[0] = Math.Min(session.CumulativeDeltaExtremes[0], this.cumulative[0]);
                 }
                 else if (this.cumulative[0] > 0L)
                 {
-                    session.XSMAgzy[1] = Math.Max(session.XSMAgzy[1], this.cumulative[0]);
+                    session.CumulativeDeltaExtremes[1] = Math.Max(session.CumulativeDeltaExtremes[1], this.cumulative[0]);
                 }
                 if (barDelta < 0L)
                 {
-                    session.LZiCDyy[0] = Math.Min(this.barDeltaExtremesAtBarStart[0], barDelta);
+                    session.BarDeltaExtremes[0] = Math.Min(this.barDeltaExtremesAtBarStart[0], barDelta);
                 }
                 else
                 {
                     if (barDelta <= 0L)
                         return;
-                    session.LZiCDyy[1] = Math.Max(this.barDeltaExtremesAtBarStart[1], barDelta);
+                    session.BarDeltaExtremes[1] = Math.Max(this.barDeltaExtremesAtBarStart[1], barDelta);
                 }
             }
         }

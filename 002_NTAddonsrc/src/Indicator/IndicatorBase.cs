@@ -13,29 +13,29 @@ namespace NinjaTrader.Indicator
     /// Base of LT_PriceAction: the pack's indicator template XnQJjCy under the names Price Action uses.
     /// It holds nothing of its own but the switches below; each other name stands for the template's member or hook.
     /// </summary>
-    public abstract class IndicatorBase : XnQJjCy
+    public abstract class IndicatorBase : LT_IndicatorTemplate
     {
         #region Members
 
-        protected ProfileSettings DataSettings { get { return kYDlk; } }
-        protected cWBlEhZ.VPProfileBars NTIndicatorAPI { get { return UjYxjw; } }
-        protected SessionManager SessionCalculator { get { return UjYxjf; } }
-        protected int UpdateIndicatorOnCurrentBar { get { return ufIncWy; } set { ufIncWy = value; } }
-        protected string ErrorMessage { get { return IHTZy; } set { IHTZy = value; } }
-        protected bool IsError { get { return uNKblZy; } set { uNKblZy = value; } }
-        protected bool IsVisible { get { return eIeFly; } }
+        protected ProfileSettings DataSettings { get { return profileSettings; } }
+        protected cWBlEhZ.VPProfileBars NTIndicatorAPI { get { return barsData; } }
+        protected SessionManager SessionCalculator { get { return sessionData; } }
+        protected int UpdateIndicatorOnCurrentBar { get { return lastProcessedBar; } set { lastProcessedBar = value; } }
+        protected string ErrorMessage { get { return errorMessage; } set { errorMessage = value; } }
+        protected bool IsError { get { return hasError; } set { hasError = value; } }
+        protected bool IsVisible { get { return isOnChart; } }
         protected bool IsEnabled { get { return LUGEWM; } }
-        protected bool IsInitialized { get { return uzxdMs; } }
-        protected string DataSeriesName { get { return DtDyyy; } }
-        protected ToolStripItem[] Menu { get { return pjyXIC; } set { pjyXIC = value; } }
-        protected ToolStripItem[] ChartMenu { get { return XZqYWBy; } set { XZqYWBy = value; } }
+        protected bool IsInitialized { get { return initializationFinished; } }
+        protected string DataSeriesName { get { return chartLabelText; } }
+        protected ToolStripItem[] Menu { get { return contextMenuItems; } set { contextMenuItems = value; } }
+        protected ToolStripItem[] ChartMenu { get { return toolBarItems; } set { toolBarItems = value; } }
 
-        protected Graphics myGraphics { get { return nMkmL; } }
-        protected Rectangle rectangle { get { return cNALP; } }
-        protected double _minLocal { get { return xFSQey; } }
-        protected double _maxLocal { get { return pLQMZF; } }
-        protected int _chartFirstBarVisible { get { return MNQwoy; } }
-        protected int _chartLastBarVisible { get { return uffoOD; } }
+        protected Graphics myGraphics { get { return chartGraphics; } }
+        protected Rectangle rectangle { get { return chartBounds; } }
+        protected double _minLocal { get { return chartMinPrice; } }
+        protected double _maxLocal { get { return chartMaxPrice; } }
+        protected int _chartFirstBarVisible { get { return firstPaintedBarIndex; } }
+        protected int _chartLastBarVisible { get { return lastPaintedBarIndex; } }
 
         // XnQJjCy has no switch for these: it always uses its menus, mouse events, sessions and own painting.
         protected bool UsesMenu { get; set; }
@@ -52,30 +52,30 @@ namespace NinjaTrader.Indicator
 
         protected bool CanInteract()
         {
-            return DBRRn();
+            return IsReady();
         }
 
         protected int GetXByBarIdx(int barIdx)
         {
-            return LoRqnn(barIdx);
+            return GetXByBarIndex(barIdx);
         }
 
         protected int GetYByPrice(double price)
         {
-            return pKnzpG(price);
+            return GetYByValue(price);
         }
 
         protected void SetMenuItems(MenuItem[] items, ContextMenuStrip menu, EventHandler handler, bool checkOnClick)
         {
-            GbLYs(items, menu, handler, checkOnClick);
+            AddMenuItems(items, menu, handler, checkOnClick);
         }
 
         protected void CheckContextMenuItems(object sender, CancelEventArgs e, bool[] states)
         {
-            UBIvjF(sender, e, states);
+            UpdateCheckedItems(sender, e, states);
         }
 
-        protected class MenuItem : pHKEkz
+        protected class MenuItem : MenuEntry
         {
             public MenuItem(string name, string text, string toolTip, int tag) : base(name, text, toolTip, tag) { }
         }
@@ -94,25 +94,25 @@ namespace NinjaTrader.Indicator
         protected virtual bool ValidateIndicatorSettings() { return true; }
         protected virtual void InitRenderObjects() { }
         protected virtual void DisposeRenderObjects() { }
-        protected virtual void FinishedCachingData() { base.uDEESBy(); }
+        protected virtual void FinishedCachingData() { base.InitializeContextMenus(); }
         protected virtual void InitBuffers() { }
         protected virtual void InitIndicator() { }
         protected virtual void OnBarsUpdate() { }
         protected virtual void OnAddMouseEventHandlers() { }
         protected virtual void OnRemoveMouseEventHandlers() { }
 
-        public sealed override void pbZjyAy(Graphics graphics, Rectangle bounds, double min, double max) { Plot(graphics, bounds, min, max); }
-        protected sealed override void upHlwl() { InitDrawOptions(); }
-        protected sealed override bool uUTpKJ() { return UpdateIndicatorOnPriceChange(); }
-        protected sealed override bool LtBSWQy() { return ValidateIndicatorSettings(); }
-        protected sealed override void sOIun() { InitRenderObjects(); }
-        protected sealed override void barzt() { DisposeRenderObjects(); }
-        protected sealed override void uDEESBy() { FinishedCachingData(); }
-        protected sealed override void UJErhiy() { InitBuffers(); }
-        protected sealed override void USHsoL() { InitIndicator(); }
-        protected sealed override void LBAnVx() { OnBarsUpdate(); }
-        protected sealed override void uDzusNy() { OnAddMouseEventHandlers(); }
-        protected sealed override void AwiFP() { OnRemoveMouseEventHandlers(); }
+        public sealed override void PlotIndicator(Graphics graphics, Rectangle bounds, double min, double max) { Plot(graphics, bounds, min, max); }
+        protected sealed override void OnInitialize() { InitDrawOptions(); }
+        protected sealed override bool InitializeIndicatorData() { return UpdateIndicatorOnPriceChange(); }
+        protected sealed override bool ValidateSettings() { return ValidateIndicatorSettings(); }
+        protected sealed override void OnCreateResources() { InitRenderObjects(); }
+        protected sealed override void OnDisposeResources() { DisposeRenderObjects(); }
+        protected sealed override void InitializeContextMenus() { FinishedCachingData(); }
+        protected sealed override void OnActivate() { InitBuffers(); }
+        protected sealed override void OnStarted() { InitIndicator(); }
+        protected sealed override void OnUpdate() { OnBarsUpdate(); }
+        protected sealed override void OnChartAttached() { OnAddMouseEventHandlers(); }
+        protected sealed override void OnChartDetaching() { OnRemoveMouseEventHandlers(); }
 
         #endregion
     }

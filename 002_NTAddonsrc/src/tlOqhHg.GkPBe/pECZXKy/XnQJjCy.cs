@@ -18,7 +18,7 @@ using NinjaTrader.Gui.Chart;
 #endregion
 
 namespace pECZXKy {
-    public abstract class XnQJjCy : NinjaTrader.Indicator.Indicator {
+    public abstract class LT_IndicatorTemplate : NinjaTrader.Indicator.Indicator {
         #region Members
 
         #region Private members
@@ -35,64 +35,64 @@ namespace pECZXKy {
         #region Protected members
 
         /// <summary>
+        /// Settings of the profile: sessions, data, view.
+        /// </summary>
+        protected ProfileSettings profileSettings = new ProfileSettings();
+
+        /// <summary>
+        /// The indicator's bars and their unit bars.
+        /// </summary>
+        protected cWBlEhZ.VPProfileBars barsData;
+
+        /// <summary>
         /// Session times.
         /// </summary>
-        protected ProfileSettings kYDlk = new ProfileSettings();
-
-        /// <summary>
-        /// Instance of indicator bars.
-        /// </summary>
-        protected cWBlEhZ.VPProfileBars UjYxjw;
-
-        /// <summary>
-        /// Indicator bars.
-        /// </summary>
-        protected SessionManager UjYxjf;
+        protected SessionManager sessionData;
 
         /// <summary>
         /// Graphics.
         /// </summary>
-        protected Graphics nMkmL;
+        protected Graphics chartGraphics;
 
         /// <summary>
         /// Chart area to display.
         /// </summary>
-        protected Rectangle cNALP;
+        protected Rectangle chartBounds;
 
         /// <summary>
         /// First price (range/volume - bottom Y).
         /// </summary>
-        protected double xFSQey;
+        protected double chartMinPrice;
 
         /// <summary>
         /// Last price (range/volume - top Y).
         /// </summary>
-        protected double pLQMZF;
+        protected double chartMaxPrice;
 
         /// <summary>
-        /// Index of the last bar to paint.
+        /// X (pixels) of the last bar painted.
         /// </summary>
-        protected int XWDVEvy;
+        protected int lastPaintedBarX;
 
         /// <summary>
-        /// Index of the last bar of this indicator.
+        /// X (pixels) of the last bar of this indicator.
         /// </summary>
-        protected int XRgeAXy;
-
-        /// <summary>
-        /// Index of the last bar painted.
-        /// </summary>
-        protected int MNQwoy;
+        protected int lastBarX;
 
         /// <summary>
         /// Index of the first bar painted.
         /// </summary>
-        protected int uffoOD;
+        protected int firstPaintedBarIndex;
 
         /// <summary>
-        /// Instance is ready?
+        /// Index of the last bar painted.
         /// </summary>
-        protected bool BlKxm;
+        protected int lastPaintedBarIndex;
+
+        /// <summary>
+        /// Bars and sessions initialised?
+        /// </summary>
+        protected bool dataInitialized;
 
         /// <summary>
         /// Check licence already done?
@@ -102,7 +102,7 @@ namespace pECZXKy {
         /// <summary>
         /// Events registered?
         /// </summary>
-        protected bool UCCsFXy;
+        protected bool chartPanelEventsRegistered;
 
         /// <summary>
         /// Is the activation valid?
@@ -112,17 +112,17 @@ namespace pECZXKy {
         /// <summary>
         /// Is indicator ready?
         /// </summary>
-        protected bool uzxdMs;
+        protected bool initializationFinished;
 
         /// <summary>
         /// Handle of the chart window.
         /// </summary>
-        protected int LjJitO;
+        protected int chartWindowHandle;
 
         /// <summary>
         /// Has a problem occurred?
         /// </summary>
-        protected bool uNKblZy;
+        protected bool hasError;
 
         /// <summary>
         /// Code passed to the activation check.
@@ -132,47 +132,47 @@ namespace pECZXKy {
         /// <summary>
         /// Set to <c>true</c> if you want the indicator to adjust the chart scale and margins.
         /// </summary>
-        protected bool JdemX;
+        protected bool useCustomAutoScale;
 
         /// <summary>
         /// If is <c>true</c>, saved chart properties are restored when the indicator stops.
         /// </summary>
-        protected bool UDyKHK;
-
-        /// <summary>
-        /// Top distance (axis, pixels) for indicator bars (space for texts).
-        /// </summary>
-        protected int UBHmaa;
+        protected bool restoreChartSettings;
 
         /// <summary>
         /// Bottom distance (axis, pixels) for indicator bars (space for texts).
         /// </summary>
-        protected int mAwpQy;
+        protected int bottomTextHeight;
+
+        /// <summary>
+        /// Top distance (axis, pixels) for indicator bars (space for texts).
+        /// </summary>
+        protected int topTextHeight;
 
         /// <summary>
         /// Allows to use Range period.
         /// </summary>
-        protected bool XagaPC;
+        protected bool allowRangePeriod;
 
         /// <summary>
         /// Allows to use Renko period.
         /// </summary>
-        protected bool uyDaFU;
+        protected bool allowRenkoPeriod;
 
         /// <summary>
         /// Allows to use Volume period.
         /// </summary>
-        protected bool XKVeecy;
+        protected bool allowVolumePeriod;
 
         /// <summary>
         /// Waiting for a live tick?
         /// </summary>
-        protected bool UhGDGZ;
+        protected bool waitingForLiveTick;
 
         /// <summary>
         /// Waiting for a new bar start?
         /// </summary>
-        protected bool uvqKyoy;
+        protected bool waitingForNewBar;
 
         #endregion
 
@@ -181,12 +181,12 @@ namespace pECZXKy {
         /// <summary>
         /// Items added to the chart context menu.
         /// </summary>
-        protected ToolStripItem[] pjyXIC;
+        protected ToolStripItem[] contextMenuItems;
 
         /// <summary>
         /// Items added to the chart toolbar.
         /// </summary>
-        protected ToolStripItem[] XZqYWBy;
+        protected ToolStripItem[] toolBarItems;
 
         #endregion
 
@@ -195,17 +195,17 @@ namespace pECZXKy {
         /// <summary>
         /// Left aligned, vertically centered text.
         /// </summary>
-        protected StringFormat uoysbwy;
+        protected StringFormat leftFormat;
 
         /// <summary>
         /// Right aligned, vertically centered text.
         /// </summary>
-        protected StringFormat uoysSXy;
+        protected StringFormat rightFormat;
 
         /// <summary>
         /// Centered text.
         /// </summary>
-        protected StringFormat uoysbHy;
+        protected StringFormat centerFormat;
 
         #endregion
 
@@ -249,14 +249,14 @@ namespace pECZXKy {
         /// <summary>
         /// Time of the last calculation.
         /// </summary>
-        protected DateTime pbsGLY = DateTime.MinValue;
+        protected DateTime lastProcessedTime = DateTime.MinValue;
 
         #region Context menu
 
         /// <summary>
         /// Last bar index calculated. For context menu reset chart purpose.
         /// </summary>
-        protected int ufIncWy = -1;
+        protected int lastProcessedBar = -1;
 
         #endregion
 
@@ -265,32 +265,32 @@ namespace pECZXKy {
         /// <summary>
         /// Instance identifier (used in alert ids).
         /// </summary>
-        protected int UNPSufy = -1;
+        protected int instanceId = -1;
 
         /// <summary>
-        /// Drawing of problems.
+        /// Text of the problem to show.
         /// </summary>
-        protected string IHTZy = string.Empty;
+        protected string errorMessage = string.Empty;
 
         /// <summary>
         /// Name of the indicator.
         /// </summary>
-        protected string paGhPA = "LT Indicator Template";
+        protected string indicatorName = "LT Indicator Template";
 
         /// <summary>
         /// Maximum number of pixels per tick when the chart scale is adjusted.
         /// </summary>
-        protected double ucxMJI = 10;
+        protected double maxTickHeight = 10;
 
         /// <summary>
-        /// Indicator data series type (used in all platforms).
+        /// The chart label with the instrument and session filled in.
         /// </summary>
-        protected string DtDyyy = string.Empty;
+        protected string chartLabelText = string.Empty;
 
         /// <summary>
         /// Is the indicator plotted on a chart?
         /// </summary>
-        protected bool eIeFly = true;
+        protected bool isOnChart = true;
 
         #endregion
 
@@ -299,22 +299,22 @@ namespace pECZXKy {
         /// <summary>
         /// Allows to use Tick period.
         /// </summary>
-        protected bool uioDELy = true;
+        protected bool allowTickPeriod = true;
 
         /// <summary>
         /// Allows to use Second period.
         /// </summary>
-        protected bool ufTufe = true;
+        protected bool allowSecondPeriod = true;
 
         /// <summary>
         /// Allows to use Minute period.
         /// </summary>
-        protected bool LohVjdy = true;
+        protected bool allowMinutePeriod = true;
 
         /// <summary>
         /// Allows to use Day period.
         /// </summary>
-        protected bool pdNnio = true;
+        protected bool allowDayPeriod = true;
 
         /// <summary>
         /// Allows to use Not dinamic period.
@@ -322,29 +322,29 @@ namespace pECZXKy {
         /// <remarks>
         /// Active only on the first bar - if for example is date and time placed at specific price.
         /// </remarks>
-        protected bool JQHo = true;
+        protected bool allowNonDynamicPeriod = true;
 
         #endregion
         #endregion
 
-        public static string XXcEcg() {
+        public static string GetWorkspaceName() {
             return Path.GetFileNameWithoutExtension(NinjaTrader.Gui.WorkspaceOptions.GetCurrentFilename());
         }
 
         /// <summary>
-        /// Updates the indicator data series type from the chart label.
+        /// Fills the instrument and session into the chart label.
         /// </summary>
         private void UpdateChartLabel() {
             if (Instrument == null) return;
-            DtDyyy = ChartLabel
+            chartLabelText = ChartLabel
                 .Replace("<I>", Instrument.FullName)
                 .Replace("<N>", Instrument.MasterInstrument.Name)
-                .Replace("<T>", Utilities.DescriptionEnumConverter.GetDescription(kYDlk.SessionType))
-                .Replace("<V>", kYDlk.SessionValue.ToString());
+                .Replace("<T>", Utilities.DescriptionEnumConverter.GetDescription(profileSettings.SessionType))
+                .Replace("<V>", profileSettings.SessionValue.ToString());
         }
 
         public override string ToString() {
-            return string.Format("© 2011-{0} Prirorel Belnodex {1} v.{2} [{3}]", DateTime.Now.Year, paGhPA, PackGlobals.Version, string.IsNullOrEmpty(DtDyyy) ? SessionType + " " + SessionValue : DtDyyy);
+            return string.Format("© 2011-{0} Prirorel Belnodex {1} v.{2} [{3}]", DateTime.Now.Year, indicatorName, PackGlobals.Version, string.IsNullOrEmpty(chartLabelText) ? SessionType + " " + SessionValue : chartLabelText);
         }
 
         #region XML serialization properties
@@ -381,8 +381,8 @@ namespace pECZXKy {
         [NinjaTrader.Gui.Design.DisplayName("01: Use session times")]
         [Description]
         public bool UseSessionTimes {
-            get { return kYDlk.UseSessionTimes; }
-            set { kYDlk.UseSessionTimes = value; }
+            get { return profileSettings.UseSessionTimes; }
+            set { profileSettings.UseSessionTimes = value; }
         }
 
         /// <summary>
@@ -392,8 +392,8 @@ namespace pECZXKy {
         [GridCategory("01: Sessions")]
         [NinjaTrader.Gui.Design.DisplayName("02: Session start time")]
         public string SessionStartTime {
-            get { return kYDlk.SessionStartTime.ToString(); }
-            set { kYDlk.SessionStartTime = TimeSpan.Parse(value); }
+            get { return profileSettings.SessionStartTime.ToString(); }
+            set { profileSettings.SessionStartTime = TimeSpan.Parse(value); }
         }
 
         /// <summary>
@@ -403,8 +403,8 @@ namespace pECZXKy {
         [Description]
         [NinjaTrader.Gui.Design.DisplayName("03: Session end time")]
         public string SessionEndTime {
-            get { return kYDlk.SessionEndTime.ToString(); }
-            set { kYDlk.SessionEndTime = TimeSpan.Parse(value); }
+            get { return profileSettings.SessionEndTime.ToString(); }
+            set { profileSettings.SessionEndTime = TimeSpan.Parse(value); }
         }
 
         /// <summary>
@@ -414,9 +414,9 @@ namespace pECZXKy {
         [Description]
         [NinjaTrader.Gui.Design.DisplayName("04: Session type")]
         public ESessionType SessionType {
-            get { return kYDlk.SessionType; }
+            get { return profileSettings.SessionType; }
             set {
-                kYDlk.SessionType = value;
+                profileSettings.SessionType = value;
                 UpdateChartLabel();
             }
         }
@@ -428,9 +428,9 @@ namespace pECZXKy {
         [GridCategory("01: Sessions")]
         [NinjaTrader.Gui.Design.DisplayName("05: Session value")]
         public int SessionValue {
-            get { return kYDlk.SessionValue; }
+            get { return profileSettings.SessionValue; }
             set {
-                kYDlk.SessionValue = value;
+                profileSettings.SessionValue = value;
                 UpdateChartLabel();
             }
         }
@@ -462,7 +462,7 @@ namespace pECZXKy {
             get { return usedSkin; }
             set {
                 usedSkin = value;
-                ZXXjc();
+                OnSkinChanged();
             }
         }
 
@@ -474,8 +474,8 @@ namespace pECZXKy {
         [Description]
         [NinjaTrader.Gui.Design.DisplayName("Display time offset")]
         public int DisplayTimeOffset {
-            get { return kYDlk.DisplayTimeOffset; }
-            set { kYDlk.DisplayTimeOffset = value; }
+            get { return profileSettings.DisplayTimeOffset; }
+            set { profileSettings.DisplayTimeOffset = value; }
         }
 
         /// <summary>
@@ -519,18 +519,18 @@ namespace pECZXKy {
         #endregion
 
         /// <summary>
-        /// Creates an instance of the <see cref="XnQJjCy"/> class.
+        /// Creates an instance of the <see cref="LT_IndicatorTemplate"/> class.
         /// </summary>
-        protected XnQJjCy() { }
+        protected LT_IndicatorTemplate() { }
 
         #region Context menu and toolbar
 
         /// <summary>
         /// Creates the context menu and toolbar items.
         /// </summary>
-        protected virtual void uDEESBy() {
-            pjyXIC = null;
-            XZqYWBy = null;
+        protected virtual void InitializeContextMenus() {
+            contextMenuItems = null;
+            toolBarItems = null;
         }
 
         /// <summary>
@@ -538,13 +538,13 @@ namespace pECZXKy {
         /// </summary>
         /// <param name="enumType">The enum type.</param>
         /// <returns>Menu item descriptions.</returns>
-        protected pHKEkz[] pORSCg(Type enumType) {
+        protected MenuEntry[] CreateMenuItems(Type enumType) {
             int count = Enum.GetValues(enumType).Length;
-            var items = new pHKEkz[count];
+            var items = new MenuEntry[count];
 
             for (int i = 0; i < count; i++) {
                 string name = Enum.GetNames(enumType)[i];
-                items[i] = new pHKEkz("", Utilities.DescriptionEnumConverter.GetDescription(enumType, name), "", i);
+                items[i] = new MenuEntry("", Utilities.DescriptionEnumConverter.GetDescription(enumType, name), "", i);
             }
 
             return items;
@@ -557,19 +557,19 @@ namespace pECZXKy {
         /// <param name="menu">The context menu.</param>
         /// <param name="handler">Click handler.</param>
         /// <param name="checkOnClick">Check item on click?</param>
-        protected void GbLYs(pHKEkz[] items, ContextMenuStrip menu, EventHandler handler, bool checkOnClick) {
+        protected void AddMenuItems(MenuEntry[] items, ContextMenuStrip menu, EventHandler handler, bool checkOnClick) {
             if (items != null && menu != null) {
                 for (int i = 0; i < items.Length; i++) {
-                    pHKEkz item = items[i];
+                    MenuEntry item = items[i];
                     if (item == null) return;
 
-                    if (item.uOJyLwy.CompareTo("-") == 0) {
+                    if (item.Text.CompareTo("-") == 0) {
                         menu.Items.Add(new ToolStripSeparator());
                     } else {
-                        var menuItem = new ToolStripMenuItem(item.uOJyLwy);
-                        menuItem.Name = item.LnyzqBy;
-                        menuItem.ToolTipText = string.IsNullOrEmpty(item.Zzwaty) ? item.uOJyLwy : item.Zzwaty;
-                        menuItem.Tag = item.paTZPS;
+                        var menuItem = new ToolStripMenuItem(item.Text);
+                        menuItem.Name = item.Name;
+                        menuItem.ToolTipText = string.IsNullOrEmpty(item.ToolTip) ? item.Text : item.ToolTip;
+                        menuItem.Tag = item.Tag;
                         menuItem.CheckOnClick = checkOnClick;
 
                         if (handler != null) menuItem.Click += handler;
@@ -581,39 +581,39 @@ namespace pECZXKy {
         }
 
         private void AddContextMenuItems() {
-            if (pjyXIC != null && ChartControl != null) {
+            if (contextMenuItems != null && ChartControl != null) {
                 ContextMenuStrip menu = ChartControl.ContextMenuStrip;
                 if (menu == null) return;
 
                 try {
-                    for (int i = 0; i < pjyXIC.Length; i++) {
-                        if (pjyXIC[i] != null) menu.Items.Insert(7, pjyXIC[i]);
+                    for (int i = 0; i < contextMenuItems.Length; i++) {
+                        if (contextMenuItems[i] != null) menu.Items.Insert(7, contextMenuItems[i]);
                     }
                 } catch { }
 
-                menu.Opening += LBmEOhy;
-                menu.ItemClicked += Lejsyt;
+                menu.Opening += ContextMenu_Opening;
+                menu.ItemClicked += ContextMenu_ItemClicked;
             }
         }
 
         private void RemoveContextMenuItems() {
-            if (pjyXIC != null && ChartControl != null) {
+            if (contextMenuItems != null && ChartControl != null) {
                 ContextMenuStrip menu = ChartControl.ContextMenuStrip;
                 if (menu == null) return;
 
                 try {
-                    for (int i = 0; i < pjyXIC.Length; i++) {
-                        if (pjyXIC[i] != null) menu.Items.Remove(pjyXIC[i]);
+                    for (int i = 0; i < contextMenuItems.Length; i++) {
+                        if (contextMenuItems[i] != null) menu.Items.Remove(contextMenuItems[i]);
                     }
                 } catch { }
 
-                menu.Opening -= LBmEOhy;
-                menu.ItemClicked -= Lejsyt;
+                menu.Opening -= ContextMenu_Opening;
+                menu.ItemClicked -= ContextMenu_ItemClicked;
             }
         }
 
         private void AddToolBarItems() {
-            if (XZqYWBy != null && ChartControl != null && ChartControl.ToolBarEnabled) {
+            if (toolBarItems != null && ChartControl != null && ChartControl.ToolBarEnabled) {
                 Control[] controls = ChartControl.Controls.Find("tsrTool", false);
 
                 if (controls != null && controls.Length != 0) {
@@ -621,8 +621,8 @@ namespace pECZXKy {
                     if (toolStrip == null) return;
 
                     try {
-                        for (int i = 0; i < XZqYWBy.Length; i++) {
-                            toolStrip.Items.Add(XZqYWBy[i]);
+                        for (int i = 0; i < toolBarItems.Length; i++) {
+                            toolStrip.Items.Add(toolBarItems[i]);
                         }
                     } catch { }
                 }
@@ -630,7 +630,7 @@ namespace pECZXKy {
         }
 
         private void RemoveToolBarItems() {
-            if (XZqYWBy != null && ChartControl != null && ChartControl.ToolBarEnabled) {
+            if (toolBarItems != null && ChartControl != null && ChartControl.ToolBarEnabled) {
                 Control[] controls = ChartControl.Controls.Find("tsrTool", false);
 
                 if (controls != null && controls.Length != 0) {
@@ -638,8 +638,8 @@ namespace pECZXKy {
                     if (toolStrip == null) return;
 
                     try {
-                        for (int i = 0; i < XZqYWBy.Length; i++) {
-                            toolStrip.Items.Remove(XZqYWBy[i]);
+                        for (int i = 0; i < toolBarItems.Length; i++) {
+                            toolStrip.Items.Remove(toolBarItems[i]);
                         }
                     } catch { }
                 }
@@ -650,7 +650,7 @@ namespace pECZXKy {
         /// Handles a click on a menu item that works as a radio button.
         /// </summary>
         /// <returns>Tag of the clicked item or -1.</returns>
-        protected int UYzirG(object sender, EventArgs e, bool check) {
+        protected int HandleRadioItemClick(object sender, EventArgs e, bool check) {
             if (sender != null && e != null) {
                 var item = sender as ToolStripMenuItem;
                 if (item == null) return -1;
@@ -680,7 +680,7 @@ namespace pECZXKy {
         /// <summary>
         /// Checks the menu item whose tag equals the selected value.
         /// </summary>
-        protected void LzuiDH(object sender, CancelEventArgs e, int selected) {
+        protected void UpdateRadioItems(object sender, CancelEventArgs e, int selected) {
             var menu = sender as ContextMenuStrip;
 
             if (menu == null) {
@@ -703,7 +703,7 @@ namespace pECZXKy {
         /// <summary>
         /// Checks the menu items by the given states.
         /// </summary>
-        protected void UBIvjF(object sender, CancelEventArgs e, bool[] states) {
+        protected void UpdateCheckedItems(object sender, CancelEventArgs e, bool[] states) {
             if (states == null) return;
 
             var menu = sender as ContextMenuStrip;
@@ -730,51 +730,51 @@ namespace pECZXKy {
             }
         }
 
-        protected virtual void LBmEOhy(object sender, CancelEventArgs e) {
-            if (!eIeFly || !LUGEWM || !uzxdMs) e.Cancel = false;
+        protected virtual void ContextMenu_Opening(object sender, CancelEventArgs e) {
+            if (!isOnChart || !LUGEWM || !initializationFinished) e.Cancel = false;
         }
 
-        protected virtual void Lejsyt(object sender, ToolStripItemClickedEventArgs e) { }
+        protected virtual void ContextMenu_ItemClicked(object sender, ToolStripItemClickedEventArgs e) { }
 
         #endregion
 
         #region String formats
 
         private void CreateStringFormats() {
-            if (eIeFly) {
-                if (uoysbwy != null) uoysbwy.Dispose();
+            if (isOnChart) {
+                if (leftFormat != null) leftFormat.Dispose();
 
-                uoysbwy = new StringFormat();
-                uoysbwy.LineAlignment = StringAlignment.Center;
-                uoysbwy.Alignment = StringAlignment.Near;
-                uoysbwy.Trimming = StringTrimming.Word;
+                leftFormat = new StringFormat();
+                leftFormat.LineAlignment = StringAlignment.Center;
+                leftFormat.Alignment = StringAlignment.Near;
+                leftFormat.Trimming = StringTrimming.Word;
 
-                if (uoysSXy != null) uoysSXy.Dispose();
+                if (rightFormat != null) rightFormat.Dispose();
 
-                uoysSXy = new StringFormat();
-                uoysSXy.LineAlignment = StringAlignment.Center;
-                uoysSXy.Alignment = StringAlignment.Far;
-                uoysSXy.Trimming = StringTrimming.Word;
+                rightFormat = new StringFormat();
+                rightFormat.LineAlignment = StringAlignment.Center;
+                rightFormat.Alignment = StringAlignment.Far;
+                rightFormat.Trimming = StringTrimming.Word;
 
-                if (uoysbHy != null) uoysbHy.Dispose();
+                if (centerFormat != null) centerFormat.Dispose();
 
-                uoysbHy = new StringFormat();
-                uoysbHy.LineAlignment = StringAlignment.Center;
-                uoysbHy.Alignment = StringAlignment.Center;
-                uoysbHy.Trimming = StringTrimming.Word;
+                centerFormat = new StringFormat();
+                centerFormat.LineAlignment = StringAlignment.Center;
+                centerFormat.Alignment = StringAlignment.Center;
+                centerFormat.Trimming = StringTrimming.Word;
             }
 
-            sOIun();
+            OnCreateResources();
         }
 
         private void DisposeStringFormats() {
-            if (eIeFly) {
-                if (uoysbwy != null) uoysbwy.Dispose();
-                if (uoysSXy != null) uoysSXy.Dispose();
-                if (uoysbHy != null) uoysbHy.Dispose();
+            if (isOnChart) {
+                if (leftFormat != null) leftFormat.Dispose();
+                if (rightFormat != null) rightFormat.Dispose();
+                if (centerFormat != null) centerFormat.Dispose();
             }
 
-            barzt();
+            OnDisposeResources();
         }
 
         #endregion
@@ -782,55 +782,55 @@ namespace pECZXKy {
         /// <summary>
         /// Prepares the chart for plotting.
         /// </summary>
-        protected void plndowy() {
-            if (!DBRRn()) return;
+        protected void Activate() {
+            if (!IsReady()) return;
 
-            if (eIeFly) {
-                if (!kYDlk.ShowBars) {
-                    int currentBar = UjYxjw.IndicatorBars.CurrentBar;
-                    UjYxjw.IndicatorBars.CurrentBar = UjYxjw.IndicatorBars.Count - 1;
+            if (isOnChart) {
+                if (!profileSettings.ShowBars) {
+                    int currentBar = barsData.IndicatorBars.CurrentBar;
+                    barsData.IndicatorBars.CurrentBar = barsData.IndicatorBars.Count - 1;
 
-                    for (int i = 0; i < UjYxjw.IndicatorBars.Count; i++) {
+                    for (int i = 0; i < barsData.IndicatorBars.Count; i++) {
                         BarColorSeries[i] = Color.Transparent;
                         CandleOutlineColorSeries[i] = Color.Transparent;
                     }
 
-                    UjYxjw.IndicatorBars.CurrentBar = currentBar;
+                    barsData.IndicatorBars.CurrentBar = currentBar;
                 }
 
                 ChartControl.ShowScrollBar = true;
                 ChartControl.ShowBarsRequired = false;
                 ChartControl.AutoScroll = true;
 
-                XUVRUy();
+                RegisterChartPanelEvents();
                 AddContextMenuItems();
                 AddToolBarItems();
             }
 
-            UJErhiy();
-            uzxdMs = true;
+            OnActivate();
+            initializationFinished = true;
         }
 
         /// <summary>
         /// Restores the chart after plotting.
         /// </summary>
-        protected void LRUFfjy() {
-            if (!DBRRn()) return;
+        protected void Deactivate() {
+            if (!IsReady()) return;
 
-            if (eIeFly && chartSaved) {
-                if (!kYDlk.ShowBars) {
-                    int currentBar = UjYxjw.IndicatorBars.CurrentBar;
-                    UjYxjw.IndicatorBars.CurrentBar = UjYxjw.IndicatorBars.Count - 1;
+            if (isOnChart && chartSaved) {
+                if (!profileSettings.ShowBars) {
+                    int currentBar = barsData.IndicatorBars.CurrentBar;
+                    barsData.IndicatorBars.CurrentBar = barsData.IndicatorBars.Count - 1;
 
-                    for (int i = 0; i < UjYxjw.IndicatorBars.Count; i++) {
+                    for (int i = 0; i < barsData.IndicatorBars.Count; i++) {
                         BarColorSeries[i] = Close[i] > Open[i] ? ChartControl.UpColor : ChartControl.DownColor;
                         CandleOutlineColorSeries[i] = Color.Black;
                     }
 
-                    UjYxjw.IndicatorBars.CurrentBar = currentBar;
+                    barsData.IndicatorBars.CurrentBar = currentBar;
                 }
 
-                if (UDyKHK) {
+                if (restoreChartSettings) {
                     ChartControl.HorizontalGridLines = savedHorizontalGridLines;
                     ChartControl.VerticalGridLines = savedVerticalGridLines;
                     ChartControl.BarWidth = savedBarWidth;
@@ -846,13 +846,13 @@ namespace pECZXKy {
                     ChartControl.ChartStyle.Pen2.Color = savedPen2Color;
                 }
 
-                pFzluny();
+                UnregisterChartPanelEvents();
                 RemoveContextMenuItems();
                 RemoveToolBarItems();
             }
 
-            XgEknPy();
-            uzxdMs = false;
+            OnDeactivate();
+            initializationFinished = false;
         }
 
         /// <summary>
@@ -865,89 +865,89 @@ namespace pECZXKy {
                 if (periodType != PeriodType.Renko && periodType != PeriodType.Range && periodType != PeriodType.Volume &&
                     periodType != PeriodType.Tick && periodType != PeriodType.Second && periodType != PeriodType.Minute &&
                     periodType != PeriodType.Day && periodType != PeriodType.Week && periodType != PeriodType.Month) {
-                    IHTZy = "Selected period type is not supported by this indicator.";
+                    errorMessage = "Selected period type is not supported by this indicator.";
                     return false;
                 }
 
-                if (periodType == PeriodType.Renko && !uyDaFU) {
-                    IHTZy = "Renko period type can not be used with this indicator.";
+                if (periodType == PeriodType.Renko && !allowRenkoPeriod) {
+                    errorMessage = "Renko period type can not be used with this indicator.";
                     return false;
                 }
 
-                if (periodType == PeriodType.Range && !XagaPC) {
-                    IHTZy = "Range period type can not be used with this indicator.";
+                if (periodType == PeriodType.Range && !allowRangePeriod) {
+                    errorMessage = "Range period type can not be used with this indicator.";
                     return false;
                 }
 
-                if (periodType == PeriodType.Volume && !XKVeecy) {
-                    IHTZy = "Volume period type can not be used with this indicator.";
+                if (periodType == PeriodType.Volume && !allowVolumePeriod) {
+                    errorMessage = "Volume period type can not be used with this indicator.";
                     return false;
                 }
 
-                if (periodType == PeriodType.Tick && !uioDELy) {
-                    IHTZy = "Tick period type can not be used with this indicator.";
+                if (periodType == PeriodType.Tick && !allowTickPeriod) {
+                    errorMessage = "Tick period type can not be used with this indicator.";
                     return false;
                 }
 
-                if (periodType == PeriodType.Second && !ufTufe) {
-                    IHTZy = "Second period type can not be used with this indicator.";
+                if (periodType == PeriodType.Second && !allowSecondPeriod) {
+                    errorMessage = "Second period type can not be used with this indicator.";
                     return false;
                 }
 
-                if (periodType == PeriodType.Minute && !LohVjdy) {
-                    IHTZy = "Minute period type can not be used with this indicator.";
+                if (periodType == PeriodType.Minute && !allowMinutePeriod) {
+                    errorMessage = "Minute period type can not be used with this indicator.";
                     return false;
                 }
 
-                if (periodType == PeriodType.Day && !pdNnio) {
-                    IHTZy = "Day period type can not be used with this indicator.";
+                if (periodType == PeriodType.Day && !allowDayPeriod) {
+                    errorMessage = "Day period type can not be used with this indicator.";
                     return false;
                 }
 
-                if (kYDlk.UseUnitBars) {
-                    if (kYDlk.DataType == EDataType.Tick) {
-                        if (kYDlk.SessionType != ESessionType.Minute && kYDlk.SessionType != ESessionType.Day && kYDlk.SessionType != ESessionType.Week) {
-                            IHTZy = "Tick data can be used only with Minute, Day, Week session type.";
+                if (profileSettings.UseUnitBars) {
+                    if (profileSettings.DataType == EDataType.Tick) {
+                        if (profileSettings.SessionType != ESessionType.Minute && profileSettings.SessionType != ESessionType.Day && profileSettings.SessionType != ESessionType.Week) {
+                            errorMessage = "Tick data can be used only with Minute, Day, Week session type.";
                             return false;
                         }
 
                         if (periodType != PeriodType.Tick && periodType != PeriodType.Second && periodType != PeriodType.Minute &&
                             periodType != PeriodType.Range && periodType != PeriodType.Volume && periodType != PeriodType.Renko) {
-                            IHTZy = "Tick data can be used only with Tick, Minute, Range, Volume, Renko period type.";
+                            errorMessage = "Tick data can be used only with Tick, Minute, Range, Volume, Renko period type.";
                             return false;
                         }
-                    } else if (kYDlk.DataType == EDataType.Minute) {
-                        if (kYDlk.SessionType != ESessionType.Minute && kYDlk.SessionType != ESessionType.Day && kYDlk.SessionType != ESessionType.Week &&
-                            kYDlk.SessionType != ESessionType.Month && kYDlk.SessionType != ESessionType.Year) {
-                            IHTZy = "Minute data can be used only with Minute, Day, Week, Month, Year session type.";
+                    } else if (profileSettings.DataType == EDataType.Minute) {
+                        if (profileSettings.SessionType != ESessionType.Minute && profileSettings.SessionType != ESessionType.Day && profileSettings.SessionType != ESessionType.Week &&
+                            profileSettings.SessionType != ESessionType.Month && profileSettings.SessionType != ESessionType.Year) {
+                            errorMessage = "Minute data can be used only with Minute, Day, Week, Month, Year session type.";
                             return false;
                         }
 
                         if (periodType != PeriodType.Minute && periodType != PeriodType.Day && periodType != PeriodType.Week &&
                             periodType != PeriodType.Month && periodType != PeriodType.Year && periodType != PeriodType.Range &&
                             periodType != PeriodType.Volume && periodType != PeriodType.Renko) {
-                            IHTZy = "Minute data can be used only with Minute, Day, Week, Month, Year, Range, Volume period type.";
+                            errorMessage = "Minute data can be used only with Minute, Day, Week, Month, Year, Range, Volume period type.";
                             return false;
                         }
-                    } else if (kYDlk.DataType == EDataType.EndOfDay) {
-                        kYDlk.UseSessionTimes = false;
+                    } else if (profileSettings.DataType == EDataType.EndOfDay) {
+                        profileSettings.UseSessionTimes = false;
 
-                        if (kYDlk.SessionType != ESessionType.Week && kYDlk.SessionType != ESessionType.Month && kYDlk.SessionType != ESessionType.Year) {
-                            IHTZy = "End Of Day data can be used only with Week, Month, Year session type.";
+                        if (profileSettings.SessionType != ESessionType.Week && profileSettings.SessionType != ESessionType.Month && profileSettings.SessionType != ESessionType.Year) {
+                            errorMessage = "End Of Day data can be used only with Week, Month, Year session type.";
                             return false;
                         }
 
                         if (periodType != PeriodType.Day && periodType != PeriodType.Week && periodType != PeriodType.Month && periodType != PeriodType.Year) {
-                            IHTZy = "End Of Day data can be used only with Day, Week, Month, Year period type.";
+                            errorMessage = "End Of Day data can be used only with Day, Week, Month, Year period type.";
                             return false;
                         }
                     }
                 }
 
-                return LtBSWQy();
+                return ValidateSettings();
             }
 
-            IHTZy = "No data available.";
+            errorMessage = "No data available.";
             return false;
         }
 
@@ -956,11 +956,11 @@ namespace pECZXKy {
         /// <summary>
         /// Registers the chart panel events.
         /// </summary>
-        protected void XUVRUy() {
-            if (!eIeFly) return;
+        protected void RegisterChartPanelEvents() {
+            if (!isOnChart) return;
 
-            if (!UCCsFXy) {
-                uDzusNy();
+            if (!chartPanelEventsRegistered) {
+                OnChartAttached();
 
                 ChartControl.ChartPanel.MouseDown += ChartPanel_MouseDown;
                 ChartControl.ChartPanel.MouseMove += ChartPanel_MouseMove;
@@ -969,18 +969,18 @@ namespace pECZXKy {
                 ChartControl.ChartPanel.KeyDown += ChartPanel_KeyDown;
                 ChartControl.ChartPanel.KeyUp += ChartPanel_KeyUp;
 
-                UCCsFXy = true;
+                chartPanelEventsRegistered = true;
             }
         }
 
         /// <summary>
         /// Unregisters the chart panel events.
         /// </summary>
-        protected void pFzluny() {
-            if (!eIeFly) return;
+        protected void UnregisterChartPanelEvents() {
+            if (!isOnChart) return;
 
-            if (UCCsFXy) {
-                AwiFP();
+            if (chartPanelEventsRegistered) {
+                OnChartDetaching();
 
                 ChartControl.ChartPanel.MouseDown -= ChartPanel_MouseDown;
                 ChartControl.ChartPanel.MouseMove -= ChartPanel_MouseMove;
@@ -989,28 +989,28 @@ namespace pECZXKy {
                 ChartControl.ChartPanel.KeyDown -= ChartPanel_KeyDown;
                 ChartControl.ChartPanel.KeyUp -= ChartPanel_KeyUp;
 
-                UCCsFXy = false;
+                chartPanelEventsRegistered = false;
             }
         }
 
         /// <summary>
         /// Called after the chart is painted.
         /// </summary>
-        protected void iYYgoy(object sender, PaintEventArgs e) {
-            if (!eIeFly) return;
+        protected void ChartControl_AfterPaint(object sender, PaintEventArgs e) {
+            if (!isOnChart) return;
 
-            if (LUGEWM && uzxdMs) uZkCXJ(sender, e);
+            if (LUGEWM && initializationFinished) OnAfterPaint(sender, e);
         }
 
         private void ChartPanel_MouseDown(object sender, MouseEventArgs e) {
-            if (eIeFly && LUGEWM && uzxdMs) {
+            if (isOnChart && LUGEWM && initializationFinished) {
                 draggedLine = null;
 
                 foreach (LineWithText line in lineList) {
                     if (line != null && line.Price != 0) {
                         int y = ChartControl.GetYByValue(this, line.Price);
 
-                        if (e.X >= cNALP.Left && e.X <= cNALP.Right && Math.Abs(e.Y - y) < 5) {
+                        if (e.X >= chartBounds.Left && e.X <= chartBounds.Right && Math.Abs(e.Y - y) < 5) {
                             if (isShiftPressed) {
                                 draggedLine = line;
                                 draggedLinePrice = line.Price;
@@ -1023,10 +1023,10 @@ namespace pECZXKy {
         }
 
         private void ChartPanel_MouseMove(object sender, MouseEventArgs e) {
-            if (eIeFly && LUGEWM && uzxdMs) {
-                if (e.Y >= cNALP.Top && e.Y <= cNALP.Bottom) {
+            if (isOnChart && LUGEWM && initializationFinished) {
+                if (e.Y >= chartBounds.Top && e.Y <= chartBounds.Bottom) {
                     if (draggedLine != null) {
-                        draggedLine.Price = UjYxjw.Round(pZdOpb(e.Y));
+                        draggedLine.Price = barsData.Round(GetPriceByY(e.Y));
                         LineWithTextStore.NotifyPriceChanged();
                     }
                 }
@@ -1034,16 +1034,16 @@ namespace pECZXKy {
         }
 
         private void ChartPanel_MouseUp(object sender, MouseEventArgs e) {
-            if (eIeFly && LUGEWM && uzxdMs) {
+            if (isOnChart && LUGEWM && initializationFinished) {
                 draggedLine = null;
                 draggedLinePrice = 0;
             }
         }
 
         private void ChartPanel_MouseClick(object sender, MouseEventArgs e) {
-            if (eIeFly && LUGEWM && uzxdMs) {
+            if (isOnChart && LUGEWM && initializationFinished) {
                 if (e.Button != MouseButtons.Left) return;
-                if (!cNALP.Contains(e.X, e.Y)) return;
+                if (!chartBounds.Contains(e.X, e.Y)) return;
 
                 draggedLine = null;
 
@@ -1052,8 +1052,8 @@ namespace pECZXKy {
                     var newDialog = new ChartLines.LineWithTextPropertiesDialog(newLine);
 
                     if (newDialog.ShowDialog() == DialogResult.OK) {
-                        newLine.Price = UjYxjw.Round(pZdOpb(e.Y));
-                        LineWithTextStore.Add(linesWithTextKey, LjJitO, newLine);
+                        newLine.Price = barsData.Round(GetPriceByY(e.Y));
+                        LineWithTextStore.Add(linesWithTextKey, chartWindowHandle, newLine);
                     }
 
                     newDialog.Dispose();
@@ -1075,7 +1075,7 @@ namespace pECZXKy {
                                 if (dialog.ShowDialog() == DialogResult.No) {
                                     LineWithTextStore.Remove(line);
                                 } else if (dialog.DialogResult == DialogResult.OK) {
-                                    LineWithTextStore.Update(linesWithTextKey, LjJitO, line);
+                                    LineWithTextStore.Update(linesWithTextKey, chartWindowHandle, line);
                                 }
 
                                 dialog.Dispose();
@@ -1097,7 +1097,7 @@ namespace pECZXKy {
         private void ChartPanel_KeyDown(object sender, KeyEventArgs e) {
             e.Handled = false;
 
-            if (eIeFly && LUGEWM && uzxdMs) {
+            if (isOnChart && LUGEWM && initializationFinished) {
                 isControlPressed = e.Control;
                 isAltPressed = e.Alt;
                 isShiftPressed = e.Shift;
@@ -1107,7 +1107,7 @@ namespace pECZXKy {
         private void ChartPanel_KeyUp(object sender, KeyEventArgs e) {
             e.Handled = false;
 
-            if (LUGEWM && uzxdMs && eIeFly) {
+            if (LUGEWM && initializationFinished && isOnChart) {
                 isControlPressed = false;
                 isAltPressed = false;
                 isShiftPressed = false;
@@ -1118,7 +1118,7 @@ namespace pECZXKy {
                 }
 
                 if (e.Control && e.Shift && e.KeyCode == Keys.E) {
-                    XUFaeq();
+                    OnCtrlShiftEPressed();
                     e.Handled = true;
                 }
             }
@@ -1127,10 +1127,10 @@ namespace pECZXKy {
         /// <summary>
         /// Reloads the lines with text after they were changed.
         /// </summary>
-        protected void ugoVSzy() {
-            if (!eIeFly) return;
+        protected void ReloadLinesWithText() {
+            if (!isOnChart) return;
 
-            lineList = LineWithTextStore.GetLines(LjJitO, linesWithTextKey);
+            lineList = LineWithTextStore.GetLines(chartWindowHandle, linesWithTextKey);
             linesWithTextData = LineWithTextStore.Serialize(lineList);
             ChartControl.Refresh();
         }
@@ -1139,45 +1139,45 @@ namespace pECZXKy {
 
         #region Overridable methods
 
-        protected virtual void upHlwl() { }
+        protected virtual void OnInitialize() { }
 
-        protected virtual bool uUTpKJ() {
+        protected virtual bool InitializeIndicatorData() {
             return true;
         }
 
-        protected virtual void LnXwmc() { }
+        protected virtual void OnTerminate() { }
 
-        protected virtual void LBAnVx() { }
+        protected virtual void OnUpdate() { }
 
-        public virtual void pbZjyAy(Graphics graphics, Rectangle bounds, double min, double max) { }
+        public virtual void PlotIndicator(Graphics graphics, Rectangle bounds, double min, double max) { }
 
-        protected virtual void UJErhiy() { }
+        protected virtual void OnActivate() { }
 
-        protected virtual void XgEknPy() { }
+        protected virtual void OnDeactivate() { }
 
-        protected virtual void ZXXjc() { }
+        protected virtual void OnSkinChanged() { }
 
-        protected virtual void XBpyyky() { }
+        protected virtual void CheckIndicatorAlerts() { }
 
-        protected virtual bool LtBSWQy() {
+        protected virtual bool ValidateSettings() {
             return true;
         }
 
-        protected virtual void uDzusNy() { }
+        protected virtual void OnChartAttached() { }
 
-        protected virtual void AwiFP() { }
+        protected virtual void OnChartDetaching() { }
 
-        protected virtual void sOIun() { }
+        protected virtual void OnCreateResources() { }
 
-        protected virtual void barzt() { }
+        protected virtual void OnDisposeResources() { }
 
-        protected virtual void uZkCXJ(object sender, PaintEventArgs e) { }
+        protected virtual void OnAfterPaint(object sender, PaintEventArgs e) { }
 
-        protected virtual void USHsoL() { }
+        protected virtual void OnStarted() { }
 
-        protected virtual void XUFaeq() { }
+        protected virtual void OnCtrlShiftEPressed() { }
 
-        protected virtual void XArYUN(ProfileBar data) { }
+        protected virtual void OnTradeAdded(ProfileBar data) { }
 
         #endregion
 
@@ -1185,7 +1185,7 @@ namespace pECZXKy {
         /// Initializes indicator.
         /// </summary>
         protected sealed override void Initialize() {
-            Name = string.Format("© Prirorel Belnodex {0} v.{1}", paGhPA, PackGlobals.Version);
+            Name = string.Format("© Prirorel Belnodex {0} v.{1}", indicatorName, PackGlobals.Version);
             Overlay = true;
             CalculateOnBarClose = false;
             ZOrder = 1;
@@ -1196,16 +1196,16 @@ namespace pECZXKy {
             //This indicator bars are created on top of exists instrument data series. This allows to being MTF capable.
             MaximumBarsLookBack = MaximumBarsLookBack.Infinite;
             LUGEWM = false;
-            uzxdMs = false;
-            BlKxm = false;
+            initializationFinished = false;
+            dataInitialized = false;
             uOhhFKy = false;
-            UCCsFXy = false;
-            uNKblZy = false;
-            IHTZy = string.Empty;
-            UjYxjw = null;
-            UjYxjf = null;
+            chartPanelEventsRegistered = false;
+            hasError = false;
+            errorMessage = string.Empty;
+            barsData = null;
+            sessionData = null;
 
-            upHlwl();
+            OnInitialize();
         }
 
         /// <summary>
@@ -1214,26 +1214,26 @@ namespace pECZXKy {
         protected sealed override void OnStartUp() {
             base.OnStartUp();
 
-            eIeFly = !(ChartControl == null);
+            isOnChart = !(ChartControl == null);
 
-            if (UjYxjw == null) {
-                UjYxjw = new cWBlEhZ.VPProfileBars(kYDlk);
+            if (barsData == null) {
+                barsData = new cWBlEhZ.VPProfileBars(profileSettings);
             }
 
-            if (UjYxjf == null) {
-                UjYxjf = new SessionManager(kYDlk);
+            if (sessionData == null) {
+                sessionData = new SessionManager(profileSettings);
             }
 
-            if (UjYxjw != null && UjYxjf != null) {
-                if (!DBRRn()) return;
+            if (barsData != null && sessionData != null) {
+                if (!IsReady()) return;
 
                 if (!IsPeriodTypeSupported()) {
-                    uNKblZy = true;
+                    hasError = true;
                     return;
                 }
 
-                if (eIeFly) {
-                    ChartControl.AfterPaint += iYYgoy;
+                if (isOnChart) {
+                    ChartControl.AfterPaint += ChartControl_AfterPaint;
 
                     savedHorizontalGridLines = ChartControl.HorizontalGridLines;
                     savedVerticalGridLines = ChartControl.VerticalGridLines;
@@ -1258,50 +1258,50 @@ namespace pECZXKy {
 
                 UpdateChartLabel();
 
-                if (!BlKxm) {
-                    UjYxjw.InitVPProfileBars(BarsArray[0]);
-                    UjYxjf.SetBars(BarsArray[0]);
+                if (!dataInitialized) {
+                    barsData.InitVPProfileBars(BarsArray[0]);
+                    sessionData.SetBars(BarsArray[0]);
 
-                    ufIncWy = -1;
-                    pbsGLY = ProfileMath.GetFirstBarStartTime(UjYxjw.IndicatorBars).ToUniversalTime().AddMinutes(-1);
+                    lastProcessedBar = -1;
+                    lastProcessedTime = ProfileMath.GetFirstBarStartTime(barsData.IndicatorBars).ToUniversalTime().AddMinutes(-1);
 
-                    BlKxm = true;
+                    dataInitialized = true;
                 } else {
-                    while (!BlKxm) Thread.Sleep(1);
+                    while (!dataInitialized) Thread.Sleep(1);
                 }
 
-                if (!uUTpKJ()) {
-                    LRUFfjy();
+                if (!InitializeIndicatorData()) {
+                    Deactivate();
                     return;
                 }
 
                 XAYqAzy(true);
 
                 if (!LUGEWM) {
-                    LRUFfjy();
+                    Deactivate();
                     return;
                 }
 
-                if (eIeFly) {
-                    uDEESBy();
+                if (isOnChart) {
+                    InitializeContextMenus();
 
-                    if (pjyXIC != null) {
+                    if (contextMenuItems != null) {
                         ToolStripMenuItem item = new ToolStripMenuItem();
 
                         if (item != null) {
-                            item.Text = paGhPA + " (" + (string.IsNullOrEmpty(DtDyyy) ? SessionType + " " + SessionValue : DtDyyy) + ")";
+                            item.Text = indicatorName + " (" + (string.IsNullOrEmpty(chartLabelText) ? SessionType + " " + SessionValue : chartLabelText) + ")";
                             item.Enabled = false;
                             item.BackColor = Color.FromArgb(180, 225, 225, 225);
 
-                            Array.Resize(ref pjyXIC, pjyXIC.Length + 1);
-                            pjyXIC[pjyXIC.Length - 1] = item;
+                            Array.Resize(ref contextMenuItems, contextMenuItems.Length + 1);
+                            contextMenuItems[contextMenuItems.Length - 1] = item;
                         }
                     }
                 }
 
-                plndowy();
+                Activate();
 
-                if (eIeFly) {
+                if (isOnChart) {
                     if (UsedSkin == EUsedSkin.DarkSkin) {
                         ChartControl.BackColor = Color.Black;
                         ChartControl.AxisColor = Color.White;
@@ -1315,42 +1315,42 @@ namespace pECZXKy {
                     }
                 }
 
-                uzxdMs = true;
+                initializationFinished = true;
 
-                USHsoL();
+                OnStarted();
 
-                if (eIeFly) {
+                if (isOnChart) {
                     ChartControl.EquidistantBars = true;
 
-                    if (!kYDlk.ShowBars) {
+                    if (!profileSettings.ShowBars) {
                         ChartControl.HorizontalGridLines = false;
                         ChartControl.VerticalGridLines = false;
                     }
 
-                    if (JdemX) {
+                    if (useCustomAutoScale) {
                         ChartControl.AutoScaleMarginTypeRight = AutoScaleMarginType.Price;
                         ChartControl.AutoScaleMarginUpperRight = 0;
                         ChartControl.AutoScaleMarginLowerRight = 0;
                     }
                 }
 
-                if (UNPSufy < 0) {
+                if (instanceId < 0) {
                     PackGlobals.CheckLicense += XAYqAzy;
-                    UNPSufy = PackGlobals.NextRowId();
+                    instanceId = PackGlobals.NextRowId();
 
                     linesWithTextKey = string.Format("{0}::{1}::{2}::{3}::{4}::{5}",
-                        XXcEcg(), UjYxjw.IndicatorBars.Instrument.FullName, paGhPA, kYDlk.SessionType, kYDlk.SessionValue, DtDyyy);
-                    int handlePanelId = LjJitO;
-                    LjJitO = eIeFly ? ChartControl.ParentForm.Handle.ToInt32() : 0;
-                    LineWithTextStore.MoveToHandle(handlePanelId, LjJitO);
+                        GetWorkspaceName(), barsData.IndicatorBars.Instrument.FullName, indicatorName, profileSettings.SessionType, profileSettings.SessionValue, chartLabelText);
+                    int oldWindowHandle = chartWindowHandle;
+                    chartWindowHandle = isOnChart ? ChartControl.ParentForm.Handle.ToInt32() : 0;
+                    LineWithTextStore.MoveToHandle(oldWindowHandle, chartWindowHandle);
                 }
 
-                if (eIeFly) {
+                if (isOnChart) {
                     lineList.Clear();
-                    LineWithTextStore.OnChanged += ugoVSzy;
+                    LineWithTextStore.OnChanged += ReloadLinesWithText;
                     LineWithTextStore.OnPriceChanged += ChartControl.Refresh;
-                    LineWithTextStore.Load(linesWithTextKey, LjJitO, linesWithTextData);
-                    ReflectionHelper.SetMember(UjYxjw.IndicatorBars, "ZOrder", 0);
+                    LineWithTextStore.Load(linesWithTextKey, chartWindowHandle, linesWithTextData);
+                    ReflectionHelper.SetMember(barsData.IndicatorBars, "ZOrder", 0);
 
                     ChartControl.Refresh();
                 }
@@ -1361,9 +1361,9 @@ namespace pECZXKy {
         /// Called on indicator termination.
         /// </summary>
         protected sealed override void OnTermination() {
-            if (eIeFly) {
-                ChartControl.AfterPaint -= iYYgoy;
-                LineWithTextStore.OnChanged -= ugoVSzy;
+            if (isOnChart) {
+                ChartControl.AfterPaint -= ChartControl_AfterPaint;
+                LineWithTextStore.OnChanged -= ReloadLinesWithText;
                 LineWithTextStore.OnPriceChanged -= ChartControl.Refresh;
 
                 lineList.Clear();
@@ -1373,12 +1373,12 @@ namespace pECZXKy {
 
             PackGlobals.CheckLicense -= XAYqAzy;
 
-            LnXwmc();
+            OnTerminate();
 
-            if (UjYxjf != null) UjYxjf.Reset();
-            if (UjYxjw != null) UjYxjw.CleanUp();
+            if (sessionData != null) sessionData.Reset();
+            if (barsData != null) barsData.CleanUp();
 
-            LRUFfjy();
+            Deactivate();
 
             base.OnTermination();
         }
@@ -1387,28 +1387,28 @@ namespace pECZXKy {
         /// Occurs when a bar is added or updated to the referenced Indicator Bars.
         /// </summary>
         protected sealed override void OnBarUpdate() {
-            if (!DBRRn() || UjYxjw == null || UjYxjf == null || !LUGEWM) uzxdMs = false;
+            if (!IsReady() || barsData == null || sessionData == null || !LUGEWM) initializationFinished = false;
 
-            if (!uzxdMs) return;
+            if (!initializationFinished) return;
 
             if (BarsInProgress == 0 && Bars != null && Bars.Count != 0) {
-                kYDlk.HistoricalData = Historical;
+                profileSettings.HistoricalData = Historical;
 
-                if (!kYDlk.ShowBars) {
+                if (!profileSettings.ShowBars) {
                     BarColorSeries[0] = Color.Transparent;
                     CandleOutlineColorSeries[0] = Color.Transparent;
                 }
 
-                if (CurrentBar < ufIncWy) return;
+                if (CurrentBar < lastProcessedBar) return;
 
-                LBAnVx();
+                OnUpdate();
 
-                if (!kYDlk.HistoricalData) {
-                    UhGDGZ = false;
-                    if (FirstTickOfBar) uvqKyoy = false;
+                if (!profileSettings.HistoricalData) {
+                    waitingForLiveTick = false;
+                    if (FirstTickOfBar) waitingForNewBar = false;
                 }
 
-                if (!kYDlk.HistoricalData) {
+                if (!profileSettings.HistoricalData) {
                     if (EnableAlerts) ProcessAlerts();
                 }
             }
@@ -1420,22 +1420,22 @@ namespace pECZXKy {
         /// <param name="message">The message.</param>
         /// <param name="graphics">Graphics.</param>
         /// <param name="rectangle">Chart area.</param>
-        protected void uNKljQy(string message, Graphics graphics, Rectangle rectangle) {
-            if (eIeFly && graphics != null) {
+        protected void DrawErrorMessage(string message, Graphics graphics, Rectangle rectangle) {
+            if (isOnChart && graphics != null) {
                 if (string.IsNullOrEmpty(message)) return;
 
                 var font = new Font("Tahoma", 8, FontStyle.Bold);
-                var brush1 = new SolidBrush(Color.Red);
+                var textBrush = new SolidBrush(Color.Red);
 
                 var size = graphics.MeasureString(message, font);
 
-                using (var brush2 = new SolidBrush(Color.FromArgb(100, Color.Yellow)))
-                    graphics.FillRectangle(brush2,
+                using (var backBrush = new SolidBrush(Color.FromArgb(100, Color.Yellow)))
+                    graphics.FillRectangle(backBrush,
                         rectangle.Right - 12 - size.Width, rectangle.Bottom - 12 - size.Height, size.Width + 4, size.Height + 4);
-                graphics.DrawString(message, font, brush1,
+                graphics.DrawString(message, font, textBrush,
                     rectangle.Right - 10 - size.Width, rectangle.Bottom - 10 - size.Height);
 
-                brush1.Dispose();
+                textBrush.Dispose();
                 font.Dispose();
             }
         }
@@ -1448,19 +1448,19 @@ namespace pECZXKy {
         /// <param name="top">Top position of message.</param>
         /// <param name="message">Message.</param>
         private void DrawSmallMessage(Graphics graphics, Rectangle rectangle, int top, string message) {
-            if (eIeFly && graphics != null && !string.IsNullOrEmpty(message)) {
+            if (isOnChart && graphics != null && !string.IsNullOrEmpty(message)) {
                 var font = new Font("Tahoma", 7, FontStyle.Bold);
-                var brush1 = new SolidBrush(Color.Blue);
+                var textBrush = new SolidBrush(Color.Blue);
 
                 var size = graphics.MeasureString(message, font);
                 var rect = new Rectangle(rectangle.Right - 7 - (int)size.Width, top,
                         (int)size.Width + 2, (int)size.Height + 2);
 
-                using (var brush2 = new SolidBrush(Color.FromArgb(80, Color.Yellow))) graphics.FillRectangle(brush2, rect);
-                graphics.DrawString(message, font, brush1, rect.Left + 2, rect.Top + 2);
-                using (var pen1 = new Pen(brush1.Color)) graphics.DrawRectangle(pen1, rect);
+                using (var backBrush = new SolidBrush(Color.FromArgb(80, Color.Yellow))) graphics.FillRectangle(backBrush, rect);
+                graphics.DrawString(message, font, textBrush, rect.Left + 2, rect.Top + 2);
+                using (var borderPen = new Pen(textBrush.Color)) graphics.DrawRectangle(borderPen, rect);
 
-                brush1.Dispose();
+                textBrush.Dispose();
                 font.Dispose();
             }
         }
@@ -1470,16 +1470,16 @@ namespace pECZXKy {
         /// </summary>
         /// <param name="graphics">Graphics.</param>
         /// <param name="rectangle">Chart area.</param>
-        protected void XjMeLhy(Graphics graphics, Rectangle rectangle) {
-            if (eIeFly && graphics != null && LinesWithText != null) {
+        protected void DrawLinesWithText(Graphics graphics, Rectangle rectangle) {
+            if (isOnChart && graphics != null && LinesWithText != null) {
                 if (!InHitTest && !linesWithTextDrawn) {
                     foreach (LineWithText item in lineList) {
                         if (item != null && item.Price != 0) {
-                            var brush1 = new SolidBrush(item.LineColor);
-                            var pen1 = new Pen(item.LineColor, item.LineWidth);
+                            var textBrush = new SolidBrush(item.LineColor);
+                            var linePen = new Pen(item.LineColor, item.LineWidth);
 
-                            if (pen1 != null) {
-                                pen1.DashStyle = (DashStyle)item.LineStyle;
+                            if (linePen != null) {
+                                linePen.DashStyle = (DashStyle)item.LineStyle;
 
                                 int top = ChartControl.GetYByValue(this, item.Price);
                                 int left = rectangle.Left;
@@ -1490,76 +1490,76 @@ namespace pECZXKy {
 
                                 int textX = (int)(rectangle.Right - size.Width - 1);
                                 int textY = top;
-                                int padd = item.LineWidth / 2;
+                                int halfLineWidth = item.LineWidth / 2;
 
                                 switch (item.TextPosition) {
                                     case ELineWithTextPosition.LeftAbove:
                                         textX = rectangle.Left + 1;
-                                        textY = top - (int)size.Height - padd;
+                                        textY = top - (int)size.Height - halfLineWidth;
                                         break;
                                     case ELineWithTextPosition.Left:
                                         textX = rectangle.Left + 1;
-                                        textY = top - (int)(size.Height / 2) - padd;
+                                        textY = top - (int)(size.Height / 2) - halfLineWidth;
                                         left = (int)(textX + size.Width + 3);
                                         break;
                                     case ELineWithTextPosition.LeftBelow:
                                         textX = rectangle.Left + 1;
-                                        textY = top + padd;
+                                        textY = top + halfLineWidth;
                                         break;
                                     case ELineWithTextPosition.CenterAbove:
                                         textX = (int)(rectangle.Left + rectangle.Width / 2 - size.Width / 2);
-                                        textY = top - (int)size.Height - padd;
+                                        textY = top - (int)size.Height - halfLineWidth;
                                         break;
                                     case ELineWithTextPosition.Center:
                                         textX = (int)(rectangle.Left + rectangle.Width / 2 - size.Width / 2);
-                                        textY = top - (int)(size.Height / 2) - padd;
+                                        textY = top - (int)(size.Height / 2) - halfLineWidth;
                                         break;
                                     case ELineWithTextPosition.CenterBelow:
                                         textX = (int)(rectangle.Left + rectangle.Width / 2 - size.Width / 2);
-                                        textY = top + padd;
+                                        textY = top + halfLineWidth;
                                         break;
                                     case ELineWithTextPosition.RightAbove:
-                                        textY = top - (int)size.Height - padd;
+                                        textY = top - (int)size.Height - halfLineWidth;
                                         break;
                                     case ELineWithTextPosition.Right:
-                                        textY = top - (int)(size.Height / 2) - padd;
+                                        textY = top - (int)(size.Height / 2) - halfLineWidth;
                                         right = textX - 2;
                                         break;
                                     case ELineWithTextPosition.RightBelow:
-                                        textY = top + padd;
+                                        textY = top + halfLineWidth;
                                         break;
                                 }
 
-                                graphics.DrawString(text, ChartControl.Font, brush1, textX, textY);
+                                graphics.DrawString(text, ChartControl.Font, textBrush, textX, textY);
 
                                 if (item.TextPosition != ELineWithTextPosition.Center) {
-                                    graphics.DrawLine(pen1, left, top, right, top);
+                                    graphics.DrawLine(linePen, left, top, right, top);
                                 } else {
-                                    graphics.DrawLine(pen1, left, top, textX - 2, top);
-                                    graphics.DrawLine(pen1, (int)(textX + size.Width + 5), top, right, top);
+                                    graphics.DrawLine(linePen, left, top, textX - 2, top);
+                                    graphics.DrawLine(linePen, (int)(textX + size.Width + 5), top, right, top);
                                 }
 
                                 if (draggedLine == item) {
-                                    var font1 = new Font("Tahoma", 7, FontStyle.Regular);
-                                    var brush2 = new SolidBrush(Color.Black);
+                                    var priceFont = new Font("Tahoma", 7, FontStyle.Regular);
+                                    var priceBrush = new SolidBrush(Color.Black);
 
-                                    var text2 = UjYxjw.MidPrice(UjYxjw.Round(item.Price));
-                                    size = graphics.MeasureString(text2, font1);
+                                    var priceText = barsData.MidPrice(barsData.Round(item.Price));
+                                    size = graphics.MeasureString(priceText, priceFont);
 
-                                    int x1 = (int)(rectangle.Left + rectangle.Width * 0.75 - size.Width / 2 - 1);
-                                    int y1 = (int)(top - size.Height / 2 - 1);
-                                    var frame = new Rectangle(x1, y1, (int)(size.Width + 2), (int)(size.Height + 2));
+                                    int priceX = (int)(rectangle.Left + rectangle.Width * 0.75 - size.Width / 2 - 1);
+                                    int priceY = (int)(top - size.Height / 2 - 1);
+                                    var frame = new Rectangle(priceX, priceY, (int)(size.Width + 2), (int)(size.Height + 2));
 
-                                    using (var brush3 = new SolidBrush(Color.Yellow)) graphics.FillRectangle(brush3, frame);
-                                    using (var pen2 = new Pen(Color.Black)) graphics.DrawRectangle(pen2, frame);
-                                    graphics.DrawString(text2, font1, brush2, x1 + 1, y1 + 1);
+                                    using (var frameBrush = new SolidBrush(Color.Yellow)) graphics.FillRectangle(frameBrush, frame);
+                                    using (var framePen = new Pen(Color.Black)) graphics.DrawRectangle(framePen, frame);
+                                    graphics.DrawString(priceText, priceFont, priceBrush, priceX + 1, priceY + 1);
 
-                                    font1.Dispose();
-                                    brush2.Dispose();
+                                    priceFont.Dispose();
+                                    priceBrush.Dispose();
                                 }
 
-                                pen1.Dispose();
-                                brush1.Dispose();
+                                linePen.Dispose();
+                                textBrush.Dispose();
                             }
                         }
                     }
@@ -1575,17 +1575,17 @@ namespace pECZXKy {
         /// <param name="graphics">Graphics.</param>
         /// <param name="rectangle">Chart area.</param>
         private void DrawWaitingInfo(Graphics graphics, Rectangle rectangle) {
-            if (eIeFly && graphics != null) {
-                if (!UhGDGZ && !uvqKyoy) return;
+            if (isOnChart && graphics != null) {
+                if (!waitingForLiveTick && !waitingForNewBar) return;
 
                 int top = rectangle.Top + 3;
 
-                if (UhGDGZ) {
+                if (waitingForLiveTick) {
                     DrawSmallMessage(graphics, rectangle, top, "Waiting for a live tick...");
                     top += 10;
                 }
 
-                if (uvqKyoy) {
+                if (waitingForNewBar) {
                     DrawSmallMessage(graphics, rectangle, top, "Waiting for a new bar start...");
                     top += 10;
                 }
@@ -1599,7 +1599,7 @@ namespace pECZXKy {
         /// <param name="min">Mininum y value to plot.</param>
         /// <param name="max">Maximum y value to plot.</param>
         public override void GetMinMaxValues(ChartControl chartControl, ref double min, ref double max) {
-            if (eIeFly && chartControl != null) {
+            if (isOnChart && chartControl != null) {
                 base.GetMinMaxValues(chartControl, ref min, ref max);
             }
         }
@@ -1612,70 +1612,70 @@ namespace pECZXKy {
         /// <param name="min">Mininum y value to plot.</param>
         /// <param name="max">Maximum y value to plot.</param>
         public sealed override void Plot(Graphics graphics, Rectangle bounds, double min, double max) {
-            if (DBRRn() && UjYxjw != null && eIeFly && graphics != null) {
-                if (LUGEWM && uzxdMs) {
+            if (IsReady() && barsData != null && isOnChart && graphics != null) {
+                if (LUGEWM && initializationFinished) {
                     if (PackGlobals.lastActivationCheckTime == DateTime.MinValue || PackGlobals.lastActivationCheckTime < DateTime.Now.Date) {
                         if (!LbzTOk.LicenseKeyFile.WriteLicenseKeyToDiskFile()) {
-                            IHTZy = string.Format("Could not load a license file '{0}'.", LbzTOk.LicenseKeyFile.Path);
-                            uNKblZy = true;
-                            LRUFfjy();
+                            errorMessage = string.Format("Could not load a license file '{0}'.", LbzTOk.LicenseKeyFile.Path);
+                            hasError = true;
+                            Deactivate();
                         }
                     }
                 }
 
-                xFSQey = min;
-                pLQMZF = max;
-                cNALP = bounds;
-                nMkmL = graphics;
+                chartMinPrice = min;
+                chartMaxPrice = max;
+                chartBounds = bounds;
+                chartGraphics = graphics;
 
-                XRgeAXy = LoRqnn(Bars.Count - 1);
-                XWDVEvy = LoRqnn(LastBarIndexPainted);
-                uffoOD = Math.Min(LastBarIndexPainted, Bars.Count - 1);
-                MNQwoy = FirstBarIndexPainted;
+                lastBarX = GetXByBarIndex(Bars.Count - 1);
+                lastPaintedBarX = GetXByBarIndex(LastBarIndexPainted);
+                lastPaintedBarIndex = Math.Min(LastBarIndexPainted, Bars.Count - 1);
+                firstPaintedBarIndex = FirstBarIndexPainted;
 
                 linesWithTextDrawn = false;
 
-                if (LUGEWM && uzxdMs) {
-                    if (UjYxjw.IndicatorBars != null && UjYxjw.IndicatorBars.Count != 0) {
-                        if (LUGEWM && uzxdMs && ChartControl != null && JdemX &&
+                if (LUGEWM && initializationFinished) {
+                    if (barsData.IndicatorBars != null && barsData.IndicatorBars.Count != 0) {
+                        if (LUGEWM && initializationFinished && ChartControl != null && useCustomAutoScale &&
                             ChartControl.YAxisRangeTypeRight == YAxisRangeType.Default) {
-                            var iMin = double.MaxValue;
-                            var iMax = double.MinValue;
+                            var lowestLow = double.MaxValue;
+                            var highestHigh = double.MinValue;
 
                             for (int i = ChartControl.FirstBarPainted; i <= ChartControl.LastBarPainted; i++) {
                                 if (i < 0) continue;
-                                if (i >= UjYxjw.IndicatorBars.Count) break;
+                                if (i >= barsData.IndicatorBars.Count) break;
 
-                                iMin = Math.Min(iMin, UjYxjw.IndicatorBars.GetLow(i));
-                                iMax = Math.Max(iMax, UjYxjw.IndicatorBars.GetHigh(i));
+                                lowestLow = Math.Min(lowestLow, barsData.IndicatorBars.GetLow(i));
+                                highestHigh = Math.Max(highestHigh, barsData.IndicatorBars.GetHigh(i));
                             }
 
-                            iMin -= UjYxjw.TickSize;
-                            iMax += UjYxjw.TickSize;
+                            lowestLow -= barsData.TickSize;
+                            highestHigh += barsData.TickSize;
 
-                            var range = iMax - iMin;
-                            var half = bounds.Height - (UBHmaa + mAwpQy + 10);
-                            var ticksPerPixel = half / (range / UjYxjw.TickSize);
+                            var range = highestHigh - lowestLow;
+                            var usableHeight = bounds.Height - (bottomTextHeight + topTextHeight + 10);
+                            var pixelsPerTick = usableHeight / (range / barsData.TickSize);
 
-                            var top = 0.0;
-                            var bottom = 0.0;
-                            var deltaPix = Math.Min(ucxMJI, ticksPerPixel);
-                            var deltaScale = half / deltaPix * UjYxjw.TickSize;
-                            var correction = Math.Max(0, (deltaScale - range) / 2) / UjYxjw.TickSize;
+                            var topMargin = 0.0;
+                            var bottomMargin = 0.0;
+                            var tickHeight = Math.Min(maxTickHeight, pixelsPerTick);
+                            var scaledRange = usableHeight / tickHeight * barsData.TickSize;
+                            var paddingTicks = Math.Max(0, (scaledRange - range) / 2) / barsData.TickSize;
 
-                            top = ((mAwpQy + 5) / deltaPix + correction) * UjYxjw.TickSize;
-                            bottom = ((UBHmaa + 5) / deltaPix + correction) * UjYxjw.TickSize;
+                            topMargin = ((topTextHeight + 5) / tickHeight + paddingTicks) * barsData.TickSize;
+                            bottomMargin = ((bottomTextHeight + 5) / tickHeight + paddingTicks) * barsData.TickSize;
 
                             ChartControl.AutoScaleMarginTypeRight = AutoScaleMarginType.Price;
-                            ChartControl.AutoScaleMarginLowerRight = bottom;
-                            ChartControl.AutoScaleMarginUpperRight = top;
+                            ChartControl.AutoScaleMarginLowerRight = bottomMargin;
+                            ChartControl.AutoScaleMarginUpperRight = topMargin;
                             ChartControl.PerformAutoScale();
 
-                            max = Math.Max(iMax + top, max);
-                            min = Math.Min(iMin - bottom, min);
+                            max = Math.Max(highestHigh + topMargin, max);
+                            min = Math.Min(lowestLow - bottomMargin, min);
                         }
 
-                        if (kYDlk.ShowBars) {
+                        if (profileSettings.ShowBars) {
                             base.Plot(graphics, bounds, min, max);
                         } else {
                             if (CurrentBar >= 0) {
@@ -1697,13 +1697,13 @@ namespace pECZXKy {
                             }
                         }
 
-                        pbZjyAy(graphics, bounds, min, max);
-                        XjMeLhy(graphics, bounds);
+                        PlotIndicator(graphics, bounds, min, max);
+                        DrawLinesWithText(graphics, bounds);
                         DrawWaitingInfo(graphics, bounds);
                     }
                 } else {
                     base.Plot(graphics, bounds, min, max);
-                    uNKljQy(IHTZy, graphics, bounds);
+                    DrawErrorMessage(errorMessage, graphics, bounds);
                 }
             }
         }
@@ -1711,18 +1711,18 @@ namespace pECZXKy {
         /// <summary>
         /// Raises alerts for lines with text whose alert zone the price has entered.
         /// </summary>
-        protected void pcjXMWy() {
-            if (eIeFly && LinesWithText != null) {
+        protected void CheckLineAlerts() {
+            if (isOnChart && LinesWithText != null) {
                 foreach (LineWithText line in lineList) {
                     if (line != null && line.Price != 0) {
-                        int pips = UjYxjw.TicksBetween(line.Price, UjYxjw.IndicatorBars.LastPrice);
+                        int pips = barsData.TicksBetween(line.Price, barsData.IndicatorBars.LastPrice);
 
                         if (line.AlertOn && pips <= line.Pips) {
                             if (!line.InAlertZone) {
-                                ResetAlert(UNPSufy + "_Alert_LineWithText");
-                                Alert(UNPSufy + "_Alert_LineWithText", Priority.Low,
+                                ResetAlert(instanceId + "_Alert_LineWithText");
+                                Alert(instanceId + "_Alert_LineWithText", Priority.Low,
                                     string.Format("{0}Price is in line '{1}' alert zone ({2} pips)",
-                                        string.IsNullOrEmpty(DtDyyy) ? "" : "[" + DtDyyy + "] ", line.Text, pips),
+                                        string.IsNullOrEmpty(chartLabelText) ? "" : "[" + chartLabelText + "] ", line.Text, pips),
                                     "Alert2.wav", 0, Color.Gold, Color.Black);
                             }
 
@@ -1743,46 +1743,46 @@ namespace pECZXKy {
         /// <returns>
         ///   <c>true</c> if this instance is ready; otherwise, <c>false</c>.
         /// </returns>
-        protected bool DBRRn() {
-            return kYDlk != null;
+        protected bool IsReady() {
+            return profileSettings != null;
         }
 
         /// <summary>
-        /// Passes the bar data to process.
+        /// Passes a trade to process.
         /// </summary>
-        /// <param name="paddint">Left padding in pixels.</param>
+        /// <param name="barIndex">Index of the bar.</param>
         /// <param name="dateTime">Time of the bar.</param>
         /// <param name="dOpen">Open price.</param>
         /// <param name="dClose">Close price.</param>
         /// <param name="dHigh">High price.</param>
         /// <param name="dLow">Low price.</param>
-        /// <param name="dPOC">Point of control / Delta low.</param>
-        /// <param name="dVAH">Value area high / Delta high.</param>
-        /// <param name="dVAL">Value area low / Max level.</param>
+        /// <param name="dPrice">Price of the trade.</param>
+        /// <param name="dBid">Bid price.</param>
+        /// <param name="dAsk">Ask price.</param>
         /// <param name="lVolume">Volume.</param>
-        /// <param name="bDelta">If is <c>true</c> volume is delta volume.</param>
-        /// <param name="bDeltaValue">If is <c>true</c> POC, VAH and VAL are delta volumes.</param>
-        /// <param name="bVolume">If is <c>true</c> volume is not 0.</param>
-        protected void UKAqCk(int paddint, DateTime dateTime, double dOpen, double dClose, double dLow, double dHigh,
-            double dPOC, double dVAH, double dVAL, long lVolume, bool bDelta, bool bDeltaValue, bool bVolume) {
+        /// <param name="bNewBar">If is <c>true</c> the trade opens a bar.</param>
+        /// <param name="bNewSession">If is <c>true</c> the trade opens a session.</param>
+        /// <param name="bHistorical">If is <c>true</c> the trade is historical.</param>
+        protected void AddTrade(int barIndex, DateTime dateTime, double dOpen, double dClose, double dLow, double dHigh,
+            double dPrice, double dBid, double dAsk, long lVolume, bool bNewBar, bool bNewSession, bool bHistorical) {
             var data = new ProfileBar();
 
             if (data != null) {
-                data.Index = paddint;
+                data.Index = barIndex;
                 data.Time = dateTime.ToUniversalTime();
-                data.Value3 = dVAL;
-                data.Value2 = dVAH;
+                data.Value3 = dAsk;
+                data.Value2 = dBid;
                 data.Close = dClose;
-                data.Flag1 = bDelta;
-                data.Flag2 = bDeltaValue;
+                data.Flag1 = bNewBar;
+                data.Flag2 = bNewSession;
                 data.High = dHigh;
-                data.Flag3 = bVolume;
+                data.Flag3 = bHistorical;
                 data.Low = dLow;
                 data.Open = dOpen;
-                data.Value1 = dPOC;
+                data.Value1 = dPrice;
                 data.Volume = lVolume / VolumeDivider;
 
-                XArYUN(data);
+                OnTradeAdded(data);
             }
         }
 
@@ -1791,8 +1791,8 @@ namespace pECZXKy {
         /// </summary>
         /// <param name="barIdx">The bar index.</param>
         /// <returns>Horizontal position in pixels</returns>
-        protected int LoRqnn(int barIdx) {
-            if (eIeFly && UjYxjw != null) return ChartControl.GetXByBarIdx(UjYxjw.IndicatorBars, barIdx);
+        protected int GetXByBarIndex(int barIdx) {
+            if (isOnChart && barsData != null) return ChartControl.GetXByBarIdx(barsData.IndicatorBars, barIdx);
             return -1;
         }
 
@@ -1801,8 +1801,8 @@ namespace pECZXKy {
         /// </summary>
         /// <param name="price">The price (value).</param>
         /// <returns>Vertical position in pixels</returns>
-        protected int pKnzpG(double price) {
-            if (eIeFly && UjYxjw != null) return ChartControl.GetYByValue(this, price);
+        protected int GetYByValue(double price) {
+            if (isOnChart && barsData != null) return ChartControl.GetYByValue(this, price);
             return -1;
         }
 
@@ -1811,11 +1811,11 @@ namespace pECZXKy {
         /// </summary>
         /// <param name="x">Horizontal position.</param>
         /// <returns>Bar index</returns>
-        protected int pirBMPy(int x) {
-            if (eIeFly && DBRRn() && LUGEWM && uzxdMs) {
-                double value = cNALP.Right - ChartControl.BarMarginRight -
+        protected int GetBarIndexByX(int x) {
+            if (isOnChart && IsReady() && LUGEWM && initializationFinished) {
+                double pixelDistance = chartBounds.Right - ChartControl.BarMarginRight -
                     ChartControl.BarWidth - ChartControl.BarSpace - x;
-                return LastVisibleBar + (int)Math.Round(value / ChartControl.BarSpace);
+                return LastVisibleBar + (int)Math.Round(pixelDistance / ChartControl.BarSpace);
             }
 
             return 0;
@@ -1826,12 +1826,12 @@ namespace pECZXKy {
         /// </summary>
         /// <param name="y">Vertical position.</param>
         /// <returns>Price</returns>
-        protected double pZdOpb(int y) {
-            if (eIeFly && DBRRn() && LUGEWM && uzxdMs && UjYxjw != null) {
+        protected double GetPriceByY(int y) {
+            if (isOnChart && IsReady() && LUGEWM && initializationFinished && barsData != null) {
                 try {
-                    double bottom = cNALP.Bottom;
-                    double price = xFSQey + (bottom - y) * (pLQMZF - xFSQey) / (cNALP.Height);
-                    double result = UjYxjw.Round(price);
+                    double bottom = chartBounds.Bottom;
+                    double price = chartMinPrice + (bottom - y) * (chartMaxPrice - chartMinPrice) / (chartBounds.Height);
+                    double result = barsData.Round(price);
 
                     return result;
                 } catch { }
@@ -1841,13 +1841,13 @@ namespace pECZXKy {
         }
 
         /// <summary>
-        /// Calculates how many ticks is represented by one pixel.
+        /// Calculates how many pixels represent one tick.
         /// </summary>
-        /// <returns>Number of ticks</returns>
-        protected int LBFavcy() {
-            if (eIeFly && DBRRn() && LUGEWM && uzxdMs) {
-                var ticks = (int)Math.Round(Math.Round((cNALP.Bottom - cNALP.Y) / (pLQMZF - xFSQey), 0) * TickSize, 0);
-                return ticks;
+        /// <returns>Number of pixels</returns>
+        protected int GetPixelsPerTick() {
+            if (isOnChart && IsReady() && LUGEWM && initializationFinished) {
+                var pixelsPerTick = (int)Math.Round(Math.Round((chartBounds.Bottom - chartBounds.Y) / (chartMaxPrice - chartMinPrice), 0) * TickSize, 0);
+                return pixelsPerTick;
             }
 
             return 0;
@@ -1856,42 +1856,42 @@ namespace pECZXKy {
         #endregion
 
         public void XAYqAzy(bool bool_7) {
-            if (!DBRRn()) return;
+            if (!IsReady()) return;
 
             // Security checks if user don't change computer time or if user not activate license for long time
             var dt = BarsArray[0].TimeLastBar > DateTime.Now ? BarsArray[0].TimeLastBar : DateTime.Now;
-            dt = pbsGLY > dt ? pbsGLY : dt;
+            dt = lastProcessedTime > dt ? lastProcessedTime : dt;
 
             LUGEWM = PackGlobals.CheckLicenseByItem(EOTNw, dt, !bool_7);
 
             if (!LUGEWM) {
-                IHTZy = "Activation key for this indicator is not valid. Please, contact your distributor.";
-                uNKblZy = true;
-                LRUFfjy();
+                errorMessage = "Activation key for this indicator is not valid. Please, contact your distributor.";
+                hasError = true;
+                Deactivate();
             }
 
-            if (eIeFly) ChartControl.Refresh();
+            if (isOnChart) ChartControl.Refresh();
         }
 
         private void ProcessAlerts() {
-            XBpyyky();
-            pcjXMWy();
+            CheckIndicatorAlerts();
+            CheckLineAlerts();
         }
 
         /// <summary>
         /// Description of a menu item.
         /// </summary>
-        protected class pHKEkz {
-            public string LnyzqBy;
-            public string uOJyLwy;
-            public string Zzwaty;
-            public int paTZPS;
+        protected class MenuEntry {
+            public string Name;
+            public string Text;
+            public string ToolTip;
+            public int Tag;
 
-            public pHKEkz(string name, string text, string toolTip, int tag) {
-                LnyzqBy = name;
-                uOJyLwy = text;
-                Zzwaty = toolTip;
-                paTZPS = tag;
+            public MenuEntry(string name, string text, string toolTip, int tag) {
+                Name = name;
+                Text = text;
+                ToolTip = toolTip;
+                Tag = tag;
             }
         }
     }
