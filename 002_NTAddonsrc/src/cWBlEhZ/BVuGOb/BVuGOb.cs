@@ -1,19 +1,19 @@
 namespace cWBlEhZ {
-	public static class BVuGOb
+	public static class OrderFlowConstants
 	{
-		public const int bwKjhdZ = 0;
-		public const int AXRwhcZ = 1;
-		public const int BJasIw = 2;
+		public const int First = 0;
+		public const int Second = 1;
+		public const int Third = 2;
 
-		public const int bNuPRs = (int)EActionBarMode.Pullback;
-		public const int AGQUeoZ = (int)EActionBarMode.Continuation;
+		public const int ActionBarPullback = (int)EActionBarMode.Pullback;
+		public const int ActionBarContinuation = (int)EActionBarMode.Continuation;
 
-		public const int bwKjhUZ = (int)EMPVolumeAtPricePlotMode.None;
-		public const int cLGAUM = (int)EMPVolumeAtPricePlotMode.Histogram;
-		public const int AaFNVtZ = (int)EMPVolumeAtPricePlotMode.Hologram;
-		public const int bmNaze = (int)EMPVolumeAtPricePlotMode.FilledHologram;
-		public const int cPnTqj = (int)EMPVolumeAtPricePlotMode.Bars;
+		public const int VolumeAtPriceNone = (int)EMPVolumeAtPricePlotMode.None;
+		public const int VolumeAtPriceHistogram = (int)EMPVolumeAtPricePlotMode.Histogram;
+		public const int VolumeAtPriceHologram = (int)EMPVolumeAtPricePlotMode.Hologram;
+		public const int VolumeAtPriceFilledHologram = (int)EMPVolumeAtPricePlotMode.FilledHologram;
+		public const int VolumeAtPriceBars = (int)EMPVolumeAtPricePlotMode.Bars;
 
-		public const int BoCenlZ = 5;
-		public const int AEHxjQ = 2;
+		public const int Greedy = 5;
+		public const int Balanced = 2;
 	}}

@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-[TypeConverter(typeof(cWBlEhZ.BgjALjZ))]
+[TypeConverter(typeof(cWBlEhZ.EnumDescriptionConverter))]
 public enum EMPVolumeAtPricePlotMode {
 	[Description("None")]
 	None,
