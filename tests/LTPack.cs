@@ -10,7 +10,7 @@ using NinjaTrader.Gui.Chart;
 using pECZXKy;
 using uzLbxZ;
 
-/// <summary>What a passed licence check of an LT pack indicator sets, and the start-up steps that follow it in XnQJjCy.OnStartUp.</summary>
+/// <summary>What a passed licence check of an LT pack indicator sets, and the start-up steps that follow it in LT_IndicatorTemplate.OnStartUp.</summary>
 static class LTPack
 {
 	public static void PassLicenceCheck(LT_IndicatorTemplate indicator)

@@ -10,7 +10,7 @@ using uzLbxZ;
 namespace NinjaTrader.Indicator
 {
     /// <summary>
-    /// Base of LT_PriceAction: the pack's indicator template XnQJjCy under the names Price Action uses.
+    /// Base of LT_PriceAction: the pack's indicator template LT_IndicatorTemplate under the names Price Action uses.
     /// It holds nothing of its own but the switches below; each other name stands for the template's member or hook.
     /// </summary>
     public abstract class IndicatorBase : LT_IndicatorTemplate
@@ -37,7 +37,7 @@ namespace NinjaTrader.Indicator
         protected int _chartFirstBarVisible { get { return firstPaintedBarIndex; } }
         protected int _chartLastBarVisible { get { return lastPaintedBarIndex; } }
 
-        // XnQJjCy has no switch for these: it always uses its menus, mouse events, sessions and own painting.
+        // LT_IndicatorTemplate has no switch for these: it always uses its menus, mouse events, sessions and own painting.
         protected bool UsesMenu { get; set; }
         protected bool UsesChartMenu { get; set; }
         protected bool UsesMouseEvents { get; set; }
@@ -85,7 +85,7 @@ namespace NinjaTrader.Indicator
         #region Overridable methods
 
         /// <summary>
-        /// Paints the indicator; XnQJjCy's sealed Plot calls it, through pbZjyAy, once the indicator runs.
+        /// Paints the indicator; LT_IndicatorTemplate's sealed Plot calls it, through PlotIndicator, once the indicator runs.
         /// </summary>
         public new virtual void Plot(Graphics graphics, Rectangle bounds, double min, double max) { }
 

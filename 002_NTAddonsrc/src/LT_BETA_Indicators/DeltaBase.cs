@@ -10,7 +10,7 @@ using uzLbxZ;
 namespace NinjaTrader.Indicator
 {
     /// <summary>
-    /// Base of LT_DivDelta: the pack's indicator template XnQJjCy under the names DivDelta uses.
+    /// Base of LT_DivDelta: the pack's indicator template LT_IndicatorTemplate under the names DivDelta uses.
     /// It holds nothing of its own; each name stands for the template's member or hook.
     /// </summary>
     public abstract class DeltaBase : LT_IndicatorTemplate
